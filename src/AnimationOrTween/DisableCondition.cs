@@ -1,0 +1,12 @@
+namespace AnimationOrTween
+{
+	public enum DisableCondition
+	{
+		/// <summary>
+		/// Mirrors Direction: -1 reverse, 0 none, 1 forward, matching its signs.
+		/// </summary>
+		DisableAfterReverse = -1,
+		DoNotDisable,
+		DisableAfterForward
+	}
+}

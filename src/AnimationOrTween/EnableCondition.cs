@@ -1,0 +1,11 @@
+namespace AnimationOrTween
+{
+	public enum EnableCondition
+	{
+		/// <summary>
+		/// DoNothing is zero, the default for unset fields.
+		/// </summary>
+		DoNothing,
+		EnableThenPlay
+	}
+}

@@ -1,0 +1,140 @@
+using UnityEngine;
+using System.Collections.Generic;
+using MiniJSON;
+
+public class daTips
+{
+	public sTipsInfo[] tipsList;
+
+	public void clear()
+	{
+		tipsList = null;
+	}
+
+	/// <summary>
+	/// Keeps the previous tipsList when the data cannot be turned into an array.
+	/// </summary>
+	public void ToObject(object data)
+	{
+		var list = Json.ToObjectArray<sTipsInfo[]>(data);
+		if (list == null)
+			return;
+
+		tipsList = list;
+	}
+}
+
+public class TipsInfo_J
+{
+	public int index;	// 0オリジン
+	public bool raid;
+	public bool cover;
+	public bool mission;
+	public bool fixedhelper;
+	public bool casino;
+	public bool conquest;
+	public bool bigfield;
+	public int[] disp_block;
+	public int[] eneset;
+	public int[] town;
+	public int[] area;
+	public string text;
+
+	public void ToObject( sTipsInfo obj )
+	{
+		obj.index = index;
+		obj.raid = raid;
+		obj.cover = cover;
+		obj.mission = mission;
+		obj.fixedhelper = fixedhelper;
+		obj.casino = casino;
+		obj.conquest = conquest;
+		obj.bigfield = bigfield;
+		// The arrays are shared with the JSON object, not copied.
+		obj.disp_block = disp_block;
+		obj.eneset = eneset;
+		obj.town = town;
+		obj.area = area;
+		obj.text = text;
+	}
+}
+
+public class daTips_J
+{
+	public TipsInfo_J[] tips;
+
+	/// <summary>
+	/// Replaces the whole list. A null tips array leaves the old list intact.
+	/// </summary>
+	public void ToObject( daTips obj )
+	{
+		if( tips == null )
+		{
+			return;
+		}
+		obj.tipsList = new sTipsInfo[tips.Length];
+		for( int i = 0; i < tips.Length; i++ )
+		{
+			obj.tipsList[i] = new sTipsInfo();
+			tips[i].ToObject( obj.tipsList[i] );
+		}
+	}
+
+	/// <summary>
+	/// Merges by index: each incoming tip replaces any existing tip with the same index and is
+	/// appended at the end. With no tips or an empty array, nothing changes.
+	/// </summary>
+	public void AddToObject( daTips obj )
+	{
+		if( tips == null )
+		{
+			return;
+		}
+
+		if( tips.Length == 0 )
+		{
+			return;
+		}
+
+		if ( obj.tipsList == null )
+		{
+			obj.tipsList = new sTipsInfo[0];
+		}
+
+		List<sTipsInfo>	tipsInfo = new List<sTipsInfo>( obj.tipsList );
+
+		for( int i = 0; i < tips.Length; i++ )
+		{
+			int next_index = tips[i].index;
+
+			// リスト内にindexが一致するものがあるなら削除
+			for ( int j = 0; j < obj.tipsList.Length; j++ ) {
+
+				if ( next_index == obj.tipsList[j].index )
+				{
+					tipsInfo.Remove( obj.tipsList[j] );
+				}
+
+			}
+
+			var tipsList = new sTipsInfo();
+			tipsList.index = tips[i].index;
+			tipsList.raid = tips[i].raid;
+			tipsList.cover = tips[i].cover;
+			tipsList.mission = tips[i].mission;
+			tipsList.fixedhelper = tips[i].fixedhelper;
+			tipsList.casino = tips[i].casino;
+			tipsList.conquest = tips[i].conquest;
+			tipsList.bigfield = tips[i].bigfield;
+			tipsList.disp_block = tips[i].disp_block;
+			tipsList.eneset = tips[i].eneset;
+			tipsList.town = tips[i].town;
+			tipsList.area = tips[i].area;
+			tipsList.text = tips[i].text;
+
+			tipsInfo.Add ( tipsList );
+		}
+		obj.tipsList = tipsInfo.ToArray ();
+	}
+
+}

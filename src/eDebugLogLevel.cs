@@ -1,0 +1,9 @@
+/// <summary>
+/// Values are implicit from zero, so reordering changes stored or compared levels.
+/// </summary>
+public enum eDebugLogLevel
+{
+	Default,
+	Web,
+	Verbose
+}
