@@ -1,0 +1,1 @@
+public static class HostProgram { public static void Main(string[] args) { } }

@@ -1,0 +1,1 @@
+namespace GameServer { public static class Program { public static void Main(string[] args) { } } }
