@@ -70,7 +70,7 @@ namespace UnityEngine
 		// A field Unity would serialize: public or [SerializeField], not static/readonly/[NonSerialized], of a serializable type.
 		internal static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized) return false;
+			if (f.IsStatic || f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
 			if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) return false;
 			return IsSerializable(f.FieldType);
 		}

@@ -236,6 +236,7 @@ namespace UnityEngine
 			foreach (Coroutine co in _coroutines.ToArray())
 				if (!co.Done && Ready(co)) Advance(co);
 
+			Animation.Advance(Time.deltaTime);
 			foreach (MonoBehaviour mb in scripts)
 				if (mb._started && mb.isActiveAndEnabled && !mb._destroyed) Call(mb, "LateUpdate");
 
@@ -282,6 +283,7 @@ namespace UnityEngine
 			_coroutines.Clear();
 			_invokes.Clear();
 			_destroyQueue.Clear();
+			Animation._running.Clear();
 			lock (Requests) Requests.Clear();
 			PendingLevel = null;
 			PendingAdditive.Clear();
