@@ -33,6 +33,8 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		internal byte[] _bytes = new byte[0];
+		public TextAsset() { }
+		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text); }
 		public string text { get { return Encoding.UTF8.GetString(_bytes).TrimStart('\uFEFF'); } }
 		public byte[] bytes { get { return _bytes; } }
 	}
