@@ -1,3 +1,4 @@
+// Stands in for the NGUI library: its AnimationOrTween enums.
 namespace AnimationOrTween
 {
 	/// <summary>

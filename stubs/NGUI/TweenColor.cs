@@ -1,0 +1,26 @@
+// Stands in for the NGUI library: tweens the colour of the object's widget.
+using UnityEngine;
+
+public class TweenColor : UITweener
+{
+	public Color from = Color.white;
+	public Color to = Color.white;
+
+	UIWidget mWidget;
+
+	public Color color
+	{
+		get { if (mWidget == null) mWidget = GetComponent<UIWidget>(); return mWidget != null ? mWidget.color : Color.black; }
+		set { if (mWidget == null) mWidget = GetComponent<UIWidget>(); if (mWidget != null) mWidget.color = value; }
+	}
+
+	protected override void OnUpdate (float factor, bool isFinished) { color = Color.Lerp(from, to, factor); }
+
+	public static TweenColor Begin (GameObject go, float duration, Color color)
+	{
+		TweenColor comp = UITweener.Begin<TweenColor>(go, duration);
+		comp.from = comp.color;
+		comp.to = color;
+		return comp;
+	}
+}

@@ -1,0 +1,4 @@
+// Stands in for the NGUI library: a nine-sliced sprite.
+public class UISlicedSprite : UISprite
+{
+}
