@@ -5,5 +5,8 @@ public enum eDebugLogLevel
 {
 	Default,
 	Web,
-	Verbose
+	Verbose,
+	ERROR,
+	WARNING,
+	NORMAL
 }
