@@ -9,13 +9,11 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers, BasedOnClipBounds, BasedOnUserBounds }
 
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
 	}
 
@@ -26,12 +24,9 @@ namespace UnityEngine
 		public AnimationClip clip { get; internal set; }
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;
-		public float weight { get; set; } = 1f;
-		public int layer { get; set; }
 		public bool enabled { get { return _playing; } set { _playing = value; } }
 		public WrapMode wrapMode { get; set; }
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
 		internal bool Looping { get { WrapMode w = wrapMode != WrapMode.Default ? wrapMode : clip.wrapMode; return w == WrapMode.Loop || w == WrapMode.PingPong; } }
 	}
 
@@ -42,14 +37,11 @@ namespace UnityEngine
 		AnimationClip _clip;
 
 		public AnimationClip clip { get { return _clip ?? (_clip = State("").clip); } set { _clip = value; } }
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 		public AnimationCullingType cullingType { get; set; }
-		public bool animatePhysics { get; set; }
 
 		public AnimationState this[string name] { get { return State(name); } }
 		public IEnumerator GetEnumerator() { return _states.ToArray().GetEnumerator(); }
-		public int GetClipCount() { return _states.Count; }
 		public AnimationClip GetClip(string name) { return State(name).clip; }
 		public void AddClip(AnimationClip clip, string newName)
 		{
@@ -57,7 +49,6 @@ namespace UnityEngine
 			if (s == null) _states.Add(s = new AnimationState { name = newName });
 			s.clip = clip;
 		}
-		public void RemoveClip(string clipName) { _states.RemoveAll(s => s.name == clipName); }
 
 		AnimationState State(string name)
 		{
@@ -72,8 +63,7 @@ namespace UnityEngine
 		static bool Playing(AnimationState s) { return s._playing && (s.Looping || s.time < s.length); }
 
 		public bool Play() { return Play(clip.name); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
+		public bool Play(string animation)
 		{
 			AnimationState s = State(animation);
 			foreach (AnimationState o in _states) if (o != s) { o._playing = false; o.time = 0f; }
@@ -82,10 +72,8 @@ namespace UnityEngine
 			if (!_running.Contains(this)) _running.Add(this);
 			return true;
 		}
-		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
 		public void Stop() { foreach (AnimationState s in _states) { s._playing = false; s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = _states.Find(x => x.name == name); if (s != null) { s._playing = false; s.time = 0f; } }
-		public void Rewind() { foreach (AnimationState s in _states) s.time = 0f; }
 		public void Sample() { }
 
 		// Called by the player loop once a frame.
@@ -105,9 +93,5 @@ namespace UnityEngine
 		}
 	}
 
-	public class Animator : Behaviour
-	{
-		public float speed { get; set; } = 1f;
-		public void Play(string stateName) { }
-	}
+	public class Animator : Behaviour { }
 }

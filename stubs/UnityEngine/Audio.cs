@@ -7,12 +7,9 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get; set; }
-		public int channels { get; set; } = 1;
-		public int frequency { get; set; } = 44100;
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+			return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
 		}
 	}
 
@@ -24,7 +21,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
@@ -32,11 +28,7 @@ namespace UnityEngine
 		public float time { get; set; }
 		public bool isPlaying { get { return _playing && loop && clip != null; } }
 		public void Play() { _playing = true; }
-		public void Play(ulong delay) { _playing = true; }
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
 		public void Pause() { _playing = false; }
 		public void Stop() { _playing = false; time = 0f; }
 	}
-
-	public class AudioListener : Behaviour { public static float volume { get; set; } = 1f; }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	// Done after the frame it was made in (a level load or similar background job).
 	public class AsyncOperation : YieldInstruction
@@ -33,7 +32,5 @@ namespace UnityEngine
 		internal int DoneFrame = Time.frameCount + 1;
 		public bool isDone { get { return Time.frameCount >= DoneFrame; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 }

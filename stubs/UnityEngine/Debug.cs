@@ -18,11 +18,8 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) { Write(message, LogType.Error); }
 		public static void LogException(Exception exception) { Emit(exception.GetType().Name + ": " + exception.Message, exception.ToString(), LogType.Exception); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void Break() { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
 
-		static void Write(object message, LogType type) { Emit(message == null ? "Null" : message.ToString(), Environment.StackTrace, type); }
+		static void Write(object message, LogType type) { Emit(message == null ? "Null" : message.ToString(), Application._logCallback == null ? "" : Environment.StackTrace, type); }
 
 		internal static void Emit(string condition, string stackTrace, LogType type)
 		{

@@ -9,8 +9,6 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text) { return false; }
 		public static void Label(Rect position, string text) { }
 		public static string TextField(Rect position, string text) { return text; }
-		public static Color color { get; set; } = Color.white;
-		public static int depth { get; set; }
 	}
 
 	public static class GUILayout
@@ -21,10 +19,7 @@ namespace UnityEngine
 		public static void EndArea() { }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
 		public static void Space(float pixels) { }
-		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 	}

@@ -39,7 +39,6 @@ namespace UnityEngine
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -48,8 +47,6 @@ namespace UnityEngine
 			_activeSelf = value;
 			if (before != activeInHierarchy) PlayerLoop.ActivityChanged(this, !before);
 		}
-		[Obsolete] public void SetActiveRecursively(bool value) { foreach (Transform t in GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(value); }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public Component AddComponent(Type type) { return PlayerLoop.AddComponent(this, type, true); }
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -94,19 +91,12 @@ namespace UnityEngine
 			foreach (Transform t in _transform._children.ToArray()) t.gameObject.Collect(type, includeInactive, list);
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)c); }
-		public T GetComponentInParent<T>() where T : Component
-		{
-			for (Transform t = _transform; t != null; t = t.parent) { T c = t.GetComponent<T>(); if (c != null) return c; }
-			return null;
-		}
 
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		// Messages: every MonoBehaviour of the object with a method of that name (any access) and 0 or 1 parameter.
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -155,8 +145,6 @@ namespace UnityEngine
 				if (go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { GameObject[] all = FindGameObjectsWithTag(tag); return all.Length > 0 ? all[0] : null; }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return PlayerLoop.Objects.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 

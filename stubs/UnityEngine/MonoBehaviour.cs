@@ -9,10 +9,7 @@ namespace UnityEngine
 	{
 		internal bool _awoken, _started, _onEnableCalled;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
 			MethodInfo m = Messages.Pick(GetType(), methodName, value);
@@ -35,7 +32,5 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
 		public bool IsInvoking() { return PlayerLoop.IsInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -14,9 +14,7 @@ namespace UnityEngine
 		internal bool _destroyQueued;
 
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return _id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object o) { return o is Object ob ? this == ob : o == null && _destroyed; }
 		public override int GetHashCode() { return _id; }
@@ -34,11 +32,10 @@ namespace UnityEngine
 		// Destroyed at the end of the frame (or after t seconds), as Unity does.
 		public static void Destroy(Object obj, float t = 0f) { if (!IsNull(obj)) PlayerLoop.QueueDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { if (!IsNull(obj)) PlayerLoop.DestroyNow(obj); }
-		public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject._persistent = true;
+			for (Transform t = go?.transform; t != null; t = t.parent) if (t.parent == null) t.gameObject._persistent = true;
 		}
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original); }
@@ -72,7 +69,4 @@ namespace UnityEngine
 
 		internal Object Copy() { var o = (Object)MemberwiseClone(); o._id = ++_nextId; o._destroyed = o._destroyQueued = false; return o; }
 	}
-
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
 	public class BoxCollider : Collider
@@ -22,34 +21,23 @@ namespace UnityEngine
 		public float radius { get; set; } = 0.5f;
 	}
 
-	public class Rigidbody : Component
-	{
-		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
-		public Vector3 velocity { get; set; }
-	}
+	public class Rigidbody : Component { }
 
 	public struct RaycastHit
 	{
 		public Collider collider { get; set; }
-		public Vector3 point { get; set; }
-		public float distance { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public static class Physics
 	{
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = default(RaycastHit); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = default(RaycastHit); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity) { return false; }
 	}
 
 	// Unity's built-in layers; a project layer gets the next free number from 8 on first use.
 	public struct LayerMask
 	{
 		static readonly List<string> _names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
-		public int value;
 		public static int NameToLayer(string layerName)
 		{
 			int i = _names.IndexOf(layerName);
@@ -58,8 +46,5 @@ namespace UnityEngine
 			_names.Add(layerName);
 			return _names.Count - 1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Count ? _names[layer] : ""; }
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 	}
 }

@@ -253,8 +253,6 @@ namespace UnityEngine
 				foreach (GameObject go in Objects.ToArray())
 					if (!go._destroyed && go.transform.parent == null && !go._persistent && !go._asset) DestroyNow(go);
 				Application.loadedLevelName = level;
-				Application.loadedLevel++;
-				Time._levelLoadTime = Time.time;
 				LoadLevel(level);
 			}
 			foreach (string level in PendingAdditive.ToArray()) { PendingAdditive.Remove(level); LoadLevel(level); }
@@ -288,14 +286,13 @@ namespace UnityEngine
 			PendingLevel = null;
 			PendingAdditive.Clear();
 			_time = 0;
-			Time.time = Time.realtimeSinceStartup = Time._levelLoadTime = 0f;
+			Time.time = Time.realtimeSinceStartup = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 			Input._down.Clear();
 			Input._next.Clear();
 			Application._logCallback = null;
 			Application.loadedLevelName = "";
-			Application.loadedLevel = 0;
 			Engine.OnLoadLevel = null;
 			Resources.Clear();
 			PlayerPrefs.Forget();

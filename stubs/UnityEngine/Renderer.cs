@@ -12,12 +12,10 @@ namespace UnityEngine
 		// Each renderer holds its own materials, made blank on first use as Unity instantiates them.
 		public Material[] materials { get { return _materials ?? (_materials = new[] { new Material((Shader)null) }); } set { _materials = value; } }
 		public Material material { get { return materials[0]; } set { materials = new[] { value }; } }
-		public Material sharedMaterial { get { return material; } set { material = value; } }
-		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
+	public class SkinnedMeshRenderer : Renderer { }
 
 	public class Mesh : Object { public Bounds bounds { get; set; } }
 
@@ -25,6 +23,5 @@ namespace UnityEngine
 	{
 		Mesh _mesh;
 		public Mesh mesh { get { return _mesh ?? (_mesh = new Mesh()); } set { _mesh = value; } }
-		public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
 	}
 }

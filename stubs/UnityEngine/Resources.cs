@@ -44,7 +44,6 @@ namespace UnityEngine
 		internal static void Clear() { _cache.Clear(); }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string key = path + "|" + systemTypeInstance.Name;
@@ -55,7 +54,6 @@ namespace UnityEngine
 			return obj;
 		}
 		public static void UnloadUnusedAssets() { }
-		public static void UnloadAsset(Object assetToUnload) { }
 
 		static Object LoadFile(string path, Type type)
 		{

@@ -4,23 +4,17 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
 
 	public class Texture : Object
 	{
 		public int width { get; set; }
 		public int height { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 	}
 
 	public class Texture2D : Texture
 	{
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-		public void Apply() { }
 	}
 
 	public class Shader : Object
@@ -34,15 +28,13 @@ namespace UnityEngine
 		readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { CopyPropertiesFromMaterial(source); shader = source.shader; }
 		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public int renderQueue { get; set; } = 2000;
 		public void SetColor(string propertyName, Color value) { _properties[propertyName] = value; }
-		public Color GetColor(string propertyName) { return _properties.TryGetValue(propertyName, out object v) ? (Color)v : Color.white; }
+		Color GetColor(string propertyName) { return _properties.TryGetValue(propertyName, out object v) ? (Color)v : Color.white; }
 		public void SetFloat(string propertyName, float value) { _properties[propertyName] = value; }
-		public float GetFloat(string propertyName) { return _properties.TryGetValue(propertyName, out object v) ? (float)v : 0f; }
 		public void CopyPropertiesFromMaterial(Material mat)
 		{
 			foreach (KeyValuePair<string, object> p in mat._properties) _properties[p.Key] = p.Value;

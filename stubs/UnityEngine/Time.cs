@@ -4,16 +4,11 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal const float Step = 1f / 30f;
-		internal static float _levelLoadTime;
 
 		public static float time { get; internal set; }
 		public static float deltaTime { get { return Step * timeScale; } }
-		public static float unscaledDeltaTime { get { return Step; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
-		public static float timeSinceLevelLoad { get { return time - _levelLoadTime; } }
 	}
 }
