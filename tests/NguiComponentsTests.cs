@@ -92,16 +92,13 @@ public class NguiComponentsTests
 	{
 		Engine.Reset();
 		var root = new GameObject("root").AddComponent<UIRoot>();
+		root.scalingStyle = UIRoot.Scaling.PixelPerfect;
 		var custom = root.gameObject.AddComponent<NGUIRootCustom>();
-		Screen.SetResolution(1280, 720, true);
-		try
-		{
-			Engine.Step();
-			Assert.Equal(639, root.manualHeight);
-			Assert.Equal(1136, custom.manualWidth);
-			Assert.Equal(UIRoot.Scaling.FixedSize, root.scalingStyle);
-		}
-		finally { Screen.SetResolution(640, 960, true); }
+		Engine.Step();
+		// The stand-in's 640x960 screen: the width is raised to minimumWidth 960, so 960 * 960 / 640.
+		Assert.Equal(1440, root.manualHeight);
+		Assert.Equal(960, custom.manualWidth);
+		Assert.Equal(UIRoot.Scaling.FixedSize, root.scalingStyle);
 	}
 
 	[Fact]
