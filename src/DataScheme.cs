@@ -265,7 +265,8 @@ public enum BannerType : int
     MainStory = 17,
     ChainQuestTab = 18,
     SideStoryTab = 19,
-    Max = 20,
+    TeleMapEvent = 20,
+    Max = 21,
 }
 
 public enum BattleMode : int
@@ -297,6 +298,8 @@ public enum CardFlag : int
 public enum CardType : int
 {
     Chara = 0,
+    CHARA = 0,
+    Character = 0,
     WeaponEvolve = 1,
     WeaponReinforce = 2,
     CharaReinforce = 3,

@@ -40,7 +40,7 @@ public class TipsInfo_J
 	public int[] area;
 	public string text;
 
-	public void ToObject( sTipsInfo obj )
+	public void ToObject( ref sTipsInfo obj )
 	{
 		obj.index = index;
 		obj.raid = raid;
@@ -76,7 +76,7 @@ public class daTips_J
 		for( int i = 0; i < tips.Length; i++ )
 		{
 			obj.tipsList[i] = new sTipsInfo();
-			tips[i].ToObject( obj.tipsList[i] );
+			tips[i].ToObject( ref obj.tipsList[i] );
 		}
 	}
 

@@ -188,6 +188,7 @@ public enum LimitParamType
   under,
   over,
   MAX,
+  specific = only,
 }
 
 public enum MOVE_TYPE
@@ -553,6 +554,8 @@ public enum TreasureKind
   chara_lb,
   gold,
   weapon_sk,
+  character = card,
+  chara = card,
 }
 
 public enum TreasureType

@@ -5,5 +5,8 @@ public enum eDebugLogLevel
 {
 	Default,
 	Web,
-	Verbose
+	Verbose,
+	NORMAL,
+	WARNING,
+	ERROR
 }
