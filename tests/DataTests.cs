@@ -124,12 +124,10 @@ public class DataTests
 	public void PartyListsOwnedMainCardsBeforeSubAndRebuildsPartyZero()
 	{
 		PlayerInfo player = NewPlayer();
-		player.AddCard(new CardInfo { idx = 11, ID = 100 });
-		player.AddCard(new CardInfo { idx = 12, ID = 200 });
-		player.AddCard(new CardInfo { idx = 13, ID = 300 });
 		// party 0 comes from the legacy arrays while the deck is empty
-		player.mainForm = new long[] { 12, -1, 99, -1 };
-		player.subForm = new long[] { 11, -1 };
+		Json.ToObject(player, Parse(@"{ 'name': 'p', 'lv': 3,
+			'card': [ { 'idx': 11, 'ID': 100 }, { 'idx': 12, 'ID': 200 }, { 'idx': 13, 'ID': 300, 'type': 0, 'skillid': [ 1, 2 ] } ],
+			'mainForm': [ 12, -1, 99, -1 ], 'subForm': [ 11, -1 ] }"));
 
 		Assert.Equal(new long[] { 12, 11 }, player.GetParty(0));
 		Assert.True(player.GetPartyForm(0).isEnable);
@@ -204,5 +202,36 @@ public class DataTests
 		Assert.Equal(2, area.notifications);
 		Assert.Equal(2, area.getPlace(50).getQuests().Length);
 		Assert.Null(area.getPlace(51).getQuests());
+	}
+
+	[Fact]
+	public void ConquestCourageStrongholdsAndBlocks()
+	{
+		NewPlayer();
+		DataManager.setServerTime(3000000);
+		int now = DataManager.getServerTime();
+		Json.ToObject(DataManager.gameinfo, Parse("{ 'subjugation': [ { 'subjugation_id': 7, 'event_start': " + (now - 100) + ", 'event_end': " + (now + 5000) + ", 'close': " + (now + 4000) + ", 'cmdMax': 5, 'recovery_time': 300 } ] }"));
+		daConquest conquest = DataManager.conquest;
+		Json.ToObject(conquest, Parse(@"{ 'data': { 'subjugation_id': 7, 'reached_expedition_cnt': 4, 'cmdRefillTime': " + (now + 650) + @" },
+			'param': [ { 'base_id': 1, 'deck_id': 0 }, { 'base_id': 2, 'deck_id': 2 }, { 'base_id': 3 } ],
+			'expendition': [ { 'subjugation_id': 7, 'last_expedition_cnt': 9, 'blocks': [ { 'start_expedition_cnt': 1 }, { 'start_expedition_cnt': 4 }, { 'start_expedition_cnt': 8 } ] } ] }"));
+		conquest.forms[0].mainForm[0] = 21;
+		conquest.forms[1].mainForm[0] = 21;
+		conquest.forms[2].mainForm[0] = 22;
+
+		Assert.True(conquest.isConquestPlayable());
+		Assert.Equal(2, conquest.braveNow);
+		conquest.execConquestTarget(conquest.findConquestParam(1), 1);
+		Assert.Equal(0, conquest.CurrentPartyIdx());
+		Assert.Equal(1, conquest.useBraveNum);
+		Assert.False(conquest.isExpeditionOtherField(0));
+		Assert.True(conquest.isExpeditionOtherField(2));
+		Assert.False(conquest.isExpeditionParty(1));
+		Assert.True(conquest.isExpenditionPartyMember(1));		// shares card 21 with party 0
+		Assert.False(conquest.isExpenditionPartyMember(3));
+		Assert.Equal(0, conquest.getBlockNum(3));
+		Assert.Equal(1, conquest.getBlockNum(4));
+		Assert.Equal(2, conquest.getBlockNum(9));
+		Assert.Equal(9, conquest.getLastExpenditionNum());
 	}
 }
