@@ -6,7 +6,7 @@ public enum eDebugLogLevel
 	Default,
 	Web,
 	Verbose,
-	NORMAL,
+	ERROR,
 	WARNING,
-	ERROR
+	NORMAL
 }
