@@ -71,29 +71,31 @@ public static class DataManager
 		bossparameter = new daBossParameter();
 		battleinfo = new daBattleInfo();
 		map = new daMap();
+		quest = new daQuest();
 		episode = new daEpisode();
 		home = new daHome();
 		item = new daItem();
 		various = new daVarious();
+		missionlist = new daMissionList();
+		conquest = new daConquest();
 		tips = new daTips();
 		ClearProgress();
 	}
 
 	/// <summary>
-	/// Drops the player's progress (user, quests, battle and events) and keeps the master data and
-	/// the session, so the next user-data download starts clean.
+	/// Drops the player's state (user, events, battle, the quests open and the conquest under way)
+	/// and keeps the master data and the session, so the next user-data download starts clean.
 	/// </summary>
 	public static void ClearProgress()
 	{
 		user = new daUser();
 		gameinfo = new daGameInfo();
-		quest = new daQuest();
 		battle = new daBattle();
-		missionlist = new daMissionList();
 		raid = new daRaid();
-		conquest = new daConquest();
 		cover = new daCover();
 		shop = new daShop();
+		quest = new daQuest { digest = quest.digest };
+		conquest = new daConquest { expendition = conquest.expendition };
 	}
 
 	/// <summary>

@@ -202,6 +202,12 @@ public class DataTests
 		Assert.Equal(2, area.notifications);
 		Assert.Equal(2, area.getPlace(50).getQuests().Length);
 		Assert.Null(area.getPlace(51).getQuests());
+
+		// clearing the player's progress keeps the quest table, not what is open
+		DataManager.ClearProgress();
+		Assert.NotNull(DataManager.quest.findDigest(1));
+		Assert.False(DataManager.quest.isPlayable(1));
+		Assert.Null(DataManager.quest.lastPlayedQuest);
 	}
 
 	[Fact]
