@@ -1,0 +1,526 @@
+// Stands in for the game server's play paths: quest, raid and conquest entries and results, parties and
+// cards, items and recovery, the shop. Each applies what the request asks to the player and no more; the
+// gauges (AP, soul, courage) are refill times, as the client reads them.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public static partial class Routes
+	{
+		const int STONE = 5, ITEM = 4, GOLD = 8, USE_STONE = 0, MONEY = 10;
+		static readonly string[] Kinds = { "card", "chara_rf", "weapon_rf", "weapon_ev", "item", "stone", "event_point", "chara_lb", "gold", "weapon_sk" };
+		/// <summary>Card type of each treasure kind that is a card (TreasureKind to CardType), -1 otherwise.</summary>
+		static readonly int[] CardTypes = { 0, 3, 2, 1, -1, -1, -1, 4, -1, 5 };
+
+		static JsonObject Player(Request req)
+		{
+			return (JsonObject)req.Player["user"]["player"];
+		}
+
+		static int Config(string key)
+		{
+			return (int)Data.Master("master/config")["config"][key];
+		}
+
+		static int Now
+		{
+			get { return Server.Now; }
+		}
+
+		/// <summary>A gauge as the client computes it: full unless its refill time is ahead.</summary>
+		static int Gauge(JsonObject o, string refill, int max, int recover)
+		{
+			int fill = (int)o[refill] - Now;
+			if (fill <= 0)
+				return max;
+			return max - fill / recover - (fill % recover != 0 ? 1 : 0);
+		}
+
+		static void Spend(JsonObject o, string refill, int amount, int recover)
+		{
+			o[refill] = Math.Max((int)o[refill], Now) + amount * recover;
+		}
+
+		static int Item(JsonObject pl, int id)
+		{
+			return (int)pl["item"][id];
+		}
+
+		static void AddItem(JsonObject pl, int id, int n)
+		{
+			pl["item"][id] = Item(pl, id) + n;
+		}
+
+		/// <summary>Takes stones or an item; false when the player has too few.</summary>
+		static bool Pay(JsonObject pl, int useType, int itemId, int num)
+		{
+			if (useType == USE_STONE) {
+				if ((int)pl["soulStone"] < num)
+					return false;
+				pl["soulStone"] = (int)pl["soulStone"] - num;
+				return true;
+			}
+			if (itemId <= 0 || itemId >= 1013 || Item(pl, itemId) < num)
+				return false;
+			AddItem(pl, itemId, -num);
+			return true;
+		}
+
+		/// <summary>A new card of the player from its master row: a character (cards.json chara rows) or a material.</summary>
+		static JsonObject NewCard(JsonObject pl, int type, int id)
+		{
+			long idx = (long)pl["cardIdx"] + 1;
+			pl["cardIdx"] = idx;
+			var card = new JsonObject { ["idx"] = idx, ["ID"] = id, ["type"] = type, ["lv"] = 1, ["is_new"] = true };
+			JsonObject row = type == 0 ? Data.Row("master/chara", "charainfo", "cid", id) : null;
+			if (row != null) {
+				card["rarity"] = row["rarity"]?.DeepClone();
+				card["maxlv_now"] = row["maxlv"]?.DeepClone();
+				card["ATK"] = row["iniap"]?.DeepClone();
+				card["HP"] = row["inihp"]?.DeepClone();
+				card["skillid"] = row["skillid"]?.DeepClone();
+				card["weaponid"] = row["weaponid"]?.DeepClone();
+				card["weaponlv"] = 1;
+				card["next_exp"] = 100;
+			}
+			((JsonArray)pl["card"]).Add(card);
+			return card;
+		}
+
+		static JsonObject FindCard(JsonObject pl, long idx)
+		{
+			foreach (JsonNode c in (JsonArray)pl["card"])
+				if ((long)c["idx"] == idx)
+					return (JsonObject)c;
+			return null;
+		}
+
+		/// <summary>Hands the player a treasure of a kind (TreasureKind order): cards, items, stones or gold.</summary>
+		static void Give(JsonObject player, int kind, int id, int val)
+		{
+			JsonObject pl = (JsonObject)player["user"]["player"];
+			if (kind >= 0 && kind < CardTypes.Length && CardTypes[kind] >= 0) {
+				for (int i = 0; i < Math.Max(val, 1); i++)
+					NewCard(pl, CardTypes[kind], id);
+			}
+			else if (kind == ITEM)
+				AddItem(pl, id, val);
+			else if (kind == GOLD)
+				AddItem(pl, MONEY, val);
+			else if (kind == STONE)
+				pl["soulStone"] = (int)pl["soulStone"] + val;
+			else
+				player["cover"]["point"] = Math.Max(0, (int)player["cover"]["point"]) + val;
+		}
+
+		// ---- quests ----
+
+		static bool Cleared(Request req, int qid)
+		{
+			foreach (JsonNode id in (JsonArray)req.Player["clear"])
+				if ((int)id == qid)
+					return true;
+			return false;
+		}
+
+		/// <summary>A quest is open when the quest it needs (its `need`, 0: none) is cleared.</summary>
+		static bool IsOpen(Request req, JsonNode q)
+		{
+			int need = q["need"] == null ? 0 : (int)q["need"];
+			return need == 0 || Cleared(req, need);
+		}
+
+		/// <summary>The player's quests: every digest with the stage reached, the open ones, the next story quest.</summary>
+		static JsonObject Quests(Request req)
+		{
+			JsonArray digest = Data.Rows("master/quest", "digest");
+			var current = new JsonArray();
+			int nextMain = 0;
+			foreach (JsonNode q in digest) {
+				int id = (int)q["quest_id"];
+				q["stepCurrent"] = Cleared(req, id) ? 1 : -1;
+				if (!IsOpen(req, q))
+					continue;
+				current.Add(new JsonObject { ["id"] = id, ["start"] = q["start"]?.DeepClone() ?? 0, ["end"] = q["end"]?.DeepClone() ?? 0 });
+				if (nextMain == 0 && (int)q["type"] == 2 && !Cleared(req, id))
+					nextMain = id;
+			}
+			return new JsonObject { ["digest"] = digest, ["current"] = current, ["next_main"] = nextMain };
+		}
+
+		static JsonObject Entry(Request req, int mode, int id, JsonNode bg, JsonNode drama)
+		{
+			req.Player["entry"] = new JsonObject { ["mode"] = mode, ["id"] = id };
+			JsonObject o = Part(req, "user");
+			o["battle"] = new JsonObject { ["mode"] = mode, ["id"] = id, ["bg"] = bg?.DeepClone() ?? 0, ["partyIdx"] = req.Int("party"), ["drama"] = drama?.DeepClone() };
+			return o;
+		}
+
+		/// <summary>Query: type, qid, hid (helper uid, -1: none), party. Spends the quest's AP.</summary>
+		static JsonObject QuestEntry(Request req)
+		{
+			JsonObject q = Data.Row("master/quest", "digest", "quest_id", req.Int("qid"));
+			if (q == null)
+				return Res(-501);	// FATAL_QUEST_INVALID_MST_DATA
+			if (!IsOpen(req, q))
+				return Res(501);	// ERR_QUEST_NOT_ARRIVAL
+			JsonObject pl = Player(req);
+			int cost = (int)q["stamina"];
+			if (Gauge(pl, "stmRefillTime", (int)pl["staminaMax"], Config("stamina_recover")) < cost)
+				return Res(103);	// ERR_USER_NOT_ENOUGH_STAMINA
+			Spend(pl, "stmRefillTime", cost, Config("stamina_recover"));
+			return Entry(req, 0, (int)q["quest_id"], q["bg_list"]?[0], q["drama"]);
+		}
+
+		/// <summary>Query: boss, soul (1-3), hid, party. Spends the soul.</summary>
+		static JsonObject RaidEntry(Request req)
+		{
+			JsonObject boss = Data.Row("master/raid", "list", "boss_id", req.Int("boss"));
+			if (boss == null)
+				return Res(601);	// ERR_RAID_NON_EXIST_BOSS_ID
+			JsonObject pl = Player(req);
+			int soul = Math.Max(1, req.Int("soul"));
+			if (Gauge(pl, "pwrRefillTime", (int)pl["powerMax"], Config("power_recover")) < soul)
+				return Res(104);	// ERR_USER_NOT_ENOUGH_POWER
+			Spend(pl, "pwrRefillTime", soul, Config("power_recover"));
+			req.Player["raid"]["usingSoul"] = soul;
+			JsonObject o = Entry(req, 1, (int)boss["boss_id"], boss["bg"], null);
+			o["raid"] = req.Player["raid"].DeepClone();
+			return o;
+		}
+
+		/// <summary>Query: sid (subjugation), base, party, hid, full (1: full attack, costs courage), bravery.</summary>
+		static JsonObject ConquestEntry(Request req)
+		{
+			JsonObject c = (JsonObject)req.Player["conquest"];
+			JsonObject baseRow = null;
+			foreach (JsonNode p in (JsonArray)c["param"])
+				if ((int)p["base_id"] == req.Int("base"))
+					baseRow = (JsonObject)p;
+			if (baseRow == null)
+				return Res(1903);	// ERR_SUBJUGATION_NON_EXIST_BASE
+			JsonObject data = (JsonObject)c["data"];
+			if (req.Int("full") == 1 && (int)data["bravery_end"] <= Now) {
+				int max = (int)Data.Master("gameinfo")["subjugation"][0]["cmdMax"], recover = (int)Data.Master("gameinfo")["subjugation"][0]["recovery_time"];
+				if (Gauge(data, "cmdRefillTime", max, recover) < 1)
+					return Res(1916);	// ERR_SUBJUGATION_NOT_ENOUGH_CP
+				Spend(data, "cmdRefillTime", 1, recover);
+			}
+			baseRow["deck_id"] = req.Int("party");
+			JsonObject o = Entry(req, 2, req.Int("base"), baseRow["bg"], null);
+			o["conquest"] = req.Player["conquest"].DeepClone();
+			return o;
+		}
+
+		/// <summary>
+		/// Query: result (BattleResult), mission (achieved missions, comma list), damage. A win of a quest
+		/// pays its gold and exp, marks it cleared, gives the first-clear reward and the treasures.
+		/// </summary>
+		static JsonObject BattleResult(Request req)
+		{
+			JsonObject entry = (JsonObject)req.Player["entry"];
+			if (entry == null)
+				return Res(-401);	// FATAL_BATTLE_NON_EXIST_BATTLE
+			req.Player["entry"] = null;
+			JsonObject pl = Player(req);
+			var earning = new JsonObject { ["prevLv"] = (int)pl["lv"], ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray() };
+			int cardsBefore = ((JsonArray)pl["card"]).Count;
+			if (req.Int("result") == 1 && (int)entry["mode"] == 0) {
+				JsonObject q = Data.Row("master/quest", "digest", "quest_id", (int)entry["id"]);
+				int gold = q["gold"] == null ? 0 : (int)q["gold"], exp = q["exp"] == null ? 0 : (int)q["exp"];
+				AddItem(pl, MONEY, gold);
+				AddExp(pl, exp);
+				earning["gold"] = gold;
+				earning["exp"] = exp;
+				if (!Cleared(req, (int)entry["id"])) {
+					((JsonArray)req.Player["clear"]).Add((int)entry["id"]);
+					if (q["reward"] != null)
+						GiveDetail(req.Player, q["reward"], earning);
+				}
+				if (q["eneset_treasure"] is JsonArray treasures)
+					foreach (JsonNode t in treasures)
+						GiveDetail(req.Player, t, earning);
+			}
+			JsonArray cards = (JsonArray)pl["card"];
+			for (int i = cardsBefore; i < cards.Count; i++)
+				((JsonArray)earning["card"]).Add(cards[i].DeepClone());
+			earning["nowLv"] = (int)pl["lv"];
+			earning["nowMoney"] = Item(pl, MONEY);
+			JsonObject o = Part(req, "user");
+			o["quest"] = Quests(req);
+			o["battle"] = new JsonObject { ["earning"] = earning };
+			return o;
+		}
+
+		static void GiveDetail(JsonObject player, JsonNode d, JsonObject earning)
+		{
+			Give(player, (int)d["type"], (int)d["id"], (int)d["val"]);
+			((JsonArray)earning["treasure"]).Add(d.DeepClone());
+		}
+
+		static void AddExp(JsonObject pl, int exp)
+		{
+			pl["exp"] = (int)pl["exp"] + exp;
+			while ((int)pl["exp"] >= (int)pl["next_exp"]) {
+				pl["lv"] = (int)pl["lv"] + 1;
+				pl["next_exp"] = (int)pl["next_exp"] + 100 * (int)pl["lv"];
+			}
+		}
+
+		/// <summary>Query: qid, raid, mode (ITEMUSE_TYPE: a stone, else a revival item). The battle goes on.</summary>
+		static JsonObject BattleContinue(Request req)
+		{
+			if (req.Player["entry"] == null)
+				return Res(-401);
+			if (!Pay(Player(req), req.Int("mode"), req.Int("item", 3), 1))
+				return Res(req.Int("mode") == USE_STONE ? 1001 : 703);	// ERR_STONE_NOT_ENOUGH, ERR_ITEM_LACK
+			return Part(req, "user");
+		}
+
+		/// <summary>Starts the bravery time of the conquest event (costs a stone).</summary>
+		static JsonObject BraveryTime(Request req)
+		{
+			if (!Pay(Player(req), USE_STONE, 0, 1))
+				return Res(1001);
+			req.Player["conquest"]["data"]["bravery_end"] = Now + 30 * 60;
+			return Part(req, "user", "conquest");
+		}
+
+		static JsonObject ConquestCheck(Request req)
+		{
+			return Part(req, "conquest");
+		}
+
+		/// <summary>Query: type (ITEMUSE_TYPE), item. Ends the night of the conquest: courage back to full.</summary>
+		static JsonObject ConquestDawn(Request req)
+		{
+			if (!Pay(Player(req), req.Int("type"), req.Int("item"), 1))
+				return Res(req.Int("type") == USE_STONE ? 1001 : 703);
+			req.Player["conquest"]["data"]["cmdRefillTime"] = 0;
+			return Part(req, "user", "conquest");
+		}
+
+		// ---- parties and cards ----
+
+		/// <summary>
+		/// Form: main (party index), form (JSON array of parties: mainForm, subForm, supMainForm, supSubForm),
+		/// lock and unlock (card idx lists), weapon (JSON object card idx: weapon slot), conquest (1: the
+		/// conquest parties). A party must hold a card of the player in its first slot.
+		/// </summary>
+		static JsonObject SetParties(Request req)
+		{
+			JsonObject pl = Player(req);
+			bool conquest = req.Int("conquest") == 1;
+			if (!string.IsNullOrEmpty(req.Str("form"))) {
+				JsonArray forms = (JsonArray)JsonNode.Parse(req.Str("form"));
+				foreach (JsonNode f in forms)
+					foreach (string slot in new[] { "mainForm", "subForm", "supMainForm", "supSubForm" })
+						foreach (JsonNode idx in (JsonArray)f[slot] ?? new JsonArray())
+							if ((long)idx > 0 && FindCard(pl, (long)idx) == null)
+								return Res(301);	// ERR_CARD_NOT_HAVE_CARDS
+				JsonObject owner = conquest ? (JsonObject)req.Player["conquest"] : pl;
+				owner["forms"] = forms;
+				owner["nowFormIdx"] = req.Int("main");
+				if (!conquest) {
+					JsonNode now = forms[req.Int("main")];
+					pl["mainForm"] = now["mainForm"]?.DeepClone();
+					pl["subForm"] = now["subForm"]?.DeepClone();
+					pl["supportersMain"] = now["supMainForm"]?.DeepClone();
+					pl["supportersSub"] = now["supSubForm"]?.DeepClone();
+				}
+			}
+			LockCards(req);
+			if (!string.IsNullOrEmpty(req.Str("weapon")))
+				foreach (var kv in (JsonObject)JsonNode.Parse(req.Str("weapon")))
+					if (FindCard(pl, long.Parse(kv.Key)) is JsonObject card)
+						card["currentWeapon"] = kv.Value.DeepClone();
+			return Part(req, "user", "conquest");
+		}
+
+		static void LockCards(Request req)
+		{
+			foreach (long idx in req.Longs("lock"))
+				if (FindCard(Player(req), idx) is JsonObject c)
+					c["locked"] = true;
+			foreach (long idx in req.Longs("unlock"))
+				if (FindCard(Player(req), idx) is JsonObject c)
+					c["locked"] = false;
+		}
+
+		/// <summary>Form: lock, unlock (card idx lists).</summary>
+		static JsonObject CardLock(Request req)
+		{
+			LockCards(req);
+			return Part(req, "user");
+		}
+
+		static bool InParty(JsonObject pl, long idx)
+		{
+			foreach (JsonNode f in (JsonArray)pl["forms"])
+				foreach (var slot in (JsonObject)f)
+					if (slot.Value is JsonArray a)
+						foreach (JsonNode i in a)
+							if ((long)i == idx)
+								return true;
+			return false;
+		}
+
+		/// <summary>
+		/// Query: base (card idx), materials (card idx list), expup. The materials are spent (not locked,
+		/// not in a party, not the base) for gold (500 each); the base gains their exp.
+		/// </summary>
+		static JsonObject Compose(Request req)
+		{
+			JsonObject pl = Player(req);
+			JsonObject baseCard = FindCard(pl, req.Int("base"));
+			long[] mats = req.Longs("materials");
+			if (baseCard == null || mats.Length == 0)
+				return Res(313);	// ERR_CARD_ASSIGN_BASE_IS_EMPTY
+			foreach (long m in mats) {
+				JsonObject c = FindCard(pl, m);
+				if (c == null || m == req.Int("base"))
+					return Res(301);
+				if (c["locked"] != null && (bool)c["locked"] || InParty(pl, m))
+					return Res(304);	// ERR_CARD_IN_PARTY
+			}
+			int cost = 500 * mats.Length;
+			if (Item(pl, MONEY) < cost)
+				return Res(302);	// ERR_CARD_NOT_ENOUGH_GOLD
+			AddItem(pl, MONEY, -cost);
+			foreach (long m in mats)
+				((JsonArray)pl["card"]).Remove(FindCard(pl, m));
+			baseCard["exp"] = (baseCard["exp"] == null ? 0 : (int)baseCard["exp"]) + 100 * mats.Length;
+			while ((int)baseCard["exp"] >= (int)(baseCard["next_exp"] ?? 100) && (int)baseCard["lv"] < (int)(baseCard["maxlv_now"] ?? 1)) {
+				baseCard["exp"] = (int)baseCard["exp"] - (int)(baseCard["next_exp"] ?? 100);
+				baseCard["lv"] = (int)baseCard["lv"] + 1;
+			}
+			return Part(req, "user");
+		}
+
+		/// <summary>Query: cards (idx list). Each card sold brings 100 gold per rarity.</summary>
+		static JsonObject Sell(Request req)
+		{
+			JsonObject pl = Player(req);
+			foreach (long idx in req.Longs("cards")) {
+				JsonObject c = FindCard(pl, idx);
+				if (c == null)
+					return Res(301);
+				if (c["locked"] != null && (bool)c["locked"] || InParty(pl, idx))
+					return Res(305);	// ERR_CARD_DISABLE_SELL
+			}
+			foreach (long idx in req.Longs("cards")) {
+				JsonObject c = FindCard(pl, idx);
+				AddItem(pl, MONEY, 100 * Math.Max(1, c["rarity"] == null ? 1 : (int)c["rarity"]));
+				((JsonArray)pl["card"]).Remove(c);
+			}
+			return Part(req, "user");
+		}
+
+		/// <summary>Five more card slots for a stone, up to config card_limit.</summary>
+		static JsonObject ExtendCardBox(Request req)
+		{
+			JsonObject pl = Player(req);
+			if ((int)pl["cardMax"] + 5 > Config("card_limit"))
+				return Res(108);	// ERR_USER_OVER_CARD_MAX_LIMIT
+			if (!Pay(pl, USE_STONE, 0, 1))
+				return Res(1001);
+			pl["cardMax"] = (int)pl["cardMax"] + 5;
+			return Part(req, "user");
+		}
+
+		// ---- items and recovery ----
+
+		/// <summary>Query: item, fever. Uses a fever item of the cover event: the fever runs 30 minutes.</summary>
+		static JsonObject UseItem(Request req)
+		{
+			if (!Pay(Player(req), 1, req.Int("item"), 1))
+				return Res(703);	// ERR_ITEM_LACK
+			req.Player["cover"]["fever"] = new JsonObject { ["type"] = req.Int("fever") > 1 ? 2 : 1, ["end"] = Now + 30 * 60, ["text"] = "" };
+			return Part(req, "user", "cover");
+		}
+
+		/// <summary>Query: type (ITEMUSE_TYPE), item, num. A stone or full fruit fills AP; a cut fruit gives config cut_stamina_recover AP each.</summary>
+		static JsonObject RecoverAP(Request req)
+		{
+			JsonObject pl = Player(req);
+			int num = Math.Max(1, req.Int("num", 1));
+			if (!Pay(pl, req.Int("type"), req.Int("item"), req.Int("type") == USE_STONE ? 1 : num))
+				return Res(req.Int("type") == USE_STONE ? 1001 : 703);
+			if (req.Int("type") != USE_STONE && req.Int("item") == 16)
+				pl["stmRefillTime"] = Math.Max(Now, (int)pl["stmRefillTime"] - num * Config("cut_stamina_recover") * Config("stamina_recover"));
+			else
+				pl["stmRefillTime"] = 0;
+			return Part(req, "user");
+		}
+
+		/// <summary>Query: type, item. Fills the soul.</summary>
+		static JsonObject RecoverBP(Request req)
+		{
+			if (!Pay(Player(req), req.Int("type"), req.Int("item"), 1))
+				return Res(req.Int("type") == USE_STONE ? 1001 : 703);
+			Player(req)["pwrRefillTime"] = 0;
+			return Part(req, "user");
+		}
+
+		/// <summary>Query: type, item, num. Fills the conquest courage.</summary>
+		static JsonObject RecoverCP(Request req)
+		{
+			if (!Pay(Player(req), req.Int("type"), req.Int("item"), Math.Max(1, req.Int("num", 1))))
+				return Res(req.Int("type") == USE_STONE ? 1001 : 703);
+			req.Player["conquest"]["data"]["cmdRefillTime"] = 0;
+			return Part(req, "user", "conquest");
+		}
+
+		// ---- shop ----
+
+		static JsonArray ShopGoods(Request req)
+		{
+			JsonArray goods = (JsonArray)Data.File("shop");
+			foreach (JsonNode g in goods) {
+				JsonNode bought = req.Player["bought"][((int)g["goods_id"]).ToString()];
+				g["bought"] = bought == null ? 0 : (int)bought;
+				g["enable"] = true;
+			}
+			return goods;
+		}
+
+		static JsonObject ShopList(Request req)
+		{
+			return new JsonObject { ["shop"] = new JsonObject { ["list"] = ShopGoods(req) } };
+		}
+
+		/// <summary>Query: goods, num. Pays the price in stones and hands over the goods' item.</summary>
+		static JsonObject ShopBuy(Request req)
+		{
+			JsonObject g = null;
+			foreach (JsonNode row in ShopGoods(req))
+				if ((int)row["goods_id"] == req.Int("goods"))
+					g = (JsonObject)row;
+			int num = Math.Max(1, req.Int("num", 1));
+			if (g == null)
+				return Res(902);	// ERR_SHOP_NOT_SELL
+			if ((int)g["limit"] > 0 && (int)g["bought"] + num > (int)g["limit"])
+				return Res(901);	// ERR_SHOP_OVER_LIMIT
+			if (!Pay(Player(req), USE_STONE, 0, (int)g["price"] * num))
+				return Res(1001);
+			Give(req.Player, (int)g["item"]["type"], (int)g["item"]["id"], (int)g["item"]["val"] * num);
+			req.Player["bought"][req.Str("goods")] = (int)g["bought"] + num;
+			JsonObject o = Part(req, "user");
+			o["shop"] = new JsonObject { ["list"] = ShopGoods(req) };
+			return o;
+		}
+
+		/// <summary>The stones on sale for money: the list the platform's payment is asked about.</summary>
+		static JsonObject StoneList(Request req)
+		{
+			return new JsonObject { ["shop"] = new JsonObject { ["purchase"] = new JsonObject { ["list"] = Data.File("stone"), ["validtime"] = Now + 3600 } } };
+		}
+
+		static JsonObject StoneGet(Request req)
+		{
+			return Part(req, "user");
+		}
+	}
+}
