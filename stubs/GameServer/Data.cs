@@ -15,6 +15,17 @@ namespace GameServer
 		static readonly List<JsonObject> _players = new List<JsonObject>();
 		static int _nextUid = 100001;
 
+		/// <summary>A number of the state, whether parsed or set here (0 for none).</summary>
+		public static int I(JsonNode n)
+		{
+			return n == null ? 0 : int.Parse(n.ToJsonString());
+		}
+
+		public static long L(JsonNode n)
+		{
+			return n == null ? 0 : long.Parse(n.ToJsonString());
+		}
+
 		public static string Folder = Path.Combine(AppContext.BaseDirectory, "Data");
 
 		/// <summary>A fresh copy of Data/name.json, or null when there is no such file.</summary>
@@ -39,13 +50,13 @@ namespace GameServer
 		/// <summary>The master rows of one list in a master file, e.g. Rows("master/item", "itemlist").</summary>
 		public static JsonArray Rows(string file, string list)
 		{
-			return (JsonArray)File(file)[list];
+			return (JsonArray)File(file)[list].DeepClone();
 		}
 
 		public static JsonObject Row(string file, string list, string key, long id)
 		{
 			foreach (JsonNode row in Rows(file, list))
-				if ((long)row[key] == id)
+				if (L(row[key]) == id)
 					return (JsonObject)row;
 			return null;
 		}
@@ -64,7 +75,7 @@ namespace GameServer
 				for (int i = 0; i < 1013; i++)
 					item.Add(0);
 				foreach (var kv in (JsonObject)p["items"])
-					item[int.Parse(kv.Key)] = (int)kv.Value;
+					item[int.Parse(kv.Key)] = I(kv.Value);
 				pl["item"] = item;
 				p.Remove("items");
 				_byAccount[account] = p;
@@ -93,7 +104,7 @@ namespace GameServer
 		public static JsonObject ByUid(long uid)
 		{
 			foreach (JsonObject p in _players)
-				if ((long)p["uid"] == uid)
+				if (L(p["uid"]) == uid)
 					return p;
 			return null;
 		}

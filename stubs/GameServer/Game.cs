@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
+using static GameServer.Data;
 
 namespace GameServer
 {
@@ -14,6 +15,11 @@ namespace GameServer
 		/// <summary>Card type of each treasure kind that is a card (TreasureKind to CardType), -1 otherwise.</summary>
 		static readonly int[] CardTypes = { 0, 3, 2, 1, -1, -1, -1, 4, -1, 5 };
 
+		static int Or(JsonNode n, int def)
+		{
+			return n == null ? def : I(n);
+		}
+
 		static JsonObject Player(Request req)
 		{
 			return (JsonObject)req.Player["user"]["player"];
@@ -21,7 +27,7 @@ namespace GameServer
 
 		static int Config(string key)
 		{
-			return (int)Data.Master("master/config")["config"][key];
+			return I(Data.Master("master/config")["config"][key]);
 		}
 
 		static int Now
@@ -32,7 +38,7 @@ namespace GameServer
 		/// <summary>A gauge as the client computes it: full unless its refill time is ahead.</summary>
 		static int Gauge(JsonObject o, string refill, int max, int recover)
 		{
-			int fill = (int)o[refill] - Now;
+			int fill = I(o[refill]) - Now;
 			if (fill <= 0)
 				return max;
 			return max - fill / recover - (fill % recover != 0 ? 1 : 0);
@@ -40,12 +46,12 @@ namespace GameServer
 
 		static void Spend(JsonObject o, string refill, int amount, int recover)
 		{
-			o[refill] = Math.Max((int)o[refill], Now) + amount * recover;
+			o[refill] = Math.Max(I(o[refill]), Now) + amount * recover;
 		}
 
 		static int Item(JsonObject pl, int id)
 		{
-			return (int)pl["item"][id];
+			return I(pl["item"][id]);
 		}
 
 		static void AddItem(JsonObject pl, int id, int n)
@@ -57,9 +63,9 @@ namespace GameServer
 		static bool Pay(JsonObject pl, int useType, int itemId, int num)
 		{
 			if (useType == USE_STONE) {
-				if ((int)pl["soulStone"] < num)
+				if (I(pl["soulStone"]) < num)
 					return false;
-				pl["soulStone"] = (int)pl["soulStone"] - num;
+				pl["soulStone"] = I(pl["soulStone"]) - num;
 				return true;
 			}
 			if (itemId <= 0 || itemId >= 1013 || Item(pl, itemId) < num)
@@ -71,7 +77,7 @@ namespace GameServer
 		/// <summary>A new card of the player from its master row: a character (cards.json chara rows) or a material.</summary>
 		static JsonObject NewCard(JsonObject pl, int type, int id)
 		{
-			long idx = (long)pl["cardIdx"] + 1;
+			long idx = L(pl["cardIdx"]) + 1;
 			pl["cardIdx"] = idx;
 			var card = new JsonObject { ["idx"] = idx, ["ID"] = id, ["type"] = type, ["lv"] = 1, ["is_new"] = true };
 			JsonObject row = type == 0 ? Data.Row("master/chara", "charainfo", "cid", id) : null;
@@ -92,7 +98,7 @@ namespace GameServer
 		static JsonObject FindCard(JsonObject pl, long idx)
 		{
 			foreach (JsonNode c in (JsonArray)pl["card"])
-				if ((long)c["idx"] == idx)
+				if (L(c["idx"]) == idx)
 					return (JsonObject)c;
 			return null;
 		}
@@ -110,9 +116,9 @@ namespace GameServer
 			else if (kind == GOLD)
 				AddItem(pl, MONEY, val);
 			else if (kind == STONE)
-				pl["soulStone"] = (int)pl["soulStone"] + val;
+				pl["soulStone"] = I(pl["soulStone"]) + val;
 			else
-				player["cover"]["point"] = Math.Max(0, (int)player["cover"]["point"]) + val;
+				player["cover"]["point"] = Math.Max(0, I(player["cover"]["point"])) + val;
 		}
 
 		// ---- quests ----
@@ -120,7 +126,7 @@ namespace GameServer
 		static bool Cleared(Request req, int qid)
 		{
 			foreach (JsonNode id in (JsonArray)req.Player["clear"])
-				if ((int)id == qid)
+				if (I(id) == qid)
 					return true;
 			return false;
 		}
@@ -128,7 +134,7 @@ namespace GameServer
 		/// <summary>A quest is open when the quest it needs (its `need`, 0: none) is cleared.</summary>
 		static bool IsOpen(Request req, JsonNode q)
 		{
-			int need = q["need"] == null ? 0 : (int)q["need"];
+			int need = q["need"] == null ? 0 : I(q["need"]);
 			return need == 0 || Cleared(req, need);
 		}
 
@@ -139,12 +145,12 @@ namespace GameServer
 			var current = new JsonArray();
 			int nextMain = 0;
 			foreach (JsonNode q in digest) {
-				int id = (int)q["quest_id"];
+				int id = I(q["quest_id"]);
 				q["stepCurrent"] = Cleared(req, id) ? 1 : -1;
 				if (!IsOpen(req, q))
 					continue;
 				current.Add(new JsonObject { ["id"] = id, ["start"] = q["start"]?.DeepClone() ?? 0, ["end"] = q["end"]?.DeepClone() ?? 0 });
-				if (nextMain == 0 && (int)q["type"] == 2 && !Cleared(req, id))
+				if (nextMain == 0 && I(q["type"]) == 2 && !Cleared(req, id))
 					nextMain = id;
 			}
 			return new JsonObject { ["digest"] = digest, ["current"] = current, ["next_main"] = nextMain };
@@ -167,26 +173,26 @@ namespace GameServer
 			if (!IsOpen(req, q))
 				return Res(501);	// ERR_QUEST_NOT_ARRIVAL
 			JsonObject pl = Player(req);
-			int cost = (int)q["stamina"];
-			if (Gauge(pl, "stmRefillTime", (int)pl["staminaMax"], Config("stamina_recover")) < cost)
+			int cost = I(q["stamina"]);
+			if (Gauge(pl, "stmRefillTime", I(pl["staminaMax"]), Config("stamina_recover")) < cost)
 				return Res(103);	// ERR_USER_NOT_ENOUGH_STAMINA
 			Spend(pl, "stmRefillTime", cost, Config("stamina_recover"));
-			return Entry(req, 0, (int)q["quest_id"], q["bg_list"]?[0], q["drama"]);
+			return Entry(req, 0, I(q["quest_id"]), q["bg_list"]?[0], q["drama"]);
 		}
 
 		/// <summary>Query: boss, soul (1-3), hid, party. Spends the soul.</summary>
 		static JsonObject RaidEntry(Request req)
 		{
-			JsonObject boss = Data.Row("master/raid", "list", "boss_id", req.Int("boss"));
+			JsonObject boss = Data.Row("raid", "list", "boss_id", req.Int("boss"));
 			if (boss == null)
 				return Res(601);	// ERR_RAID_NON_EXIST_BOSS_ID
 			JsonObject pl = Player(req);
 			int soul = Math.Max(1, req.Int("soul"));
-			if (Gauge(pl, "pwrRefillTime", (int)pl["powerMax"], Config("power_recover")) < soul)
+			if (Gauge(pl, "pwrRefillTime", I(pl["powerMax"]), Config("power_recover")) < soul)
 				return Res(104);	// ERR_USER_NOT_ENOUGH_POWER
 			Spend(pl, "pwrRefillTime", soul, Config("power_recover"));
 			req.Player["raid"]["usingSoul"] = soul;
-			JsonObject o = Entry(req, 1, (int)boss["boss_id"], boss["bg"], null);
+			JsonObject o = Entry(req, 1, I(boss["boss_id"]), boss["bg"], null);
 			o["raid"] = req.Player["raid"].DeepClone();
 			return o;
 		}
@@ -197,13 +203,13 @@ namespace GameServer
 			JsonObject c = (JsonObject)req.Player["conquest"];
 			JsonObject baseRow = null;
 			foreach (JsonNode p in (JsonArray)c["param"])
-				if ((int)p["base_id"] == req.Int("base"))
+				if (I(p["base_id"]) == req.Int("base"))
 					baseRow = (JsonObject)p;
 			if (baseRow == null)
 				return Res(1903);	// ERR_SUBJUGATION_NON_EXIST_BASE
 			JsonObject data = (JsonObject)c["data"];
-			if (req.Int("full") == 1 && (int)data["bravery_end"] <= Now) {
-				int max = (int)Data.Master("gameinfo")["subjugation"][0]["cmdMax"], recover = (int)Data.Master("gameinfo")["subjugation"][0]["recovery_time"];
+			if (req.Int("full") == 1 && I(data["bravery_end"]) <= Now) {
+				int max = I(Data.Master("gameinfo")["subjugation"][0]["cmdMax"]), recover = I(Data.Master("gameinfo")["subjugation"][0]["recovery_time"]);
 				if (Gauge(data, "cmdRefillTime", max, recover) < 1)
 					return Res(1916);	// ERR_SUBJUGATION_NOT_ENOUGH_CP
 				Spend(data, "cmdRefillTime", 1, recover);
@@ -225,17 +231,17 @@ namespace GameServer
 				return Res(-401);	// FATAL_BATTLE_NON_EXIST_BATTLE
 			req.Player["entry"] = null;
 			JsonObject pl = Player(req);
-			var earning = new JsonObject { ["prevLv"] = (int)pl["lv"], ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray() };
+			var earning = new JsonObject { ["prevLv"] = I(pl["lv"]), ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray() };
 			int cardsBefore = ((JsonArray)pl["card"]).Count;
-			if (req.Int("result") == 1 && (int)entry["mode"] == 0) {
-				JsonObject q = Data.Row("master/quest", "digest", "quest_id", (int)entry["id"]);
-				int gold = q["gold"] == null ? 0 : (int)q["gold"], exp = q["exp"] == null ? 0 : (int)q["exp"];
+			if (req.Int("result") == 1 && I(entry["mode"]) == 0) {
+				JsonObject q = Data.Row("master/quest", "digest", "quest_id", I(entry["id"]));
+				int gold = q["gold"] == null ? 0 : I(q["gold"]), exp = q["exp"] == null ? 0 : I(q["exp"]);
 				AddItem(pl, MONEY, gold);
 				AddExp(pl, exp);
 				earning["gold"] = gold;
 				earning["exp"] = exp;
-				if (!Cleared(req, (int)entry["id"])) {
-					((JsonArray)req.Player["clear"]).Add((int)entry["id"]);
+				if (!Cleared(req, I(entry["id"]))) {
+					((JsonArray)req.Player["clear"]).Add(I(entry["id"]));
 					if (q["reward"] != null)
 						GiveDetail(req.Player, q["reward"], earning);
 				}
@@ -246,7 +252,7 @@ namespace GameServer
 			JsonArray cards = (JsonArray)pl["card"];
 			for (int i = cardsBefore; i < cards.Count; i++)
 				((JsonArray)earning["card"]).Add(cards[i].DeepClone());
-			earning["nowLv"] = (int)pl["lv"];
+			earning["nowLv"] = I(pl["lv"]);
 			earning["nowMoney"] = Item(pl, MONEY);
 			JsonObject o = Part(req, "user");
 			o["quest"] = Quests(req);
@@ -256,16 +262,16 @@ namespace GameServer
 
 		static void GiveDetail(JsonObject player, JsonNode d, JsonObject earning)
 		{
-			Give(player, (int)d["type"], (int)d["id"], (int)d["val"]);
+			Give(player, I(d["type"]), I(d["id"]), I(d["val"]));
 			((JsonArray)earning["treasure"]).Add(d.DeepClone());
 		}
 
 		static void AddExp(JsonObject pl, int exp)
 		{
-			pl["exp"] = (int)pl["exp"] + exp;
-			while ((int)pl["exp"] >= (int)pl["next_exp"]) {
-				pl["lv"] = (int)pl["lv"] + 1;
-				pl["next_exp"] = (int)pl["next_exp"] + 100 * (int)pl["lv"];
+			pl["exp"] = I(pl["exp"]) + exp;
+			while (I(pl["exp"]) >= I(pl["next_exp"])) {
+				pl["lv"] = I(pl["lv"]) + 1;
+				pl["next_exp"] = I(pl["next_exp"]) + 100 * I(pl["lv"]);
 			}
 		}
 
@@ -318,7 +324,7 @@ namespace GameServer
 				foreach (JsonNode f in forms)
 					foreach (string slot in new[] { "mainForm", "subForm", "supMainForm", "supSubForm" })
 						foreach (JsonNode idx in (JsonArray)f[slot] ?? new JsonArray())
-							if ((long)idx > 0 && FindCard(pl, (long)idx) == null)
+							if (L(idx) > 0 && FindCard(pl, L(idx)) == null)
 								return Res(301);	// ERR_CARD_NOT_HAVE_CARDS
 				JsonObject owner = conquest ? (JsonObject)req.Player["conquest"] : pl;
 				owner["forms"] = forms;
@@ -356,14 +362,19 @@ namespace GameServer
 			return Part(req, "user");
 		}
 
+		/// <summary>Whether the card stands in any party: the forms saved, else the first party's slots.</summary>
 		static bool InParty(JsonObject pl, long idx)
 		{
-			foreach (JsonNode f in (JsonArray)pl["forms"])
-				foreach (var slot in (JsonObject)f)
-					if (slot.Value is JsonArray a)
-						foreach (JsonNode i in a)
-							if ((long)i == idx)
-								return true;
+			var slots = new List<JsonNode> { pl["mainForm"], pl["subForm"], pl["supportersMain"], pl["supportersSub"] };
+			if (pl["forms"] is JsonArray forms)
+				foreach (JsonNode f in forms)
+					foreach (var slot in (JsonObject)f)
+						slots.Add(slot.Value);
+			foreach (JsonNode slot in slots)
+				if (slot is JsonArray a)
+					foreach (JsonNode i in a)
+						if (L(i) == idx)
+							return true;
 			return false;
 		}
 
@@ -391,10 +402,10 @@ namespace GameServer
 			AddItem(pl, MONEY, -cost);
 			foreach (long m in mats)
 				((JsonArray)pl["card"]).Remove(FindCard(pl, m));
-			baseCard["exp"] = (baseCard["exp"] == null ? 0 : (int)baseCard["exp"]) + 100 * mats.Length;
-			while ((int)baseCard["exp"] >= (int)(baseCard["next_exp"] ?? 100) && (int)baseCard["lv"] < (int)(baseCard["maxlv_now"] ?? 1)) {
-				baseCard["exp"] = (int)baseCard["exp"] - (int)(baseCard["next_exp"] ?? 100);
-				baseCard["lv"] = (int)baseCard["lv"] + 1;
+			baseCard["exp"] = (baseCard["exp"] == null ? 0 : I(baseCard["exp"])) + 100 * mats.Length;
+			while (I(baseCard["exp"]) >= Or(baseCard["next_exp"], 100) && I(baseCard["lv"]) < Or(baseCard["maxlv_now"], 1)) {
+				baseCard["exp"] = I(baseCard["exp"]) - Or(baseCard["next_exp"], 100);
+				baseCard["lv"] = I(baseCard["lv"]) + 1;
 			}
 			return Part(req, "user");
 		}
@@ -412,7 +423,7 @@ namespace GameServer
 			}
 			foreach (long idx in req.Longs("cards")) {
 				JsonObject c = FindCard(pl, idx);
-				AddItem(pl, MONEY, 100 * Math.Max(1, c["rarity"] == null ? 1 : (int)c["rarity"]));
+				AddItem(pl, MONEY, 100 * Math.Max(1, c["rarity"] == null ? 1 : I(c["rarity"])));
 				((JsonArray)pl["card"]).Remove(c);
 			}
 			return Part(req, "user");
@@ -422,11 +433,11 @@ namespace GameServer
 		static JsonObject ExtendCardBox(Request req)
 		{
 			JsonObject pl = Player(req);
-			if ((int)pl["cardMax"] + 5 > Config("card_limit"))
+			if (I(pl["cardMax"]) + 5 > Config("card_limit"))
 				return Res(108);	// ERR_USER_OVER_CARD_MAX_LIMIT
 			if (!Pay(pl, USE_STONE, 0, 1))
 				return Res(1001);
-			pl["cardMax"] = (int)pl["cardMax"] + 5;
+			pl["cardMax"] = I(pl["cardMax"]) + 5;
 			return Part(req, "user");
 		}
 
@@ -449,7 +460,7 @@ namespace GameServer
 			if (!Pay(pl, req.Int("type"), req.Int("item"), req.Int("type") == USE_STONE ? 1 : num))
 				return Res(req.Int("type") == USE_STONE ? 1001 : 703);
 			if (req.Int("type") != USE_STONE && req.Int("item") == 16)
-				pl["stmRefillTime"] = Math.Max(Now, (int)pl["stmRefillTime"] - num * Config("cut_stamina_recover") * Config("stamina_recover"));
+				pl["stmRefillTime"] = Math.Max(Now, I(pl["stmRefillTime"]) - num * Config("cut_stamina_recover") * Config("stamina_recover"));
 			else
 				pl["stmRefillTime"] = 0;
 			return Part(req, "user");
@@ -479,8 +490,8 @@ namespace GameServer
 		{
 			JsonArray goods = (JsonArray)Data.File("shop");
 			foreach (JsonNode g in goods) {
-				JsonNode bought = req.Player["bought"][((int)g["goods_id"]).ToString()];
-				g["bought"] = bought == null ? 0 : (int)bought;
+				JsonNode bought = req.Player["bought"][(I(g["goods_id"])).ToString()];
+				g["bought"] = bought == null ? 0 : I(bought);
 				g["enable"] = true;
 			}
 			return goods;
@@ -496,17 +507,17 @@ namespace GameServer
 		{
 			JsonObject g = null;
 			foreach (JsonNode row in ShopGoods(req))
-				if ((int)row["goods_id"] == req.Int("goods"))
+				if (I(row["goods_id"]) == req.Int("goods"))
 					g = (JsonObject)row;
 			int num = Math.Max(1, req.Int("num", 1));
 			if (g == null)
 				return Res(902);	// ERR_SHOP_NOT_SELL
-			if ((int)g["limit"] > 0 && (int)g["bought"] + num > (int)g["limit"])
+			if (I(g["limit"]) > 0 && I(g["bought"]) + num > I(g["limit"]))
 				return Res(901);	// ERR_SHOP_OVER_LIMIT
-			if (!Pay(Player(req), USE_STONE, 0, (int)g["price"] * num))
+			if (!Pay(Player(req), USE_STONE, 0, I(g["price"]) * num))
 				return Res(1001);
-			Give(req.Player, (int)g["item"]["type"], (int)g["item"]["id"], (int)g["item"]["val"] * num);
-			req.Player["bought"][req.Str("goods")] = (int)g["bought"] + num;
+			Give(req.Player, I(g["item"]["type"]), I(g["item"]["id"]), I(g["item"]["val"]) * num);
+			req.Player["bought"][req.Str("goods")] = I(g["bought"]) + num;
 			JsonObject o = Part(req, "user");
 			o["shop"] = new JsonObject { ["list"] = ShopGoods(req) };
 			return o;

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
+using static GameServer.Data;
 
 namespace GameServer
 {
@@ -133,8 +134,8 @@ namespace GameServer
 			req.Player = Data.Login(account, out sid);
 			FriendLists(req.Player);
 			JsonObject o = AllData(req);
-			o["session"] = new JsonObject { ["sid"] = sid, ["uid"] = (int)req.Player["uid"], ["news"] = (string)Data.File("master/config")["news"] };
-			o["version"] = (int)Data.File("master/config")["version"];
+			o["session"] = new JsonObject { ["sid"] = sid, ["uid"] = I(req.Player["uid"]), ["news"] = (string)Data.File("master/config")["news"] };
+			o["version"] = I(Data.File("master/config")["version"]);
 			return o;
 		}
 
@@ -165,7 +166,7 @@ namespace GameServer
 
 		static JsonObject UserFlag(Request req)
 		{
-			Player(req)["clientFlag"] = (int)Player(req)["clientFlag"] | req.Int("flag");
+			Player(req)["clientFlag"] = I(Player(req)["clientFlag"]) | req.Int("flag");
 			return Part(req, "user");
 		}
 
@@ -204,7 +205,7 @@ namespace GameServer
 			JsonNode gift = Data.File("incentive")[req.Str("type") ?? ""];
 			if (gift == null)
 				return Res(ERR_ARG_MISMATCH);
-			AddPresent(req.Player, (string)gift["title"], (string)gift["text"], (int)gift["type"], (int)gift["id"], (int)gift["val"]);
+			AddPresent(req.Player, (string)gift["title"], (string)gift["text"], I(gift["type"]), I(gift["id"]), I(gift["val"]));
 			return Part(req, "user");
 		}
 
@@ -221,7 +222,7 @@ namespace GameServer
 
 		static JsonObject TutorialFiles(Request req)
 		{
-			return new JsonObject { ["files"] = Data.File("master/filelist")["tutorial"] };
+			return new JsonObject { ["files"] = Data.File("master/filelist")["tutorial"].DeepClone() };
 		}
 	}
 }

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
+using static GameServer.Data;
 
 namespace GameServer
 {
@@ -14,7 +15,7 @@ namespace GameServer
 		static void AddPresent(JsonObject player, string title, string text, int kind, int id, int val)
 		{
 			JsonObject pl = (JsonObject)player["user"]["player"];
-			long idx = (long)player["presentIdx"] + 1;
+			long idx = L(player["presentIdx"]) + 1;
 			player["presentIdx"] = idx;
 			((JsonArray)pl["presentList"]).Add(new JsonObject {
 				["idx"] = idx, ["title"] = title, ["text"] = text, ["name"] = Kinds[kind],
@@ -36,14 +37,14 @@ namespace GameServer
 			foreach (long idx in req.Longs("idx")) {
 				JsonNode present = null;
 				foreach (JsonNode p in list)
-					if ((long)p["idx"] == idx)
+					if (L(p["idx"]) == idx)
 						present = p;
 				if (present == null)
 					return Res(801);	// ERR_PRESENT_NON_EXIST
-				int kind = (int)present["data"]["type"];
-				if (CardTypes[kind] >= 0 && ((JsonArray)pl["card"]).Count >= (int)pl["cardMax"])
+				int kind = I(present["data"]["type"]);
+				if (CardTypes[kind] >= 0 && ((JsonArray)pl["card"]).Count >= I(pl["cardMax"]))
 					return Res(108);	// ERR_USER_OVER_CARD_MAX_LIMIT
-				Give(req.Player, kind, (int)present["data"]["id"], (int)present["data"]["val"]);
+				Give(req.Player, kind, I(present["data"]["id"]), I(present["data"]["val"]));
 				list.Remove(present);
 			}
 			pl["presentCnt"] = list.Count;
@@ -66,9 +67,9 @@ namespace GameServer
 				};
 			}
 			foreach (JsonNode u in (JsonArray)Data.File("users"))
-				if ((long)u["uid"] == uid) {
+				if (L(u["uid"]) == uid) {
 					u["isFriend"] = isFriend;
-					return (JsonObject)u;
+					return (JsonObject)u.DeepClone();
 				}
 			return null;
 		}
@@ -79,10 +80,10 @@ namespace GameServer
 			JsonObject user = (JsonObject)player["user"];
 			var friends = new JsonArray();
 			foreach (JsonNode uid in (JsonArray)player["friends"])
-				friends.Add(FriendInfo((long)uid, true));
+				friends.Add(FriendInfo(L(uid), true));
 			var offered = new JsonArray();
 			foreach (JsonNode uid in (JsonArray)player["offers"])
-				offered.Add(FriendInfo((long)uid, false));
+				offered.Add(FriendInfo(L(uid), false));
 			user["friendList"] = friends;
 			user["offeredList"] = offered;
 			user["offereds"] = offered.Count;
@@ -93,7 +94,7 @@ namespace GameServer
 		static bool Has(JsonNode list, long uid)
 		{
 			foreach (JsonNode u in (JsonArray)list)
-				if ((long)u == uid)
+				if (L(u) == uid)
 					return true;
 			return false;
 		}
@@ -102,7 +103,7 @@ namespace GameServer
 		{
 			JsonArray a = (JsonArray)list;
 			for (int i = a.Count - 1; i >= 0; i--)
-				if ((long)a[i] == uid)
+				if (L(a[i]) == uid)
 					a.RemoveAt(i);
 		}
 
@@ -122,7 +123,7 @@ namespace GameServer
 		{
 			long uid = req.Int("uid");
 			JsonObject me = req.Player, other = Data.ByUid(uid);
-			long myUid = (long)me["uid"];
+			long myUid = L(me["uid"]);
 			if (FriendInfo(uid, false) == null)
 				return Res(401);	// ERR_FRIEND_NON_EXIST_REQUEST_UID
 			switch (req.Int("op")) {
@@ -171,10 +172,10 @@ namespace GameServer
 			string id = (req.Str("id") ?? "").Replace(",", "").Replace("ID:", "").Trim();
 			foreach (JsonObject p in Data.Players)
 				if ((string)p["user"]["player"]["open_id"] == id && p != req.Player)
-					return new JsonObject { ["friend"] = FriendInfo((long)p["uid"], Has(req.Player["friends"], (long)p["uid"])) };
+					return new JsonObject { ["friend"] = FriendInfo(L(p["uid"]), Has(req.Player["friends"], L(p["uid"]))) };
 			foreach (JsonNode u in (JsonArray)Data.File("users"))
 				if ((string)u["open_id"] == id)
-					return new JsonObject { ["friend"] = FriendInfo((long)u["uid"], Has(req.Player["friends"], (long)u["uid"])) };
+					return new JsonObject { ["friend"] = FriendInfo(L(u["uid"]), Has(req.Player["friends"], L(u["uid"]))) };
 			return Res(406);	// ERR_FRIEND_NOT_FOUND_OPEN_ID
 		}
 
@@ -185,7 +186,7 @@ namespace GameServer
 		{
 			JsonObject user = (JsonObject)req.Player["user"];
 			if (user["account"] == null)
-				user["account"] = new JsonObject { ["account"] = "T" + (long)req.Player["uid"], ["pass_validtime"] = 0 };
+				user["account"] = new JsonObject { ["account"] = "T" + L(req.Player["uid"]), ["pass_validtime"] = 0 };
 			return Part(req, "user");
 		}
 
@@ -210,7 +211,7 @@ namespace GameServer
 					continue;
 				if ((string)p["password"] != req.Str("pass"))
 					return Res(112);	// ERR_USER_INVALID_PASSWORD
-				if ((int)acc["pass_validtime"] < Now)
+				if (I(acc["pass_validtime"]) < Now)
 					return Res(115);	// ERR_USER_EXPIRED_PASSWORD
 				string account = Account(req);
 				if (string.IsNullOrEmpty(account))
@@ -227,7 +228,7 @@ namespace GameServer
 
 		static JsonObject EventBanner(Request req)
 		{
-			return new JsonObject { ["gameinfo"] = new JsonObject { ["banner"] = Data.File("gameinfo")["banner"] } };
+			return new JsonObject { ["gameinfo"] = new JsonObject { ["banner"] = Data.File("gameinfo")["banner"].DeepClone() } };
 		}
 
 		static JsonObject CoverInfo(Request req)
@@ -238,10 +239,10 @@ namespace GameServer
 		/// <summary>The cover event's opening story; once asked for, the player's cover point starts at 0.</summary>
 		static JsonObject CoverOpening(Request req)
 		{
-			if ((int)req.Player["cover"]["point"] < 0)
+			if (I(req.Player["cover"]["point"]) < 0)
 				req.Player["cover"]["point"] = 0;
 			JsonObject o = Part(req, "cover");
-			o["drama"] = Data.File("gameinfo")["cover_opening"];
+			o["drama"] = Data.File("gameinfo")["cover_opening"].DeepClone();
 			return o;
 		}
 
@@ -251,10 +252,10 @@ namespace GameServer
 			JsonNode code = Data.Master("atom")[req.Str("code") ?? ""];
 			if (code == null)
 				return Res(1504);	// ERR_ATOM_NON_EXIST_CODE
-			if (Has(req.Player["atom"], code["no"].GetValue<long>()))
+			if (Has(req.Player["atom"], L(code["no"])))
 				return Res(1502);	// ERR_ATOM_USED_CODE
-			((JsonArray)req.Player["atom"]).Add((long)code["no"]);
-			AddPresent(req.Player, (string)code["msg"], (string)code["msg"], (int)code["type"], (int)code["id"], (int)code["val"]);
+			((JsonArray)req.Player["atom"]).Add(L(code["no"]));
+			AddPresent(req.Player, (string)code["msg"], (string)code["msg"], I(code["type"]), I(code["id"]), I(code["val"]));
 			JsonObject o = Part(req, "user");
 			o["msg"] = (string)code["msg"];
 			return o;
