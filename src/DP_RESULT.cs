@@ -63,6 +63,8 @@ public enum DP_RESULT : int
   ERR_API_NOT_USABLE = 8,
   ERR_API_INVALID_TIMESTAMP = 9,
   ERR_API_INVALID_LOGIN_TIMESTAMP = 10, // 0x0000000A
+  ERR_API_SAVE_FAIL = 4, // the free number among the API errors; WebClient names it
+  ERR_API_TIME_ERROR = ERR_API_INVALID_TIMESTAMP, // WebClient's name: the answer carries the server time to retry with
   ERR_MASTER_NEEDUPDATE = 99, // 0x00000063
   ERR_USER_OVER_FORM_MAX = 101, // 0x00000065
   ERR_USER_OVER_PARTY_COST = 102, // 0x00000066
@@ -156,6 +158,8 @@ public enum DP_RESULT : int
   ERR_ATOM_NON_EXIST_SERIAL = 1503, // 0x000005DF
   ERR_ATOM_NON_EXIST_CODE = 1504, // 0x000005E0
   ERR_ATOM_NOT_FOUND_INVITE_USER = 1505, // 0x000005E1
+  GIFTCODE_INVALID_APPVERSION = 1506, // WebClient's names for a gift code of another app version and a changed match;
+  ERR_MATCH_INCONSISTENT = 2201, // numbers free in this table
   ERR_TOKEN_NOT_OPEN = 1601, // 0x00000641
   ERR_TOKEN_INVALID_TYPE = 1602, // 0x00000642
   ERR_TOKEN_NON_EXIST_ITEM = 1603, // 0x00000643

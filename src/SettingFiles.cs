@@ -17,9 +17,9 @@ public class SettingFiles
 	
 	/// <summary>
 	/// Progress counter pair: stepNow gains one per finished download plus one each in CheckError
-	/// and CheckCharaInfo, so a full run reaches 21, not stepMax.
+	/// and CheckCharaInfo, so a full run reaches stepMax.
 	/// </summary>
-	public int stepMax = 9;
+	public int stepMax = 21;
 	public int stepNow = 0;
 	
 	/// <summary>

@@ -685,7 +685,7 @@ public class WebClient : IDisposable
 								AppInit.needSoftUpdate = true;
 						}
 							
-						response = (int)result["res"];
+						response = Convert.ToInt32(result["res"]);
 						string errMsg = (result.ContainsKey("msg"))? result["msg"].ToString() : "Unknown Error";
 						setAPIResponseError((DP_RESULT)response, errMsg);
 						step = DownloadStep.CheckResponse5;
