@@ -1,1 +1,88 @@
-public static class HostProgram { public static void Main(string[] args) { } }
+// The start: does Unity's part. Builds the first scene (AppInit and the logo panel it holds), runs
+// frames, and reads lines from standard input: "<object name or path> [message]" delivers a touch
+// (OnClick, the default) or the message to that active object; "quit" ends. After each line it
+// runs frames until the game is idle and prints the screen: each active UILabel's text (and each
+// active UISlider's value) by object path.
+using System;
+using System.Diagnostics;
+using System.Text;
+using UnityEngine;
+
+public static class HostProgram
+{
+	const int IdleFrames = 60;			// frames with nothing pending and no change on screen
+	const int IdleMilliseconds = 300;	// and at least this much real time (the game's own threads)
+	const int MaxFrames = 30 * 120;		// bound: two minutes of game time a line
+
+	public static void Main(string[] args)
+	{
+		Boot();
+		Console.Write(RunUntilIdle());
+		string line;
+		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
+			if (line.Trim().Length == 0) continue;
+			Console.Write(Touch(line) ?? RunUntilIdle());
+		}
+		Engine.Quit();
+	}
+
+	// Interim until AppInit is in the build: starts at what AppInit would start.
+	public static void Boot()
+	{
+		SequenceManager.CreateLoadingTransition();
+		SequenceManager.ChangeSequence("TitleTop", TransitionType.Fade);
+	}
+
+	// Delivers a line's touch or message; returns an error text, or null when delivered.
+	public static string Touch(string line)
+	{
+		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		GameObject go = Find(parts[0]);
+		if (go == null) return "no active object " + parts[0] + "\n";
+		if (parts.Length == 1 || parts[1].Trim() == "OnClick") UICamera.Tap(go);
+		else UICamera.Notify(go, parts[1].Trim(), null);
+		return null;
+	}
+
+	static GameObject Find(string nameOrPath)
+	{
+		GameObject go = GameObject.Find(nameOrPath);
+		if (go != null) return go;
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (t.gameObject.activeInHierarchy && ("/" + PathOf(t)).EndsWith("/" + nameOrPath)) return t.gameObject;
+		return null;
+	}
+
+	// Runs frames until idle and returns the screen.
+	public static string RunUntilIdle()
+	{
+		string screen = ScreenText();
+		int still = 0;
+		var clock = Stopwatch.StartNew();
+		for (int i = 0; i < MaxFrames; i++) {
+			Engine.Step();
+			string now = ScreenText();
+			if (now != screen || Engine.PendingRequests > 0) { screen = now; still = 0; clock.Restart(); continue; }
+			if (++still >= IdleFrames && clock.ElapsedMilliseconds >= IdleMilliseconds) break;
+			if (still >= IdleFrames) System.Threading.Thread.Sleep(5);
+		}
+		return screen;
+	}
+
+	public static string ScreenText()
+	{
+		var sb = new StringBuilder("== " + Application.loadedLevelName + "\n");
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
+				sb.Append(PathOf(label.transform)).Append(": ").Append(label.text.Replace("\n", "\\n")).Append('\n');
+		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
+			if (slider.gameObject.activeInHierarchy)
+				sb.Append(PathOf(slider.transform)).Append(" = ").Append(slider.sliderValue.ToString("0.00")).Append('\n');
+		return sb.ToString();
+	}
+
+	static string PathOf(Transform t)
+	{
+		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+	}
+}

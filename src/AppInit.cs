@@ -276,9 +276,9 @@ public class AppInit : MonoBehaviour {
 			_state = SeqState.WaitServerList;
             _timeout = DateTime.Now.Ticks/10000 + 2000;
 
-            // The _server enum value indexes serverAddr, so the two must stay the same length and
-            // in the same order.
-            string host = serverAddr[(int)_server];
+            // The server is the one named by GAME_SERVER; the fixed addresses in serverAddr are not
+            // called.
+            string host = Environment.GetEnvironmentVariable("GAME_SERVER");
 
             DataManager.accessor.provider.ServerHost    = host;
             DataManager.accessor.provider.SSLServerHost = host;

@@ -96,6 +96,7 @@ public class PanelSplashLogo : MonoBehaviour {
 
 	public void DoneLogo()
 	{
+		_splashStatus = SplashStatus.Skip;
 		_appInit.DoneFadeLogo();
 		Invoke("FinishLogo", 1);
 	}

@@ -1008,6 +1008,7 @@ public class SeqTitle : MonoBehaviour
 	
 	private void ChooseDefaultWorld()
 	{
+		_curInfo = DataManager.worldArea._worldInfo[0];
 		foreach (worldInfo info in DataManager.worldArea._worldInfo)
 		{
 			if (info.default_addr.Equals("1"))
@@ -1016,7 +1017,6 @@ public class SeqTitle : MonoBehaviour
 				break;
 			}
 		}
-		_curInfo = DataManager.worldArea._worldInfo[0];
 	}
 	
 
@@ -1097,6 +1097,7 @@ public class SeqTitle : MonoBehaviour
 		{
 			TalrorixPlugin._areaID = _curInfo.area_code;
 			TalrorixPlugin._areaName = _curInfo.name;
+			_txtYourID.text = PlayerPrefs.GetString( "YourID" + TalrorixPlugin.PlayerPref , string.Empty );
 			TalrorixPlugin.LoginArea();
 			// Both server hosts are set to the same address before the game login starts in
 			// StartEntry.
