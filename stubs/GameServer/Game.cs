@@ -380,18 +380,19 @@ namespace GameServer
 
 		/// <summary>
 		/// Query: base (card idx), materials (card idx list), expup. The materials are spent (not locked,
-		/// not in a party, not the base) for gold (500 each); the base gains their exp.
+		/// not in a party, not the base) for gold (500 each); the base gains their exp, and the player's
+		/// composeInfo tells the base before and after.
 		/// </summary>
 		static JsonObject Compose(Request req)
 		{
 			JsonObject pl = Player(req);
-			JsonObject baseCard = FindCard(pl, req.Int("base"));
+			JsonObject baseCard = FindCard(pl, req.Long("base"));
 			long[] mats = req.Longs("materials");
 			if (baseCard == null || mats.Length == 0)
 				return Res(313);	// ERR_CARD_ASSIGN_BASE_IS_EMPTY
 			foreach (long m in mats) {
 				JsonObject c = FindCard(pl, m);
-				if (c == null || m == req.Int("base"))
+				if (c == null || m == req.Long("base"))
 					return Res(301);
 				if (c["locked"] != null && (bool)c["locked"] || InParty(pl, m))
 					return Res(304);	// ERR_CARD_IN_PARTY
@@ -402,12 +403,21 @@ namespace GameServer
 			AddItem(pl, MONEY, -cost);
 			foreach (long m in mats)
 				((JsonArray)pl["card"]).Remove(FindCard(pl, m));
-			baseCard["exp"] = (baseCard["exp"] == null ? 0 : I(baseCard["exp"])) + 100 * mats.Length;
+			JsonObject prev = LvInfo(baseCard);
+			baseCard["exp"] = I(baseCard["exp"]) + 100 * mats.Length;
 			while (I(baseCard["exp"]) >= Or(baseCard["next_exp"], 100) && I(baseCard["lv"]) < Or(baseCard["maxlv_now"], 1)) {
 				baseCard["exp"] = I(baseCard["exp"]) - Or(baseCard["next_exp"], 100);
 				baseCard["lv"] = I(baseCard["lv"]) + 1;
 			}
+			pl["composeInfo"] = new JsonObject { ["prev"] = prev, ["now"] = LvInfo(baseCard), ["expToNext"] = Or(baseCard["next_exp"], 100) - I(baseCard["exp"]),
+				["successMode"] = 0, ["charaID"] = I(baseCard["ID"]), ["cardIdx"] = L(baseCard["idx"]) };
 			return Part(req, "user");
+		}
+
+		static JsonObject LvInfo(JsonObject card)
+		{
+			return new JsonObject { ["lv"] = I(card["lv"]), ["maxlv"] = I(card["maxlv_now"]), ["atk"] = I(card["ATK"]), ["hp"] = I(card["HP"]),
+				["expRate"] = (float)I(card["exp"]) / Or(card["next_exp"], 100), ["weaponid"] = I(card["weaponid"]), ["weaponlv"] = I(card["weaponlv"]) };
 		}
 
 		/// <summary>Query: cards (idx list). Each card sold brings 100 gold per rarity.</summary>

@@ -96,6 +96,12 @@ namespace GameServer
 			return int.TryParse(Str(key), out v) ? v : def;
 		}
 
+		public long Long(string key)
+		{
+			long v;
+			return long.TryParse(Str(key), out v) ? v : 0;
+		}
+
 		/// <summary>A comma-separated list of numbers ("1,2,3"); empty when absent.</summary>
 		public long[] Longs(string key)
 		{
