@@ -1,7 +1,9 @@
 // Stands in for the game's server: an HttpListener on 127.0.0.1 answering the paths the client's
 // DataAccessor calls, in the shape WebClient reads ({"res":..,"mVer":{"servertime":..},...}), from the
 // master data in Data/ and each player's state kept in memory. Master data answers go out as raw gzip
-// bytes without a Content-Encoding header, which is the form WebClient unpacks itself.
+// bytes without a Content-Encoding header, which is the form WebClient unpacks itself. /Bundle/ serves
+// the asset files under Data/Bundle/ (the tips text; other assets are absent, so the client loads blanks),
+// /web/ a plain page for the web views.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,7 +64,17 @@ namespace GameServer
 				string type = "application/json";
 				lock (_lock) {
 					LastRequest = req;
-					if (req.Path.StartsWith("/web/")) {
+					if (req.Path.StartsWith("/Bundle/")) {
+						string file = Path.GetFullPath(Path.Combine(Data.Folder, req.Path.TrimStart('/')));
+						if (!file.StartsWith(Data.Folder) || !File.Exists(file)) {
+							ctx.Response.StatusCode = 404;
+							ctx.Response.Close();
+							return;
+						}
+						body = File.ReadAllBytes(file);
+						type = "application/octet-stream";
+					}
+					else if (req.Path.StartsWith("/web/")) {
 						body = Encoding.UTF8.GetBytes("<html><body>" + WebUtility.HtmlEncode(req.Path) + "</body></html>");
 						type = "text/html";
 					}
