@@ -131,6 +131,23 @@ public class DataAccessor : MonoBehaviour
 	/// </summary>
 	public void startLogin(Action<DP_RESULT> callback, bool relogin = false)
 	{
+		ServerProvider.onLogin = true;
+		Send("/session/login", AccountForm("ticket", TalrorixPlugin.Ticket, "area", TalrorixPlugin._areaID),
+			(res, answer) => {
+				if (res == DP_RESULT.OK)
+				{
+					provider.checkLogin(answer);
+				}
+				ServerProvider.onLogin = false;
+				callback(res);
+			}, ErrorRetry.Normal, false);
+	}
+
+	/// <summary>
+	/// The form naming this player's account: the platform user id (mid) and the device (param).
+	/// </summary>
+	static WWWForm AccountForm(params string[] keyValues)
+	{
 		DataManager.IssueUUID();
 		Dictionary<string, object> device = new Dictionary<string, object>();
 		device["UUID"] = PlayerPrefs.GetString("UUID");
@@ -143,16 +160,10 @@ public class DataAccessor : MonoBehaviour
 		param["App"] = app;
 		param["Device"] = device;
 
-		ServerProvider.onLogin = true;
-		Send("/session/login", Form("param", Json.Serialize(param), "mid", TalrorixPlugin.UserID, "ticket", TalrorixPlugin.Ticket, "area", TalrorixPlugin._areaID),
-			(res, answer) => {
-				if (res == DP_RESULT.OK)
-				{
-					provider.checkLogin(answer);
-				}
-				ServerProvider.onLogin = false;
-				callback(res);
-			}, ErrorRetry.Normal, false);
+		WWWForm form = Form(keyValues);
+		form.AddField("param", Json.Serialize(param));
+		form.AddField("mid", TalrorixPlugin.UserID ?? string.Empty);
+		return form;
 	}
 
 	public void updateAllData(Action<DP_RESULT> callback)
@@ -632,7 +643,7 @@ public class DataAccessor : MonoBehaviour
 	/// </summary>
 	public void transAccount(Action<DP_RESULT> callback, string id, string password)
 	{
-		Send("/account/trans", Form("id", id, "pass", password, "mid", TalrorixPlugin.UserID), callback);
+		Send("/account/trans", AccountForm("id", id, "pass", password), callback);
 	}
 
 	//------------------------------------------------------------

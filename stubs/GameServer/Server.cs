@@ -87,7 +87,7 @@ namespace GameServer
 						}
 						if (!answer.ContainsKey("res"))
 							answer["res"] = 0;
-						answer["mVer"] = new JsonObject { ["servertime"] = Now, ["reload"] = 0 };
+						answer["mVer"] = new JsonObject { ["servertime"] = Now, ["reload"] = Day };
 						body = Encoding.UTF8.GetBytes(answer.ToJsonString());
 						if (req.Path.StartsWith("/master/"))
 							body = Gzip(body);
@@ -116,6 +116,12 @@ namespace GameServer
 					gz.Write(data, 0, data.Length);
 				return ms.ToArray();
 			}
+		}
+
+		/// <summary>The day (server local time) as a number: a change asks the client to log in again.</summary>
+		public static int Day
+		{
+			get { return (int)(DateTime.Now.Date - new DateTime(2000, 1, 1)).TotalDays; }
 		}
 
 		public static int Now
