@@ -87,7 +87,14 @@ public class DataAccessor : MonoBehaviour
 		Fill(answer, "session", DataManager.session);
 		Fill(answer, "gameinfo", DataManager.gameinfo);
 		Fill(answer, "quest", DataManager.quest);
-		Fill(answer, "battle", DataManager.battle);
+		if ((part = Part(answer, "battle")) != null)
+		{
+			ReadBattle(part);
+		}
+		if ((part = Part(answer, "eneset")) != null)
+		{
+			BattleDataManager.SetEnemyList(Convert.ToInt32(part["id"]), Json.ToObjectArray<EnesetList[]>(part["list"]));
+		}
 		Fill(answer, "missionlist", DataManager.missionlist);
 		Fill(answer, "raid", DataManager.raid);
 		Fill(answer, "conquest", DataManager.conquest);
@@ -99,6 +106,32 @@ public class DataAccessor : MonoBehaviour
 		{
 			DataManager.quest.updateMap();
 		}
+	}
+
+	/// <summary>
+	/// The battle of an entry or result: rule and condition through their _J shapes, the rest by
+	/// name into DataManager.battle.
+	/// </summary>
+	static void ReadBattle(Dictionary<string, object> battle)
+	{
+		Dictionary<string, object> part;
+		if ((part = Part(battle, "rule")) != null)
+		{
+			daBattleRule_J rule = new daBattleRule_J();
+			Json.ToObject(rule, part);
+			DataManager.battle.rule = new daBattleRule();
+			rule.ToObject(DataManager.battle.rule);
+		}
+		if ((part = Part(battle, "condition")) != null)
+		{
+			daBattleCondition_J condition = new daBattleCondition_J();
+			Json.ToObject(condition, part);
+			DataManager.battle.condition = new daBattleCondition();
+			condition.ToObject(DataManager.battle.condition);
+		}
+		battle.Remove("rule");
+		battle.Remove("condition");
+		Json.ToObject(DataManager.battle, battle);
 	}
 
 	static Dictionary<string, object> Part(Dictionary<string, object> answer, string key)
@@ -415,12 +448,12 @@ public class DataAccessor : MonoBehaviour
 
 	/// <summary>
 	/// Ends the battle entered last: missions holds one flag a mission of the quest (1: achieved),
-	/// damage what a raid boss took. The callback gets the earnings (DataManager.battle.earning).
+	/// continueNum the continues used. The callback gets the earnings (DataManager.battle.earning).
 	/// </summary>
-	public void battleResult(Action<DP_RESULT, daBattleEarning> callback, BattleResult result, int[] missions, int damage)
+	public void battleResult(Action<DP_RESULT, daBattleEarning> callback, BattleResult result, int[] missions, int continueNum)
 	{
 		string list = (missions == null) ? string.Empty : string.Join(",", Array.ConvertAll(missions, m => m.ToString()));
-		Send("/quest/result?result=" + (int)result + "&mission=" + list + "&damage=" + damage, null,
+		Send("/quest/result?result=" + (int)result + "&mission=" + list + "&continue=" + continueNum, null,
 			(res, answer) => callback(res, DataManager.battle.earning));
 	}
 

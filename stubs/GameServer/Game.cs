@@ -156,11 +156,19 @@ namespace GameServer
 			return new JsonObject { ["digest"] = digest, ["current"] = current, ["next_main"] = nextMain };
 		}
 
-		static JsonObject Entry(Request req, int mode, int id, JsonNode bg, JsonNode drama)
+		/// <summary>
+		/// The answer of an entry: the battle (mode, id, field, party, story, rule) and its enemy waves
+		/// (Data/eneset.json, by the row's eneset_id).
+		/// </summary>
+		static JsonObject Entry(Request req, int mode, int id, JsonNode row)
 		{
 			req.Player["entry"] = new JsonObject { ["mode"] = mode, ["id"] = id };
 			JsonObject o = Part(req, "user");
-			o["battle"] = new JsonObject { ["mode"] = mode, ["id"] = id, ["bg"] = bg?.DeepClone() ?? 0, ["partyIdx"] = req.Int("party"), ["drama"] = drama?.DeepClone() };
+			o["battle"] = new JsonObject {
+				["mode"] = mode, ["id"] = id, ["bg"] = (row["bg_list"]?[0] ?? row["bg"])?.DeepClone() ?? 0, ["partyIdx"] = req.Int("party"),
+				["drama"] = row["drama"]?.DeepClone(), ["rule"] = row["rule"]?.DeepClone(),
+			};
+			o["eneset"] = new JsonObject { ["id"] = I(row["eneset_id"]), ["list"] = Data.File("eneset")[I(row["eneset_id"]).ToString()]?.DeepClone() ?? new JsonArray() };
 			return o;
 		}
 
@@ -177,7 +185,7 @@ namespace GameServer
 			if (Gauge(pl, "stmRefillTime", I(pl["staminaMax"]), Config("stamina_recover")) < cost)
 				return Res(103);	// ERR_USER_NOT_ENOUGH_STAMINA
 			Spend(pl, "stmRefillTime", cost, Config("stamina_recover"));
-			return Entry(req, 0, I(q["quest_id"]), q["bg_list"]?[0], q["drama"]);
+			return Entry(req, 0, I(q["quest_id"]), q);
 		}
 
 		/// <summary>Query: boss, soul (1-3), hid, party. Spends the soul.</summary>
@@ -192,7 +200,7 @@ namespace GameServer
 				return Res(104);	// ERR_USER_NOT_ENOUGH_POWER
 			Spend(pl, "pwrRefillTime", soul, Config("power_recover"));
 			req.Player["raid"]["usingSoul"] = soul;
-			JsonObject o = Entry(req, 1, I(boss["boss_id"]), boss["bg"], null);
+			JsonObject o = Entry(req, 1, I(boss["boss_id"]), boss);
 			o["raid"] = req.Player["raid"].DeepClone();
 			return o;
 		}
@@ -215,13 +223,13 @@ namespace GameServer
 				Spend(data, "cmdRefillTime", 1, recover);
 			}
 			baseRow["deck_id"] = req.Int("party");
-			JsonObject o = Entry(req, 2, req.Int("base"), baseRow["bg"], null);
+			JsonObject o = Entry(req, 2, req.Int("base"), baseRow);
 			o["conquest"] = req.Player["conquest"].DeepClone();
 			return o;
 		}
 
 		/// <summary>
-		/// Query: result (BattleResult), mission (achieved missions, comma list), damage. A win of a quest
+		/// Query: result (BattleResult), mission (one flag a mission, comma list), continue (continues used). A win of a quest
 		/// pays its gold and exp, marks it cleared, gives the first-clear reward and the treasures.
 		/// </summary>
 		static JsonObject BattleResult(Request req)
