@@ -6,21 +6,19 @@ public class UIButton : UIButtonColor
 {
 	public Color disabledColor = Color.grey;
 
-	/// <summary>A button always carries a collider, as every NGUI button prefab does.</summary>
-	protected override void Awake ()
+	/// <summary>A button always has a collider, as every NGUI button prefab does: one is added if missing.</summary>
+	Collider Col ()
 	{
-		base.Awake();
-		if (GetComponent<Collider>() == null) gameObject.AddComponent<BoxCollider>();
+		Collider col = GetComponent<Collider>();
+		return col != null ? col : gameObject.AddComponent<BoxCollider>();
 	}
 
 	public bool isEnabled
 	{
-		get { Collider col = GetComponent<Collider>(); return col != null && col.enabled; }
+		get { return Col().enabled; }
 		set
 		{
-			Collider col = GetComponent<Collider>();
-			if (col == null) return;
-			col.enabled = value;
+			Col().enabled = value;
 			UpdateColor(value, false);
 		}
 	}

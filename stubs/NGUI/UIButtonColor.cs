@@ -15,7 +15,7 @@ public class UIButtonColor : MonoBehaviour
 	/// <summary>The target widget's colour when the button was first used.</summary>
 	public Color defaultColor { get { Init(); return mColor; } set { Init(); mColor = value; } }
 
-	protected virtual void Awake () { if (tweenTarget == null) tweenTarget = gameObject; }
+	void Awake () { if (tweenTarget == null) tweenTarget = gameObject; }
 
 	void Init ()
 	{
