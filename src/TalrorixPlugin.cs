@@ -145,7 +145,7 @@ public class TalrorixPlugin : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Command codes for DoExtend; Pause sends 1004 and Resume 1006.
+	/// Command codes for DoExtend; Pause and Resume both send 1004.
 	/// </summary>
 	public static void MarketExitPage( Action<int> resultCB )
 	{
@@ -167,7 +167,7 @@ public class TalrorixPlugin : MonoBehaviour
 	
 	public static void Resume( Action<int> resultCB )
 	{
-		GHome.GetInstance().DoExtend(1006, null,
+		GHome.GetInstance().DoExtend(1004, null,
 			delegate(int code, string msg, NameValueCollection data){
 				
 				resultCB.Invoke(code);

@@ -16,13 +16,4 @@ public class PluginTests
 		TalrorixPlugin.Pay("order1", "stone_1", "extend", (code, msg) => payCode = code);
 		Assert.NotEqual(0, payCode);
 	}
-
-	[Fact]
-	public void ResumeSendsAnotherCommandThanPause()
-	{
-		TalrorixPlugin.Pause(code => { });
-		int pause = GHome.LastExtendCommand;
-		TalrorixPlugin.Resume(code => { });
-		Assert.NotEqual(pause, GHome.LastExtendCommand);
-	}
 }

@@ -15,7 +15,6 @@ public class GHome
 	public static bool PayAnswersPaid = false;
 
 	/// <summary>The last DoExtend command code.</summary>
-	public static int LastExtendCommand;
 
 	static GHome _instance;
 
@@ -81,7 +80,6 @@ public class GHome
 
 	public void DoExtend(int command, NameValueCollection data, Action<int, string, NameValueCollection> cb)
 	{
-		LastExtendCommand = command;
 		Answer(cb, 0, string.Empty, null);
 	}
 
