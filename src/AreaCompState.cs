@@ -66,6 +66,7 @@ public class AreaCompState : MonoBehaviour
 		{
 			this._winPoint.text = point.ToString() + "pt";
 			this._point = point;
+			this._rewardPt = -1;	// 次の報酬までの残りも書き直す
 		}
 		if (this._rewardPt != rewardPt)
 		{
@@ -116,7 +117,7 @@ public class AreaCompState : MonoBehaviour
 		{
 			base.animation.Play();
 		}
-		if (type == FeverType.NO_FEVER)
+		if (type == FeverType.None)
 		{
 			this._nullFeverInfo.SetActive(false);
 		}

@@ -95,7 +95,7 @@ public class AreaIcon : MonoBehaviour
 		vector2.x = 0f;
 		vector2.y = -15f;
 		boxCollider.center = vector2;
-		if (type == this._desolateLandAreaID)
+		if (this._areaInfo.areaId == this._desolateLandAreaID)
 		{
 			Vector3 localPosition = this._sprite.transform.localPosition;
 			localPosition.y -= 36f;
@@ -128,7 +128,7 @@ public class AreaIcon : MonoBehaviour
 		// The counter sits a quarter of the sprite height above centre, e.g. 30 for a 120-tall
 		// sprite.
 		localPosition.y = this._sprite.cachedTransform.localScale.y / 4f;
-		if (type == this._desolateLandAreaID)
+		if (this._areaInfo.areaId == this._desolateLandAreaID)
 		{
 			localPosition.x -= 10f;
 			localPosition.y -= 35f;

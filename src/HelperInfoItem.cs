@@ -330,7 +330,7 @@ public class HelperInfoItem : MonoBehaviour {
 			_charaIcon.mainTexture = tex;
 			if (0 < supporterCid) {
 				_supporterTexName = string.Format("cha_2d_icon_{0:D5}", supporterCid);
-    			AssetBundleManager.Get().LoadRequest(typeof(Texture2D), "Bundle/Card_Icon", _spriteName);
+    			AssetBundleManager.Get().LoadRequest(typeof(Texture2D), "Bundle/Card_Icon", _supporterTexName);
 				_supporterIcon.mainTexture = tex;
 			} else if (supporterCid == 0) {
 				_supporterIcon.mainTexture = Resources.Load("2D/Texture/Card/cha_2d_icon_empty") as Texture2D;

@@ -561,6 +561,7 @@ public class PanelPartyCheck : MonoBehaviour
 		{
 			int usualIdx = DataManager.user.player.nowFormIdx;
 			PlayerPrefs.SetInt("BattlePartyIdx" + TalrorixPlugin.PlayerPref, usualIdx);
+			_curPartyIdx = usualIdx;
 			
 			listIdx = _listIdx[usualIdx];
 		}
@@ -665,7 +666,8 @@ public class PanelPartyCheck : MonoBehaviour
 		if(listIdx < 0)
 		{
 			int usualIdx = DataManager.conquest.nowFormIdx;
-			PlayerPrefs.SetInt("BattlePartyIdx", usualIdx);
+			PlayerPrefs.SetInt("BattlePartyIdx" + TalrorixPlugin.PlayerPref, usualIdx);
+			_curPartyIdx = usualIdx;
 			
 			listIdx = _listIdx[usualIdx];
 		}

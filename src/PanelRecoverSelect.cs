@@ -77,7 +77,7 @@ public class PanelRecoverSelect : MonoBehaviour
 	//--------------------------------------------------------------
 	// 開く前の初期化
 	//--------------------------------------------------------------
-	public void Initialize( GameObject seqObj, ItemUseType type, int useVal )
+	public void Initialize( GameObject seqObj, ItemUseType type, int useVal = 0 )
 	{
 		_seqObj 	= seqObj;
 		_useType 	= type;

@@ -494,19 +494,19 @@ public class PanelWorldMap : MonoBehaviour {
                 if(DataManager.gameinfo.cover.event_end < DataManager.getServerTime() &&
                 DataManager.gameinfo.cover.dist_end > DataManager.getServerTime()) {
                     SequenceManager.ShowProgressIcon(false);
-                    SequenceManager.SetErrorWindow((r) => { }, "战之年代记活动已结束", "OK");
+                    SequenceManager.SetErrorWindow((r) => { _state = WorldMapState.Update; }, "战之年代记活动已结束", "OK");
                     return;
                 }
                 if (res != DP_RESULT.DP_RESULT_OK) {
                     SequenceManager.ShowProgressIcon(false);
-                    SequenceManager.SetErrorWindow((r) => { }, "[D61900]网络错误[-]\n现在战之年代记活动无法开展\n(Err:" + (int)res + ")", "OK");
+                    SequenceManager.SetErrorWindow((r) => { _state = WorldMapState.Update; }, "[D61900]网络错误[-]\n现在战之年代记活动无法开展\n(Err:" + (int)res + ")", "OK");
                     return;
                 }
 
                 DataManager.accessor.getCoverOpeninng((result, dramaData) => {
                     if (result != DP_RESULT.DP_RESULT_OK) {
                         SequenceManager.ShowProgressIcon(false);
-                        SequenceManager.SetErrorWindow((r) => { }, "[D61900]网络错误[-]\n现在战之年代记活动无法开展\n(Err:" + (int)result + ")", "OK");
+                        SequenceManager.SetErrorWindow((r) => { _state = WorldMapState.Update; }, "[D61900]网络错误[-]\n现在战之年代记活动无法开展\n(Err:" + (int)result + ")", "OK");
                         return;
                     }
 
@@ -585,8 +585,8 @@ public class PanelWorldMap : MonoBehaviour {
                 SeqMap._currentTownID = info.place_id;
                 // Stores the target place per area so the map opens there, and clears any stored
                 // destination.
-                PlayerPrefs.SetInt("LastFrom" + PrivoDex_Plugin.PlayerPref + info.area_id.ToString(), info.place_id);
-                PlayerPrefs.SetInt("LastTo"   + PrivoDex_Plugin.PlayerPref + info.area_id.ToString(), -1);
+                PlayerPrefs.SetInt("LastFrom" + TalrorixPlugin.PlayerPref + info.area_id.ToString(), info.place_id);
+                PlayerPrefs.SetInt("LastTo"   + TalrorixPlugin.PlayerPref + info.area_id.ToString(), -1);
                 _state = WorldMapState.SelectBanner;
             } else {
                 if (info.url != null) { ShowWebDialog("【任务信息】", info.url); }

@@ -1063,7 +1063,7 @@ public class SeqMap : MonoBehaviour
 					}
 					else if( _showCoverFeverEffect ) {
 						// フィーバーが終わっていれば演出はせずに解除する
-						if( DataManager.cover.feverMode != FeverType.Max ) {
+						if( DataManager.cover.feverMode != FeverType.None ) {
 							ShowCoverFeverEffect();
 						}
 						else {
@@ -2276,7 +2276,7 @@ public class SeqMap : MonoBehaviour
 
 			// Fever info stays hidden while the fever effect is still due, so it appears only
 			// after the effect.
-			if( _showCoverFeverEffect || feverType == FeverType.Max ) {
+			if( _showCoverFeverEffect || feverType == FeverType.None ) {
 				_areaCompState.HideFeverInfo();
 			}
 			else {
@@ -4942,7 +4942,7 @@ public class SeqMap : MonoBehaviour
 				okBtn = Localization.instance.Get("ID_UI_OK");
 			}
 			else {
-				int itemNum = DataManager.user.player.item[(int)Item.STAMINA];
+				int itemNum = DataManager.user.player.item[(int)Item.STAMINA] + DataManager.user.player.item[(int)Item.STAMINA3];
 				int soulNum = DataManager.user.player.soulStone;
 				int itemNum2 = 0;
 				// The STAMINA2 item counts only while the cover event is open.
@@ -5359,7 +5359,7 @@ public class SeqMap : MonoBehaviour
 				if (res == DP_RESULT.ERR_ITEM_FEVER_FINISHED) {
 					msg = "FEVER TIME已经结束，\n超耐力果实无法使用。";
 				}
-				else {
+				else if (res == DP_RESULT.ERR_ITEM_LACK) {
 					string itemName = item.GetItemName ();
 					if (itemName.Length == 0) {
 						itemName = "道具";

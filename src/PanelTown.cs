@@ -1,0 +1,400 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// A town (a place of the area map) with its quest list, the bar and the quest clear box; also the
+/// raid, casino and conquest towns. SeqMap polls GetCurrentState and answers each selection state
+/// (AP check, helper select...) by calling back ExecQuest, SelectItem or ClearSelectedState.
+/// </summary>
+public class PanelTown : MonoBehaviour
+{
+	public enum LandmarkState
+	{
+		Update,			// 待機中
+		CheckAP,		// クエストのＡＰ確認
+		CardNumOver,	// カード所持数オーバー
+		SelectQuest,	// クエストを決めた
+		QuestClear,		// クエストクリア報酬を開ける
+		CheckSoul,		// レイドの魂力確認
+		SelectRaid,		// レイドボスを決めた
+		ExitRaid,		// レイドの町から出る
+		SelectCasino,	// カジノのクエストを決めた
+		ExitCasino,		// カジノから出る
+		CheckBrave,		// 討伐戦の勇気点確認
+		SelectConquest,	// 討伐戦の拠点を決めた
+		ExitConquest,	// 討伐戦の町から出る
+		PlayingEffects,	// 演出中
+		Max,			// 準備中、または退場中
+	}
+
+	/// <summary>What the player did before coming to the town.</summary>
+	public enum LastMode
+	{
+		FromMap,		// マップから来た
+		AfterQuest,		// クエストから戻った
+		AfterRaid,		// レイドから戻った
+		AfterConquest,	// 討伐戦から戻った
+	}
+
+	public static LastMode lastMode = LastMode.FromMap;
+	/// <summary>Set when a quest is entered; the town then shows what the quest left (clear box).</summary>
+	public static bool _setQuestEffect = false;
+	private static RaidBossParam _selectedRaidBoss = null;
+	private static ConquestParam _selectedConquest = null;
+
+	public UITexture _bgTex;
+	public GameObject _nullPlaceName;
+	public UILabel _placeName;
+	public GameObject _nullQuestLogo;
+	public GameObject _nullList;
+	public UIGrid _gridQuest;
+	public GameObject _btnBar;
+	public GameObject _btnQuestClear;
+	public GameObject _btnBack;
+	public GameObject _nullConquest;
+	public MapTextureManager _texManager;
+
+	private readonly float _dismissTime = 0.3f;
+
+	private LandmarkState _state = LandmarkState.Max;
+	private int _areaId = -1;
+	private int _townId = -1;
+	private QuestDigest[] _quests = null;
+	private List<GameObject> _questItems = new List<GameObject>();
+	private QuestDigest _selectedQuest = null;
+	/// <summary>Background still being loaded; null once shown.</summary>
+	private string _bgTexName = null;
+	/// <summary>Time left of the leaving animation; negative while not leaving.</summary>
+	private float _dismissCounter = -1.0f;
+	private PanelConquestStageSelect _stageSelect = null;
+
+	void Update()
+	{
+		if (_bgTexName != null) {
+			Texture2D tex = AssetBundleManager.Get().GetObject(typeof(Texture2D), _bgTexName, null) as Texture2D;
+			if (tex != null) {
+				_bgTex.mainTexture = tex;
+				_bgTex.enabled = true;
+				_bgTex.MarkAsChangedLite();
+				_bgTexName = null;
+			}
+		}
+
+		// Once the town has left, a state other than Max lets SeqMap go on.
+		if (_dismissCounter >= 0.0f) {
+			_dismissCounter -= Time.deltaTime;
+			if (_dismissCounter < 0.0f) {
+				_state = LandmarkState.Update;
+				gameObject.SetActive(false);
+			}
+		}
+	}
+
+	//-------------------------------------
+	// 静的な状態
+	//-------------------------------------
+	public static RaidBossParam GetSelectedRaidBossInfo()
+	{
+		return _selectedRaidBoss;
+	}
+
+	public static ConquestParam GetSelectedConquestParam()
+	{
+		return _selectedConquest;
+	}
+
+	public static void ClearStaticValues()
+	{
+		lastMode = LastMode.FromMap;
+		_setQuestEffect = false;
+		_selectedRaidBoss = null;
+		_selectedConquest = null;
+	}
+
+	//-------------------------------------
+	// 表示
+	//-------------------------------------
+	public void Initialize(int areaId, int townId)
+	{
+		gameObject.SetActive(true);
+		_areaId = areaId;
+		_townId = townId;
+		_quests = null;
+		_selectedQuest = null;
+		_dismissCounter = -1.0f;
+		_btnBar.SetActive(false);
+		_btnQuestClear.SetActive(false);
+		_btnBack.SetActive(!SeqMap.isNormalTown);
+		_placeName.text = string.Empty;
+
+		daAreaInfo area = DataManager.map.getAreaInfo(areaId);
+		daPlaceInfo place = (area != null) ? area.getPlace(townId) : null;
+		if (place != null) {
+			_placeName.text = place.name;
+			_quests = place.getQuests();
+			_btnBar.SetActive(place.gacha > 0);
+		}
+		ResetQuestList();
+		_state = LandmarkState.Max;
+	}
+
+	/// <summary>
+	/// Shows the town; isAssetLoad loads its background first. Coming back from a cleared quest
+	/// puts out the clear box of that quest's reward.
+	/// </summary>
+	public void BringIn(bool isAssetLoad)
+	{
+		gameObject.SetActive(true);
+		_dismissCounter = -1.0f;
+		if (isAssetLoad) {
+			_bgTexName = string.Format("TownBG_{0:D4}", SeqMap.isConquestTown ? (DataManager.conquest.isDusk() ? SeqMap._conquestNightBG : SeqMap._conquestTownBG) : _townId);
+			_bgTex.enabled = false;
+			AssetBundleManager.Get().LoadRequest(typeof(Texture2D), "Bundle/TownBG", _bgTexName);
+		}
+		BringInList();
+
+		QuestDigest last = DataManager.quest.lastPlayedQuest;
+		if (_setQuestEffect && lastMode == LastMode.AfterQuest && last != null && last.reward != null
+			&& last.area_id == _areaId && last.place_id == _townId) {
+			_btnQuestClear.SetActive(true);
+		}
+		_setQuestEffect = false;
+		_state = LandmarkState.Update;
+	}
+
+	/// <summary>
+	/// With anim the town plays its leaving and reports Max until it is gone; without, it hides at
+	/// once and keeps its state.
+	/// </summary>
+	public void Dismiss(bool anim)
+	{
+		DismissList();
+		if (anim && gameObject.activeInHierarchy) {
+			_state = LandmarkState.Max;
+			_dismissCounter = _dismissTime;
+		}
+		else {
+			gameObject.SetActive(false);
+		}
+	}
+
+	public void BringInList()
+	{
+		_nullList.SetActive(true);
+		_gridQuest.Reposition();
+	}
+
+	public void DismissList()
+	{
+		_nullList.SetActive(false);
+	}
+
+	public void ResetQuestList()
+	{
+		for (int i = 0; i < _questItems.Count; i++) {
+			_questItems[i].SetActive(false);
+			NGUITools.Destroy(_questItems[i]);
+		}
+		_questItems.Clear();
+		if (_quests == null) {
+			return;
+		}
+
+		GameObject prefab = Resources.Load("2D/Prefab/Map/QuestItem") as GameObject;
+		for (int i = 0; i < _quests.Length; i++) {
+			QuestDigest quest = _quests[i];
+			// Routes are fought from the area map, and a quest outside its hours is not offered.
+			if (quest.isRouteQuest || !quest.isTimeExecutable) {
+				continue;
+			}
+			GameObject obj = NGUITools.AddChild(_gridQuest.gameObject, prefab);
+			obj.name = string.Format("QuestItem_{0:D2}", i);
+			int needAP = (int)((float)quest.stamina * DataManager.various.GetAPBonus(quest.quest_id));
+			obj.transform.FindChild("Label_Name").GetComponent<UILabel>().text = quest.name;
+			obj.transform.FindChild("Label_Info").GetComponent<UILabel>().text = "AP " + needAP + "  Lv." + quest.difficulty;
+			_questItems.Add(obj);
+		}
+		_gridQuest.Reposition();
+	}
+
+	/// <summary>Mission marks follow the quests, so the list is made again.</summary>
+	public void UpdateMissionIcons()
+	{
+		ResetQuestList();
+	}
+
+	public void HidePlaceName(bool hide)
+	{
+		_nullPlaceName.SetActive(!hide);
+	}
+
+	public void HideQuestLogo(bool hide)
+	{
+		_nullQuestLogo.SetActive(!hide);
+	}
+
+	public bool IsLoadingBG()
+	{
+		return _bgTexName != null;
+	}
+
+	//-------------------------------------
+	// 状態
+	//-------------------------------------
+	public LandmarkState GetCurrentState()
+	{
+		return _state;
+	}
+
+	public QuestDigest GetSelectedQuestDigest()
+	{
+		return _selectedQuest;
+	}
+
+	/// <summary>The AP was checked: the chosen quest is entered.</summary>
+	public void ExecQuest()
+	{
+		_state = (_selectedQuest != null && _selectedQuest.is_casino) ? LandmarkState.SelectCasino : LandmarkState.SelectQuest;
+	}
+
+	/// <summary>The soul was checked or recovered: the chosen raid boss is fought.</summary>
+	public void ExecRaid()
+	{
+		_state = LandmarkState.SelectRaid;
+	}
+
+	/// <summary>The soul was not recovered: back to the raid boss list.</summary>
+	public void BringBackRaidWindow()
+	{
+		_state = LandmarkState.Update;
+	}
+
+	/// <summary>Back to choosing, with the quest still chosen.</summary>
+	public void SelectItem()
+	{
+		_state = LandmarkState.Update;
+	}
+
+	public void ClearSelectedState()
+	{
+		_selectedQuest = null;
+		_state = LandmarkState.Update;
+	}
+
+	public GameObject GetMainQuestItem()
+	{
+		for (int i = 0; i < _questItems.Count; i++) {
+			int index = int.Parse(_questItems[i].name.Substring(_questItems[i].name.LastIndexOf('_') + 1));
+			if (_quests[index].type == QuestType.Main) {
+				return _questItems[i];
+			}
+		}
+		return null;
+	}
+
+	public GameObject GetBarButton()
+	{
+		return _btnBar;
+	}
+
+	//-------------------------------------
+	// 討伐戦
+	//-------------------------------------
+	/// <summary>
+	/// Opens the expedition window of the conquest on the given stage; the clear type shows the
+	/// rewards of the last expedition first.
+	/// </summary>
+	public void CreateConquestStageSelect(PanelConquestStageSelect.eWindowType type, int currentStage)
+	{
+		if (_stageSelect == null) {
+			GameObject obj = NGUITools.AddChild(_nullConquest, Resources.Load("2D/Prefab/NetEvent/Panel_ConquestStageSelect") as GameObject);
+			obj.name = "Panel_ConquestStageSelect";
+			_stageSelect = obj.GetComponent<PanelConquestStageSelect>();
+		}
+		_stageSelect.InitWindow(gameObject, _texManager, type, "SelectConquestStage", DataManager.conquest.getRewardItem(), currentStage);
+	}
+
+	public bool isConquestResultEnd()
+	{
+		return _stageSelect == null || !_stageSelect.gameObject.activeSelf;
+	}
+
+	/// <summary>A conquest battle has ended: its stronghold is shown again on the expedition window.</summary>
+	public void ConquestBattleFinish(ConquestParam param)
+	{
+		_selectedConquest = param;
+		CreateConquestStageSelect(PanelConquestStageSelect.eWindowType.StageSelect, DataManager.conquest.data.expedition_cnt);
+	}
+
+	public void ClearConquestState()
+	{
+		_selectedConquest = null;
+		_state = LandmarkState.Update;
+	}
+
+	/// <summary>The courage was recovered: the chosen stronghold is attacked.</summary>
+	public void RecoverCPEnd()
+	{
+		_state = (_selectedConquest != null) ? LandmarkState.SelectConquest : LandmarkState.Update;
+	}
+
+	//-------------------------------------
+	// 入力
+	//-------------------------------------
+	private void SelectQuest(GameObject obj)
+	{
+		if (_state != LandmarkState.Update) {
+			return;
+		}
+		SoundManager.GetSePlayer().PlaySE("SE_FIX");
+		int index = 0;
+		int.TryParse(obj.name.Substring(obj.name.LastIndexOf('_') + 1), out index);
+		_selectedQuest = _quests[index];
+		// 所持カードに空きがなければ報酬を受け取れない
+		if (DataManager.user.player.card.Length >= DataManager.user.player.cardMax) {
+			_state = LandmarkState.CardNumOver;
+		}
+		else {
+			_state = LandmarkState.CheckAP;
+		}
+	}
+
+	private void OnTapQuestClear()
+	{
+		if (_state != LandmarkState.Update) {
+			return;
+		}
+		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
+		_btnQuestClear.SetActive(false);
+		_state = LandmarkState.QuestClear;
+	}
+
+	private void OnTapBar()
+	{
+		if (_state != LandmarkState.Update) {
+			return;
+		}
+		SoundManager.GetSePlayer().PlaySE("SE_FIX");
+		_state = LandmarkState.Max;
+		SeqLottery.SetAreaPlaceMode(_areaId, _townId);
+		SequenceManager.ChangeSequence("Lottery");
+	}
+
+	/// <summary>The raid, casino and conquest towns are left through their own back button.</summary>
+	private void OnTapBack()
+	{
+		if (_state != LandmarkState.Update) {
+			return;
+		}
+		SoundManager.GetSePlayer().PlaySE("SE_CANCEL");
+		if (SeqMap.isRaidTown) {
+			_state = LandmarkState.ExitRaid;
+		}
+		else if (SeqMap.isConquestTown) {
+			_state = LandmarkState.ExitConquest;
+		}
+		else {
+			_state = LandmarkState.ExitCasino;
+		}
+	}
+}

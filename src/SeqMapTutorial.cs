@@ -1,0 +1,103 @@
+using UnityEngine;
+
+/// <summary>
+/// Guide of the map during the tutorial: points at the one thing the current step wants tapped
+/// (the route's battle target, the first town, the main quest, the bar, a menu button or the
+/// present box) and names it.
+/// </summary>
+public class SeqMapTutorial : MonoBehaviour
+{
+	public SeqMap _seqMap;
+	public GameObject _finger;
+	public UILabel _guide;
+
+	private bool _isRunning = false;
+	/// <summary>What the guide points at now.</summary>
+	private GameObject _target = null;
+	/// <summary>What was tapped last, so a cancelled choice can be tapped again.</summary>
+	private GameObject _tappedTarget = null;
+
+	void Awake()
+	{
+		_finger.SetActive(false);
+	}
+
+	public void StartTutorial()
+	{
+		_isRunning = true;
+		_target = null;
+		_tappedTarget = null;
+	}
+
+	/// <summary>The guided tap was made: its target takes no second tap, and the next one is looked for.</summary>
+	public void OnTapGUI()
+	{
+		_tappedTarget = _target;
+		EnableCurrentCollider(false);
+		_target = null;
+		_finger.SetActive(false);
+		_guide.text = string.Empty;
+	}
+
+	public void EnableCurrentCollider(bool enable)
+	{
+		if (_tappedTarget == null) {
+			return;
+		}
+		Collider col = _tappedTarget.GetComponentInChildren<Collider>();
+		if (col != null) {
+			col.enabled = enable;
+		}
+	}
+
+	void Update()
+	{
+		if (!_isRunning) {
+			return;
+		}
+		if (_target == null || !_target.activeInHierarchy) {
+			_target = FindTarget();
+			_finger.SetActive(_target != null);
+			_guide.text = (_target != null) ? _target.name : string.Empty;
+		}
+		if (_target != null) {
+			_finger.transform.position = _target.transform.position;
+		}
+	}
+
+	private GameObject FindTarget()
+	{
+		TutorialManager.TutorialStep step = TutorialManager.GetCurrentTutorialStep();
+		switch (_seqMap.GetMapSeqState()) {
+		case SeqMap.MapSeqState.WorldMap:
+			if (step == TutorialManager.TutorialStep.DirectToPresent) {
+				return _seqMap.GetPresentIcon();
+			}
+			break;
+		case SeqMap.MapSeqState.AreaMap:
+			if (_seqMap.GetAreaMapState() == PanelAreaMap.AreaMapState.Update) {
+				// A route to fight comes first, else the first town.
+				GameObject target = _seqMap.GetCurrentTargetIcon();
+				return (target != null) ? target : _seqMap.GetLandmarkIcon(1);
+			}
+			break;
+		case SeqMap.MapSeqState.SelectQuest:
+			if (_seqMap.GetTownState() != PanelTown.LandmarkState.Update) {
+				break;
+			}
+			switch (step) {
+			case TutorialManager.TutorialStep.TownEvent_DirectToBar:
+				return _seqMap.GetBarButton();
+			case TutorialManager.TutorialStep.TownEvnet_PartyInfo:
+				_seqMap.BringMainMenuIn();
+				return _seqMap.GetMenuBtnObj(PanelMainMenu.MainMenuType.Party);
+			case TutorialManager.TutorialStep.IntroduceCompose:
+				_seqMap.BringMainMenuIn();
+				return _seqMap.GetMenuBtnObj(PanelMainMenu.MainMenuType.Compose);
+			}
+			GameObject quest = _seqMap.GetMainQuestItem();
+			return (quest != null) ? quest : _seqMap.GetExitButton();
+		}
+		return null;
+	}
+}
