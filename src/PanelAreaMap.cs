@@ -394,6 +394,7 @@ public class PanelAreaMap : MonoBehaviour
 			GameObject obj = NGUITools.AddChild(_nullTarget, prefab);
 			obj.name = "BattleTarget_" + quest.quest_id;
 			obj.transform.localPosition = path.GetCurrentEdgePos();
+			obj.GetComponent<UIButtonMessage>().target = gameObject;
 			_targetList.Add(obj);
 		}
 	}

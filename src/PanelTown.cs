@@ -209,6 +209,7 @@ public class PanelTown : MonoBehaviour
 			}
 			GameObject obj = NGUITools.AddChild(_gridQuest.gameObject, prefab);
 			obj.name = string.Format("QuestItem_{0:D2}", i);
+			obj.GetComponent<UIButtonMessage>().target = gameObject;
 			int needAP = (int)((float)quest.stamina * DataManager.various.GetAPBonus(quest.quest_id));
 			obj.transform.FindChild("Label_Name").GetComponent<UILabel>().text = quest.name;
 			obj.transform.FindChild("Label_Info").GetComponent<UILabel>().text = "AP " + needAP + "  Lv." + quest.difficulty;
