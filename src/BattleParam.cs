@@ -5181,11 +5181,11 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 
 	internal bool isAbilityDefencePowerUp_First()
 	{
-		// Unlike isAbilityDefencePowerUp, the per-frame guard values here count when above 1.
+		// As in isAbilityDefencePowerUp, a damage-taken rate below 1 is the buff.
 		bool bRet = this._AbilityDefenceValue < 1f ||
-					this._abilityHitNormalData._guard > 1f ||
-					this._abilityHitNormalPlusData._guard > 1f ||
-					this._abilityGuardUpData._guard > 1f;
+					this._abilityHitNormalData._guard < 1f ||
+					this._abilityHitNormalPlusData._guard < 1f ||
+					this._abilityGuardUpData._guard < 1f;
 		return bRet;
 	}
 

@@ -598,10 +598,8 @@ public class CharaMarker : MonoBehaviour
 					int area = 0x3FFFF;
 					Transform baseRt = this._myBehavior.cachedTransform;
 					Vector3 pos = baseRt.position;
-					// Here x is clamped to groundDepth and z to groundWidth. The update path
-					// clamps them the other way round; the two agree only on a square grid.
-					int my_x = Mathf.Clamp(GroundManager.GetGroundX(pos.x), 0, GroundManager.groundDepth-1);
-					int my_z = Mathf.Clamp(GroundManager.GetGroundZ(pos.z), 0, GroundManager.groundWidth-1);
+					int my_x = Mathf.Clamp(GroundManager.GetGroundX(pos.x), 0, GroundManager.groundWidth-1);
+					int my_z = Mathf.Clamp(GroundManager.GetGroundZ(pos.z), 0, GroundManager.groundDepth-1);
 
 					internal_disp_skill_range_area_flag(ResourceSquare, ResourceCircle, area, my_x, my_z);
 				}
@@ -858,8 +856,8 @@ public class CharaMarker : MonoBehaviour
 
 					Transform cachedTransform = this._myBehavior.cachedTransform;
 					Vector3 pos = cachedTransform.position;
-					int my_x = Mathf.Clamp(GroundManager.GetGroundX(pos.x), 0, GroundManager.groundDepth-1);
-					int my_z = Mathf.Clamp(GroundManager.GetGroundZ(pos.z), 0, GroundManager.groundWidth-1);
+					int my_x = Mathf.Clamp(GroundManager.GetGroundX(pos.x), 0, GroundManager.groundWidth-1);
+					int my_z = Mathf.Clamp(GroundManager.GetGroundZ(pos.z), 0, GroundManager.groundDepth-1);
 
 					internal_disp_skill_range_area_flag(ResourceSquare, ResourceCircle, area, my_x, my_z);
 				}
@@ -1400,8 +1398,8 @@ public class CharaMarker : MonoBehaviour
 					{
 						List<Transform> newRange = new List<Transform>();
 
-						float sx = this._myBehavior._param.skillparam3;
-						float sz = this._myBehavior._param.skillparam4;
+						float sx = skill_util.skillparam3;
+						float sz = skill_util.skillparam4;
 
 						for ( int idx = 0; idx < list.Count; idx++ )
 						{
@@ -1851,11 +1849,11 @@ public class CharaMarker : MonoBehaviour
 				Transform circleRt = s_skillRangeMarkerList[ idx ];
 				if ( circleRt == null )
 				{
-					return;
+					continue;
 				}
 				if ( circleRt.gameObject == null )
 				{
-					return;
+					continue;
 				}
 				GameObject.Destroy( circleRt.gameObject );
 			}
@@ -1876,11 +1874,11 @@ public class CharaMarker : MonoBehaviour
 			Transform circleRt = s_skillRangeMarkerList[ idx ];
 			if ( circleRt == null )
 			{
-				return;
+				continue;
 			}
 			if ( circleRt.gameObject == null )
 			{
-				return;
+				continue;
 			}
 			GameObject.Destroy( circleRt.gameObject );
 		}

@@ -931,9 +931,7 @@ public class PanelBattleGUI : MonoBehaviour
 	{
 		// 開始座標とか終了座標の設定
 		_bTresureInfoAnimFlag 		= true;
-		// The treasure slide shares its start time with the character-select slide. Starting one
-		// restarts the clock the other reads.
-		_fPauseSelect_AnimStartTime	= DateTime.UtcNow;
+		_fTresureInfo_AnimStartTime	= DateTime.UtcNow;
 
 		_TresureInfo_StartPos		= Vector3.zero;
 		_TresureInfo_EndPos			= Vector3.zero;
@@ -945,7 +943,7 @@ public class PanelBattleGUI : MonoBehaviour
 	{
 		// 開始座標とか終了座標の設定
 		_bTresureInfoAnimFlag 		= true;
-		_fPauseSelect_AnimStartTime	= DateTime.UtcNow;
+		_fTresureInfo_AnimStartTime	= DateTime.UtcNow;
 		
 		_TresureInfo_StartPos		= Vector3.zero;
 		_TresureInfo_StartPos.x		+= Screen.width;
@@ -971,7 +969,7 @@ public class PanelBattleGUI : MonoBehaviour
 		Transform	nullt		= _nullTreasure.transform;
 		
 		// 開始時間の計算
-		long temp					= (long)(DateTime.UtcNow - _fPauseSelect_AnimStartTime).TotalMilliseconds;
+		long temp					= (long)(DateTime.UtcNow - _fTresureInfo_AnimStartTime).TotalMilliseconds;
 		float nowframe_pos_rate 	= (float)temp / (float)_fTresureInfo_AnimAllTime;
 		
 		// 終端なら終端パラメータをセットしてフラグ解除

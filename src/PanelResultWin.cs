@@ -978,7 +978,8 @@ public class PanelResultWin : MonoBehaviour
 				_treasure[i] = obj.GetComponent<ItemTreasureBox>();
 				DebugUtils.Assert( _battleEarnings.treasure[i].type != TreasureKind.gold, Localization.instance.Get("ID_DEBUG_DROP_GOLD_NOT") );
 				_treasure[i].Initialize( _battleEarnings.treasure[i] );
-				if( _battleEarnings.treasure[i].id == 10 )	// お小遣い
+				if( _battleEarnings.treasure[i].type == TreasureKind.item
+				&&	_battleEarnings.treasure[i].id == 10 )	// お小遣い
 				{
 					_curGold -= _battleEarnings.treasure[i].val;
 				}

@@ -150,7 +150,7 @@ public class WeaponChecker : MonoBehaviour {
 		}
 		
 		// Set first weapon
-		_curWeaponID = _allWeaponEvo[0].id;
+		_curWeaponID = _allWeaponEvo[0].evol_dst;
 		_curIndex = 0;
 		_inputID.text = _curWeaponID.ToString();
 		

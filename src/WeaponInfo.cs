@@ -221,7 +221,7 @@ public class WeaponInfo : MonoBehaviour
 		// スキル
 		int s = skillId;
 		skillParameter param1 = DataManager.skill.get( s );
-		if ( s > 0 && param1 != null && param1.ability != SkillAbility.None )
+		if ( s > 0 && param1 != null && param1.ability != ABILITY_TYPE.NONE )
 		{	// not none
 			// Literal backslash-n sequences are removed so the name fits on one line.
 			string name = param1.name.Replace( "\\n", string.Empty );

@@ -36,11 +36,7 @@ public class skillParameter
 	public float param5{ get{ return _param5.Value; } set{ _param5.Value = value; } }
 	public float param6{ get{ return _param6.Value; } set{ _param6.Value = value; } }
 	public int iParam0{ get{ return _iParam0.Value; } set{ _iParam0.Value = value; } }
-	/// <summary>
-	/// The setter casts to int before storing, so a long flag beyond the int range is truncated.
-	/// Bits above 31 are lost and the value can change sign.
-	/// </summary>
-	public long flag{ get{ return _flag.Value; } set{ _flag.Value = (int)value; } }
+	public long flag{ get{ return _flag.Value; } set{ _flag.Value = value; } }
 	public MemShuffle.ParamS_int[] sub{ get{ return _sub; } set{ _sub = value; } }
 }
 

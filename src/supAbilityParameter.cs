@@ -44,10 +44,7 @@ public class supAbilityParameter {
 	public float param5{ get{ return _param5.Value; } set{ _param5.Value = value; } }
 	public float param6{ get{ return _param6.Value; } set{ _param6.Value = value; } }
 	public int iParam0{ get{ return _iParam0.Value; } set{ _iParam0.Value = value; } }
-	/// <summary>
-	/// The value is narrowed to int before storing, so the high 32 bits of a long flag are dropped.
-	/// </summary>
-	public long flag{ get{ return _flag.Value; } set{ _flag.Value = (int)value; } }
+	public long flag{ get{ return _flag.Value; } set{ _flag.Value = value; } }
 	/// <summary>
 	/// Setting 0 drops the wrapper and a later non-zero value creates a new one, so 0 is stored as
 	/// "no wrapper". Any other value reuses the existing wrapper.
