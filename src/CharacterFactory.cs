@@ -209,7 +209,7 @@ public class CharacterFactory : MonoBehaviour
 			// ボスはスキルで他のキャラを出現させる場合があるのでキャラクターもロードする
 			if ( chara.skillid != null ){
 				// 自由なスキル生成系が発生可能かチェック ( 一人用キャラクターはそもそも出ないはずなのだが。。。）
-				if ( chara.is_enemy &&  ( chara.skillid[0] == (int)ABILITY_TYPE.GenerateSelectEnemyCharacter ) ){
+				if ( chara.is_enemy &&  ( chara.skillid[0] == (int)SKILL_TYPE.SUMMON ) ){
 					charaParameter spChara = DataManager.chara.get( (int)chara.skillparam1 );
 					charaParameter spChara2 = DataManager.chara.get( (int)chara.skillparam3 );
 					charaParameter spChara3 = DataManager.chara.get( (int)chara.skillparam5 );
@@ -222,7 +222,7 @@ public class CharacterFactory : MonoBehaviour
 				}
 				
 				// ボスがスキルで背景ギミックを生成するパターン( mukade対応 )
-                if ( chara.skillid[0] == (int)ABILITY_TYPE.REQUEST_BG ){
+                if ( chara.skillid[0] == (int)SKILL_TYPE.FIELD_CHANGE ){
 					int groundNo = (int)chara.skillparam4;
 					GroundManager.RequestAssetBundle( groundNo );
 				}
@@ -304,7 +304,7 @@ public class CharacterFactory : MonoBehaviour
 			nameList.Add( LoadObject_loadData( typeof(AnimationClip), bossPath,	motionHeader + chargemotion,	isCacheable,isDownloadOnly ) );
 		}
 		
-		if ( bossSkill.skillid0 == (int)ABILITY_TYPE.GenerateSelectEnemyCharacter ){
+		if ( bossSkill.skillid0 == (int)SKILL_TYPE.SUMMON ){
 			charaParameter spChara = DataManager.chara.get( (int)bossSkill.skillparam1 );
 			charaParameter spChara2 = DataManager.chara.get( (int)bossSkill.skillparam3 );
 			charaParameter spChara3 = DataManager.chara.get( (int)bossSkill.skillparam5 );
@@ -317,7 +317,7 @@ public class CharacterFactory : MonoBehaviour
 		}
 		
 		// ボスがスキルで背景ギミックを生成するパターン( mukade対応 )
-		if ( bossSkill.skillid0 == (int)ABILITY_TYPE.REQUEST_BG ){
+		if ( bossSkill.skillid0 == (int)SKILL_TYPE.FIELD_CHANGE ){
 			int groundNo = (int)bossSkill.skillparam4;
 			GroundManager.RequestAssetBundle( groundNo );
 		}
@@ -875,7 +875,7 @@ public class CharacterFactory : MonoBehaviour
 	{
 		bool result = true;
 
-		if(cp.jobtype >= (int)UNIT_TYPE.JOBTYPE_MAX)
+		if(cp.jobtype >= (int)JOB_TYPE.MAX)
 		{
 			DebugUtils.LogError("[charaParameter(" + cp.cid + ":" + cp.name + ")] : JobType Error.");
 			result = false;
@@ -887,7 +887,7 @@ public class CharacterFactory : MonoBehaviour
 			result = false;
 			cp.inihp = 1;
 		}
-		if( cp.skillid[ 0 ] >= (int)ABILITY_TYPE.ABILITY_TYPE_MAX)
+		if( cp.skillid[ 0 ] >= (int)SKILL_TYPE.MAX)
 		{
 			DebugUtils.LogError("[charaParameter(" + cp.cid + ":" + cp.name + ")] : SkillID Error.");
 			result = false;
@@ -906,7 +906,7 @@ public class CharacterFactory : MonoBehaviour
 		bool isHit = false;
 		eCharaType type = cp.IsPlayer() ? eCharaType.PLAYER : eCharaType.ENEMY;
 		// Valid only when some entry matches character type, move type and battle type together;
-		// otherwise players fall back to FLY and others to GROUND, both with HORMING.
+		// otherwise players fall back to NONE and others to WALK, both with SHORT_ATTACK.
 		foreach(sBehaviorMode bType in Constants._BehaviorModeArray)
 		{
 			if(bType._charaType == type && (int)(bType._moveType) == cp.movetype && (int)bType._battleType == cp.battletype)
@@ -915,8 +915,8 @@ public class CharacterFactory : MonoBehaviour
 		if(isHit == false)
 		{
 			DebugUtils.LogError("[charaParameter(" + cp.cid + ":" + cp.name + ")] : Behavior Error. eCharaType:" + type.ToString() + " MOVE_TYPE:" + ((MOVE_TYPE)cp.movetype).ToString() + " BATTLE_TYPE:" + ((BATTLE_TYPE)cp.battletype).ToString() );
-			cp.movetype = (type == eCharaType.PLAYER) ? (int)MOVE_TYPE.FLY : (int)MOVE_TYPE.GROUND;
-			cp.battletype = (int)BATTLE_TYPE.HORMING;
+			cp.movetype = (type == eCharaType.PLAYER) ? (int)MOVE_TYPE.NONE : (int)MOVE_TYPE.WALK;
+			cp.battletype = (int)BATTLE_TYPE.SHORT_ATTACK;
 			result = false;
 		}
 		CharaMotionList motList = DataManager.motionlist.Get(cp.motionid);

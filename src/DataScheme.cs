@@ -221,6 +221,16 @@ public enum BOSS_ATK_TYPE : int
     howling01 = 4,
     earthquake_attack01 = 5,
     Max = 6,
+    /// <summary>
+    /// The dragon-bone clips that every BOSS-moving character loads; the clip is named after the
+    /// member ("l_BOSS_ATK0"), so these names must match the motion files.
+    /// </summary>
+    BOSS_ATK0 = 7,
+    BOSS_ATK1 = 8,
+    BOSS_ATK2 = 9,
+    BOSS_BLACK_BREATH = 10,
+    BOSS_BLUE_BREATH = 11,
+    BOSS_RED_BREATH = 12,
 }
 
 public enum BannerTab : int
