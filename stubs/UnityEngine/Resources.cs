@@ -17,7 +17,8 @@
 //   .Type.member = value             after an object line: sets a field or property of that object's
 //                                   component of that type; value is text, a number, true/false, an enum
 //                                   member name, or "@a/b" for the object at path a/b below the root
-//                                   ("@" alone is the root) when the member is a GameObject or component.
+//                                   ("@" alone is the root) when the member is a GameObject or component;
+//                                   a member of array type takes its elements separated by commas.
 // Components of the stand-in assemblies (engine, NGUI, plugins) are added first on every object, then the
 // game's own, deepest objects first, so that a game component's serialized reference finds the named
 // child that the view holds (see Placeholders) before a blank one is made.
@@ -163,15 +164,27 @@ namespace UnityEngine
 			var prop = ms[0] as PropertyInfo;
 			Type type = field != null ? field.FieldType : prop.PropertyType;
 			object value;
+			if (type.IsArray)
+			{
+				string[] items = text.Split(',');
+				Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+				for (int i = 0; i < items.Length; i++) array.SetValue(Value(root, type.GetElementType(), items[i].Trim()), i);
+				value = array;
+			}
+			else value = Value(root, type, text);
+			if (field != null) field.SetValue(c, value); else prop.SetValue(c, value);
+		}
+
+		static object Value(GameObject root, Type type, string text)
+		{
 			if (text.StartsWith("@"))
 			{
 				Transform t = text.Length == 1 ? root.transform : root.transform.Find(text.Substring(1));
-				value = type == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(type);
+				return type == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(type);
 			}
-			else if (type == typeof(string)) value = text;
-			else if (type.IsEnum) value = Enum.Parse(type, text);
-			else value = Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
-			if (field != null) field.SetValue(c, value); else prop.SetValue(c, value);
+			if (type == typeof(string)) return text;
+			if (type.IsEnum) return Enum.Parse(type, text);
+			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 	}
 }
