@@ -91,8 +91,8 @@ public class CharacterFactory : MonoBehaviour
 				if ( skillVoice != null ){
 					// The stored preference defaults to 1 when unset, which selects
 					// "Bundle/Voice"; any other value selects "Bundle/Voice1".
-					string path = PlayerPrefs.GetInt("DefaultVoice"+TalrorixPlugin.PlayerPref,1) == 1 ? "Bundle/Voice" : "Bundle/Voice1";
-					nameList.Add( LoadObject_loadData( typeof(AudioClip),		path,	skillVoice,	isCacheable,isDownloadOnly ) );
+					string voicePath = PlayerPrefs.GetInt("DefaultVoice"+TalrorixPlugin.PlayerPref,1) == 1 ? "Bundle/Voice" : "Bundle/Voice1";
+					nameList.Add( LoadObject_loadData( typeof(AudioClip),		voicePath,	skillVoice,	isCacheable,isDownloadOnly ) );
 				}
 			}
 			

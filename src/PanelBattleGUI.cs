@@ -828,7 +828,6 @@ public class PanelBattleGUI : MonoBehaviour
 				
 				_pauseSelect_EndPos				= new Vector3 (0.0f, 0.0f, -500f);
 				
-				Transform	PauseSelectParent	= _pauseSelectPlayerCharaPanel.transform;
 				PauseSelectParent.localPosition	= _pauseSelect_StartPos;
 				_pauseSelectBG_trans.position 	= _pauseSelectBG_GlobalPos;
 			}
