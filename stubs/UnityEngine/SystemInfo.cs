@@ -3,6 +3,7 @@ namespace UnityEngine
 {
 	public static class SystemInfo
 	{
+		public static string deviceUniqueIdentifier { get { return "0123456789abcdef0123456789abcdef"; } }
 		public static string deviceModel { get { return "StandIn Device"; } }
 		public static string operatingSystem { get { return "Android OS 4.4.2 / API-19"; } }
 		public static string processorType { get { return "ARMv7 VFPv3 NEON"; } }
