@@ -23,13 +23,8 @@ public class InterfaceManager : MonoBehaviour
 	void Awake()
 	{
 		_instance = this;
-		// The result panels are made from templates kept under an inactive holder, unless real
-		// prefabs ship under Resources.
-		GameObject holder = new GameObject( "PanelTemplates" );
-		holder.transform.parent = transform;
-		holder.SetActive( false );
-		_battleGUI._panelResultWin = LoadPanel<PanelResultWin>( "2D/Prefab/Battle/Panel_ResultWin", holder );
-		_battleGUI._panelResultLose = LoadPanel<PanelResultLose>( "2D/Prefab/Battle/Panel_ResultLose", holder );
+		_battleGUI._panelResultWin = Resources.Load( "2D/Prefab/Battle/Panel_ResultWin" ) as GameObject;
+		_battleGUI._panelResultLose = Resources.Load( "2D/Prefab/Battle/Panel_ResultLose" ) as GameObject;
 		// Slots the dropped treasure tokens fly to, in a row along the top.
 		if( _battleGUI._treasurePos == null || _battleGUI._treasurePos.Length == 0 )
 		{
@@ -57,17 +52,6 @@ public class InterfaceManager : MonoBehaviour
 	static public InterfaceManager Get()
 	{
 		return _instance;
-	}
-
-	private static GameObject LoadPanel<T>( string path, GameObject holder ) where T : Component
-	{
-		GameObject prefab = Resources.Load( path ) as GameObject;
-		if( prefab != null && prefab.GetComponent<T>() != null )
-			return prefab;
-		GameObject obj = new GameObject( typeof(T).Name );
-		obj.transform.parent = holder.transform;
-		obj.AddComponent<T>();
-		return obj;
 	}
 
 	private void SetButton( Collider button, string function )
