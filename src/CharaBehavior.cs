@@ -291,7 +291,7 @@ public class CharaBehavior : MonoBehaviour
 		_param.hp = Mathf.Min( _param.hpMax, _param.hp + heal );
 		_statusGage.SetHP( HpPercent() );
 		if( showText )
-			_statusGage.SetResultText( "+" + heal, Color.green, 0.5f, TxtDamage.eMoveType.Up, TxtDamage.eIconType.None );
+			_statusGage.SetResultText( "+" + heal, new Color( 0f, 1f, 0f, 1f ), 0.5f, TxtDamage.eMoveType.Up, TxtDamage.eIconType.None );
 	}
 
 	/// <summary>

@@ -140,7 +140,7 @@ public class PlayerManager : MonoBehaviour
 		{
 			CharaBehavior c = _members[i];
 			if( c._isActive && !c._param.isHelper )
-				c._statusGage.SetResultText( "EXP +" + earning.chara_exp, Color.yellow, 10.0f, TxtDamage.eMoveType.NoMove, TxtDamage.eIconType.None );
+				c._statusGage.SetResultText( "EXP +" + earning.chara_exp, new Color( 1f, 0.92f, 0.016f, 1f ), 10.0f, TxtDamage.eMoveType.NoMove, TxtDamage.eIconType.None );
 		}
 	}
 
