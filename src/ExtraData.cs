@@ -605,7 +605,7 @@ public class ItemTreasureBox : MonoBehaviour
 				_itemNum.cachedGameObject.SetActive(true);
 				if(item.id == (int)ItemCode.TICKET_01 || item.id == (int)ItemCode.TICKET_02 || item.id == (int)ItemCode.TICKET_03) {
 					_itemNum.text = StrFormat.Replace(Localization.instance.Get("ID_UI_PIECE_ACQUIRED"), new string[] { item.val.ToString()});
-				} else if(item.id == (int)ItemCode.NOBLESSE_OBLIGER) {
+				} else if(item.id == (int)ItemCode.HORNOR_01) {
 					_itemNum.text = item.val + "pts获得";
 				} else {
 					_itemNum.text = item.val + "个获得";

@@ -45,7 +45,7 @@ public class PanelCommonDialog : MonoBehaviour
 	private string			_functionName;
 	private string			_bannerName;
 
-	public void SetCommonDialog(Action<bool> callback, TitleType type, string title, string msg, bool okEnable, bool cancelEnable)
+	public void SetCommonDialog(Action<bool> callback, TitleType type, string title, string msg, bool okEnable, bool cancelEnable = false)
 	{
 		_callback = callback;
 		_target = null;

@@ -145,7 +145,7 @@ public class PanelConquestStageList : MonoBehaviour
 	{
 		if (isPlaySE)
 		{
-			SoundManager.GetSePlayer().PlaySE("SE_ENSEI_SWITCH_02", null);
+			SoundManager.GetSePlayer().PlaySE("SE_ENSEI_SWITCH_02");
 			SoundManager.GetSePlayer().Stop("SE_ENSEI_SWITCH_01");
 		}
 		int num = 0;
