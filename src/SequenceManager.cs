@@ -76,6 +76,12 @@ public class SequenceManager
 			Debug.LogError("SequenceManager: no sequence class for \"" + name + "\"");
 			return;
 		}
+		// A sequence whose scene holds more than its class (panels, buttons) ships it as a view.
+		GameObject scene = Resources.Load("Scenes/" + name, typeof(GameObject)) as GameObject;
+		if (scene != null && scene.GetComponent(type) != null) {
+			UnityEngine.Object.Instantiate(scene).name = name;
+			return;
+		}
 		new GameObject(name).AddComponent(type);
 	}
 
