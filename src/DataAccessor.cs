@@ -84,7 +84,6 @@ public class DataAccessor : MonoBehaviour
 				Json.ToObject(DataManager.user.player, player);
 			}
 		}
-		Fill(answer, "session", DataManager.session);
 		Fill(answer, "gameinfo", DataManager.gameinfo);
 		Fill(answer, "quest", DataManager.quest);
 		if ((part = Part(answer, "battle")) != null)

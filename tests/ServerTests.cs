@@ -95,6 +95,21 @@ public class ServerTests : IDisposable
 	}
 
 	[Fact]
+	public void Error_answer_is_retried_then_given_up_through_the_error_window()
+	{
+		Login();
+		DataManager.environment.limit_request_fail = 2;
+		DP_RESULT? res = null;
+		DataManager.accessor.getIncentive(r => res = r, "unknown");
+		GameObject giveUp = null;
+		RunUntil(() => (giveUp = GameObject.Find("CancelButton")) != null);
+		Assert.Null(res);
+		UICamera.Tap(giveUp);
+		RunUntil(() => res != null);
+		Assert.Equal(DP_RESULT.ERR_ARG_MISMATCH, res);
+	}
+
+	[Fact]
 	public void Received_present_moves_to_the_player()
 	{
 		Login();
