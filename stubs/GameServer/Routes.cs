@@ -134,7 +134,10 @@ namespace GameServer
 			req.Player = Data.Login(account, out sid);
 			FriendLists(req.Player);
 			JsonObject o = AllData(req);
-			o["session"] = new JsonObject { ["sid"] = sid, ["uid"] = I(req.Player["uid"]), ["news"] = (string)Data.File("master/config")["news"] };
+			// DecryptData: the key WebClient unscrambles an answer with when it is not plain JSON (this
+			// server sends plain JSON; an answer that is not stays unreadable and takes the error path).
+			o["session"] = new JsonObject { ["sid"] = sid, ["uid"] = I(req.Player["uid"]), ["news"] = (string)Data.File("master/config")["news"],
+				["DecryptData"] = Convert.ToBase64String(Guid.NewGuid().ToByteArray()) };
 			o["version"] = I(Data.File("master/config")["version"]);
 			return o;
 		}
