@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+// The start as a user runs it, from AppInit: logo, title, world, the touch that logs in.
+public class StartTests : IDisposable
+{
+	public StartTests()
+	{
+		Engine.Reset();
+		Engine.DataPath = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		GameServer.Server.Start(port);
+		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
+	}
+
+	public void Dispose()
+	{
+		GameServer.Server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		Engine.Reset();
+	}
+
+	// Logo, title, the shown world chosen: the title waits for the touch.
+	static string ToTitle()
+	{
+		HostProgram.Boot();
+		Engine.Run(3);
+		Assert.NotNull(GameObject.Find("AppInit/Panel_Logo"));
+		Assert.Equal(string.Empty, Application.loadedLevelName);
+		Assert.Contains("TitleTop/TxtVersion: ver " + AppInit.relVersion, HostProgram.RunUntilIdle());
+		Assert.Null(HostProgram.Touch("BtnStart"));
+		HostProgram.RunUntilIdle();
+		return HostProgram.ScreenText();
+	}
+
+	[Fact]
+	public void TouchOnTheTitleLogsInDownloadsMasterDataAndChangesToTheFirstSequence()
+	{
+		ToTitle();
+		Assert.Null(HostProgram.Touch("NullTouchScreen"));
+		HostProgram.RunUntilIdle();
+
+		Assert.Equal("TitleTop", SequenceManager.GetLastSequenceName());
+		Assert.NotEqual("TitleTop", Application.loadedLevelName);
+		Assert.NotEqual("INVALID", DataManager.session.sid);
+		Assert.NotNull(DataManager.user.player);
+	}
+
+	[Fact]
+	public void WithTheServerStoppedTheTouchShowsTheErrorWindow()
+	{
+		ToTitle();
+		GameServer.Server.Stop();
+
+		Assert.Null(HostProgram.Touch("NullTouchScreen"));
+		string screen = HostProgram.RunUntilIdle();
+
+		Assert.Equal("TitleTop", Application.loadedLevelName);
+		Assert.Contains("SystemWindow/Panel_Common(Clone)/Message:", screen);
+		Assert.True(SequenceManager.GetBlockFlag());
+	}
+}
