@@ -1,4 +1,4 @@
-// The start: does Unity's part. Builds the first scene (AppInit and the logo panel it holds), runs
+// The start: does Unity's part. Builds the first scene (the logo panel and the AppInit it holds), runs
 // frames, and reads lines from standard input: "<object name or path> [message]" delivers a touch
 // (OnClick, the default) or the message to that active object; "quit" ends. After each line it
 // runs frames until the game is idle and prints the screen: each active UILabel's text (and each
@@ -26,11 +26,21 @@ public static class HostProgram
 		Engine.Quit();
 	}
 
-	// Interim until AppInit is in the build: starts at what AppInit would start.
+	// The first scene (Scenes/Logo): the splash logo panel and the AppInit it holds.
 	public static void Boot()
 	{
-		SequenceManager.CreateLoadingTransition();
-		SequenceManager.ChangeSequence("TitleTop", TransitionType.Fade);
+		GameObject scene;
+		try {
+			scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
+		}
+		catch (FormatException e) {
+			// Interim, while AppInit is out of the build: start where AppInit would.
+			UnityEngine.Debug.LogError(e.Message + "; starting at the title");
+			SequenceManager.CreateLoadingTransition();
+			SequenceManager.ChangeSequence("TitleTop", TransitionType.Fade);
+			return;
+		}
+		UnityEngine.Object.Instantiate(scene).name = scene.name;
 	}
 
 	// Delivers a line's touch or message; returns an error text, or null when delivered.

@@ -32,7 +32,7 @@ public class StartTests : IDisposable
 	{
 		HostProgram.Boot();
 		Engine.Run(3);
-		Assert.NotNull(GameObject.Find("AppInit/Panel_Logo"));
+		Assert.NotNull(GameObject.Find("Panel_SplashLogo/Logo0"));
 		Assert.Equal(string.Empty, Application.loadedLevelName);
 		Assert.Contains("TitleTop/TxtVersion: ver " + AppInit.relVersion, HostProgram.RunUntilIdle());
 		Assert.Null(HostProgram.Touch("BtnStart"));
