@@ -177,7 +177,6 @@ public class AssetBundleManager : MonoBehaviour
 			Finish();
 		}
 		else if (IsHttpStatus(www.error) || _errorHandle == ErrorHandleMode.ForceIgnore) {
-			Debug.LogWarning("AssetBundleManager: " + _current.path + "/" + _current.name + ": " + www.error);
 			Finish();
 		}
 		else {
