@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -10,11 +8,7 @@ public class ServerTests : IDisposable
 {
 	public ServerTests()
 	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer.Server.Start(port);
+		GameServer.Server.Start(0);
 		Engine.Reset();
 		DataManager.CreateInstance();
 		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;

@@ -24,8 +24,15 @@ namespace GameServer
 		/// <summary>The last request answered, as it arrived (tests read its signature fields).</summary>
 		public static Request LastRequest { get; private set; }
 
+		/// <summary>Serves on 127.0.0.1:port (0: a free port, which BaseUrl then names).</summary>
 		public static void Start(int port)
 		{
+			if (port == 0) {
+				var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
 			BaseUrl = "http://127.0.0.1:" + port;
 			_listener = new HttpListener();
 			_listener.Prefixes.Add(BaseUrl + "/");
