@@ -33,6 +33,8 @@ public class DataAccessor : MonoBehaviour
 	{
 		using (WebClient web = WebClient.Post(provider.ServerHost, path, form, retry))
 		{
+			// Run nested, so the ReturnToTitle WebClient throws on a fatal answer ends this request
+			// too, without a callback.
 			yield return web.WaitAPIResponse(processException);
 			Dictionary<string, object> answer = web.jsonData as Dictionary<string, object>;
 			DP_RESULT res = (answer != null && answer.ContainsKey("res")) ? (DP_RESULT)Convert.ToInt32(answer["res"]) : DP_RESULT.ERR_INVALID_RESPONSE;
