@@ -18,8 +18,6 @@ namespace UnityEngine
 		public static float Exp(float p) { return (float)Math.Exp(p); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-		public static float Exp(float p) { return (float)Math.Exp(p); }
 		public static int Abs(int v) { return Math.Abs(v); }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
