@@ -663,7 +663,7 @@ public class PanelWeaponEffect : MonoBehaviour
         {
             //"%@になった"
             string skillName = skillParam.name.Replace("\n", string.Empty);
-            _weaponSmeltText.text = StrFormat.Replace(Localization.instance.Get("ID_MSG_SMELT_ABILITY_TO_GRANT"), new string[] { weapon.name ,skillParam.name});
+            _weaponSmeltText.text = StrFormat.Replace(Localization.instance.Get("ID_MSG_SMELT_ABILITY_TO_GRANT"), new string[] { weapon.name ,skillName});
         }
     }
 

@@ -1213,7 +1213,7 @@ public class SeqCompose : MonoBehaviour {
 				if (ret) {
 					SoundManager.GetSePlayer().PlaySE("SE_FIX");
 					// 以下のケースの場合は実行しない
-					if (showLimitMaxWarning || showLvMaxWarning || _reqGoldVal > _curGoldVal || weaponEvoNum > 1 || weaponReinMax || showExpUpEndWarning){
+					if (showLimitMaxWarning || showLvMaxWarning || _reqGoldVal > _curGoldVal || weaponEvoNum > 1 || weaponReinMax || weaponSmeltNum > 1 || showExpUpEndWarning){
 						_curPanel = PanelState.Compose;
 						DisableAllButtons(false);
 					} else {

@@ -362,7 +362,7 @@ public class SeqComposeResult : MonoBehaviour
 			_commonDialog.Dismiss();							// finish dialog
 			_commonDialog = null;
 			SoundManager.GetSePlayer().PlaySE( "SE_TOUCH" );
-			ExitSequence();
+			GoNextEffect();
 						
 		}, PanelCommonDialog.TitleType.Texture, "com_gui_Caption_Fail", Localization.instance.Get("ID_MSG_FAILED_STRENGTH_WEAPON"), true, false );
 		_commonDialog.SetOKButtonTxt( Localization.instance.Get("ID_UI_OK") );

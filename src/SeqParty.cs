@@ -1052,7 +1052,7 @@ public class SeqParty : MonoBehaviour {
 		int mainIdx = _partyManager.MainPartyIdx;
 		// The main party index is saved locally before the request, so it is stored even if the
 		// server call fails.
-		PlayerPrefs.SetInt("BattlePartyIdx", mainIdx);
+		PlayerPrefs.SetInt("BattlePartyIdx" + TalrorixPlugin.PlayerPref, mainIdx);
 
 		SequenceManager.ShowProgressIcon(true);
 		DataManager.accessor.setParties(
