@@ -35,6 +35,7 @@ public class CharaInfo : MonoBehaviour
 	public UILabel		_txtCost;
 	public UILabel		_txtSkill;
 	public UILabel		_txtSupporter;
+	public UILabel		_txtWeapon;
 	public UILabel		_txtAbility;
 	public GameObject	_btnLock;
 	public UILabel		_txtLock;
@@ -108,6 +109,9 @@ public class CharaInfo : MonoBehaviour
 		skillParameter skill = (_card.skillid != null && _card.skillid.Length > 0) ? DataManager.skill.get(_card.skillid[0]) : null;
 		_txtSkill.text = (skill == null) ? string.Empty : skill.name;
 		_txtSupporter.text = (_supCard == null) ? string.Empty : "羁绊：" + PartyManager.GetCardName(_supCard) + " Lv." + _supCard.lv;
+		weaponParameter weapon = DataManager.weapon.get(_card.weaponid);
+		_txtWeapon.text = (weapon == null) ? string.Empty : "第" + (_card.currentWeapon + 1) + "武器：" + weapon.name
+			+ " " + _rankColor[weapon.rank] + _weaponRankName[weapon.rank] + "[-]";
 		_txtAbility.text = string.Empty;
 		_txtLock.text = _card.locked ? "解锁" : "锁定";
 	}
@@ -200,6 +204,11 @@ public class CharaInfo : MonoBehaviour
 		}
 	}
 
+	private void OnClickWeapon() {
+		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
+		_weaponInfo.Toggle();
+	}
+
 	private void OnClickDrama() {
 		charaParameter chara = DataManager.chara.get(_card.ID);
 		SoundManager.GetSePlayer().PlaySE("SE_FIX");
@@ -215,6 +224,7 @@ public class CharaInfo : MonoBehaviour
 		_card.weaponAttack = weapon.weaponAttack;
 		_card.weaponCritical = weapon.weaponCritical;
 		_card.weaponGuard = weapon.weaponGuard;
+		ResetStaticData();
 		if (_type == SideMenuType.Party || _type == SideMenuType.Ability) {
 			_seqObj.SendMessage("SaveWeaponChange", _card);
 		} else if (_type == SideMenuType.Compose || _type == SideMenuType.ComposeBase) {
