@@ -3,6 +3,7 @@ public enum DP_RESULT : int
   OK = 0,
   NO_ERROR = OK, // the names of success the party, compose and other screens use
   SUCCESS = OK,
+  DP_RESULT_OK = OK, // the name of success the world map uses
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,
