@@ -4,6 +4,7 @@ public enum DP_RESULT : int
   NO_ERROR = OK, // the names of success the party, compose and other screens use
   SUCCESS = OK,
   DP_RESULT_OK = OK, // the name of success the world map uses
+  DPE_NOERROR = OK, // the name of success the item list uses
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,

@@ -38,7 +38,8 @@ public static class TutorialManager
         RouteBattle_3,       // 018 ルート３
         IntroduceCompose,    // 019 合成解説
         DirectToPresent,     // 020 プレゼント誘導
-		Max
+		Max,
+		StartHelperSelect = TownEvent_HelperActive,	// ヘルパー選択が始まる段階
 	};
 
 	/*--------------------------------------
