@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+// The map as a user goes through it, from the login: world, area, town, quest, helper, party and
+// into the battle, with the AP spent on the server stand-in.
+[Collection("Engine")]
+public class MapTests : IDisposable
+{
+	readonly string _dir = Path.Combine(Path.GetTempPath(), "map-" + Guid.NewGuid().ToString("N"));
+
+	public MapTests()
+	{
+		Engine.Reset();
+		Engine.DataPath = _dir;
+		Engine.PlayerPrefsPath = Path.Combine(_dir, "prefs.txt");
+		GameServer.Server.Start(0);
+		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
+	}
+
+	public void Dispose()
+	{
+		GameServer.Server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		SeqMap.ClearMapStaticValues();
+		Engine.Reset();
+	}
+
+	static string Tap(string line)
+	{
+		Assert.Null(HostProgram.Touch(line));
+		return HostProgram.RunUntilIdle();
+	}
+
+	static JsonNode ServerPlayer()
+	{
+		foreach (JsonObject p in GameServer.Data.Players)
+			return p["user"]["player"];
+		return null;
+	}
+
+	// The AP as the server stand-in counts it.
+	static int ServerAP()
+	{
+		JsonNode pl = ServerPlayer();
+		int fill = (int)pl["stmRefillTime"] - GameServer.Server.Now;
+		int max = (int)pl["staminaMax"];
+		return fill <= 0 ? max : max - (fill + 299) / 300;
+	}
+
+	// Logs in from the title; with the tutorial done, the map opens on the home screen.
+	static void ToMap()
+	{
+		HostProgram.Boot();
+		HostProgram.RunUntilIdle();
+		Tap("TitleTop onWorldSelect");
+		Tap("TitleTop OnTouchScreen");
+		DP_RESULT? res = null;
+		DataManager.accessor.proceedTutorial(r => res = r, 100);
+		HostProgram.RunUntilIdle();
+		Assert.Equal(DP_RESULT.OK, res);
+		SequenceManager.ChangeSequence("Map");
+		HostProgram.RunUntilIdle();
+		Assert.Equal("Map", Application.loadedLevelName);
+	}
+
+	// Home select, area 1, its first town, the errand quest there (AP 2, no drama).
+	static string ToQuest()
+	{
+		Tap("Button_HomeSelect");
+		Tap("AreaIcon_0001");
+		Tap("Landmark_1");
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (label.text == "村之委托" && label.gameObject.activeInHierarchy)
+				return Tap(label.transform.parent.name);
+		throw new Xunit.Sdk.XunitException("no quest 村之委托 in the town");
+	}
+
+	// No helper, the first party, start.
+	static string ToBattle()
+	{
+		Tap("BtnNoHelper");
+		return Tap("Panel_PartyCheck/StartButton");
+	}
+
+	[Fact]
+	public void QuestFromTheWorldMapEntersTheBattleWithTheAPSpent()
+	{
+		ToMap();
+		Assert.Equal(20, ServerAP());
+		ToQuest();
+		ToBattle();
+		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		Assert.Equal(18, ServerAP());
+		foreach (JsonObject p in GameServer.Data.Players)
+			Assert.Equal(215000, (int)p["entry"]["id"]);
+	}
+
+	[Fact]
+	public void ShortOfAPTheFruitRecoversItAndTheQuestGoesOn()
+	{
+		ToMap();
+		// One AP left, on the server and as the client last heard it.
+		int refill = GameServer.Server.Now + 19 * 300;
+		ServerPlayer()["stmRefillTime"] = refill;
+		DataManager.user.player.stmRefillTime = refill;
+
+		string screen = ToQuest();
+		Assert.Contains("Panel_RecoverSelect", screen);
+		Tap("RecoverItem_1");
+		screen = Tap("Panel_Common/OKButton");
+		Assert.Equal(2, (int)ServerPlayer()["item"][1]);
+		Assert.Equal(20, ServerAP());
+
+		ToBattle();
+		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		Assert.Equal(18, ServerAP());
+	}
+
+	[Fact]
+	public void EachMainMenuEntryOpensItsSequence()
+	{
+		string[] sequences = { "Party", "Compose", "Lottery", "Friend", "Shop", "Option" };
+		ToMap();
+		for (int i = 0; i < sequences.Length; i++) {
+			Tap("MenuButton_" + (i + 1));
+			Assert.Equal(sequences[i], Application.loadedLevelName);
+			SequenceManager.ChangeSequence("Map");
+			HostProgram.RunUntilIdle();
+		}
+	}
+}
