@@ -67,6 +67,8 @@ public class PanelAreaMap : MonoBehaviour
 				_mapTex.enabled = true;
 				_mapTex.MarkAsChangedLite();
 				_mapTexName = null;
+				// The map is drawn: a fade waiting for it may end.
+				SequenceManager.FinishTransition();
 			}
 		}
 
@@ -96,6 +98,7 @@ public class PanelAreaMap : MonoBehaviour
 
 		daAreaInfo area = DataManager.map.getAreaInfo(areaId);
 		if (area == null) {
+			SequenceManager.FinishTransition();
 			return;
 		}
 		_areaName.text = area.name;

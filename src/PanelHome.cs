@@ -36,6 +36,8 @@ public class PanelHome : MonoBehaviour
 		gameObject.SetActive(true);
 		_selectedArea = -1;
 		_worldMap.Initialize();
+		// The home is ready as soon as it is shown, so a waiting fade may end.
+		SequenceManager.FinishTransition();
 	}
 
 	public HomeState GetCurrentState()

@@ -77,6 +77,7 @@ public class PanelTown : MonoBehaviour
 				_bgTex.enabled = true;
 				_bgTex.MarkAsChangedLite();
 				_bgTexName = null;
+				SequenceManager.FinishTransition();
 			}
 		}
 
@@ -150,6 +151,9 @@ public class PanelTown : MonoBehaviour
 			_bgTexName = string.Format("TownBG_{0:D4}", SeqMap.isConquestTown ? (DataManager.conquest.isDusk() ? SeqMap._conquestNightBG : SeqMap._conquestTownBG) : _townId);
 			_bgTex.enabled = false;
 			AssetBundleManager.Get().LoadRequest(typeof(Texture2D), "Bundle/TownBG", _bgTexName);
+		}
+		else {
+			SequenceManager.FinishTransition();
 		}
 		BringInList();
 
