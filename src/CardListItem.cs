@@ -14,6 +14,7 @@ public class CardListItem : MonoBehaviour
 	public UILabel			_txtCost;
 	public GameObject		_partyTag;
 	public UILabel			_txtPartyTag;
+	public GameObject		_btnInfo;
 	public GameObject		_btnSupporter;
 	public UILabel			_txtSupporter;
 	public GameObject		_btnLock;
@@ -47,6 +48,7 @@ public class CardListItem : MonoBehaviour
 		_memData = memData;
 
 		CardInfo card = GetCardInfo();
+		_btnInfo.SetActive(card != null);
 		if (card == null) {
 			_txtName.text = "空";
 			_txtLv.text = string.Empty;

@@ -17,12 +17,12 @@ public class PanelCardList : MonoBehaviour
 	public GameObject		_nullSortPanel;
 	public UILabel			_txtSort;
 	public TweenPosition	_tween;
-	public CardResourceManager _texManager;
 
 	private static readonly string[] _sortName = { "入手顺", "等级", "稀有度", "COST", "攻击", "HP" };
 	private static readonly string[] _titleName = { "选择替换的卡片", "队伍编成", "选择基础卡片", "选择素材卡片", "选择出售的卡片" };
 
 	private GameObject				_seqObj = null;
+	private CardResourceManager		_texManager = null;
 	private PartyManager			_partyManager = null;
 	private PartyManager.ListType	_listType = PartyManager.ListType.Max;
 	private bool					_isConquest = false;
@@ -43,6 +43,7 @@ public class PanelCardList : MonoBehaviour
 
 	public void InitCardList(GameObject seqObj, PartyManager partyManager, PartyManager.ListType type, bool isConquest) {
 		_seqObj = seqObj;
+		_texManager = NGUITools.FindInParents<CardResourceManager>(gameObject);
 		_partyManager = partyManager;
 		_listType = type;
 		_isConquest = isConquest;

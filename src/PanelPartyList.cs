@@ -12,9 +12,9 @@ public class PanelPartyList : MonoBehaviour
 	public UIGrid			_gridSub;
 	public GameObject		_mainPartyTag;		// メインパーティの印
 	public GameObject		_btnSetMain;		// メインパーティにするボタン
-	public CardResourceManager _texManager;
 
 	private GameObject		_seqObj = null;
+	private CardResourceManager _texManager = null;
 	private PartyManager	_partyManager = null;
 	private CardListItem[]	_slots = new CardListItem[0];
 	private int				_partyIdx = 0;
@@ -22,6 +22,7 @@ public class PanelPartyList : MonoBehaviour
 
 	public void InitPartyList(GameObject seqObj, PartyManager partyManager) {
 		_seqObj = seqObj;
+		_texManager = NGUITools.FindInParents<CardResourceManager>(gameObject);
 		_partyManager = partyManager;
 	}
 

@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Renames a party: the name typed is kept on the device (PartyManager.SetPartyName) when OK is
-/// tapped; an empty name keeps the old one. The callback hears true for OK, false for cancel.
+/// Renames a party: the field shows the current name until a new one is typed, which is kept on the
+/// device (PartyManager.SetPartyName) when OK is tapped; an empty name keeps the old one. The callback hears true for OK, false for cancel.
 /// </summary>
 public class PanelRenameParty : MonoBehaviour
 {
@@ -20,7 +20,8 @@ public class PanelRenameParty : MonoBehaviour
 		_type = type;
 		_index = index;
 		_input.maxChars = _maxNameLength;
-		_input.text = PartyManager.GetPartyName(type, index);
+		_input.defaultText = PartyManager.GetPartyName(type, index);
+		_input.text = string.Empty;
 		_txtTitle.text = "队伍名称变更";
 	}
 

@@ -6,8 +6,9 @@ using UnityEngine;
 /// </summary>
 public class SeqComposeTutorial : MonoBehaviour
 {
-	public SeqCompose	_seqCompose;
 	public UILabel		_guide;
+
+	private SeqCompose	_seqCompose;
 
 	private static readonly string[] _guideText = {
 		"点击基础卡片的位置",
@@ -23,6 +24,7 @@ public class SeqComposeTutorial : MonoBehaviour
 	private int _step = -1;
 
 	public void StartTutorial() {
+		_seqCompose = NGUITools.FindInParents<SeqCompose>(gameObject);
 		if (SequenceManager.GetLastSequenceName() == "ComposeResult") {
 			// 合成を終えて戻った
 			_step = _guideText.Length - 1;

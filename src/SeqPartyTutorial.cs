@@ -6,8 +6,9 @@ using UnityEngine;
 /// </summary>
 public class SeqPartyTutorial : MonoBehaviour
 {
-	public SeqParty	_seqParty;
 	public UILabel	_guide;
+
+	private SeqParty _seqParty;
 
 	private static readonly string[] _guideText = {
 		"点击队伍的位置",
@@ -18,6 +19,7 @@ public class SeqPartyTutorial : MonoBehaviour
 	private int _step = -1;
 
 	public void StartTutorial() {
+		_seqParty = NGUITools.FindInParents<SeqParty>(gameObject);
 		_step = 0;
 		_guide.text = _guideText[_step];
 	}
