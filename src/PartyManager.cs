@@ -17,7 +17,7 @@ public class PartyManager
 	public static readonly int _maxPartySetNum = 10;
 
 	// サポーター能力が働くレベル
-	public static readonly int _supporterOpenLv = 40;
+	private static readonly int _supporterOpenLv = 40;
 
 	public enum ListType {
 		Party_Select = 0,		// 編成中の枠に入れるカード
@@ -271,7 +271,7 @@ public class PartyManager
 		return _isConquest ? DataManager.conquest.forms.Length : DataManager.user.player.forms.Length;
 	}
 
-	public PartyForm GetForm(int partyIdx) {
+	private PartyForm GetForm(int partyIdx) {
 		if (_isConquest) {
 			return DataManager.conquest.GetPartyForm(partyIdx);
 		}
