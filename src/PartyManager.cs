@@ -123,6 +123,11 @@ public class PartyManager
 			_orgForms[i] = GetForm(i).DeepCopy();
 		}
 		GetCurLockedCards();
+		if (DataManager.user.player.card != null) {
+			foreach (CardInfo card in DataManager.user.player.card) {
+				_orgWeapon[card.idx] = card.currentWeapon;
+			}
+		}
 		_supportTarget = null;
 	}
 
@@ -920,12 +925,8 @@ public class PartyManager
 
 	//-- 武器 --
 
-	// カードの武器枠の変更を覚える(最初の枠に戻したら消える)
+	// カードの武器枠の変更を覚える(最初の枠に戻したら送らない)
 	public void AddWeaponChangeList(long cardIdx, int weaponIdx) {
-		if (!_orgWeapon.ContainsKey(cardIdx)) {
-			CardInfo card = FindCard(cardIdx);
-			_orgWeapon[cardIdx] = (card == null) ? 0 : card.currentWeapon;
-		}
 		_weaponChange[cardIdx] = weaponIdx;
 	}
 
@@ -933,7 +934,8 @@ public class PartyManager
 	public string makeChangeWeaponForm() {
 		Dictionary<string, object> dic = new Dictionary<string, object>();
 		foreach (KeyValuePair<long, int> pair in _weaponChange) {
-			if (_orgWeapon[pair.Key] != pair.Value) {
+			int org;
+			if (!_orgWeapon.TryGetValue(pair.Key, out org) || org != pair.Value) {
 				dic[pair.Key.ToString()] = pair.Value;
 			}
 		}

@@ -128,8 +128,9 @@ public class PartyComposeTests
 		Assert.Equal("1", pm.setUnlocked);
 		Assert.Equal(string.Empty, pm.setLocked);
 
-		// weapon slots: only those left changed
+		// weapon slots: only those left changed (the slot is already switched on the card when told)
 		Assert.Equal(string.Empty, pm.makeChangeWeaponForm());
+		Card(4).currentWeapon = 1;
 		pm.AddWeaponChangeList(4, 1);
 		pm.AddWeaponChangeList(5, 2);
 		pm.AddWeaponChangeList(5, 0);
