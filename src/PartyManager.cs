@@ -701,9 +701,10 @@ public class PartyManager
 	//-- サポーター --
 
 	/// <summary>
-	/// Whether the card may support the support target in the party: a character of level 40 or above
-	/// that is not a member of the party, not the target's own character, not another member's
-	/// supporter. Its current supporter gives Selecting.
+	/// Whether the card may support the support target in the party: a character that is not a member
+	/// of the party, not the target's own character, not another member's supporter (in conquest, in
+	/// no other party). Its current supporter gives Selecting. (Its figures count only from level 40,
+	/// GetSupParaUpRate; its abilities at any level.)
 	/// </summary>
 	public CardSelectState.SelectState GetSupporterState(int partyIdx, CardInfo card) {
 		MemberData target = _supportTarget;
@@ -731,9 +732,6 @@ public class PartyManager
 			if (other[0] >= 0) {
 				return CardSelectState.SelectState.InOtherPartySupporter;
 			}
-		}
-		if (card.lv < _supporterOpenLv) {
-			return CardSelectState.SelectState.InvalidCard;
 		}
 		return CardSelectState.SelectState.None;
 	}
