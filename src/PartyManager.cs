@@ -495,7 +495,7 @@ public class PartyManager
 			return CardSelectState.SelectState.IsSupporter;
 		}
 		if (_isConquest) {
-			if (DataManager.conquest.isExpeditionParty(partyIdx)) {
+			if (IsExpedition(partyIdx)) {
 				return CardSelectState.SelectState.InExpeditionrParty;
 			}
 			int[] other = FindChara(card.ID, false, partyIdx);
@@ -520,6 +520,11 @@ public class PartyManager
 		return CardSelectState.SelectState.None;
 	}
 
+	// 出撃中の討伐隊は編成を変えられない
+	private bool IsExpedition(int partyIdx) {
+		return _isConquest && DataManager.conquest.isExpeditionParty(partyIdx);
+	}
+
 	// 他のパーティ(討伐隊)に入っているので移す確認が要るか
 	public bool IsInOtherParty(int partyIdx, CardInfo card) {
 		return _isConquest && (FindChara(card.ID, false, partyIdx)[0] >= 0 || FindChara(card.ID, true, partyIdx)[0] >= 0);
@@ -531,6 +536,9 @@ public class PartyManager
 	/// the card is the last main member of the main party.
 	/// </summary>
 	public bool ToggleMember(int partyIdx, CardInfo card) {
+		if (IsExpedition(partyIdx)) {
+			return false;
+		}
 		CardSelectState.SelectState state = GetMemberState(partyIdx, card);
 		if (state == CardSelectState.SelectState.Selecting) {
 			return RemoveMember(partyIdx, card.idx);
@@ -558,6 +566,9 @@ public class PartyManager
 	/// member already swaps places with it.
 	/// </summary>
 	public bool ChangeMember(int partyIdx, MemberData target, CardInfo card) {
+		if (IsExpedition(partyIdx)) {
+			return false;
+		}
 		PartyForm form = GetForm(partyIdx);
 		long[] row = (target._type == CharacterType.Sub) ? form.subForm : form.mainForm;
 		long[] supRow = (target._type == CharacterType.Sub) ? form.supSubForm : form.supMainForm;
