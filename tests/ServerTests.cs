@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -10,11 +8,7 @@ public class ServerTests : IDisposable
 {
 	public ServerTests()
 	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer.Server.Start(port);
+		GameServer.Server.Start(0);
 		Engine.Reset();
 		DataManager.CreateInstance();
 		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
@@ -92,6 +86,21 @@ public class ServerTests : IDisposable
 		Assert.StartsWith(Localization.instance.Get("ID_MSG_FATA_ERROR"), AppInit.serverErrorMsg);
 		Engine.Run(5);
 		Assert.False(called);
+	}
+
+	[Fact]
+	public void Error_answer_is_retried_then_given_up_through_the_error_window()
+	{
+		Login();
+		DataManager.environment.limit_request_fail = 2;
+		DP_RESULT? res = null;
+		DataManager.accessor.getIncentive(r => res = r, "unknown");
+		GameObject giveUp = null;
+		RunUntil(() => (giveUp = GameObject.Find("CancelButton")) != null);
+		Assert.Null(res);
+		UICamera.Tap(giveUp);
+		RunUntil(() => res != null);
+		Assert.Equal(DP_RESULT.ERR_ARG_MISMATCH, res);
 	}
 
 	[Fact]
