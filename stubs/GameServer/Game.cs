@@ -388,7 +388,8 @@ namespace GameServer
 
 		/// <summary>
 		/// Query: base (card idx), materials (card idx list), expup. The materials are spent (not locked,
-		/// not in a party, not the base) for gold (500 each); the base gains their exp, and the player's
+		/// not in a party, not the base) for gold (the base's level × 100 each, as the client shows it); the
+		/// base gains their exp, and the player's
 		/// composeInfo tells the base before and after.
 		/// </summary>
 		static JsonObject Compose(Request req)
@@ -405,7 +406,7 @@ namespace GameServer
 				if (c["locked"] != null && (bool)c["locked"] || InParty(pl, m))
 					return Res(304);	// ERR_CARD_IN_PARTY
 			}
-			int cost = 500 * mats.Length;
+			int cost = I(baseCard["lv"]) * 100 * mats.Length;
 			if (Item(pl, MONEY) < cost)
 				return Res(302);	// ERR_CARD_NOT_ENOUGH_GOLD
 			AddItem(pl, MONEY, -cost);
