@@ -389,8 +389,7 @@ namespace GameServer
 		/// <summary>
 		/// Query: base (card idx), materials (card idx list), expup. The materials are spent (not locked,
 		/// not in a party, not the base) for gold (the base's level × 100 each, as the client shows it); the
-		/// base gains their exp, and the player's
-		/// composeInfo tells the base before and after.
+		/// base gains their exp, and the player's composeInfo tells the base before and after.
 		/// </summary>
 		static JsonObject Compose(Request req)
 		{
