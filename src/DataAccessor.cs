@@ -575,9 +575,53 @@ public class DataAccessor : MonoBehaviour
 		Send("/present/list", null, callback);
 	}
 
+	/// <summary>
+	/// The cards among the presents received go to the reward screen's queue (SeqReward).
+	/// </summary>
 	public void receivePresent(Action<DP_RESULT> callback, long[] presents)
 	{
-		Send("/present/receive", Form("idx", Join(presents)), callback);
+		Send("/present/receive", Form("idx", Join(presents)), (res, answer) => {
+			if (res == DP_RESULT.OK)
+			{
+				QueueCards(answer);
+			}
+			callback(res);
+		});
+	}
+
+	/// <summary>
+	/// A draw at a bar (gachaId: the place's gacha) paid with arcana points (NORMAL) or stones
+	/// (STONE); the cards drawn go to the reward screen's queue.
+	/// </summary>
+	public void execGacha(Action<DP_RESULT> callback, GACHAMODE mode, int gachaId)
+	{
+		Send("/gacha/draw?mode=" + (int)mode + "&gacha=" + gachaId, null, (res, answer) => {
+			if (res == DP_RESULT.OK)
+			{
+				QueueCards(answer);
+			}
+			callback(res);
+		});
+	}
+
+	/// <summary>
+	/// The cards an answer hands over ("cards") make one list of the reward screen's queue.
+	/// </summary>
+	static void QueueCards(Dictionary<string, object> answer)
+	{
+		object value;
+		List<object> cards = answer.TryGetValue("cards", out value) ? value as List<object> : null;
+		if (cards == null || cards.Count == 0)
+		{
+			return;
+		}
+		SeqReward.CreateNewCardList();
+		foreach (object c in cards)
+		{
+			CardInfo card = new CardInfo();
+			Json.ToObject(card, c as Dictionary<string, object>);
+			SeqReward.AddCardList(card);
+		}
 	}
 
 	public void getFriendList(Action<DP_RESULT> callback)

@@ -25,6 +25,7 @@ public class QuestDigest
 	public ItemDetail reward;		// given on the first clear
 	public ItemDetail[] eneset_treasure;	// treasure per enemy set
 	public int stepCurrent;			// stage reached, -1 before the first
+	public daDrama drama;			// its story (the party screen replays it)
 
 	public bool isRouteQuest
 	{

@@ -355,13 +355,13 @@ public class SeqReward : MonoBehaviour
             case SeqState.CardOut:
                 if (_curRewardCard.IsCardOut() == true)
                 {
-                    // Only one of the two messages is switched off here; with Both, the Yggd one
-                    // stays active until it is turned off on a later card.
+                    // Both messages are switched off here (with Both, the two are showing).
                     if (_rareInfoPilica != null && _rareInfoPilica.activeSelf == true)
                     {
                         _rareInfoPilica.animation.Stop();
                         _rareInfoPilica.SetActive(false);
-                    }else if(_rareInfoYggd!=null && _rareInfoYggd.activeSelf==true)
+                    }
+                    if(_rareInfoYggd!=null && _rareInfoYggd.activeSelf==true)
                     {
                         _rareInfoYggd.animation.Stop();
                         _rareInfoYggd.SetActive(false);
@@ -1152,7 +1152,7 @@ public class SeqReward : MonoBehaviour
             _rareInfoPilica.animation.Stop();
             _rareInfoPilica.SetActive(false);
         }
-        else if (_rareInfoYggd != null && _rareInfoYggd.activeSelf == true)
+        if (_rareInfoYggd != null && _rareInfoYggd.activeSelf == true)
         {
             _rareInfoYggd.animation.Stop();
             _rareInfoYggd.SetActive(false);

@@ -551,5 +551,49 @@ namespace GameServer
 		{
 			return Part(req, "user");
 		}
+
+		// ---- lottery ----
+
+		const int GACHA_PT = 11, GACHA_STONES = 5;
+
+		/// <summary>The player's cards from index `from` on (those just given), as answered under "cards".</summary>
+		static JsonArray CardsFrom(JsonObject pl, int from)
+		{
+			var cards = new JsonArray();
+			JsonArray all = (JsonArray)pl["card"];
+			for (int i = from; i < all.Count; i++)
+				cards.Add(all[i].DeepClone());
+			return cards;
+		}
+
+		/// <summary>
+		/// Query: mode (GACHAMODE: 0 arcana points, 1 stones), gacha (the bar's gacha id). One character of
+		/// the bar's pool (Data/gacha.json) for config normalgacha_rate points or five stones.
+		/// </summary>
+		static JsonObject GachaDraw(Request req)
+		{
+			JsonObject pl = Player(req);
+			JsonArray pool = Data.Master("gacha")[req.Str("gacha") ?? ""] as JsonArray;
+			if (pool == null)
+				return Res(203);	// ERR_GACHA_INVALID_GACHA_ID
+			if (((JsonArray)pl["card"]).Count >= I(pl["cardMax"]))
+				return Res(108);	// ERR_USER_OVER_CARD_MAX_LIMIT
+			if (req.Int("mode") == 1) {
+				if (!Pay(pl, USE_STONE, 0, GACHA_STONES))
+					return Res(1001);	// ERR_STONE_NOT_ENOUGH
+			}
+			else if (req.Int("mode") == 0) {
+				if (Item(pl, GACHA_PT) < Config("normalgacha_rate"))
+					return Res(202);	// ERR_GACHA_NOT_ENOUGH_GACHA_P
+				AddItem(pl, GACHA_PT, -Config("normalgacha_rate"));
+			}
+			else
+				return Res(201);	// ERR_GACHA_INVALID_TYPE
+			int cardsBefore = ((JsonArray)pl["card"]).Count;
+			NewCard(pl, 0, I(pool[Random.Shared.Next(pool.Count)]));
+			JsonObject o = Part(req, "user");
+			o["cards"] = CardsFrom(pl, cardsBefore);
+			return o;
+		}
 	}
 }

@@ -54,6 +54,7 @@ namespace GameServer
 			{ "/stone/get", StoneGet },
 			{ "/present/list", PresentList },
 			{ "/present/receive", PresentReceive },
+			{ "/gacha/draw", GachaDraw },
 			{ "/friend/list", FriendList },
 			{ "/friend/offered", FriendOffered },
 			{ "/friend/command", FriendCommand },

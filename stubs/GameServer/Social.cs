@@ -34,6 +34,7 @@ namespace GameServer
 		{
 			JsonObject pl = Player(req);
 			JsonArray list = (JsonArray)pl["presentList"];
+			int cardsBefore = ((JsonArray)pl["card"]).Count;
 			foreach (long idx in req.Longs("idx")) {
 				JsonNode present = null;
 				foreach (JsonNode p in list)
@@ -48,7 +49,9 @@ namespace GameServer
 				list.Remove(present);
 			}
 			pl["presentCnt"] = list.Count;
-			return Part(req, "user", "cover");
+			JsonObject o = Part(req, "user", "cover");
+			o["cards"] = CardsFrom(pl, cardsBefore);
+			return o;
 		}
 
 		// ---- friends ----

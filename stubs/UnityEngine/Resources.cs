@@ -17,7 +17,8 @@
 //   .Type.member = value             after an object line: sets a field or property of that object's
 //                                   component of that type; value is text, a number, true/false, an enum
 //                                   member name, or "@a/b" for the object at path a/b below the root
-//                                   ("@" alone is the root) when the member is a GameObject or component;
+//                                   ("@" alone is the root) when the member is a GameObject or component,
+//                                   or a Resources path when it is another asset (a clip, a texture);
 //                                   a member of array type takes its elements separated by commas.
 // Components of the stand-in assemblies (engine, NGUI, plugins) are added first on every object, then the
 // game's own, deepest objects first, so that a game component's serialized reference finds the named
@@ -183,6 +184,7 @@ namespace UnityEngine
 				return type == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(type);
 			}
 			if (type == typeof(string)) return text;
+			if (typeof(Object).IsAssignableFrom(type)) return Resources.Load(text, type);
 			if (type.IsEnum) return Enum.Parse(type, text);
 			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
