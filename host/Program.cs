@@ -1,6 +1,7 @@
 // The start: does Unity's part. Builds the first scene (AppInit and the logo panel it holds), runs
 // frames, and reads lines from standard input: "<object name or path> [message]" delivers a touch
-// (OnClick, the default) or the message to that active object; "quit" ends. After each line it
+// (OnClick, the default) or the message to that active object; "screen" touches the screen where no
+// object is (FingerGestures' tap, which scenes read as "touch the screen"); "quit" ends. After each line it
 // runs frames until the game is idle and prints the screen: each active UILabel's text (and each
 // active UISlider's value) by object path.
 using System;
@@ -37,6 +38,11 @@ public static class HostProgram
 	public static string Touch(string line)
 	{
 		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		if (parts[0] == "screen") {
+			UICamera.lastHit = new RaycastHit();
+			FingerGestures.Tap(Vector2.zero);
+			return null;
+		}
 		GameObject go = Find(parts[0]);
 		if (go == null) return "no active object " + parts[0] + "\n";
 		if (parts.Length == 1 || parts[1].Trim() == "OnClick") UICamera.Tap(go);

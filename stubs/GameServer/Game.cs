@@ -74,12 +74,19 @@ namespace GameServer
 			return true;
 		}
 
-		/// <summary>A new card of the player from its master row: a character (cards.json chara rows) or a material.</summary>
+		/// <summary>
+		/// A new card of the player from its master row: a character (cards.json chara rows) or a material;
+		/// is_new when the player held no card of it.
+		/// </summary>
 		static JsonObject NewCard(JsonObject pl, int type, int id)
 		{
 			long idx = L(pl["cardIdx"]) + 1;
 			pl["cardIdx"] = idx;
-			var card = new JsonObject { ["idx"] = idx, ["ID"] = id, ["type"] = type, ["lv"] = 1, ["is_new"] = true };
+			bool isNew = true;
+			foreach (JsonNode c in (JsonArray)pl["card"])
+				if (I(c["ID"]) == id && I(c["type"]) == type)
+					isNew = false;
+			var card = new JsonObject { ["idx"] = idx, ["ID"] = id, ["type"] = type, ["lv"] = 1, ["is_new"] = isNew };
 			JsonObject row = type == 0 ? Data.Row("master/chara", "charainfo", "cid", id) : null;
 			if (row != null) {
 				card["rarity"] = row["rarity"]?.DeepClone();
