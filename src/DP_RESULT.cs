@@ -5,6 +5,8 @@ public enum DP_RESULT : int
   SUCCESS = OK,
   DP_RESULT_OK = OK, // the name of success the world map uses
   DPE_NOERROR = OK, // the name of success the item list uses
+  COMPLETE = OK, // the name of success the battle result uses
+  RESULT_OK = OK, // the name of success the account transfer uses
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,

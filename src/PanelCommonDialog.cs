@@ -116,7 +116,8 @@ public class PanelCommonDialog : MonoBehaviour
 		_okLabel.text = txt;
 	}
 
-	public void SetCancelButtonTxt(string txt)
+	// PanelBattleGUI passes a second flag that no line gives a meaning to; the text is set alike.
+	public void SetCancelButtonTxt(string txt, bool flag = false)
 	{
 		_cancelLabel.text = txt;
 	}

@@ -40,6 +40,8 @@ public static class TutorialManager
         DirectToPresent,     // 020 プレゼント誘導
 		Max,
 		StartHelperSelect = TownEvent_HelperActive,	// ヘルパー選択が始まる段階
+		StartEntry = IntroDrama,	// チュートリアルの入口
+		StartMap = SelectRouteQuest,	// マップで進む段階の始まり
 	};
 
 	/*--------------------------------------

@@ -78,7 +78,7 @@ public class WebViewer : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
-		if( SequenceManager.GetTransitionState() == TransitionState.INTRO &&
+		if( SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.FadeIn &&
 		    GetComponent<WebViewObject>().GetVisibility() == true )
 			GetComponent<WebViewObject>().SetVisibility( false );
 	}

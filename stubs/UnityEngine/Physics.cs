@@ -21,7 +21,10 @@ namespace UnityEngine
 		public float radius { get; set; } = 0.5f;
 	}
 
-	public class Rigidbody : Component { }
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity { get; set; }
+	}
 
 	public struct RaycastHit
 	{

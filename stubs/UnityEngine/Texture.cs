@@ -28,6 +28,7 @@ namespace UnityEngine
 		readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
 		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) { CopyPropertiesFromMaterial(source); }
 		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
