@@ -28,6 +28,7 @@ public class AssetBundleManager : MonoBehaviour
 		public ePriority	priority;
 		public bool			isCacheable;
 		public bool			isDownloadOnly;
+		public bool			ignoreError;
 	}
 
 	private static AssetBundleManager _instance = null;
@@ -66,10 +67,16 @@ public class AssetBundleManager : MonoBehaviour
 
 	public void LoadRequest(Type type, string path, string name, ePriority priority, bool isCacheable)
 	{
+		LoadRequest(type, path, name, priority, isCacheable, false);
+	}
+
+	// ignoreError: a failed fetch loads blank instead of asking for a retry
+	public void LoadRequest(Type type, string path, string name, ePriority priority, bool isCacheable, bool ignoreError)
+	{
 		if (isCacheable) {
 			_cacheable.Add(name);
 		}
-		AddRequest(type, path, name, priority, isCacheable, false);
+		AddRequest(type, path, name, priority, isCacheable, false, ignoreError);
 	}
 
 	// ダウンロード要求(端末に保存するだけ)
@@ -80,10 +87,10 @@ public class AssetBundleManager : MonoBehaviour
 
 	public void DownloadRequest(Type type, string path, string name, ePriority priority, bool isCacheable)
 	{
-		AddRequest(type, path, name, priority, isCacheable, true);
+		AddRequest(type, path, name, priority, isCacheable, true, false);
 	}
 
-	private void AddRequest(Type type, string path, string name, ePriority priority, bool isCacheable, bool isDownloadOnly)
+	private void AddRequest(Type type, string path, string name, ePriority priority, bool isCacheable, bool isDownloadOnly, bool ignoreError)
 	{
 		// Asking again for what is loaded or already asked for adds nothing.
 		if (!isDownloadOnly && _objects.ContainsKey(name)) {
@@ -94,7 +101,7 @@ public class AssetBundleManager : MonoBehaviour
 				return;
 			}
 		}
-		Request req = new Request { type = type, path = path, name = name, priority = priority, isCacheable = isCacheable, isDownloadOnly = isDownloadOnly };
+		Request req = new Request { type = type, path = path, name = name, priority = priority, isCacheable = isCacheable, isDownloadOnly = isDownloadOnly, ignoreError = ignoreError };
 		// Behind every request of the same or a higher priority.
 		int idx = _requests.FindIndex(r => r.priority > priority);
 		_requests.Insert(idx < 0 ? _requests.Count : idx, req);
@@ -176,7 +183,7 @@ public class AssetBundleManager : MonoBehaviour
 			File.WriteAllBytes(file, www.bytes);
 			Finish();
 		}
-		else if (IsHttpStatus(www.error) || _errorHandle == ErrorHandleMode.ForceIgnore) {
+		else if (IsHttpStatus(www.error) || _errorHandle == ErrorHandleMode.ForceIgnore || _current.ignoreError) {
 			Finish();
 		}
 		else {

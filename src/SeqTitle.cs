@@ -396,7 +396,7 @@ public class SeqTitle : MonoBehaviour
 					if ( SequenceManager.IsTutorial() )
 					{
 						_tutorialStep = (TutorialManager.TutorialStep)DataManager.user.player.tutorial ;
-						TutorialManager.StartTutorial() ;
+						TutorialManager.StartTutorial( false ) ;
 					}
 					_mode = TitleSeq.CheckReward ;
 				} );

@@ -40,6 +40,8 @@ public static class TutorialManager
         DirectToPresent,     // 020 プレゼント誘導
 		Max,
 		StartHelperSelect = TownEvent_HelperActive,	// ヘルパー選択が始まる段階
+		StartEntry = IntroDrama,		// チュートリアル開始
+		StartMap = SelectRouteQuest,	// マップから進める段階
 	};
 
 	/*--------------------------------------
