@@ -1,6 +1,6 @@
 /// <summary>
-/// The card filter's yes/no properties; Max is the count. SeqTitle clears the saved filter
-/// ("CardFilter_" + i) for each; no filter property is named anywhere else.
+/// The yes/no properties the card list can be filtered by ("CardFilter_" + value keys); Max is the
+/// count. No list here filters by one yet.
 /// </summary>
 public enum CharaBoolProperty
 {
