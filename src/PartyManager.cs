@@ -17,7 +17,7 @@ public class PartyManager
 	public static readonly int _maxPartySetNum = 10;
 
 	// サポーター能力が働くレベル
-	public static readonly int _supporterOpenLv = 40;
+	private static readonly int _supporterOpenLv = 40;
 
 	public enum ListType {
 		Party_Select = 0,		// 編成中の枠に入れるカード
@@ -123,6 +123,11 @@ public class PartyManager
 			_orgForms[i] = GetForm(i).DeepCopy();
 		}
 		GetCurLockedCards();
+		if (DataManager.user.player.card != null) {
+			foreach (CardInfo card in DataManager.user.player.card) {
+				_orgWeapon[card.idx] = card.currentWeapon;
+			}
+		}
 		_supportTarget = null;
 	}
 
@@ -271,7 +276,7 @@ public class PartyManager
 		return _isConquest ? DataManager.conquest.forms.Length : DataManager.user.player.forms.Length;
 	}
 
-	public PartyForm GetForm(int partyIdx) {
+	private PartyForm GetForm(int partyIdx) {
 		if (_isConquest) {
 			return DataManager.conquest.GetPartyForm(partyIdx);
 		}
@@ -490,7 +495,7 @@ public class PartyManager
 			return CardSelectState.SelectState.IsSupporter;
 		}
 		if (_isConquest) {
-			if (DataManager.conquest.isExpeditionParty(partyIdx)) {
+			if (IsExpedition(partyIdx)) {
 				return CardSelectState.SelectState.InExpeditionrParty;
 			}
 			int[] other = FindChara(card.ID, false, partyIdx);
@@ -515,6 +520,11 @@ public class PartyManager
 		return CardSelectState.SelectState.None;
 	}
 
+	// 出撃中の討伐隊は編成を変えられない
+	private bool IsExpedition(int partyIdx) {
+		return _isConquest && DataManager.conquest.isExpeditionParty(partyIdx);
+	}
+
 	// 他のパーティ(討伐隊)に入っているので移す確認が要るか
 	public bool IsInOtherParty(int partyIdx, CardInfo card) {
 		return _isConquest && (FindChara(card.ID, false, partyIdx)[0] >= 0 || FindChara(card.ID, true, partyIdx)[0] >= 0);
@@ -526,6 +536,9 @@ public class PartyManager
 	/// the card is the last main member of the main party.
 	/// </summary>
 	public bool ToggleMember(int partyIdx, CardInfo card) {
+		if (IsExpedition(partyIdx)) {
+			return false;
+		}
 		CardSelectState.SelectState state = GetMemberState(partyIdx, card);
 		if (state == CardSelectState.SelectState.Selecting) {
 			return RemoveMember(partyIdx, card.idx);
@@ -553,6 +566,9 @@ public class PartyManager
 	/// member already swaps places with it.
 	/// </summary>
 	public bool ChangeMember(int partyIdx, MemberData target, CardInfo card) {
+		if (IsExpedition(partyIdx)) {
+			return false;
+		}
 		PartyForm form = GetForm(partyIdx);
 		long[] row = (target._type == CharacterType.Sub) ? form.subForm : form.mainForm;
 		long[] supRow = (target._type == CharacterType.Sub) ? form.supSubForm : form.supMainForm;
@@ -696,9 +712,10 @@ public class PartyManager
 	//-- サポーター --
 
 	/// <summary>
-	/// Whether the card may support the support target in the party: a character of level 40 or above
-	/// that is not a member of the party, not the target's own character, not another member's
-	/// supporter. Its current supporter gives Selecting.
+	/// Whether the card may support the support target in the party: a character that is not a member
+	/// of the party, not the target's own character, not another member's supporter (in conquest, in
+	/// no other party). Its current supporter gives Selecting. (Its figures count only from level 40,
+	/// GetSupParaUpRate; its abilities at any level.)
 	/// </summary>
 	public CardSelectState.SelectState GetSupporterState(int partyIdx, CardInfo card) {
 		MemberData target = _supportTarget;
@@ -726,9 +743,6 @@ public class PartyManager
 			if (other[0] >= 0) {
 				return CardSelectState.SelectState.InOtherPartySupporter;
 			}
-		}
-		if (card.lv < _supporterOpenLv) {
-			return CardSelectState.SelectState.InvalidCard;
 		}
 		return CardSelectState.SelectState.None;
 	}
@@ -920,12 +934,8 @@ public class PartyManager
 
 	//-- 武器 --
 
-	// カードの武器枠の変更を覚える(最初の枠に戻したら消える)
+	// カードの武器枠の変更を覚える(最初の枠に戻したら送らない)
 	public void AddWeaponChangeList(long cardIdx, int weaponIdx) {
-		if (!_orgWeapon.ContainsKey(cardIdx)) {
-			CardInfo card = FindCard(cardIdx);
-			_orgWeapon[cardIdx] = (card == null) ? 0 : card.currentWeapon;
-		}
 		_weaponChange[cardIdx] = weaponIdx;
 	}
 
@@ -933,7 +943,8 @@ public class PartyManager
 	public string makeChangeWeaponForm() {
 		Dictionary<string, object> dic = new Dictionary<string, object>();
 		foreach (KeyValuePair<long, int> pair in _weaponChange) {
-			if (_orgWeapon[pair.Key] != pair.Value) {
+			int org;
+			if (!_orgWeapon.TryGetValue(pair.Key, out org) || org != pair.Value) {
 				dic[pair.Key.ToString()] = pair.Value;
 			}
 		}
