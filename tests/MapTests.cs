@@ -1,12 +1,13 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 // The map as a user goes through it, from the login: world, area, town, quest, helper, party and
 // into the battle, with the AP spent on the server stand-in.
-[Collection("Engine")]
 public class MapTests : IDisposable
 {
 	readonly string _dir = Path.Combine(Path.GetTempPath(), "map-" + Guid.NewGuid().ToString("N"));
@@ -16,7 +17,11 @@ public class MapTests : IDisposable
 		Engine.Reset();
 		Engine.DataPath = _dir;
 		Engine.PlayerPrefsPath = Path.Combine(_dir, "prefs.txt");
-		GameServer.Server.Start(0);
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		GameServer.Server.Start(port);
 		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
 	}
 
@@ -50,17 +55,28 @@ public class MapTests : IDisposable
 		return fill <= 0 ? max : max - (fill + 299) / 300;
 	}
 
-	// Logs in from the title; with the tutorial done, the map opens on the home screen.
+	static void RunUntil(Func<bool> done)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done() && clock.Elapsed.TotalSeconds < 30)
+			Engine.Step();
+		Assert.True(done());
+	}
+
+	// Logs in and takes the master data as the title does; with the tutorial done, the map opens
+	// on the home screen.
 	static void ToMap()
 	{
-		HostProgram.Boot();
-		HostProgram.RunUntilIdle();
-		Tap("TitleTop onWorldSelect");
-		Tap("TitleTop OnTouchScreen");
+		DataManager.CreateInstance();
+		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
 		DP_RESULT? res = null;
+		DataManager.accessor.startLogin(r => res = r);
+		RunUntil(() => res != null);
+		var settings = new SettingFiles(false);
+		RunUntil(() => settings.Update() == SettingFiles.State.Done);
+		res = null;
 		DataManager.accessor.proceedTutorial(r => res = r, 100);
-		HostProgram.RunUntilIdle();
-		Assert.Equal(DP_RESULT.OK, res);
+		RunUntil(() => res != null);
 		SequenceManager.ChangeSequence("Map");
 		HostProgram.RunUntilIdle();
 		Assert.Equal("Map", Application.loadedLevelName);

@@ -20,8 +20,9 @@
 //                                   ("@" alone is the root) when the member is a GameObject or component;
 //                                   a member of array type takes its elements separated by commas.
 // Components of the stand-in assemblies (engine, NGUI, plugins) are added first on every object, then the
-// game's own, deepest objects first, so that a game component's serialized reference finds the named
-// child that the view holds (see Placeholders) before a blank one is made.
+// game's own, deepest objects first; the settings are applied, and only then are the game components'
+// references still null filled (see Placeholders), so that they find the named child or the ancestor's
+// component that the view holds before a blank one is made.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -126,15 +127,17 @@ namespace UnityEngine
 				}
 			var deepestFirst = new List<Node>(nodes);
 			deepestFirst.Reverse();
+			var games = new List<Component>();
 			foreach (Node n in deepestFirst)
 				foreach (string t in n.Types)
 				{
 					Type type = FindType(t.Trim());
-					if (!Placeholders.IsStandIn(type)) n.Go.AddComponent(type);
+					if (!Placeholders.IsStandIn(type)) games.Add(PlayerLoop.AddComponent(n.Go, type, false));
 				}
 			GameObject root = nodes[0].Go;
 			foreach (Node n in nodes)
 				foreach (string s in n.Sets) Assign(root, n.Go, s);
+			foreach (Component c in games) Placeholders.Fill(c);
 			return root;
 		}
 
