@@ -39,11 +39,10 @@ public class MapTests : IDisposable
 		return HostProgram.RunUntilIdle();
 	}
 
+	// This test's player on the server stand-in (each test logs in as a new one).
 	static JsonNode ServerPlayer()
 	{
-		foreach (JsonObject p in GameServer.Data.Players)
-			return p["user"]["player"];
-		return null;
+		return GameServer.Data.BySid(DataManager.session.sid)["user"]["player"];
 	}
 
 	// The AP as the server stand-in counts it.
@@ -110,8 +109,7 @@ public class MapTests : IDisposable
 		ToBattle();
 		Assert.Equal("SelectBattle", Application.loadedLevelName);
 		Assert.Equal(18, ServerAP());
-		foreach (JsonObject p in GameServer.Data.Players)
-			Assert.Equal(215000, (int)p["entry"]["id"]);
+		Assert.Equal(215000, (int)GameServer.Data.BySid(DataManager.session.sid)["entry"]["id"]);
 	}
 
 	[Fact]
