@@ -7,6 +7,7 @@ public enum DP_RESULT : int
   DPE_NOERROR = OK, // the name of success the item list uses
   COMPLETE = OK, // the name of success the battle result uses
   RESULT_OK = OK, // the name of success the account transfer uses
+  eOK = OK, // the name of success the name entry uses
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,

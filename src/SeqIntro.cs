@@ -703,7 +703,7 @@ public class SeqIntro : MonoBehaviour
 		case 26:
 			DataManager.accessor.questEntry( (t13)=>
 			{
-				DataManager.quest.enterQuest(210101);
+				DataManager.quest.enterQuest(210102);
 				DataManager.accessor.battleResult((r10, e10)=>
 				{
 					_step++;
@@ -722,7 +722,7 @@ public class SeqIntro : MonoBehaviour
 		case 30:
 			DataManager.accessor.questEntry( (t15)=>
 			{
-				DataManager.quest.enterQuest(210101);
+				DataManager.quest.enterQuest(210102);
 				DataManager.accessor.battleResult((r15, e15)=>
 				{
 					_step++;

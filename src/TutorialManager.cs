@@ -255,9 +255,8 @@ public static class TutorialManager
 					for (int j = 0 ; j < places.Count ; j++ ) {
 		
 						if(places[j].gacha == 1) {
-							// Uses the fixed suffix "1" rather than the area index i. Each area
-							// with gacha == 1 writes the same key.
-							PlayerPrefs.SetInt("FirstTimeGachaFlg_" + TalrorixPlugin.PlayerPref + "1", 1);
+							// Keyed by the area index i, as the branch below.
+							PlayerPrefs.SetInt("FirstTimeGachaFlg_" + TalrorixPlugin.PlayerPref + i, 1);
 						}
 						else if(places[j].gacha > 1) {
 							PlayerPrefs.SetInt("FirstTimeGachaFlg_" + TalrorixPlugin.PlayerPref + i, 0);

@@ -70,7 +70,7 @@ public class ServerTests : IDisposable
 		Assert.Matches("^cnt=[0-9a-f]+&tid=3$", sent.Nature);
 		Assert.Equal(NativePlugin.HMACSHA1("YOUR_HMAC_SECRET_KEY", sent.SignedWithTime + "&"), sent.Nat);
 		Assert.Contains("timestamp=", sent.SignedWithTime);
-		Assert.Equal(3, DataManager.user.player.tutorial);
+		Assert.Equal(4, DataManager.user.player.tutorial);
 	}
 
 	[Fact]

@@ -179,7 +179,7 @@ namespace GameServer
 			return o;
 		}
 
-		/// <summary>Query: type, qid, hid (helper uid, -1: none), party. Spends the quest's AP.</summary>
+		/// <summary>Query: type, qid, hid (helper uid, -1: none), party. Spends the quest's AP (none in the tutorial).</summary>
 		static JsonObject QuestEntry(Request req)
 		{
 			JsonObject q = Data.Row("master/quest", "digest", "quest_id", req.Int("qid"));
@@ -188,7 +188,7 @@ namespace GameServer
 			if (!IsOpen(req, q))
 				return Res(501);	// ERR_QUEST_NOT_ARRIVAL
 			JsonObject pl = Player(req);
-			int cost = I(q["stamina"]);
+			int cost = InTutorial(req) ? 0 : I(q["stamina"]);
 			if (Gauge(pl, "stmRefillTime", I(pl["staminaMax"]), Config("stamina_recover")) < cost)
 				return Res(103);	// ERR_USER_NOT_ENOUGH_STAMINA
 			Spend(pl, "stmRefillTime", cost, Config("stamina_recover"));
@@ -263,6 +263,8 @@ namespace GameServer
 				if (q["eneset_treasure"] is JsonArray treasures)
 					foreach (JsonNode t in treasures)
 						GiveDetail(req.Player, t, earning);
+				if (Array.IndexOf(TutorialBattles, I(pl["tutorial"])) >= 0)
+					pl["tutorial"] = I(pl["tutorial"]) + 1;
 			}
 			JsonArray cards = (JsonArray)pl["card"];
 			for (int i = cardsBefore; i < cards.Count; i++)

@@ -213,15 +213,29 @@ namespace GameServer
 			return Part(req, "user");
 		}
 
-		/// <summary>Query: tid (the step reached), name and hero on the naming step.</summary>
+		/// <summary>
+		/// Query: tid (the step finished), form: name and hero on the naming step. The player goes on to the
+		/// step after it; a step already passed (sent again, as the skip does) changes nothing.
+		/// </summary>
 		static JsonObject Tutorial(Request req)
 		{
-			Player(req)["tutorial"] = req.Int("tid");
+			if (req.Int("tid") < I(Player(req)["tutorial"]))
+				return Part(req, "user");
+			Player(req)["tutorial"] = req.Int("tid") + 1;
 			if (req.Str("name") != null) {
 				Player(req)["name"] = req.Str("name");
 				Player(req)["heroName"] = req.Str("hero");
 			}
 			return Part(req, "user");
+		}
+
+		/// <summary>The tutorial's steps that end with a won battle (TutorialManager.TutorialStep).</summary>
+		static readonly int[] TutorialBattles = { 3, 4, 6, 8, 10, 13, 15, 17, 18 };
+
+		static bool InTutorial(Request req)
+		{
+			int step = I(Player(req)["tutorial"]);
+			return step >= 0 && step <= 20;
 		}
 
 		static JsonObject TutorialFiles(Request req)

@@ -275,8 +275,10 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject go in Objects.ToArray())
-				if (!go._destroyed && go.transform.parent == null) DestroyNow(go);
+			// Again for what an OnDisable or OnDestroy made meanwhile (a singleton asked for again).
+			for (int pass = 0; pass < 3 && Objects.Count > 0; pass++)
+				foreach (GameObject go in Objects.ToArray())
+					if (!go._destroyed && go.transform.parent == null) DestroyNow(go);
 			Objects.Clear();
 			_coroutines.Clear();
 			_invokes.Clear();

@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The tutorial as a new player meets it from the start (a sign-in user of its own on the stand-in): the
+// intro's talk, the name entry, the skip question.
+public class TutorialTests : IDisposable
+{
+	readonly string _user = GHome.UserID;
+
+	public TutorialTests()
+	{
+		Engine.Reset();
+		Engine.DataPath = Path.Combine(Path.GetTempPath(), "tutorial-" + Guid.NewGuid().ToString("N"));
+		GameServer.Server.Start(0);
+		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
+		GHome.UserID = "new-" + Guid.NewGuid().ToString("N");
+	}
+
+	public void Dispose()
+	{
+		GHome.UserID = _user;
+		GameServer.Server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		TutorialManager.ClearTutorialData();
+		Engine.Reset();
+	}
+
+	[Theory]
+	[InlineData("阿伦", true)]
+	[InlineData("ab cd ef", true)]
+	[InlineData("abcdefg", false)]
+	[InlineData(" 　", false)]
+	[InlineData("a&b", false)]
+	[InlineData("a?b", false)]
+	[InlineData("a@b", false)]
+	public void NameIsOneToSixCharactersWithoutAmpersandQuestionOrAt(string name, bool valid)
+	{
+		MethodInfo isValidName = typeof(SeqIntro).GetMethod("isValidName", BindingFlags.NonPublic | BindingFlags.Instance);
+		GameObject go = new GameObject();
+		go.SetActive(false);
+		Assert.Equal(valid, isValidName.Invoke(go.AddComponent<SeqIntro>(), new object[] { name }));
+	}
+
+	// Idle screens until the condition holds (the master data is read on threads the frames do not wait for).
+	static string RunUntil(Func<bool> done)
+	{
+		string screen = HostProgram.RunUntilIdle();
+		for (int i = 0; i < 20 && !done(); i++)
+			screen = HostProgram.RunUntilIdle();
+		Assert.True(done(), screen);
+		return screen;
+	}
+
+	static void Touch(string line)
+	{
+		Assert.Null(HostProgram.Touch(line));
+		HostProgram.RunUntilIdle();
+	}
+
+	// Touches on the screen turn the talk until a dialog opens.
+	static void TalkToDialog()
+	{
+		for (int i = 0; i < 10 && GameObject.Find("Intro/NullCommonDialog/Panel_Common(Clone)") == null; i++)
+			Touch("screen");
+		Assert.NotNull(GameObject.Find("Intro/NullCommonDialog/Panel_Common(Clone)"));
+	}
+
+	// From the start: the title sends the new player to the intro, whose talk leads to the name entry.
+	static void ToNameEntry()
+	{
+		HostProgram.Boot();
+		RunUntil(() => GameObject.Find("BtnStart") != null);
+		Touch("BtnStart");
+		Assert.Null(HostProgram.Touch("NullTouchScreen"));
+		Assert.Contains("TutorialDialog/DialogTxt: ……醒醒，快醒醒。", RunUntil(() => Application.loadedLevelName == "Intro"));
+		TalkToDialog();
+		Touch("OKButton");
+		Assert.NotNull(GameObject.Find("Intro/NullTxtInput/InputName"));
+	}
+
+	static void EnterName(string name)
+	{
+		UICamera.Notify(GameObject.Find("InputName"), "OnInput", new string('\b', 8) + name + "\n");
+		Touch("BtnDecideName");
+	}
+
+	// A good name, then the story to the skip question.
+	static void ToSkipQuestion()
+	{
+		EnterName("艾伦");
+		Touch("OKButton");
+		TalkToDialog();
+	}
+
+	[Fact]
+	public void NewPlayerNamesTheHeroAndTheStepsGoOnOnTheStandIn()
+	{
+		ToNameEntry();
+		EnterName("a&b");
+		Assert.Contains("Panel_Common(Clone)/Message: ID_MSG_NAME_ERROR", HostProgram.ScreenText());
+		Touch("OKButton");
+
+		EnterName("艾伦");
+		Touch("OKButton");
+		Assert.Contains("DialogTxt: 艾伦，好名字。", HostProgram.ScreenText());
+		Assert.Equal("艾伦", (string)GameServer.Data.BySid(DataManager.session.sid)["user"]["player"]["name"]);
+		Assert.Equal((int)TutorialManager.TutorialStep.IntroEnd, DataManager.user.player.tutorial);
+
+		TalkToDialog();
+		Touch("CancelButton");
+		// The first quest of the tutorial, and its story before the battle.
+		RunUntil(() => Application.loadedLevelName == "Event");
+		Assert.Equal((int)TutorialManager.TutorialStep.TutorialQuest_1, DataManager.user.player.tutorial);
+		Assert.Equal(210001, (int)GameServer.Data.BySid(DataManager.session.sid)["entry"]["id"]);
+	}
+
+	[Fact]
+	public void SkippingTheTutorialEndsOnTheMap()
+	{
+		ToNameEntry();
+		ToSkipQuestion();
+		Assert.Null(HostProgram.Touch("OKButton"));
+		RunUntil(() => Application.loadedLevelName == "Map");
+
+		Assert.Equal((int)TutorialManager.TutorialStep.DirectToPresent, DataManager.user.player.tutorial);
+		Assert.Equal("艾伦", DataManager.user.player.name);
+	}
+
+	[Fact]
+	public void AFailedTutorialRequestReturnsToTheTitleThroughTheErrorWindow()
+	{
+		ToNameEntry();
+		ToSkipQuestion();
+		GameServer.Server.Stop();
+		Touch("CancelButton");
+		// Giving up the step's request, then the quest entry's: the error window, and OK goes back to the title.
+		Touch("SystemWindow/Panel_Common(Clone)/CancelButton");
+		Touch("SystemWindow/Panel_Common(Clone)/CancelButton");
+		RunUntil(() => HostProgram.ScreenText().Contains("SystemWindow/Panel_Common(Clone)/OKButton/OKLabel: ID_UI_OK"));
+		Assert.Null(HostProgram.Touch("SystemWindow/Panel_Common(Clone)/OKButton"));
+		RunUntil(() => Application.loadedLevelName == "TitleTop");
+	}
+}
