@@ -12,12 +12,13 @@ public static class HostProgram
 {
 	const int IdleFrames = 60;			// frames with nothing pending and no change on screen
 	const int IdleMilliseconds = 300;	// and at least this much real time (the game's own threads)
+	public const int BootMilliseconds = 4000;	// AppInit waits two seconds of real time at the start
 	const int MaxFrames = 30 * 120;		// bound: two minutes of game time a line
 
 	public static void Main(string[] args)
 	{
 		Boot();
-		Console.Write(RunUntilIdle());
+		Console.Write(RunUntilIdle(BootMilliseconds));
 		string line;
 		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
 			if (line.Trim().Length == 0) continue;
@@ -64,7 +65,7 @@ public static class HostProgram
 	}
 
 	// Runs frames until idle and returns the screen.
-	public static string RunUntilIdle()
+	public static string RunUntilIdle(int idleMilliseconds = IdleMilliseconds)
 	{
 		string screen = ScreenText();
 		int still = 0;
@@ -73,7 +74,7 @@ public static class HostProgram
 			Engine.Step();
 			string now = ScreenText();
 			if (now != screen || Engine.PendingRequests > 0) { screen = now; still = 0; clock.Restart(); continue; }
-			if (++still >= IdleFrames && clock.ElapsedMilliseconds >= IdleMilliseconds) break;
+			if (++still >= IdleFrames && clock.ElapsedMilliseconds >= idleMilliseconds) break;
 			if (still >= IdleFrames) System.Threading.Thread.Sleep(5);
 		}
 		return screen;

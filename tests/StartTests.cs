@@ -32,9 +32,9 @@ public class StartTests : IDisposable
 	{
 		HostProgram.Boot();
 		Engine.Run(3);
-		Assert.NotNull(GameObject.Find("Panel_SplashLogo/Logo0"));
+		Assert.NotNull(GameObject.Find("Logo/Logo0"));
 		Assert.Equal(string.Empty, Application.loadedLevelName);
-		Assert.Contains("TitleTop/TxtVersion: ver " + AppInit.relVersion, HostProgram.RunUntilIdle());
+		Assert.Contains("TitleTop/TxtVersion: ver " + AppInit.relVersion, HostProgram.RunUntilIdle(HostProgram.BootMilliseconds));
 		Assert.Null(HostProgram.Touch("BtnStart"));
 		HostProgram.RunUntilIdle();
 		return HostProgram.ScreenText();
