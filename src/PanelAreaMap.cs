@@ -88,8 +88,8 @@ public class PanelAreaMap : MonoBehaviour
 	/// </summary>
 	public void CreateAreaMap(int areaId)
 	{
-		gameObject.SetActive(true);
 		DestroyMapItems();
+		gameObject.SetActive(true);
 		_areaId = areaId;
 		_selectedLandmark = -1;
 		_selectedQuest = null;
@@ -128,8 +128,11 @@ public class PanelAreaMap : MonoBehaviour
 		_btnTreasure.SetActive(_earnedItems.Count > 0);
 	}
 
+	/// <summary>Takes the map down, as when going back to the world.</summary>
 	public void DestroyMapItems()
 	{
+		gameObject.SetActive(false);
+		_state = AreaMapState.Max;
 		for (int i = 0; i < _landmarkList.Count; i++) {
 			_landmarkList[i].DestroyIcon();
 			DestroyItem(_landmarkList[i].gameObject);
