@@ -94,9 +94,9 @@ public class PanelPartyWarning : MonoBehaviour
 			subtitleStr += "在队伍内。\n";
 			break;
 		case LimitBattleType.rarity:
-			// "only" means exactly this rarity. Any other compare value is worded as this
+			// "specific" means exactly this rarity. Any other compare value is worded as this
 			// rarity or below.
-			if(limitData.param.compare == LimitParamType.only)
+			if(limitData.param.compare == LimitParamType.specific)
 			{
 				titleStr = _rarityTxt[limitData.param.rarity] + "限定卡片的任务";
 			}
@@ -109,9 +109,9 @@ public class PanelPartyWarning : MonoBehaviour
 			subtitleStr += "在队伍内。\n";
 			break;
 		case LimitBattleType.characost:
-			// The wording depends on the compare value. "only" means exact, "under" means an
+			// The wording depends on the compare value. "specific" means exact, "under" means an
 			// upper bound, and any other value means a lower bound.
-			if(limitData.param.compare == LimitParamType.only)
+			if(limitData.param.compare == LimitParamType.specific)
 			{
 				titleStr = "角色COST" + limitData.param.border + "限定的任务";
 				
