@@ -4,8 +4,8 @@ using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
-// A player logged in to the server stand-in (started in-process) with the master data read, past the
-// tutorial, for tests that drive screens against it.
+// A new player (a device of its own) logged in to the server stand-in (started in-process) with the
+// master data read, past the tutorial, for tests that drive screens against it.
 public class PlayerSession : IDisposable
 {
 	public PlayerSession()
@@ -18,6 +18,7 @@ public class PlayerSession : IDisposable
 		Engine.Reset();
 		DataManager.CreateInstance();
 		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
+		PlayerPrefs.DeleteKey("UUID");
 		Request(done => DataManager.accessor.startLogin(done));
 		var settings = new SettingFiles(false);
 		RunUntil(() => settings.Update() == SettingFiles.State.Done);
