@@ -31,17 +31,7 @@ public static class HostProgram
 	// The first scene (Scenes/Logo): the splash logo panel and the AppInit it holds.
 	public static void Boot()
 	{
-		GameObject scene;
-		try {
-			scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
-		}
-		catch (FormatException e) {
-			// Interim, while AppInit is out of the build: start where AppInit would.
-			UnityEngine.Debug.LogError(e.Message + "; starting at the title");
-			SequenceManager.CreateLoadingTransition();
-			SequenceManager.ChangeSequence("TitleTop", TransitionType.Fade);
-			return;
-		}
+		GameObject scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
 		UnityEngine.Object.Instantiate(scene).name = scene.name;
 	}
 

@@ -19,7 +19,7 @@ public class PanelWebDialog : MonoBehaviour
 		gameObject.SetActive(true);
 		if (_webView == null) {
 			_webView = gameObject.AddComponent<WebViewObject>();
-			_webView.Init(null, null);	// Interim: AppInit.userAgent once AppInit is in the build
+			_webView.Init(null, AppInit.userAgent);
 		}
 		_webView.LoadURL(url);
 		_webView.SetVisibility(true);

@@ -213,10 +213,8 @@ public class SequenceManager
 		return _isChanging && GetTransitionState() == LoadingTransition.TransitionState.FadeIn;
 	}
 
-	// Interim: TutorialManager is not in the build yet (it comes with the map's group).
 	public static bool IsTutorial()
 	{
-		Type type = typeof(SequenceManager).Assembly.GetType("TutorialManager");
-		return type != null && (bool)type.GetMethod("IsTutorial").Invoke(null, null);
+		return TutorialManager.IsTutorial();
 	}
 }
