@@ -31,6 +31,8 @@ public static class HostProgram
 	// The first scene (Scenes/Logo): the splash logo panel and the AppInit it holds.
 	public static void Boot()
 	{
+		// The game's scripts are loaded before the first scene, as Unity has them: views name their classes.
+		System.Reflection.Assembly.Load("Game");
 		GameObject scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
 		UnityEngine.Object.Instantiate(scene).name = scene.name;
 	}
