@@ -134,6 +134,20 @@ public class MapTests : IDisposable
 	}
 
 	[Fact]
+	public void ShortOfAPWithOnlyCutFruitThePickerIsOffered()
+	{
+		ToMap();
+		PlayerInfo player = DataManager.user.player;
+		player.stmRefillTime = GameServer.Server.Now + 19 * 300;
+		player.item[(int)Item.STAMINA] = 0;
+		player.item[(int)Item.STAMINA2] = 0;
+		player.soulStone = 0;
+		Assert.True(player.item[(int)Item.STAMINA3] > 0);
+
+		Assert.Contains("RecoverItem_2/ItemNum: " + player.item[(int)Item.STAMINA3], ToQuest());
+	}
+
+	[Fact]
 	public void EachMainMenuEntryOpensItsSequence()
 	{
 		string[] sequences = { "Party", "Compose", "Lottery", "Friend", "Shop", "Option" };
