@@ -29,7 +29,6 @@ public class MapTests : IDisposable
 	{
 		GameServer.Server.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
-		SeqMap.ClearMapStaticValues();
 		Engine.Reset();
 	}
 
@@ -66,6 +65,7 @@ public class MapTests : IDisposable
 	// on the home screen.
 	static void ToMap()
 	{
+		SeqMap.ClearMapStaticValues();
 		DataManager.CreateInstance();
 		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
 		DP_RESULT? res = null;
