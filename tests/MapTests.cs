@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -10,26 +7,18 @@ using Xunit;
 // into the battle, with the AP spent on the server stand-in.
 public class MapTests : IDisposable
 {
-	readonly string _dir = Path.Combine(Path.GetTempPath(), "map-" + Guid.NewGuid().ToString("N"));
+	readonly PlayerSession _session = new PlayerSession();
 
+	// The map's pictures are fetched from the stand-in too.
 	public MapTests()
 	{
-		Engine.Reset();
-		Engine.DataPath = _dir;
-		Engine.PlayerPrefsPath = Path.Combine(_dir, "prefs.txt");
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer.Server.Start(port);
 		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
 	}
 
 	public void Dispose()
 	{
-		GameServer.Server.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
-		Engine.Reset();
+		_session.Dispose();
 	}
 
 	static string Tap(string line)
@@ -53,29 +42,10 @@ public class MapTests : IDisposable
 		return fill <= 0 ? max : max - (fill + 299) / 300;
 	}
 
-	static void RunUntil(Func<bool> done)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 30)
-			Engine.Step();
-		Assert.True(done());
-	}
-
-	// Logs in and takes the master data as the title does; with the tutorial done, the map opens
-	// on the home screen.
+	// The session's player, past the tutorial: the map opens on the home screen.
 	static void ToMap()
 	{
 		SeqMap.ClearMapStaticValues();
-		DataManager.CreateInstance();
-		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
-		DP_RESULT? res = null;
-		DataManager.accessor.startLogin(r => res = r);
-		RunUntil(() => res != null);
-		var settings = new SettingFiles(false);
-		RunUntil(() => settings.Update() == SettingFiles.State.Done);
-		res = null;
-		DataManager.accessor.proceedTutorial(r => res = r, 100);
-		RunUntil(() => res != null);
 		SequenceManager.ChangeSequence("Map");
 		HostProgram.RunUntilIdle();
 		Assert.Equal("Map", Application.loadedLevelName);
