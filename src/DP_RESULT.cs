@@ -3,6 +3,8 @@ public enum DP_RESULT : int
   OK = 0,
   NO_ERROR = OK, // the names of success the party, compose and other screens use
   SUCCESS = OK,
+  DP_OK = OK, // the shop's and the friend screens' names of success
+  RESULT_OK = OK,
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,
