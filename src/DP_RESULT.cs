@@ -3,8 +3,11 @@ public enum DP_RESULT : int
   OK = 0,
   NO_ERROR = OK, // the names of success the party, compose and other screens use
   SUCCESS = OK,
-  DP_OK = OK, // the shop's and the friend screens' names of success
-  RESULT_OK = OK,
+  DP_RESULT_OK = OK, // the name of success the world map uses
+  DPE_NOERROR = OK, // the name of success the item list uses
+  COMPLETE = OK, // the name of success the battle result uses
+  RESULT_OK = OK, // the name of success the account transfer uses
+  DP_OK = OK, // the name of success the shop uses
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,

@@ -38,7 +38,10 @@ public static class TutorialManager
         RouteBattle_3,       // 018 ルート３
         IntroduceCompose,    // 019 合成解説
         DirectToPresent,     // 020 プレゼント誘導
-		Max
+		Max,
+		StartHelperSelect = TownEvent_HelperActive,	// ヘルパー選択が始まる段階
+		StartEntry = IntroDrama,		// チュートリアル開始
+		StartMap = SelectRouteQuest,	// マップから進める段階
 	};
 
 	/*--------------------------------------
