@@ -381,7 +381,8 @@ public class PanelFriendNotice : MonoBehaviour
 							{
 								return;
 							}
-							return;
+							_state = SeqState.Update;
+							_btnRejectAll.isEnabled = true;
 						},
 						SeqFriend.GetFriendErrMsg(res, Localization.instance.Get("ID_UI_APPROV_DENIED")),
 						Localization.instance.Get("ID_UI_OK"),

@@ -89,7 +89,7 @@ public class SeqFriend : MonoBehaviour {
     /// </summary>
     private void Awake() {
         _currentPage = PageType.Default;
-        _chatButton.SetActive(true);
+        _chatButton.SetActive(false);
         // -1 never matches a real request count, so the first Update always sets the request
         // counter.
         _reqNum = -1;

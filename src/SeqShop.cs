@@ -562,13 +562,13 @@ public class SeqShop : MonoBehaviour {
 									str_msg = Localization.instance.Get ( "ID_MSG_CAUSE_NOT_FOR_SALE" );
 									break;
 								case DP_RESULT.ERR_SHOP_OVER_LIMIT:
-									str_msg = Localization.instance.Get ( "ID_MSG_CAUSE_REACH_LIMIT " );
+									str_msg = Localization.instance.Get ( "ID_MSG_CAUSE_REACH_LIMIT" );
 									break;
 								default:
 									str_msg = Localization.instance.Get ( "ID_MSG_CAUSE_ERROR" );
 									break;
 								}
-								str_msg += Localization.instance.Get ( "ID_MSG_CANT_DONE_PURCHASE " );
+								str_msg += Localization.instance.Get ( "ID_MSG_CANT_DONE_PURCHASE" );
 								// その他エラー
 								dialog2.SetCommonDialog ( ( bool result2 ) => {
 									DebugUtils.Assert ( this != null, Localization.instance.Get ( "ID_DEBUG_LABMDA" ) );

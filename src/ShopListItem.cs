@@ -27,8 +27,8 @@ public class ShopListItem : MonoBehaviour
 		string _str = desc.text.Replace("\\n", "\n");
 		_itemText.text = _str;
 
-		// A negative end or limit means no period or limit, and a price of zero or less is shown
-		// as dashes.
+		// A negative end means no period, a limit of zero or less no limit (as SeqShop reads it), and a
+		// price of zero or less is shown as dashes.
 		if (desc.end >= 0)
 		{
 			_itemPeriod.text = DataManager.getDiffTime(desc.end, true);
@@ -38,7 +38,7 @@ public class ShopListItem : MonoBehaviour
 			_itemPeriod.text = "----";
 		}
 
-		if (desc.limit >= 0)
+		if (desc.limit > 0)
 		{
 			_itemRemain.text = Localization.instance.Get("ID_UI_AFTER") + (desc.limit - desc.bought).ToString() + Localization.instance.Get("ID_UI_COUNT");
 		}

@@ -461,7 +461,7 @@ namespace GameServer
 			if (I(pl["cardMax"]) + 5 > Config("card_limit"))
 				return Res(108);	// ERR_USER_OVER_CARD_MAX_LIMIT
 			if (!Pay(pl, USE_STONE, 0, 1))
-				return Res(1001);
+				return Res(1404);	// ERR_PURCHASE_LACK, as the shop reads it
 			pl["cardMax"] = I(pl["cardMax"]) + 5;
 			return Part(req, "user");
 		}
@@ -522,9 +522,10 @@ namespace GameServer
 			return goods;
 		}
 
+		/// <summary>The goods, and the stones on sale for money (the shop shows the stone button only with them).</summary>
 		static JsonObject ShopList(Request req)
 		{
-			return new JsonObject { ["shop"] = new JsonObject { ["list"] = ShopGoods(req) } };
+			return new JsonObject { ["shop"] = new JsonObject { ["list"] = ShopGoods(req), ["purchase"] = StonePurchase() } };
 		}
 
 		/// <summary>Query: goods, num. Pays the price in stones and hands over the goods' item.</summary>
@@ -551,7 +552,12 @@ namespace GameServer
 		/// <summary>The stones on sale for money: the list the platform's payment is asked about.</summary>
 		static JsonObject StoneList(Request req)
 		{
-			return new JsonObject { ["shop"] = new JsonObject { ["purchase"] = new JsonObject { ["list"] = Data.File("stone"), ["validtime"] = Now + 3600 } } };
+			return new JsonObject { ["shop"] = new JsonObject { ["purchase"] = StonePurchase() } };
+		}
+
+		static JsonObject StonePurchase()
+		{
+			return new JsonObject { ["list"] = Data.File("stone"), ["validtime"] = Now + 3600 };
 		}
 
 		static JsonObject StoneGet(Request req)

@@ -1,0 +1,67 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+// A player logged in to the server stand-in (started in-process) with the master data read, past the
+// tutorial, for tests that drive screens against it: a new player each time (its own data folder, so a
+// new device id).
+public class PlayerSession : IDisposable
+{
+	public PlayerSession()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		GameServer.Server.Start(port);
+		Engine.Reset();
+		Engine.DataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "session-" + Guid.NewGuid().ToString("N"));
+		Engine.PlayerPrefsPath = System.IO.Path.Combine(Engine.DataPath, "PlayerPrefs.txt");
+		DataManager.CreateInstance();
+		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
+		Request(done => DataManager.accessor.startLogin(done));
+		var settings = new SettingFiles(false);
+		RunUntil(() => settings.Update() == SettingFiles.State.Done);
+		Request(done => DataManager.accessor.proceedTutorial(done, (int)TutorialManager.TutorialStep.Max));
+		SeqReward.ClearNewCardList();
+		SeqReward._isLottery = false;
+	}
+
+	public void Dispose()
+	{
+		GameServer.Server.Stop();
+		Engine.Reset();
+	}
+
+	// Frames run as fast as they can; answers take real time.
+	public static void RunUntil(Func<bool> done)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done() && clock.Elapsed.TotalSeconds < 30)
+			Engine.Step();
+		Assert.True(done());
+	}
+
+	public static void Request(Action<Action<DP_RESULT>> send)
+	{
+		DP_RESULT? res = null;
+		send(r => res = r);
+		RunUntil(() => res != null);
+		Assert.Equal(DP_RESULT.OK, res);
+	}
+
+	public static string Label(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		return (go == null || !go.activeInHierarchy) ? null : go.GetComponent<UILabel>().text;
+	}
+
+	// A touch on the screen where no button is.
+	public static void TouchScreen()
+	{
+		UICamera.lastHit = new RaycastHit();
+		FingerGestures.Tap(Vector2.zero);
+	}
+}
