@@ -4,9 +4,8 @@ using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
-// A player logged in to the server stand-in (started in-process) with the master data read, past the
-// tutorial, for tests that drive screens against it: a new player each time (its own data folder, so a
-// new device id).
+// A new player (a device of its own) logged in to the server stand-in (started in-process) with the
+// master data read, past the tutorial, for tests that drive screens against it.
 public class PlayerSession : IDisposable
 {
 	public PlayerSession()
@@ -17,10 +16,9 @@ public class PlayerSession : IDisposable
 		probe.Stop();
 		GameServer.Server.Start(port);
 		Engine.Reset();
-		Engine.DataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "session-" + Guid.NewGuid().ToString("N"));
-		Engine.PlayerPrefsPath = System.IO.Path.Combine(Engine.DataPath, "PlayerPrefs.txt");
 		DataManager.CreateInstance();
 		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
+		PlayerPrefs.DeleteKey("UUID");
 		Request(done => DataManager.accessor.startLogin(done));
 		var settings = new SettingFiles(false);
 		RunUntil(() => settings.Update() == SettingFiles.State.Done);
