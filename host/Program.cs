@@ -31,17 +31,9 @@ public static class HostProgram
 	// The first scene (Scenes/Logo): the splash logo panel and the AppInit it holds.
 	public static void Boot()
 	{
-		GameObject scene;
-		try {
-			scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
-		}
-		catch (FormatException e) {
-			// Interim, while AppInit is out of the build: start where AppInit would.
-			UnityEngine.Debug.LogError(e.Message + "; starting at the title");
-			SequenceManager.CreateLoadingTransition();
-			SequenceManager.ChangeSequence("TitleTop", TransitionType.Fade);
-			return;
-		}
+		// The game's scripts are loaded before the first scene, as Unity has them: views name their classes.
+		System.Reflection.Assembly.Load("Game");
+		GameObject scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
 		UnityEngine.Object.Instantiate(scene).name = scene.name;
 	}
 
