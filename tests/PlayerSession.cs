@@ -19,6 +19,9 @@ public class PlayerSession : IDisposable
 		DataManager.CreateInstance();
 		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
 		PlayerPrefs.DeleteKey("UUID");
+		// a platform account of its own too: a login sends the signed-in account before the device
+		GHome.UserID = Guid.NewGuid().ToString("N");
+		TalrorixPlugin.Login((code, msg) => { });
 		Request(done => DataManager.accessor.startLogin(done));
 		var settings = new SettingFiles(false);
 		RunUntil(() => settings.Update() == SettingFiles.State.Done);
