@@ -213,7 +213,6 @@ public class SequenceManager
 		return _isChanging && GetTransitionState() == LoadingTransition.TransitionState.FadeIn;
 	}
 
-	// チュートリアル中か
 	public static bool IsTutorial()
 	{
 		return TutorialManager.IsTutorial();
