@@ -134,7 +134,8 @@ public class TutorialTests : IDisposable
 	{
 		ToNameEntry();
 		ToSkipQuestion();
-		GameServer.Server.Stop();
+		// The server out of reach (a port nothing listens on, which no other server can take meanwhile).
+		DataManager.accessor.provider.ServerHost = "http://127.0.0.1:1";
 		Touch("CancelButton");
 		// Giving up the step's request, then the quest entry's: the error window, and OK goes back to the title.
 		Touch("SystemWindow/Panel_Common(Clone)/CancelButton");
