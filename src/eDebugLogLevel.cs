@@ -6,7 +6,7 @@ public enum eDebugLogLevel
 	Default,
 	Web,
 	Verbose,
-	ERROR,
+	NORMAL,
 	WARNING,
-	NORMAL
+	ERROR
 }
