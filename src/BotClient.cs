@@ -89,10 +89,10 @@ public class BotClient : MonoBehaviour
 
         var form = new WWWForm();
         form.AddField("param", devinfo);
-        using (var wc = WebClient.Post(_hostIP, "/session/login", form, ErrorRetry.Infinite, false))
+        using (var wc = WebClient.Post(_hostIP, "/session/login", form, ErrorRetry.Infinite))
         {
 
-            yield return StartCoroutine(wc.WaitAPIResponse(false, 0, true));
+            yield return StartCoroutine(wc.WaitAPIResponse(false, false, true));
 
             var result = wc.jsonData as Dictionary<string, object>;
             // Without a "login" key the state stays login_wait, so this bot neither goes on nor is
@@ -112,9 +112,9 @@ public class BotClient : MonoBehaviour
     public System.Collections.IEnumerator TutorialStep0()
     {
         string strCommand = string.Format("/tutorial?tid=0");
-        using (var wc = WebClient.Post(_hostIP, strCommand, null, ErrorRetry.Infinite, false))
+        using (var wc = WebClient.Post(_hostIP, strCommand, null, ErrorRetry.Infinite))
         {
-            yield return StartCoroutine(wc.WaitAPIResponse(true, 0, true));
+            yield return StartCoroutine(wc.WaitAPIResponse(true, false, true));
 
             _state = BotState.tutorialStep1;
         }
@@ -124,9 +124,9 @@ public class BotClient : MonoBehaviour
     {
         // The same bot name is sent as both the name and the hero, escaped for the query string.
         string strCommand = string.Format("/tutorial?tid=1&name={0}&hero={1}", Uri.EscapeUriString(_name), Uri.EscapeUriString(_name));
-        using (var wc = WebClient.Post(_hostIP, strCommand, null, ErrorRetry.Infinite, false))
+        using (var wc = WebClient.Post(_hostIP, strCommand, null, ErrorRetry.Infinite))
         {
-            yield return StartCoroutine(wc.WaitAPIResponse(false, 0, true));
+            yield return StartCoroutine(wc.WaitAPIResponse(false, false, true));
             _state = BotState.done;
         }
     }

@@ -3,6 +3,10 @@ public enum DP_RESULT : int
   OK = 0,
   NO_ERROR = OK, // the names of success the party, compose and other screens use
   SUCCESS = OK,
+  DPE_NOERROR = OK, // the item list's, world map's, stone refresh's and account transfer's names of success
+  DP_RESULT_OK = OK,
+  DP_RESULT_SUCCESS = OK,
+  RESULT_OK = OK,
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,

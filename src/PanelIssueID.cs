@@ -112,7 +112,7 @@ public class PanelIssueID : MonoBehaviour {
 					_secondPass.enabled = false;
 					// The inputs are disabled on failure, so the panel stays read-only until it is
 					// reopened.
-					SystemWindow.SetErrorWindow(delegate(bool ret) {
+					SequenceManager.SetErrorWindow(delegate(bool ret) {
 						}, Localization.instance.Get("ID_MSG_TRANS_ACCOUNT_LOAD_FAIL") + StrFormat.Replace(Localization.instance.Get("ID_MSG_NETWORK_ERROR_DESC3"), new string[]{((int)res).ToString()}),
 						Localization.instance.Get("ID_UI_OK"), null);
 				}

@@ -779,7 +779,7 @@ public class PanelItemList : MonoBehaviour
 				string resultMessage = Localization.instance.Get("ID_MSG_ONE_MORE_SELECT");
 				if (res == DP_RESULT.ERR_ITEM_FEVER_FINISHED)
 				{
-					resultMessage = Localization.instance.Get("ID_MSG_ONE_MORE_SELECT");
+					resultMessage = Localization.instance.Get("ID_MSG_END_OF_FEVER_TIME");
 				}
 				SequenceManager.SetErrorWindow((isOK) =>
 				{

@@ -579,9 +579,9 @@ public class PanelOption : MonoBehaviour {
 			SequenceManager.ChangeSequence( "TitleTop" );
 				break;
 		}
-		// OfficialWeb has already put _curType back to Top in its case. Assigning it here would
-		// undo that.
-		if( nextMenu != PanelOption.OptionType.OfficialWeb )
+		// OfficialWeb and CS_Service have already put _curType back to Top in their cases.
+		// Assigning it here would undo that.
+		if( nextMenu != PanelOption.OptionType.OfficialWeb && nextMenu != PanelOption.OptionType.CS_Service )
 		{
 			_curType = nextMenu;
 		}

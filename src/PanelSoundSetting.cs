@@ -368,9 +368,8 @@ public class PanelSoundSetting : MonoBehaviour
 		PlayerPrefs.SetFloat("BGMVol", _volBGM.sliderValue);
 		PlayerPrefs.SetFloat("SEVol", _volSE.sliderValue);
 		PlayerPrefs.SetFloat("VoiceVol", _volVoice.sliderValue);
-		// This is written under "DefaultVoice" without the per-player suffix that SetDefaultVoice
-		// reads.
-		PlayerPrefs.SetInt("DefaultVoice", _useDefaultVoice);
+		// Written under the per-player key that SetDefaultVoice reads.
+		PlayerPrefs.SetInt("DefaultVoice" + TalrorixPlugin.PlayerPref, _useDefaultVoice);
 		PlayerPrefs.Save();
 
 		// The progress icon is non-blocking and is hidden only when the server call returns.

@@ -78,7 +78,7 @@ public class WebViewer : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
-		if( SequenceManager.GetTransitionState() == TransitionState.INTRO &&
+		if( SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.FadeIn &&
 		    GetComponent<WebViewObject>().GetVisibility() == true )
 			GetComponent<WebViewObject>().SetVisibility( false );
 	}
@@ -267,9 +267,9 @@ public class WebViewer : MonoBehaviour
 		SeqMap._currentWorldID = 1;
 		SeqMap._currentAreaID = SeqMap._casinoAreaID;
 		SeqMap._currentTownID = SeqMap._casinoTownID;
-		PlayerPrefs.SetInt( "WorldId", 1 );
-		PlayerPrefs.SetInt( "LastFrom" + SeqMap._casinoAreaID, SeqMap._casinoTownID );
-		PlayerPrefs.SetInt( "LastTo" + SeqMap._casinoAreaID, -1 );
+		PlayerPrefs.SetInt( "WorldId" + TalrorixPlugin.PlayerPref, 1 );
+		PlayerPrefs.SetInt( "LastFrom" + TalrorixPlugin.PlayerPref + SeqMap._casinoAreaID, SeqMap._casinoTownID );
+		PlayerPrefs.SetInt( "LastTo" + TalrorixPlugin.PlayerPref + SeqMap._casinoAreaID, -1 );
 		SequenceManager.ChangeSequence( "Map" );
 		}
 			break;
@@ -311,9 +311,9 @@ public class WebViewer : MonoBehaviour
 				SeqMap._currentWorldID = 1;
 				SeqMap._currentAreaID = area;
 				SeqMap._currentTownID = place;
-				PlayerPrefs.SetInt( "WorldId", 1 );
-				PlayerPrefs.SetInt( "LastFrom" + area, place );
-				PlayerPrefs.SetInt( "LastTo" + area, -1 );
+				PlayerPrefs.SetInt( "WorldId" + TalrorixPlugin.PlayerPref, 1 );
+				PlayerPrefs.SetInt( "LastFrom" + TalrorixPlugin.PlayerPref + area, place );
+				PlayerPrefs.SetInt( "LastTo" + TalrorixPlugin.PlayerPref + area, -1 );
 				SequenceManager.ChangeSequence( "Map" );
 			}
 			break;

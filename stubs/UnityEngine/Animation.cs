@@ -72,6 +72,7 @@ namespace UnityEngine
 			if (!_running.Contains(this)) _running.Add(this);
 			return true;
 		}
+		public void CrossFade(string animation) { Play(animation); }
 		public void Stop() { foreach (AnimationState s in _states) { s._playing = false; s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = _states.Find(x => x.name == name); if (s != null) { s._playing = false; s.time = 0f; } }
 		public void Sample() { }
