@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// The asset bundle files the server lists ("dir/name.ext"), and which of them this device has
-/// not downloaded yet (kept under persistentDataPath with the same path).
+/// not downloaded yet (AssetBundleManager keeps them under persistentDataPath as "Bundle/dir/name").
 /// </summary>
 public class daFile
 {
@@ -57,7 +57,8 @@ public class daFile
 				continue;
 			}
 			num++;
-			if( !File.Exists(Path.Combine(Application.persistentDataPath, path)) )
+			string local = Path.Combine(Application.persistentDataPath, "Bundle", dir, Path.GetFileNameWithoutExtension(path));
+			if( !File.Exists(local) )
 			{
 				result.Add(path);
 			}

@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // The start of the screen tests: a fresh engine with its own data folder, the server stand-in on a free
-// port (GAME_SERVER pointing at it), and a player logged in through DataManager.accessor. Touches go as
-// the host delivers them.
+// port (GAME_SERVER pointing at it), a player logged in through DataManager.accessor and the master data
+// the screens read. Touches go as the host delivers them.
 public abstract class LoggedIn : IDisposable
 {
 	protected LoggedIn()
@@ -27,6 +27,14 @@ public abstract class LoggedIn : IDisposable
 		DataManager.accessor.startLogin(r => res = r);
 		RunUntil(() => res != null);
 		Assert.Equal(DP_RESULT.OK, res);
+		foreach (Action<Action<DP_RESULT, System.Threading.Thread>> master in new Action<Action<DP_RESULT, System.Threading.Thread>>[] {
+				DataManager.accessor.getConstConfig, DataManager.accessor.getMasterItemList, DataManager.accessor.getMasterQuestData,
+				DataManager.accessor.getMasterCharaInfo, DataManager.accessor.getMasterWeaponList }) {
+			System.Threading.Thread worker = null;
+			master((r, t) => worker = t);
+			RunUntil(() => worker != null);
+			worker.Join();
+		}
 	}
 
 	public void Dispose()
