@@ -3,9 +3,9 @@ public enum DP_RESULT : int
   OK = 0,
   NO_ERROR = OK, // the names of success the party, compose and other screens use
   SUCCESS = OK,
-  DPE_NOERROR = OK, // the item list's, world map's, stone refresh's and account transfer's names of success
-  DP_RESULT_OK = OK,
-  DP_RESULT_SUCCESS = OK,
+  DP_RESULT_OK = OK, // the name of success the world map uses
+  DPE_NOERROR = OK, // the name of success the item list uses
+  DP_RESULT_SUCCESS = OK, // the stone refresh's and the account transfer's names of success
   RESULT_OK = OK,
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
