@@ -1,6 +1,9 @@
 // The start: does Unity's part. Builds the first scene (the logo panel and the AppInit it holds), runs
-// frames, and reads lines from standard input: "<object name or path> [message]" delivers a touch
-// (OnClick, the default) or the message to that active object; "quit" ends. After each line it
+// frames, and reads lines from standard input: "<object name or path> [message [text]]" delivers a
+// touch (OnClick, the default) or the message to that active object, with the text ("\n" in it a new
+// line) as its argument (e.g. "InputUserName OnInput Alice\n" types and submits);
+// "<slider> = <value>" moves a slider; "load <sequence>" loads a sequence by its scene name, as a
+// debug build's scene list would (e.g. "load DebugAddItems"); "quit" ends. After each line it
 // runs frames until the game is idle and prints the screen: each active UILabel's text (and each
 // active UISlider's value) by object path.
 using System;
@@ -46,11 +49,18 @@ public static class HostProgram
 	// Delivers a line's touch or message; returns an error text, or null when delivered.
 	public static string Touch(string line)
 	{
-		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (parts[0] == "load" && parts.Length > 1) {
+			SequenceManager.ChangeSequence(parts[1]);
+			return null;
+		}
 		GameObject go = Find(parts[0]);
 		if (go == null) return "no active object " + parts[0] + "\n";
-		if (parts.Length == 1 || parts[1].Trim() == "OnClick") UICamera.Tap(go);
-		else UICamera.Notify(go, parts[1].Trim(), null);
+		float value;
+		if (parts.Length == 3 && parts[1] == "=" && go.GetComponent<UISlider>() != null && float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+			go.GetComponent<UISlider>().sliderValue = value;
+		else if (parts.Length == 1 || parts[1] == "OnClick") UICamera.Tap(go);
+		else UICamera.Notify(go, parts[1], parts.Length == 3 ? parts[2].Replace("\\n", "\n") : null);
 		return null;
 	}
 

@@ -79,12 +79,6 @@ public class AssetBundleManager : MonoBehaviour
 		AddRequest(type, path, name, priority, isCacheable, false, ignoreError);
 	}
 
-	// The debug card viewer's form: its last flag changes nothing here.
-	public void LoadRequest(Type type, string path, string name, ePriority priority, bool isCacheable, bool flag)
-	{
-		LoadRequest(type, path, name, priority, isCacheable);
-	}
-
 	// ダウンロード要求(端末に保存するだけ)
 	public void DownloadRequest(Type type, string path, string name, ePriority priority)
 	{

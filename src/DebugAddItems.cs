@@ -583,8 +583,7 @@ public class DebugAddItems : MonoBehaviour
             case ADD_TYPE.WeaponEvolve:     param = string.Format("/dev/debug_user/add_w_evolve?uid={0}&eid={1}", DataManager.session.uid, _cid); break;
             case ADD_TYPE.WeaponReinforce:  param = string.Format("/dev/debug_user/add_w_reinforce?uid={0}&rfid={1}", DataManager.session.uid, _cid); break;
             case ADD_TYPE.WeaponSmelt:      param = string.Format("/dev/debug_user/add_w_skill?uid={0}&rfid={1}", DataManager.session.uid, _cid); break;
-            // _etcItemCount is inserted as typed, so an empty count produces an empty add_cnt
-            // value.
+            // _etcItemCount is inserted as typed (never empty: IsCallSendFunc refuses that).
             case ADD_TYPE.EtcItems:         param = string.Format("/dev/debug_user/add_item?uid={0}&item_id={1}&add_cnt={2}", DataManager.session.uid, (int)_itemCode, _etcItemCount); break;
         }
         DataManager.accessor.debugAddItem((DP_RESULT res) =>
@@ -606,9 +605,8 @@ public class DebugAddItems : MonoBehaviour
         // For EtcItems the id sent is the numeric value of the ItemCode enum. Every other tab
         // sends the id of the list entry the user clicked.
         int id = _type == ADD_TYPE.EtcItems ? (int)_itemCode : (int)_cid;
-        // EtcItems sends the typed count and every other tab sends the card count. int.Parse
-        // throws on an empty string, and the send button is enabled only after a count button is
-        // pressed.
+        // EtcItems sends the typed count and every other tab sends the card count. An empty
+        // count never gets here (IsCallSendFunc), so int.Parse has digits to read.
         int val = _type == ADD_TYPE.EtcItems ? int.Parse(_etcItemCount) : _cardCount;
 
         string param = string.Format("/dev/debug/present?uid={0}&title=&text=&reason=0&from_admin=false", DataManager.session.uid);
@@ -639,12 +637,13 @@ public class DebugAddItems : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A _cid of 0 means no entry has been clicked yet, because OnTabClick resets it to 0.
+	/// A _cid of 0 means no entry has been clicked yet, because OnTabClick resets it to 0. On the
+	/// EtcItems tab an item type and a count must be given.
 	/// </summary>
 	private bool IsCallSendFunc()
 	{
 		if (_type == ADD_TYPE.EtcItems)
-			return _itemCode != ItemCode.UNDEFINED;
+			return _itemCode != ItemCode.UNDEFINED && _etcItemCount != string.Empty;
 		else
 			return _cid != 0;
 	}

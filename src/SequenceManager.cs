@@ -72,6 +72,13 @@ public class SequenceManager
 		if (_sequenceClass.TryGetValue(name, out className)) {
 			type = typeof(SequenceManager).Assembly.GetType(className);
 		}
+		else {
+			// The debug scenes (DebugAddItems, EnemyChecker, SampleGUIViewer...) are named after their class.
+			type = typeof(SequenceManager).Assembly.GetType(name);
+			if (type != null && !typeof(MonoBehaviour).IsAssignableFrom(type)) {
+				type = null;
+			}
+		}
 		if (type == null) {
 			Debug.LogError("SequenceManager: no sequence class for \"" + name + "\"");
 			return;

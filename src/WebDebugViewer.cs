@@ -23,8 +23,8 @@ public class WebDebugViewer : MonoBehaviour
 
 	void Start()
 	{
-		_inputLotWeb.text = "http://192.168.101.72/html/web_test/test/gacha.html";
-		_inputFullWeb.text = "http://192.168.101.72/html/web_test/test/full.html";
+		_inputLotWeb.text = DataManager.accessor.getWebURL("html/web_test/test/gacha.html");
+		_inputFullWeb.text = DataManager.accessor.getWebURL("html/web_test/test/full.html");
 	}
 
 	void Update()

@@ -1,6 +1,8 @@
 // Stands in for the in-game web view plugin (WebViewObject). Nothing is drawn: LoadURL fetches the
 // page with the engine's WWW (user agent and cookies sent as headers), keeps its text, and calls
-// back "FinishLoad" when it arrives or "LoadError" when the fetch fails, as the native view does.
+// back "FinishLoad" when it arrives or "LoadError" when the fetch fails, as the native view does. A
+// page's script command (e.g. "GoPresent", "CopyClipboard?text=..") comes in through PageCommand (the
+// host: "WebViewObject PageCommand GoPresent") and goes to the callback as the native view sends it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,6 +49,8 @@ public class WebViewObject : MonoBehaviour
 		if (_history.Count > 0)
 			StartCoroutine(Fetch(_history[_history.Count - 1]));
 	}
+
+	public void PageCommand(string message) { Send(message); }
 
 	public bool CanGoBack() { return _history.Count > 1; }
 

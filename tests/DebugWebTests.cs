@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+// The debug add-items screen, the web view's page commands and AppInit's refill reminders, on the
+// server stand-in.
+public class DebugWebTests : LoggedIn
+{
+	static int Presents()
+	{
+		return ServerPlayer()["user"]["player"]["presentList"]?.AsArray().Count ?? 0;
+	}
+
+	[Fact]
+	public void Debug_add_items_sends_only_with_a_count_and_grants_a_character()
+	{
+		string error = null;
+		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) error = text; });
+		ChangeSequence("DebugAddItems");
+		Tap("Add_Items");
+		Tap("Checkbox_stamina_01");
+		int presents = Presents();
+		Tap("SendPresentBtn");	// no count typed: refused
+		Tap("BtnSend");
+		Assert.Equal(presents, Presents());
+		Assert.Null(error);
+		Assert.False(GameServer.Server.LastRequest.Path.StartsWith("/dev/"));
+
+		Tap("Button_1");
+		Tap("Button_2");
+		Tap("SendPresentBtn");
+		Assert.Equal(presents + 1, Presents());
+		JsonNode sent = ServerPlayer()["user"]["player"]["presentList"].AsArray().Last()["data"];
+		Assert.Equal(1, (int)sent["id"]);
+		Assert.Equal(12, (int)sent["val"]);
+
+		Tap("Add_Character");
+		Tap("0000_001001");
+		int cards = DataManager.user.player.card.Length;
+		Tap("BtnSend");
+		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
+		Assert.Equal(1001, DataManager.user.player.card.Last().ID);
+	}
+
+	[Fact]
+	public void A_page_GoPresent_command_changes_to_the_present_box()
+	{
+		GameObject parent = new GameObject("Owner");
+		GameObject web = WebViewer.CreateWebViewInstance(new Rect(0, 0, 100, 100), DataManager.accessor.getWebURL("web/info"), parent);
+		RunUntil(() => web.GetComponent<WebViewer>()._finishLoad);
+		web.GetComponent<WebViewObject>().PageCommand("GoPresent");
+		Idle();
+		Assert.Equal("Present", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void Refill_reminder_is_due_at_the_refill_time_on_the_server_clock()
+	{
+		AppInit app = new GameObject("AppInit").AddComponent<AppInit>();	// its Awake makes DataManager anew
+		DataManager.user.player = new PlayerInfo();
+		DataManager.user.player.SetOptionFlag(OPTION_FLAGS.NOTIFY_FULL_RECOVER, true);
+		DataManager.setServerTime(DataManager.getUnixTime() + 100);	// the server's clock is ahead
+		DataManager.user.player.stmRefillTime = DataManager.getServerTime() + 600;
+		AndroidJavaObject.Calls.Clear();
+
+		Engine.Pause(true);
+		var scheduled = AndroidJavaObject.Calls.Where(c => c.method == "localPushNotification").ToList();
+		Assert.Single(scheduled);
+		Assert.Equal(600000L, scheduled[0].args[3]);
+		Assert.Equal(105, scheduled[0].args[4]);
+		Assert.Equal(new object[] { 105, 106, 107 }, AndroidJavaObject.Calls.Where(c => c.method == "cancelLocalPushNotification").Select(c => c.args[0]));
+
+		AndroidJavaObject.Calls.Clear();
+		Engine.Pause(false);	// back in front: only cancelled
+		Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.method == "localPushNotification");
+		Assert.Equal(3, AndroidJavaObject.Calls.Count);
+
+		DataManager.user.player.SetOptionFlag(OPTION_FLAGS.NOTIFY_FULL_RECOVER, false);
+		AndroidJavaObject.Calls.Clear();
+		Engine.Quit();	// the player turned the reminder off
+		Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.method == "localPushNotification");
+	}
+}
