@@ -2,7 +2,7 @@
 // DataAccessor calls, in the shape WebClient reads ({"res":..,"mVer":{"servertime":..},...}), from the
 // master data in Data/ and each player's state kept in memory. Master data answers go out as raw gzip
 // bytes without a Content-Encoding header, which is the form WebClient unpacks itself. /Bundle/ serves
-// the asset files under Data/Bundle/ (the tips text; other assets are absent, so the client loads blanks),
+// the asset files under Data/Bundle/ (the tips text, the listed BGM; other assets are absent, so the client loads blanks),
 // /web/ (and the debug viewer's /html/) a plain page for the web views.
 using System;
 using System.Collections.Generic;
