@@ -1,7 +1,7 @@
 // The start: does Unity's part. Builds the first scene (the logo panel and the AppInit it holds), runs
 // frames, and reads lines from standard input: "<object name or path> [message [text]]" delivers a
 // touch (OnClick, the default) or the message to that active object, with the text ("\n" in it a new
-// line) as its argument (e.g. "InputUserName OnInput Alice\n" types and submits);
+// line, "\b" an erase) as its argument (e.g. "InputUserName OnInput Alice\n" types and submits);
 // "<slider> = <value>" moves a slider; "load <sequence>" loads a sequence by its scene name, as a
 // debug build's scene list would (e.g. "load DebugAddItems"); "quit" ends. After each line it
 // runs frames until the game is idle and prints the screen: each active UILabel's text (and each
@@ -60,7 +60,7 @@ public static class HostProgram
 		if (parts.Length == 3 && parts[1] == "=" && go.GetComponent<UISlider>() != null && float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
 			go.GetComponent<UISlider>().sliderValue = value;
 		else if (parts.Length == 1 || parts[1] == "OnClick") UICamera.Tap(go);
-		else UICamera.Notify(go, parts[1], parts.Length == 3 ? parts[2].Replace("\\n", "\n") : null);
+		else UICamera.Notify(go, parts[1], parts.Length == 3 ? parts[2].Replace("\\n", "\n").Replace("\\b", "\b") : null);
 		return null;
 	}
 
