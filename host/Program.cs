@@ -2,8 +2,9 @@
 // frames, and reads lines from standard input: "<object name or path> [message [text]]" delivers a
 // touch (OnClick, the default) or the message to that active object, with the text ("\n" in it a new
 // line, "\b" an erase) as its argument (e.g. "InputUserName OnInput Alice\n" types and submits);
-// "<slider> = <value>" moves a slider; "load <sequence>" loads a sequence by its scene name, as a
-// debug build's scene list would (e.g. "load DebugAddItems"); "quit" ends. After each line it
+// "<slider> = <value>" moves a slider; "screen" touches the screen where no object is (FingerGestures'
+// tap, which scenes read as "touch the screen"); "load <sequence>" loads a sequence by its scene name,
+// as a debug build's scene list would (e.g. "load DebugAddItems"); "quit" ends. After each line it
 // runs frames until the game is idle and prints the screen: each active UILabel's text (and each
 // active UISlider's value) by object path.
 using System;
@@ -15,12 +16,13 @@ public static class HostProgram
 {
 	const int IdleFrames = 60;			// frames with nothing pending and no change on screen
 	const int IdleMilliseconds = 300;	// and at least this much real time (the game's own threads)
+	public const int BootMilliseconds = 4000;	// AppInit waits two seconds of real time at the start
 	const int MaxFrames = 30 * 120;		// bound: two minutes of game time a line
 
 	public static void Main(string[] args)
 	{
 		Boot();
-		Console.Write(RunUntilIdle());
+		Console.Write(RunUntilIdle(BootMilliseconds));
 		string line;
 		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
 			if (line.Trim().Length == 0) continue;
@@ -32,17 +34,9 @@ public static class HostProgram
 	// The first scene (Scenes/Logo): the splash logo panel and the AppInit it holds.
 	public static void Boot()
 	{
-		GameObject scene;
-		try {
-			scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
-		}
-		catch (FormatException e) {
-			// Interim, while AppInit is out of the build: start where AppInit would.
-			UnityEngine.Debug.LogError(e.Message + "; starting at the title");
-			SequenceManager.CreateLoadingTransition();
-			SequenceManager.ChangeSequence("TitleTop", TransitionType.Fade);
-			return;
-		}
+		// The game's scripts are loaded before the first scene, as Unity has them: views name their classes.
+		System.Reflection.Assembly.Load("Game");
+		GameObject scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
 		UnityEngine.Object.Instantiate(scene).name = scene.name;
 	}
 
@@ -50,6 +44,11 @@ public static class HostProgram
 	public static string Touch(string line)
 	{
 		string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (parts[0] == "screen") {
+			UICamera.lastHit = new RaycastHit();
+			FingerGestures.Tap(Vector2.zero);
+			return null;
+		}
 		if (parts[0] == "load" && parts.Length > 1) {
 			SequenceManager.ChangeSequence(parts[1]);
 			return null;
@@ -74,7 +73,7 @@ public static class HostProgram
 	}
 
 	// Runs frames until idle and returns the screen.
-	public static string RunUntilIdle()
+	public static string RunUntilIdle(int idleMilliseconds = IdleMilliseconds)
 	{
 		string screen = ScreenText();
 		int still = 0;
@@ -83,7 +82,7 @@ public static class HostProgram
 			Engine.Step();
 			string now = ScreenText();
 			if (now != screen || Engine.PendingRequests > 0) { screen = now; still = 0; clock.Restart(); continue; }
-			if (++still >= IdleFrames && clock.ElapsedMilliseconds >= IdleMilliseconds) break;
+			if (++still >= IdleFrames && clock.ElapsedMilliseconds >= idleMilliseconds) break;
 			if (still >= IdleFrames) System.Threading.Thread.Sleep(5);
 		}
 		return screen;

@@ -5,8 +5,9 @@ public enum DP_RESULT : int
   SUCCESS = OK,
   DP_RESULT_OK = OK, // the name of success the world map uses
   DPE_NOERROR = OK, // the name of success the item list uses
-  DP_RESULT_SUCCESS = OK, // the stone refresh's and the account transfer's names of success
-  RESULT_OK = OK,
+  DP_RESULT_SUCCESS = OK, // the name of success the stone refresh uses
+  COMPLETE = OK, // the name of success the battle result uses
+  RESULT_OK = OK, // the name of success the account transfer uses
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,
