@@ -49,7 +49,7 @@ public class DebugWebTests : LoggedIn
 	{
 		GameObject parent = new GameObject("Owner");
 		GameObject web = WebViewer.CreateWebViewInstance(new Rect(0, 0, 100, 100), DataManager.accessor.getWebURL("web/info"), parent);
-		RunUntil(() => web.GetComponent<WebViewer>()._finishLoad);
+		PlayerSession.RunUntil(() => web.GetComponent<WebViewer>()._finishLoad);
 		web.GetComponent<WebViewObject>().PageCommand("GoPresent");
 		Idle();
 		Assert.Equal("Present", Application.loadedLevelName);

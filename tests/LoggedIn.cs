@@ -1,45 +1,26 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
-// The start of the screen tests: a fresh engine with its own data folder, the server stand-in on a free
-// port (GAME_SERVER pointing at it), a player logged in through DataManager.accessor and the master data
-// the screens read. Touches go as the host delivers them.
+// The screen tests' start: a PlayerSession (a player logged in to the server stand-in, master data read,
+// past the tutorial) with a data folder of its own and GAME_SERVER naming the stand-in, as the asset
+// downloads read it. Touches go as the host delivers them.
 public abstract class LoggedIn : IDisposable
 {
+	readonly PlayerSession _session;
+
 	protected LoggedIn()
 	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer.Server.Start(port);
-		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
-		Engine.Reset();
 		Engine.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Engine.PlayerPrefsPath = Path.Combine(Engine.DataPath, "PlayerPrefs.txt");
-		DataManager.CreateInstance();
-		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
-		DP_RESULT? res = null;
-		DataManager.accessor.startLogin(r => res = r);
-		RunUntil(() => res != null);
-		Assert.Equal(DP_RESULT.OK, res);
-		foreach (Action<Action<DP_RESULT, System.Threading.Thread>> master in new Action<Action<DP_RESULT, System.Threading.Thread>>[] {
-				DataManager.accessor.getConstConfig, DataManager.accessor.getMasterItemList, DataManager.accessor.getMasterQuestData,
-				DataManager.accessor.getMasterCharaInfo, DataManager.accessor.getMasterWeaponList }) {
-			System.Threading.Thread worker = null;
-			master((r, t) => worker = t);
-			RunUntil(() => worker != null);
-			worker.Join();
-		}
+		_session = new PlayerSession();
+		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
 	}
 
 	public void Dispose()
 	{
-		GameServer.Server.Stop();
+		_session.Dispose();
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
 	}
 
@@ -47,14 +28,6 @@ public abstract class LoggedIn : IDisposable
 	protected static System.Text.Json.Nodes.JsonObject ServerPlayer()
 	{
 		return GameServer.Data.BySid(DataManager.session.sid);
-	}
-
-	protected static void RunUntil(Func<bool> done)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 30)
-			Engine.Step();
-		Assert.True(done());
 	}
 
 	// As the host does after a line: frames until no request is pending for a while.
@@ -73,7 +46,7 @@ public abstract class LoggedIn : IDisposable
 		Assert.Equal(name, Application.loadedLevelName);
 	}
 
-	// The active object of that name or path end.
+	// The active object of that name or path end, as the host finds it.
 	protected static GameObject Find(string path)
 	{
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())

@@ -28,7 +28,7 @@ public class OptionTests : LoggedIn
 		DataManager.user.player.name = null;
 		DP_RESULT? res = null;
 		DataManager.accessor.startLogin(r => res = r);
-		RunUntil(() => res != null);
+		PlayerSession.RunUntil(() => res != null);
 		Assert.Equal("Alice", DataManager.user.player.name);
 	}
 
@@ -77,5 +77,17 @@ public class OptionTests : LoggedIn
 		Tap("BtnDecide");
 		Assert.Equal("abc123", (string)ServerPlayer()["password"]);
 		Assert.True(DataManager.user.account.pass_validtime > DataManager.getServerTime());
+	}
+
+	[Fact]
+	public void Data_download_fetches_every_listed_file_to_100_percent()
+	{
+		ChangeSequence("Option");
+		Tap("Menu_8");
+		Tap("Panel_Common/OKButton");	// the first explanation
+		Tap("BtnDownload");
+		PlayerSession.RunUntil(() => Label("LabelProgress") == "100%");
+		Assert.Equal("ID_MSG_DOWNLOAD_COMPLETE", Label("Panel_Common/Message"));
+		Assert.Empty(DataManager.file.getNonExistFileList(null, null, null, false));
 	}
 }
