@@ -4,7 +4,8 @@
 // line, "\b" an erase) as its argument (e.g. "InputUserName OnInput Alice\n" types and submits);
 // "<slider> = <value>" moves a slider; "screen" touches the screen where no object is (FingerGestures'
 // tap, which scenes read as "touch the screen"); "load <sequence>" loads a sequence by its scene name,
-// as a debug build's scene list would (e.g. "load DebugAddItems"); "quit" ends. After each line it
+// as a debug build's scene list would (e.g. "load DebugAddItems"); "wait <seconds>" runs frames for that
+// much real time; "quit" ends. After each line it
 // runs frames until the game is idle and prints the screen: each active UILabel's text (and each
 // active UISlider's value) by object path.
 using System;
@@ -47,6 +48,15 @@ public static class HostProgram
 		if (parts[0] == "screen") {
 			UICamera.lastHit = new RaycastHit();
 			FingerGestures.Tap(Vector2.zero);
+			return null;
+		}
+		if (parts[0] == "wait" && parts.Length > 1) {
+			// Frames for that many seconds of real time (the game's real-time waits, e.g. the data download's rounds).
+			var clock = Stopwatch.StartNew();
+			while (clock.Elapsed.TotalSeconds < double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)) {
+				Engine.Step();
+				System.Threading.Thread.Sleep(5);
+			}
 			return null;
 		}
 		if (parts[0] == "load" && parts.Length > 1) {
