@@ -246,7 +246,8 @@ namespace GameServer
 				return Res(-401);	// FATAL_BATTLE_NON_EXIST_BATTLE
 			req.Player["entry"] = null;
 			JsonObject pl = Player(req);
-			var earning = new JsonObject { ["prevLv"] = I(pl["lv"]), ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray() };
+			var earning = new JsonObject { ["prevLv"] = I(pl["lv"]), ["prevExpRate"] = ExpRate(pl), ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray(),
+				["bonus"] = new JsonObject { ["t"] = false, ["d"] = false, ["s"] = false }, ["bonus_gold"] = 0 };
 			int cardsBefore = ((JsonArray)pl["card"]).Count;
 			if (req.Int("result") == 1 && I(entry["mode"]) == 0) {
 				JsonObject q = Data.Row("master/quest", "digest", "quest_id", I(entry["id"]));
@@ -268,6 +269,8 @@ namespace GameServer
 			for (int i = cardsBefore; i < cards.Count; i++)
 				((JsonArray)earning["card"]).Add(cards[i].DeepClone());
 			earning["nowLv"] = I(pl["lv"]);
+			earning["nowExpRate"] = ExpRate(pl);
+			earning["expToNext"] = I(pl["next_exp"]) - I(pl["exp"]);
 			earning["nowMoney"] = Item(pl, MONEY);
 			JsonObject o = Part(req, "user");
 			o["quest"] = Quests(req);
@@ -279,6 +282,13 @@ namespace GameServer
 		{
 			Give(player, I(d["type"]), I(d["id"]), I(d["val"]));
 			((JsonArray)earning["treasure"]).Add(d.DeepClone());
+		}
+
+		/// <summary>The part of the player's level done (0-1); a level takes 100 x lv exp, as AddExp counts.</summary>
+		static float ExpRate(JsonObject pl)
+		{
+			int span = 100 * I(pl["lv"]);
+			return 1f - (float)(I(pl["next_exp"]) - I(pl["exp"])) / span;
 		}
 
 		static void AddExp(JsonObject pl, int exp)
