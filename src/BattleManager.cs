@@ -433,6 +433,8 @@ public class BattleManager : MonoBehaviour
 			_enemyManager.NextWave();
 			_battleTime = 0f;
 			_seq = eBattleSeq.Battle;
+			// The map entered with FadeWait: the field is set, the fade may open.
+			SequenceManager.FinishTransition();
 			break;
 
 		case eBattleSeq.Battle:
@@ -448,7 +450,7 @@ public class BattleManager : MonoBehaviour
 			break;
 
 		case eBattleSeq.Lose:
-			_resultLose = _interfaceManager.GetBattleGUI().SetPanelResultLose( _overLine, 0, DataManager.user.player.soulStone,
+			_resultLose = _interfaceManager.GetBattleGUI().SetPanelResultLose( _overLine, GetRevivalNum(), DataManager.user.player.soulStone,
 				DataManager.battle.getBattleMode() == BattleMode.RaidBoss, 0.0f, true );
 			_seq = eBattleSeq.ResultLose;
 			break;
@@ -467,6 +469,15 @@ public class BattleManager : MonoBehaviour
 				SendResult( BattleResult.LOSE );
 			break;
 		}
+	}
+
+	/// <summary>
+	/// The revival items a continue spends before stones.
+	/// </summary>
+	private static int GetRevivalNum()
+	{
+		int[] item = DataManager.user.player.item;
+		return ( item != null && item.Length > (int)ItemCode.REVIVAL_01 ) ? item[(int)ItemCode.REVIVAL_01] : 0;
 	}
 
 	/// <summary>

@@ -168,7 +168,9 @@ public class EnemyManager : MonoBehaviour
 		EnemyInfo ei = info.makeEnemyInfo();
 		BattleParam param = new BattleParam();
 		param.CreateEnemy( ei );
-		int x = Mathf.Clamp( info.px, -1, GroundManager.groundWidth - 1 );
+		// px counts cells from the player's end toward the enemy side (low x): groundWidth is just
+		// off the field's enemy edge.
+		int x = Mathf.Clamp( GroundManager.groundWidth - 1 - info.px, -1, GroundManager.groundWidth - 1 );
 		GameObject obj = CharacterFactory.CreateCharacterByParam( eCharaType.ENEMY, param, "Enemy" + _created, x, info.pz );
 		obj.transform.parent = transform;
 		CharaBehavior chara = obj.GetComponent<CharaBehavior>();
