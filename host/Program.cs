@@ -13,12 +13,13 @@ public static class HostProgram
 {
 	const int IdleFrames = 60;			// frames with nothing pending and no change on screen
 	const int IdleMilliseconds = 300;	// and at least this much real time (the game's own threads)
+	public const int BootMilliseconds = 4000;	// AppInit waits two seconds of real time at the start
 	const int MaxFrames = 30 * 120;		// bound: two minutes of game time a line
 
 	public static void Main(string[] args)
 	{
 		Boot();
-		Console.Write(RunUntilIdle());
+		Console.Write(RunUntilIdle(BootMilliseconds));
 		string line;
 		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
 			if (line.Trim().Length == 0) continue;
@@ -30,17 +31,9 @@ public static class HostProgram
 	// The first scene (Scenes/Logo): the splash logo panel and the AppInit it holds.
 	public static void Boot()
 	{
-		GameObject scene;
-		try {
-			scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
-		}
-		catch (FormatException e) {
-			// Interim, while AppInit is out of the build: start where AppInit would.
-			UnityEngine.Debug.LogError(e.Message + "; starting at the title");
-			SequenceManager.CreateLoadingTransition();
-			SequenceManager.ChangeSequence("TitleTop", TransitionType.Fade);
-			return;
-		}
+		// The game's scripts are loaded before the first scene, as Unity has them: views name their classes.
+		System.Reflection.Assembly.Load("Game");
+		GameObject scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
 		UnityEngine.Object.Instantiate(scene).name = scene.name;
 	}
 
@@ -70,7 +63,7 @@ public static class HostProgram
 	}
 
 	// Runs frames until idle and returns the screen.
-	public static string RunUntilIdle()
+	public static string RunUntilIdle(int idleMilliseconds = IdleMilliseconds)
 	{
 		string screen = ScreenText();
 		int still = 0;
@@ -79,7 +72,7 @@ public static class HostProgram
 			Engine.Step();
 			string now = ScreenText();
 			if (now != screen || Engine.PendingRequests > 0) { screen = now; still = 0; clock.Restart(); continue; }
-			if (++still >= IdleFrames && clock.ElapsedMilliseconds >= IdleMilliseconds) break;
+			if (++still >= IdleFrames && clock.ElapsedMilliseconds >= idleMilliseconds) break;
 			if (still >= IdleFrames) System.Threading.Thread.Sleep(5);
 		}
 		return screen;
