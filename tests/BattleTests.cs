@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -10,22 +9,19 @@ using Xunit;
 // played by itself to its end against the server stand-in; and the rules the battle rests on.
 public class BattleTests : IDisposable
 {
-	readonly string _dir = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
+	readonly PlayerSession _session = new PlayerSession();
 
+	// As AppInit: the server named by GAME_SERVER (the asset bundles come from it too), the fades.
 	public BattleTests()
 	{
-		Engine.Reset();
-		Engine.DataPath = _dir;
-		Engine.PlayerPrefsPath = Path.Combine(_dir, "prefs.txt");
-		GameServer.Server.Start(0);
 		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
+		SequenceManager.CreateLoadingTransition();
 	}
 
 	public void Dispose()
 	{
-		GameServer.Server.Stop();
+		_session.Dispose();
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
-		Engine.Reset();
 	}
 
 	static void RunUntil(Func<bool> done, int frames = 30 * 600)
@@ -33,28 +29,6 @@ public class BattleTests : IDisposable
 		for (int i = 0; i < frames && !done(); i++)
 			Engine.Step();
 		Assert.True(done());
-	}
-
-	static T Answer<T>(Action<Action<T>> request)
-	{
-		T res = default(T);
-		bool done = false;
-		request(r => { res = r; done = true; });
-		RunUntil(() => done);
-		return res;
-	}
-
-	// What AppInit and the title do: the server named by GAME_SERVER, the login, the master data; the
-	// tutorial is done.
-	static void Login()
-	{
-		SequenceManager.CreateLoadingTransition();
-		DataManager.CreateInstance();
-		DataManager.accessor.provider.ServerHost = Environment.GetEnvironmentVariable("GAME_SERVER");
-		Assert.Equal(DP_RESULT.OK, Answer<DP_RESULT>(cb => DataManager.accessor.startLogin(cb)));
-		var settings = new SettingFiles(false);
-		RunUntil(() => settings.Update() == SettingFiles.State.Done);
-		Assert.Equal(DP_RESULT.OK, Answer<DP_RESULT>(cb => DataManager.accessor.proceedTutorial(cb, 100)));
 	}
 
 	// The player's whole state on the server stand-in, and its player part.
@@ -78,7 +52,7 @@ public class BattleTests : IDisposable
 	static BattleManager EnterQuest()
 	{
 		DataManager.battle.selectedHelper = null;
-		Assert.Equal(DP_RESULT.OK, Answer<DP_RESULT>(cb => DataManager.accessor.questEntry(cb, QuestType.Sub, 215000, -1, DataManager.battle.partyIdx)));
+		PlayerSession.Request(done => DataManager.accessor.questEntry(done, QuestType.Sub, 215000, -1, DataManager.battle.partyIdx));
 		var wave = (List<object>)MiniJSON.Json.Deserialize(
 			"[{\"seq\":0,\"boss\":false,\"enemy\":[{\"eneid\":9001,\"wait\":0,\"px\":6,\"pz\":0,\"hp\":100,\"attack\":100,\"enemyIdx\":1}," +
 			"{\"eneid\":9001,\"wait\":2,\"px\":6,\"pz\":2,\"hp\":100,\"attack\":100,\"enemyIdx\":2}]}]");
@@ -113,7 +87,6 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void StrongPartyWinsAndTheWinPanelShowsWhatTheServerPaid()
 	{
-		Login();
 		int gold = DataManager.user.player.money;
 		EnterQuest();
 
@@ -136,7 +109,6 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void WeakPartyLosesAndTheLosePanelOffersContinueAndGiveUp()
 	{
-		Login();
 		foreach (JsonNode card in (JsonArray)ServerPlayer()["card"]) {
 			card["HP"] = 30;
 			card["ATK"] = 10;
@@ -170,7 +142,6 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void PauseHoldsTheFieldAndGiveUpFromItEndsTheBattleAsLost()
 	{
-		Login();
 		BattleManager battle = EnterQuest();
 		Engine.Run(30);
 
@@ -189,5 +160,77 @@ public class BattleTests : IDisposable
 		RunUntil(() => Application.loadedLevelName == "Map");
 		Assert.Null(ServerState()["entry"]);
 		Assert.DoesNotContain(215000, ServerCleared());
+	}
+
+	// The card with its weapon in its one reserve slot, as a player's card comes.
+	static CardInfo Armed(CardInfo card)
+	{
+		card.weaponReserve = new[] { new CardWeapon { weaponid = card.weaponid } };
+		return card;
+	}
+
+	// BattleParam: an enemy's HP and attack are percentages of its master values (attack kept at a
+	// tenth) times the rule's strength; a card fights with its HP and a tenth of its ATK, half as
+	// much again in a quest that names its character.
+	[Fact]
+	public void EnemyAndCardStatsTakeTheEntrysRates()
+	{
+		DataManager.battle.rule = new daBattleRule { strength = 2f };
+		var goblin = new BattleParam();
+		goblin.CreateEnemy(new EnemyInfo { eneid = 9001, hp = 150, attack = 200 });
+		Assert.Equal(500 * 3 / 2 * 2, goblin.hpMax);
+		Assert.Equal(100 / 10 * 2 * 2, goblin.normalAtk);
+
+		DataManager.quest.findDigest(215000).relation_id = new[] { 7015 };
+		DataManager.quest.enterQuest(215000);
+		var hero = new BattleParam();
+		hero.CreatePlayer(Armed(DataManager.user.player.GetCardInfoByIndex(1)), false, false, false, null);
+		var swordsman = new BattleParam();
+		swordsman.CreatePlayer(Armed(DataManager.user.player.GetCardInfoByIndex(2)), false, false, false, null);
+		Assert.Equal(1600, hero.hpMax);
+		Assert.Equal(450 / 10 * 3 / 2, hero.normalAtk);
+		Assert.Equal(300 / 10, swordsman.normalAtk);
+	}
+
+	// CharaMarker: an area skill's cells lie around the fighter's own cell (x counted across the
+	// field's width, z across its depth), row by row from the pattern's bits.
+	[Fact]
+	public void AreaSkillRangeMarksTheCellsAroundTheFighter()
+	{
+		BattleManager battle = EnterQuest();
+		battle.PauseGame(true);
+		CharaBehavior fighter = battle.GetMemberList(eCharaType.PLAYER, true, false, true, true)[0];
+		fighter.cachedTransform.position = GroundManager.GetPos(4, 1);
+		fighter._param.atvSkillID = (int)SKILL_TYPE.SNIPE_AREA;
+		// Row 1 of the pattern is the fighter's row: its own cell and the one ahead; row 2 the cell
+		// below.
+		fighter._param.skillparam2 = (1 << bhSkillUtil.AREA_WIDTH) | (1 << bhSkillUtil.AREA_WIDTH + 1) | (1 << 2 * bhSkillUtil.AREA_WIDTH);
+
+		var square = new GameObject("Square");
+		square.AddComponent<MeshRenderer>();
+		fighter.GetComponent<CharaMarker>().DispSkillRange(square, new GameObject("Circle"));
+		Vector3[] marked = GameObject.FindGameObjectsWithTag("RangeMark").Select(g => g.transform.position).OrderBy(p => p.x).ThenBy(p => p.z).ToArray();
+		Assert.Equal(new[] { GroundManager.GetPos(3, 1), GroundManager.GetPos(4, 1), GroundManager.GetPos(4, 2) }, marked);
+	}
+
+	// Skill flags are 64-bit: the master's flag keeps the bits past 31 (bullet, poison, magic
+	// circle) apart, and the weapon mask keeps only the weapon bits.
+	[Fact]
+	public void SkillFlagsKeepEveryBitOfTheMaster()
+	{
+		long flag = (1L << (int)ATTACK_FLAG.ISBULLET) | (1L << (int)ATTACK_FLAG.ISMAGICCIRCLE) | (1L << (int)ATTACK_FLAG.WEAPON_RIFLE) | (1L << (int)ATTACK_FLAG.POISON);
+		var master = new daSkill_J();
+		MiniJSON.Json.ToObject(master, (Dictionary<string, object>)MiniJSON.Json.Deserialize("{\"skilllist\":[{\"skillid\":9,\"flag\":" + flag + "}]}"));
+		var skills = new daSkill();
+		master.ToObject(skills);
+		skills.SortList();
+		long read = skills.get(9).flag;
+
+		Assert.Equal(flag, read);
+		Assert.True(Constants.GetAttackFlag(read, ATTACK_FLAG.ISBULLET));
+		Assert.False(Constants.GetAttackFlag(read, ATTACK_FLAG.IGNOREWALL));
+		Assert.True(Constants.GetAttackFlag(read, ATTACK_FLAG.ISMAGICCIRCLE));
+		Assert.Equal(1L << (int)ATTACK_FLAG.WEAPON_RIFLE, Constants.MaskAttackFlagWeapon(read));
+		Assert.Equal(1L << (int)ATTACK_FLAG.POISON, read & Constants.sAttackFlagBadStatusMask);
 	}
 }
