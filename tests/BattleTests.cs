@@ -140,10 +140,12 @@ public class BattleTests : IDisposable
 	}
 
 	[Fact]
-	public void PauseHoldsTheFieldAndGiveUpFromItEndsTheBattleAsLost()
+	public void PauseHoldsTheFieldSetsTheFastSpeedAndGivesUp()
 	{
 		BattleManager battle = EnterQuest();
+		Assert.Null(HostProgram.Touch("_battleGUI/_fastButton"));
 		Engine.Run(30);
+		Assert.Equal(Constants.BATTLE_SPEED_FAST, Time.timeScale);
 
 		Assert.Null(HostProgram.Touch("_battleGUI/_pauseButton"));
 		Engine.Step();
@@ -154,6 +156,16 @@ public class BattleTests : IDisposable
 		Engine.Run(60);
 		Assert.Equal(held, battle.GetAllCharaList().Select(c => c.cachedTransform.position).ToArray());
 
+		// The slider's end is 3x fast play; going on plays at it.
+		UISlider slider = UnityEngine.Object.FindObjectOfType<UISlider>();
+		slider.sliderValue = 1f;
+		Assert.Equal("3倍速", slider.transform.parent.FindChild("strval").GetComponent<UILabel>().text);
+		TapDialog("OKButton");
+		Assert.False(battle.IsPause());
+		Assert.Equal(3f, Time.timeScale);
+
+		Assert.Null(HostProgram.Touch("_battleGUI/_pauseButton"));
+		Engine.Step();
 		TapDialog("CancelButton");
 		Assert.Equal("ID_MSG_BATTLE_QUIT_TITLE", Dialog().transform.FindChild("TitleText").GetComponent<UILabel>().text);
 		TapDialog("OKButton");
