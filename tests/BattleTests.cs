@@ -34,7 +34,7 @@ public class BattleTests : IDisposable
 	// The player's whole state on the server stand-in, and its player part.
 	static JsonObject ServerState()
 	{
-		return GameServer.Data.Players.First();
+		return GameServer.Data.ByUid(DataManager.session.uid);
 	}
 
 	static JsonObject ServerPlayer()

@@ -109,14 +109,6 @@ namespace GameServer
 			return null;
 		}
 
-		/// <summary>No players: the store of a server just started.</summary>
-		internal static void Clear()
-		{
-			_byAccount.Clear();
-			_bySid.Clear();
-			_players.Clear();
-		}
-
 		public static IEnumerable<JsonObject> Players
 		{
 			get { return _players; }

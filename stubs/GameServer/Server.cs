@@ -34,7 +34,6 @@ namespace GameServer
 				probe.Stop();
 			}
 			BaseUrl = "http://127.0.0.1:" + port;
-			Data.Clear();
 			_listener = new HttpListener();
 			_listener.Prefixes.Add(BaseUrl + "/");
 			_listener.Start();
