@@ -8,6 +8,7 @@ public enum DP_RESULT : int
   DP_RESULT_SUCCESS = OK, // the name of success the stone refresh uses
   COMPLETE = OK, // the name of success the battle result uses
   RESULT_OK = OK, // the name of success the account transfer uses
+  DP_OK = OK, // the name of success the shop uses
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,

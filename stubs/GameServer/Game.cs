@@ -246,7 +246,8 @@ namespace GameServer
 				return Res(-401);	// FATAL_BATTLE_NON_EXIST_BATTLE
 			req.Player["entry"] = null;
 			JsonObject pl = Player(req);
-			var earning = new JsonObject { ["prevLv"] = I(pl["lv"]), ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray() };
+			var earning = new JsonObject { ["prevLv"] = I(pl["lv"]), ["prevExpRate"] = ExpRate(pl), ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray(),
+				["bonus"] = new JsonObject { ["t"] = false, ["d"] = false, ["s"] = false }, ["bonus_gold"] = 0 };
 			int cardsBefore = ((JsonArray)pl["card"]).Count;
 			if (req.Int("result") == 1 && I(entry["mode"]) == 0) {
 				JsonObject q = Data.Row("master/quest", "digest", "quest_id", I(entry["id"]));
@@ -268,6 +269,8 @@ namespace GameServer
 			for (int i = cardsBefore; i < cards.Count; i++)
 				((JsonArray)earning["card"]).Add(cards[i].DeepClone());
 			earning["nowLv"] = I(pl["lv"]);
+			earning["nowExpRate"] = ExpRate(pl);
+			earning["expToNext"] = I(pl["next_exp"]) - I(pl["exp"]);
 			earning["nowMoney"] = Item(pl, MONEY);
 			JsonObject o = Part(req, "user");
 			o["quest"] = Quests(req);
@@ -279,6 +282,13 @@ namespace GameServer
 		{
 			Give(player, I(d["type"]), I(d["id"]), I(d["val"]));
 			((JsonArray)earning["treasure"]).Add(d.DeepClone());
+		}
+
+		/// <summary>The part of the player's level done (0-1); a level takes 100 x lv exp, as AddExp counts.</summary>
+		static float ExpRate(JsonObject pl)
+		{
+			int span = 100 * I(pl["lv"]);
+			return 1f - (float)(I(pl["next_exp"]) - I(pl["exp"])) / span;
 		}
 
 		static void AddExp(JsonObject pl, int exp)
@@ -461,7 +471,7 @@ namespace GameServer
 			if (I(pl["cardMax"]) + 5 > Config("card_limit"))
 				return Res(108);	// ERR_USER_OVER_CARD_MAX_LIMIT
 			if (!Pay(pl, USE_STONE, 0, 1))
-				return Res(1001);
+				return Res(1404);	// ERR_PURCHASE_LACK, as the shop reads it
 			pl["cardMax"] = I(pl["cardMax"]) + 5;
 			return Part(req, "user");
 		}
@@ -522,9 +532,10 @@ namespace GameServer
 			return goods;
 		}
 
+		/// <summary>The goods, and the stones on sale for money (the shop shows the stone button only with them).</summary>
 		static JsonObject ShopList(Request req)
 		{
-			return new JsonObject { ["shop"] = new JsonObject { ["list"] = ShopGoods(req) } };
+			return new JsonObject { ["shop"] = new JsonObject { ["list"] = ShopGoods(req), ["purchase"] = StonePurchase() } };
 		}
 
 		/// <summary>Query: goods, num. Pays the price in stones and hands over the goods' item.</summary>
@@ -551,7 +562,12 @@ namespace GameServer
 		/// <summary>The stones on sale for money: the list the platform's payment is asked about.</summary>
 		static JsonObject StoneList(Request req)
 		{
-			return new JsonObject { ["shop"] = new JsonObject { ["purchase"] = new JsonObject { ["list"] = Data.File("stone"), ["validtime"] = Now + 3600 } } };
+			return new JsonObject { ["shop"] = new JsonObject { ["purchase"] = StonePurchase() } };
+		}
+
+		static JsonObject StonePurchase()
+		{
+			return new JsonObject { ["list"] = Data.File("stone"), ["validtime"] = Now + 3600 };
 		}
 
 		static JsonObject StoneGet(Request req)

@@ -275,8 +275,10 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject go in Objects.ToArray())
-				if (!go._destroyed && go.transform.parent == null) DestroyNow(go);
+			// Rounds, as an OnDisable or OnDestroy may make a new object (a manager's instance asked for) that must go too.
+			for (int round = 0; round < 5 && Objects.Exists(go => !go._destroyed); round++)
+				foreach (GameObject go in Objects.ToArray())
+					if (!go._destroyed && go.transform.parent == null) DestroyNow(go);
 			Objects.Clear();
 			_coroutines.Clear();
 			_invokes.Clear();
