@@ -68,7 +68,7 @@ public class DebugWebTests : LoggedIn
 		Engine.Pause(true);
 		var scheduled = AndroidJavaObject.Calls.Where(c => c.method == "localPushNotification").ToList();
 		Assert.Single(scheduled);
-		Assert.Equal(600000L, scheduled[0].args[3]);
+		Assert.InRange((long)scheduled[0].args[3], 599000L, 600000L);	// 700000 if measured from the local clock
 		Assert.Equal(105, scheduled[0].args[4]);
 		Assert.Equal(new object[] { 105, 106, 107 }, AndroidJavaObject.Calls.Where(c => c.method == "cancelLocalPushNotification").Select(c => c.args[0]));
 
