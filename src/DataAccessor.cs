@@ -421,7 +421,24 @@ public class DataAccessor : MonoBehaviour
 	{
 		string list = (missions == null) ? string.Empty : string.Join(",", Array.ConvertAll(missions, m => m.ToString()));
 		Send("/quest/result?result=" + (int)result + "&mission=" + list + "&damage=" + damage, null,
-			(res, answer) => callback(res, DataManager.battle.earning));
+			(res, answer) => {
+				Dictionary<string, object> conquest = Part(answer, "conquest");
+				if (res == DP_RESULT.OK && conquest != null)
+				{
+					// The map shows the stronghold fought, or the expedition's result when it ended.
+					Dictionary<string, object> expedition = Part(conquest, "expedition");
+					if (expedition != null)
+					{
+						DataManager.conquest.setExpedition(true);
+						DataManager.conquest.setRewardPoint(Convert.ToInt32(expedition["point"]), Convert.ToInt32(expedition["total"]));
+					}
+					else if (DataManager.conquest.execCurrent != null)
+					{
+						DataManager.conquest.setPreBattleBaseId(DataManager.conquest.execCurrent.base_id);
+					}
+				}
+				callback(res, DataManager.battle.earning);
+			});
 	}
 
 	/// <summary>
@@ -649,6 +666,14 @@ public class DataAccessor : MonoBehaviour
 	//------------------------------------------------------------
 	// イベント
 	//------------------------------------------------------------
+	/// <summary>
+	/// Takes the reward of a mission whose goal is reached; it then leaves the list.
+	/// </summary>
+	public void getMissionReward(Action<DP_RESULT> callback, int missionId, bool repeat, MissionType type)
+	{
+		Send("/mission/reward?id=" + missionId + "&type=" + (repeat ? 2 : (int)type), null, callback);
+	}
+
 	public void getEventBanner(Action<DP_RESULT> callback)
 	{
 		Send("/event/banner", null, callback);

@@ -525,8 +525,8 @@ public class MissionListItem : MonoBehaviour {
 				
 				int limit_time = mission.limit_time;
 
-				string timeStr = DataManager.getDiffTime( limit_time, true );
-				_txtTimeLimit.text = "离受领结束为止　" + timeStr;
+				string limitStr = DataManager.getDiffTime( limit_time, true );
+				_txtTimeLimit.text = "离受领结束为止　" + limitStr;
 
 				// For a cleared repeat mission the deadline becomes the receipt limit instead of
 				// the mission end.

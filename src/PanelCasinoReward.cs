@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// What the casino's quests can win, opened from the casino panel; closing tells the panel.
+/// What the casino's quests can win (each quest with its reward), opened from the casino panel;
+/// closing tells the panel.
 /// </summary>
 public class PanelCasinoReward : MonoBehaviour
 {
@@ -17,7 +18,14 @@ public class PanelCasinoReward : MonoBehaviour
 			if (quests[i] == null) {
 				continue;
 			}
-			text += quests[i].name + "\n";
+			text += quests[i].name;
+			if (quests[i].reward != null) {
+				string iconName;
+				string itemName;
+				ItemTreasureBox.GetIconName(quests[i].reward, out iconName, out itemName);
+				text += "  " + itemName + " x " + quests[i].reward.val;
+			}
+			text += "\n";
 		}
 		_txtReward.text = text.TrimEnd('\n');
 	}

@@ -187,10 +187,8 @@ public class PanelConquestStageList : MonoBehaviour
 			int num2 = 0;
 			if (this._curListIdx < 0)
 			{
-				// C# % keeps the sign of the left operand, so a negative _curListIdx gives a
-				// negative remainder here and the result can fall below zero, which the next check
-				// wraps to the last block.
-				num2 = blockNum - 1 + this._curListIdx % num;
+				// C# % keeps the sign of the left operand, so the remainder is brought into 0..num-1.
+				num2 = ((blockNum - 1 + this._curListIdx) % num + num) % num;
 			}
 			else
 			{
@@ -237,7 +235,7 @@ public class PanelConquestStageList : MonoBehaviour
 				}
 				else
 				{
-					num2 = blockNum + 1 + this._curListIdx % num;
+					num2 = ((blockNum + 1 + this._curListIdx) % num + num) % num;
 				}
 			}
 			else

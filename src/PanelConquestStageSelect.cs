@@ -273,6 +273,7 @@ public class PanelConquestStageSelect : MonoBehaviour
                     {
                         SequenceManager.ChangeSequence("Reward");
                         PlayerPrefs.SetInt("ConquestStageNum", _divisionList.getCurrentExpenditionCount());
+                        _state = eState.Finish;
                     }
                     _changeGetSequenceCount += Time.deltaTime;
                 }

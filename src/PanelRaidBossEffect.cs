@@ -1,11 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Appearance of a raid boss the player has met: shows the boss's level for a while, then
+/// Appearance of a raid boss the player has met: shows the boss's name and level for a while, then
 /// reports the end to the object and method given to Initialize.
 /// </summary>
 public class PanelRaidBossEffect : MonoBehaviour
 {
+	public UILabel _bossName;
 	public UILabel _bossLv;
 
 	private readonly float _effectTime = 2.0f;
@@ -18,6 +19,8 @@ public class PanelRaidBossEffect : MonoBehaviour
 	{
 		_parentObj = parent;
 		_endFunc = endFunc;
+		RaidBossParam boss = DataManager.raid.findRaidInfo(bossId);
+		_bossName.text = (boss != null && boss.boss_param != null) ? boss.boss_param.name : string.Empty;
 		_bossLv.text = "Lv." + bossLv;
 		gameObject.SetActive(false);
 	}

@@ -67,6 +67,9 @@ public class PanelTown : MonoBehaviour
 	/// <summary>Time left of the leaving animation; negative while not leaving.</summary>
 	private float _dismissCounter = -1.0f;
 	private PanelConquestStageSelect _stageSelect = null;
+	/// <summary>The camp (first) and the strongholds of the conquest town.</summary>
+	private List<ConquestListItem> _conquestItems = new List<ConquestListItem>();
+	private PanelConquestWindow _conquestWindow = null;
 
 	void Update()
 	{
@@ -135,6 +138,7 @@ public class PanelTown : MonoBehaviour
 			_btnBar.SetActive(place.gacha > 0);
 		}
 		ResetQuestList();
+		ResetConquestField();
 		_state = LandmarkState.Max;
 	}
 
@@ -196,11 +200,14 @@ public class PanelTown : MonoBehaviour
 			NGUITools.Destroy(_questItems[i]);
 		}
 		_questItems.Clear();
+		GameObject prefab = Resources.Load("2D/Prefab/Map/QuestItem") as GameObject;
+		if (SeqMap.isRaidTown) {
+			ResetRaidList(prefab);
+		}
 		if (_quests == null) {
 			return;
 		}
 
-		GameObject prefab = Resources.Load("2D/Prefab/Map/QuestItem") as GameObject;
 		for (int i = 0; i < _quests.Length; i++) {
 			QuestDigest quest = _quests[i];
 			// Routes are fought from the area map, and a quest outside its hours is not offered.
@@ -299,14 +306,96 @@ public class PanelTown : MonoBehaviour
 	}
 
 	//-------------------------------------
+	// レイド
+	//-------------------------------------
+	/// <summary>The raid town lists the bosses of the raid; a boss is fought with one soul.</summary>
+	private void ResetRaidList(GameObject prefab)
+	{
+		for (int i = 0; i < DataManager.raid.list.Length; i++) {
+			RaidBossParam boss = DataManager.raid.list[i];
+			GameObject obj = NGUITools.AddChild(_gridQuest.gameObject, prefab);
+			obj.name = string.Format("RaidItem_{0:D2}", i);
+			UIButtonMessage msg = obj.GetComponent<UIButtonMessage>();
+			msg.target = gameObject;
+			msg.functionName = "SelectRaid";
+			obj.transform.FindChild("Label_Name").GetComponent<UILabel>().text = boss.boss_param.name;
+			obj.transform.FindChild("Label_Info").GetComponent<UILabel>().text = "Lv." + boss.boss_param.lv;
+			_questItems.Add(obj);
+		}
+	}
+
+	private void SelectRaid(GameObject obj)
+	{
+		if (_state != LandmarkState.Update) {
+			return;
+		}
+		SoundManager.GetSePlayer().PlaySE("SE_FIX");
+		int index = 0;
+		int.TryParse(obj.name.Substring(obj.name.LastIndexOf('_') + 1), out index);
+		_selectedRaidBoss = DataManager.raid.list[index];
+		DataManager.raid.execCurrent = _selectedRaidBoss;
+		DataManager.raid.usingSoul = 1;
+		// 魂力が足りなければ回復を選ばせる
+		_state = (DataManager.user.player.powerNow >= DataManager.raid.usingSoul) ? LandmarkState.SelectRaid : LandmarkState.CheckSoul;
+	}
+
+	//-------------------------------------
 	// 討伐戦
 	//-------------------------------------
+	/// <summary>
+	/// The conquest town: a camp, which opens the expedition window, and the strongholds of the field.
+	/// Coming in while no expedition is under way opens the expedition window at once.
+	/// </summary>
+	private void ResetConquestField()
+	{
+		CloseConquestWindow();
+		for (int i = 0; i < _conquestItems.Count; i++) {
+			_conquestItems[i].DestroyItem();
+		}
+		_conquestItems.Clear();
+		if (!SeqMap.isConquestTown) {
+			return;
+		}
+		GameObject prefab = Resources.Load("2D/Prefab/NetEvent/ConquestListItem") as GameObject;
+		AddConquestItem(prefab, new ConquestParam(), true);
+		for (int i = 0; i < DataManager.conquest.param.Length; i++) {
+			AddConquestItem(prefab, DataManager.conquest.param[i], false);
+		}
+		if (DataManager.conquest.data != null && !DataManager.conquest.data.trying) {
+			CreateConquestStageSelect(PanelConquestStageSelect.eWindowType.StageSelect, PlayerPrefs.GetInt("ConquestStageNum", DataManager.conquest.data.reached_expedition_cnt + 1));
+		}
+	}
+
+	private void AddConquestItem(GameObject prefab, ConquestParam info, bool isHome)
+	{
+		GameObject obj = NGUITools.AddChild(_nullConquest, prefab);
+		obj.name = isHome ? "ConquestListItem_Camp" : string.Format("ConquestListItem_{0:D2}", info.base_id);
+		obj.transform.localPosition = new Vector3(-360.0f + 240.0f * _conquestItems.Count, (_conquestItems.Count % 2 == 0) ? 60.0f : -60.0f, 0.0f);
+		ConquestListItem item = obj.GetComponent<ConquestListItem>();
+		item.InitConquestItem(_texManager, gameObject, info, isHome);
+		item.FinishFadeIn();
+		_conquestItems.Add(item);
+	}
+
+	private void ShowConquestField(bool show)
+	{
+		for (int i = 0; i < _conquestItems.Count; i++) {
+			if (show) {
+				_conquestItems[i].BringIn();
+			}
+			else {
+				_conquestItems[i].Dismiss();
+			}
+		}
+	}
+
 	/// <summary>
 	/// Opens the expedition window of the conquest on the given stage; the clear type shows the
 	/// rewards of the last expedition first.
 	/// </summary>
 	public void CreateConquestStageSelect(PanelConquestStageSelect.eWindowType type, int currentStage)
 	{
+		ShowConquestField(false);
 		if (_stageSelect == null) {
 			GameObject obj = NGUITools.AddChild(_nullConquest, Resources.Load("2D/Prefab/NetEvent/Panel_ConquestStageSelect") as GameObject);
 			obj.name = "Panel_ConquestStageSelect";
@@ -315,16 +404,47 @@ public class PanelTown : MonoBehaviour
 		_stageSelect.InitWindow(gameObject, _texManager, type, "SelectConquestStage", DataManager.conquest.getRewardItem(), currentStage);
 	}
 
+	/// <summary>The expedition's result has been shown (the window is back to choosing) or the window is gone.</summary>
 	public bool isConquestResultEnd()
 	{
-		return _stageSelect == null || !_stageSelect.gameObject.activeSelf;
+		return _stageSelect == null || !_stageSelect.gameObject.activeSelf || _stageSelect.IsDone();
 	}
 
-	/// <summary>A conquest battle has ended: its stronghold is shown again on the expedition window.</summary>
+	/// <summary>A conquest battle has ended: the stronghold's window shows how it stands now.</summary>
 	public void ConquestBattleFinish(ConquestParam param)
 	{
-		_selectedConquest = param;
-		CreateConquestStageSelect(PanelConquestStageSelect.eWindowType.StageSelect, DataManager.conquest.data.expedition_cnt);
+		_selectedConquest = null;
+		if (param == null) {
+			return;
+		}
+		CloseConquestStageSelect();
+		OpenConquestWindow(param, true);
+	}
+
+	private void CloseConquestStageSelect()
+	{
+		if (_stageSelect != null) {
+			_stageSelect.Dismiss(true);
+			_stageSelect = null;
+		}
+		ShowConquestField(true);
+	}
+
+	private void OpenConquestWindow(ConquestParam info, bool result)
+	{
+		CloseConquestWindow();
+		GameObject obj = NGUITools.AddChild(_nullConquest, Resources.Load("2D/Prefab/NetEvent/Panel_ConquestWindow") as GameObject);
+		obj.name = "Panel_ConquestWindow";
+		_conquestWindow = obj.GetComponent<PanelConquestWindow>();
+		_conquestWindow.InitWindow(gameObject, _texManager, info.status, result, info);
+	}
+
+	private void CloseConquestWindow()
+	{
+		if (_conquestWindow != null) {
+			_conquestWindow.Dismiss(true);
+			_conquestWindow = null;
+		}
 	}
 
 	public void ClearConquestState()
@@ -337,6 +457,96 @@ public class PanelTown : MonoBehaviour
 	public void RecoverCPEnd()
 	{
 		_state = (_selectedConquest != null) ? LandmarkState.SelectConquest : LandmarkState.Update;
+	}
+
+	//-------------------------------------
+	// 討伐戦の窓からの通知
+	//-------------------------------------
+	/// <summary>The expedition window's start: the field of that expedition.</summary>
+	private void SelectConquestStage(int stage)
+	{
+		PlayerPrefs.SetInt("ConquestStageNum", stage);
+		CloseConquestStageSelect();
+	}
+
+	/// <summary>The expedition window's back: to the field of the expedition under way.</summary>
+	private void SelectConquestBack()
+	{
+		CloseConquestStageSelect();
+	}
+
+	/// <summary>The camp of the field opens the expedition window (open), the window's camp button closes it.</summary>
+	private void SelectConquestHome(bool open)
+	{
+		if (!open) {
+			CloseConquestStageSelect();
+			return;
+		}
+		if (_state != LandmarkState.Update || _conquestWindow != null) {
+			return;
+		}
+		SoundManager.GetSePlayer().PlaySE("SE_FIX");
+		int stage = DataManager.conquest.data.trying ? DataManager.conquest.data.expedition_cnt : PlayerPrefs.GetInt("ConquestStageNum", DataManager.conquest.data.reached_expedition_cnt + 1);
+		CreateConquestStageSelect(PanelConquestStageSelect.eWindowType.StageSelect, stage);
+	}
+
+	/// <summary>The expedition window's home: the conquest town is left.</summary>
+	private void GoHome()
+	{
+		SoundManager.GetSePlayer().PlaySE("SE_CANCEL");
+		CloseConquestStageSelect();
+		_state = LandmarkState.ExitConquest;
+	}
+
+	/// <summary>The golden flute of the expedition window starts the bravery time.</summary>
+	private void EntryBraveryTime()
+	{
+		SequenceManager.ShowProgressIcon(true);
+		DataManager.accessor.entryBraveryTime((DP_RESULT res) => {
+			SequenceManager.ShowProgressIcon(false);
+			if (this == null) {
+				return;
+			}
+			if (res == DP_RESULT.SUCCESS) {
+				SoundManager.GetSePlayer().PlaySE("SE_EVENT_OPEN");
+			}
+			else {
+				SequenceManager.SetErrorWindow(delegate(bool ok) { }, "目觉的黄金笛无法使用。\n请重新选择一次。(Err:" + (int)res + ")", "OK");
+			}
+		});
+	}
+
+	/// <summary>A stronghold of the field: its window, to attack it or see how it stands.</summary>
+	private void SelectConquestBattle(ConquestParam info)
+	{
+		if (_state != LandmarkState.Update || _conquestWindow != null || _stageSelect != null) {
+			return;
+		}
+		OpenConquestWindow(info, false);
+	}
+
+	/// <summary>
+	/// The stronghold window's choice (its target is DataManager.conquest.execCurrent): an attack goes
+	/// to the battle, through the courage recovery when the attack takes more courage than is left;
+	/// the item opens the recovery; anything else closes the window.
+	/// </summary>
+	private void selectCommand(PanelConquestWindow.ConquestWindowSelectType type)
+	{
+		CloseConquestWindow();
+		switch (type) {
+		case PanelConquestWindow.ConquestWindowSelectType.ExecAttack:
+		case PanelConquestWindow.ConquestWindowSelectType.FullAttack:
+			_selectedConquest = DataManager.conquest.execCurrent;
+			_state = (DataManager.conquest.useBraveNum > DataManager.conquest.braveNow) ? LandmarkState.CheckBrave : LandmarkState.SelectConquest;
+			break;
+		case PanelConquestWindow.ConquestWindowSelectType.UseItem:
+			_selectedConquest = null;
+			_state = LandmarkState.CheckBrave;
+			break;
+		default:
+			_state = LandmarkState.Update;
+			break;
+		}
 	}
 
 	//-------------------------------------

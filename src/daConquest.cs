@@ -302,6 +302,26 @@ public class daConquest
 		return num;
 	}
 
+	/// <summary>
+	/// The enemy stages of an expedition.
+	/// </summary>
+	public List<ConquestStageInfo> getStageInfo(int expeditionCnt)
+	{
+		List<ConquestStageInfo> list = new List<ConquestStageInfo>();
+		ConquestExpenditionData e = getCurrentExpenditionData();
+		if( e != null && e.stage_info != null )
+		{
+			foreach( ConquestStageInfo info in e.stage_info )
+			{
+				if( info.expedition_cnt == expeditionCnt )
+				{
+					list.Add(info);
+				}
+			}
+		}
+		return list;
+	}
+
 	public int getLastExpenditionNum()
 	{
 		ConquestExpenditionData e = getCurrentExpenditionData();

@@ -3,6 +3,7 @@
 // gauges (AP, soul, courage) are refill times, as the client reads them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 using static GameServer.Data;
 
@@ -215,6 +216,11 @@ namespace GameServer
 				Spend(data, "cmdRefillTime", 1, recover);
 			}
 			baseRow["deck_id"] = req.Int("party");
+			if (!(bool)data["trying"]) {
+				// An expedition starts at the furthest one not yet reached.
+				data["trying"] = true;
+				data["expedition_cnt"] = Math.Min(I(data["reached_expedition_cnt"]) + 1, I(c["expendition"][0]["last_expedition_cnt"]));
+			}
 			JsonObject o = Entry(req, 2, req.Int("base"), baseRow["bg"], null);
 			o["conquest"] = req.Player["conquest"].DeepClone();
 			return o;
@@ -249,6 +255,9 @@ namespace GameServer
 					foreach (JsonNode t in treasures)
 						GiveDetail(req.Player, t, earning);
 			}
+			if (req.Int("result") == 1 && I(entry["mode"]) == 0)
+				CountMissions(req, I(entry["id"]));
+			bool expedition = I(entry["mode"]) == 2 && ConquestResult(req, I(entry["id"]), req.Int("result") == 1);
 			JsonArray cards = (JsonArray)pl["card"];
 			for (int i = cardsBefore; i < cards.Count; i++)
 				((JsonArray)earning["card"]).Add(cards[i].DeepClone());
@@ -257,7 +266,77 @@ namespace GameServer
 			JsonObject o = Part(req, "user");
 			o["quest"] = Quests(req);
 			o["battle"] = new JsonObject { ["earning"] = earning };
+			if (I(entry["mode"]) == 2) {
+				o["conquest"] = req.Player["conquest"].DeepClone();
+				if (expedition)
+					o["conquest"]["expedition"] = new JsonObject { ["point"] = ((JsonArray)req.Player["conquest"]["param"]).Count, ["total"] = I(req.Player["conquest"]["data"]["reached_expedition_cnt"]) };
+			}
 			return o;
+		}
+
+		/// <summary>
+		/// The stronghold fought: a win smashes it, a loss leaves it a wave further on. When every stronghold
+		/// is smashed the expedition ends (true): it counts as reached, its first-clear reward is given once
+		/// (reward_item), and the strongholds stand again for the next one.
+		/// </summary>
+		static bool ConquestResult(Request req, int baseId, bool win)
+		{
+			JsonObject c = (JsonObject)req.Player["conquest"], data = (JsonObject)c["data"];
+			bool all = true;
+			foreach (JsonNode p in (JsonArray)c["param"]) {
+				if (I(p["base_id"]) == baseId) {
+					p["status"] = win ? 1 : I(p["status"]);
+					p["wave"] = win ? I(p["max_wave"]) : Math.Min(I(p["wave"]) + 1, I(p["max_wave"]));
+					p["turn"] = I(p["turn"]) + 1;
+				}
+				all &= I(p["status"]) == 1;
+			}
+			c["reward_item"] = new JsonArray();
+			if (!all)
+				return false;
+			int cnt = I(data["expedition_cnt"]);
+			if (cnt > I(data["reached_expedition_cnt"])) {
+				data["reached_expedition_cnt"] = cnt;
+				foreach (JsonNode r in (JsonArray)c["expendition"][0]["first_clear_reward"])
+					if (I(r["expedition_cnt"]) == cnt)
+						foreach (JsonNode d in (JsonArray)r["reward"]) {
+							Give(req.Player, I(d["type"]), I(d["id"]), I(d["val"]));
+							((JsonArray)c["reward_item"]).Add(d.DeepClone());
+						}
+			}
+			data["trying"] = false;
+			foreach (JsonNode p in (JsonArray)c["param"]) {
+				p["status"] = 0;
+				p["wave"] = 0;
+				p["deck_id"] = -1;
+			}
+			return true;
+		}
+
+		/// <summary>A won quest counts for the missions that name it and for every repeat mission.</summary>
+		static void CountMissions(Request req, int questId)
+		{
+			JsonObject m = (JsonObject)req.Player["missionlist"];
+			foreach (string list in new[] { "normal", "events", "repeat" })
+				foreach (JsonNode d in (JsonArray)m[list])
+					if (list == "repeat" || ((JsonArray)d["quest_id"]).Any(q => I(q) == questId))
+						d["cur_num"] = Math.Min(I(d["cur_num"]) + 1, I(d["max_num"]));
+		}
+
+		/// <summary>Query: id, type (0 normal, 1 event, 2 repeat). A mission whose goal is reached hands over its reward and leaves the list.</summary>
+		static JsonObject MissionReward(Request req)
+		{
+			JsonArray list = (JsonArray)req.Player["missionlist"][new[] { "normal", "events", "repeat" }[Math.Clamp(req.Int("type"), 0, 2)]];
+			foreach (JsonNode d in list) {
+				if (I(d["id"]) != req.Int("id"))
+					continue;
+				if (I(d["cur_num"]) < I(d["max_num"]))
+					return Res(1710);	// ERR_MISSION_INVALID_STATUS
+				Give(req.Player, I(d["reward"]["type"]), I(d["reward"]["id"]), I(d["reward"]["val"]));
+				list.Remove(d);
+				return Part(req, "user", "missionlist");
+			}
+			return Res(1708);	// ERR_MISSION_USER_DATA_NONE
 		}
 
 		static void GiveDetail(JsonObject player, JsonNode d, JsonObject earning)
@@ -285,11 +364,11 @@ namespace GameServer
 			return Part(req, "user");
 		}
 
-		/// <summary>Starts the bravery time of the conquest event (costs a stone).</summary>
+		/// <summary>Starts the bravery time of the conquest event (costs a golden flute, item 19).</summary>
 		static JsonObject BraveryTime(Request req)
 		{
-			if (!Pay(Player(req), USE_STONE, 0, 1))
-				return Res(1001);
+			if (!Pay(Player(req), 1, 19, 1))
+				return Res(703);	// ERR_ITEM_LACK
 			req.Player["conquest"]["data"]["bravery_end"] = Now + 30 * 60;
 			return Part(req, "user", "conquest");
 		}

@@ -39,6 +39,7 @@ namespace GameServer
 			{ "/conquest/bravery", BraveryTime },
 			{ "/conquest/check", ConquestCheck },
 			{ "/conquest/dawn", ConquestDawn },
+			{ "/mission/reward", MissionReward },
 			{ "/card/party", SetParties },
 			{ "/card/lock", CardLock },
 			{ "/card/compose", Compose },
