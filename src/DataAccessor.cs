@@ -33,6 +33,8 @@ public class DataAccessor : MonoBehaviour
 	{
 		using (WebClient web = WebClient.Post(provider.ServerHost, path, form, retry))
 		{
+			// Run nested, so the ReturnToTitle WebClient throws on a fatal answer ends this request
+			// too, without a callback.
 			yield return web.WaitAPIResponse(processException);
 			Dictionary<string, object> answer = web.jsonData as Dictionary<string, object>;
 			DP_RESULT res = (answer != null && answer.ContainsKey("res")) ? (DP_RESULT)Convert.ToInt32(answer["res"]) : DP_RESULT.ERR_INVALID_RESPONSE;
@@ -84,10 +86,16 @@ public class DataAccessor : MonoBehaviour
 				Json.ToObject(DataManager.user.player, player);
 			}
 		}
-		Fill(answer, "session", DataManager.session);
 		Fill(answer, "gameinfo", DataManager.gameinfo);
 		Fill(answer, "quest", DataManager.quest);
-		Fill(answer, "battle", DataManager.battle);
+		if ((part = Part(answer, "battle")) != null)
+		{
+			ReadBattle(part);
+		}
+		if ((part = Part(answer, "eneset")) != null)
+		{
+			BattleDataManager.SetEnemyList(Convert.ToInt32(part["id"]), Json.ToObjectArray<EnesetList[]>(part["list"]));
+		}
 		Fill(answer, "missionlist", DataManager.missionlist);
 		Fill(answer, "raid", DataManager.raid);
 		Fill(answer, "conquest", DataManager.conquest);
@@ -99,6 +107,32 @@ public class DataAccessor : MonoBehaviour
 		{
 			DataManager.quest.updateMap();
 		}
+	}
+
+	/// <summary>
+	/// The battle of an entry or result: rule and condition through their _J shapes, the rest by
+	/// name into DataManager.battle.
+	/// </summary>
+	static void ReadBattle(Dictionary<string, object> battle)
+	{
+		Dictionary<string, object> part;
+		if ((part = Part(battle, "rule")) != null)
+		{
+			daBattleRule_J rule = new daBattleRule_J();
+			Json.ToObject(rule, part);
+			DataManager.battle.rule = new daBattleRule();
+			rule.ToObject(DataManager.battle.rule);
+		}
+		if ((part = Part(battle, "condition")) != null)
+		{
+			daBattleCondition_J condition = new daBattleCondition_J();
+			Json.ToObject(condition, part);
+			DataManager.battle.condition = new daBattleCondition();
+			condition.ToObject(DataManager.battle.condition);
+		}
+		battle.Remove("rule");
+		battle.Remove("condition");
+		Json.ToObject(DataManager.battle, battle);
 	}
 
 	static Dictionary<string, object> Part(Dictionary<string, object> answer, string key)
@@ -415,12 +449,12 @@ public class DataAccessor : MonoBehaviour
 
 	/// <summary>
 	/// Ends the battle entered last: missions holds one flag a mission of the quest (1: achieved),
-	/// damage what a raid boss took. The callback gets the earnings (DataManager.battle.earning).
+	/// continueNum the continues used. The callback gets the earnings (DataManager.battle.earning).
 	/// </summary>
-	public void battleResult(Action<DP_RESULT, daBattleEarning> callback, BattleResult result, int[] missions, int damage)
+	public void battleResult(Action<DP_RESULT, daBattleEarning> callback, BattleResult result, int[] missions, int continueNum)
 	{
 		string list = (missions == null) ? string.Empty : string.Join(",", Array.ConvertAll(missions, m => m.ToString()));
-		Send("/quest/result?result=" + (int)result + "&mission=" + list + "&damage=" + damage, null,
+		Send("/quest/result?result=" + (int)result + "&mission=" + list + "&continue=" + continueNum, null,
 			(res, answer) => {
 				Dictionary<string, object> conquest = Part(answer, "conquest");
 				if (res == DP_RESULT.OK && conquest != null)
@@ -559,9 +593,53 @@ public class DataAccessor : MonoBehaviour
 		Send("/present/list", null, callback);
 	}
 
+	/// <summary>
+	/// The cards among the presents received go to the reward screen's queue (SeqReward).
+	/// </summary>
 	public void receivePresent(Action<DP_RESULT> callback, long[] presents)
 	{
-		Send("/present/receive", Form("idx", Join(presents)), callback);
+		Send("/present/receive", Form("idx", Join(presents)), (res, answer) => {
+			if (res == DP_RESULT.OK)
+			{
+				QueueCards(answer);
+			}
+			callback(res);
+		});
+	}
+
+	/// <summary>
+	/// A draw at a bar (gachaId: the place's gacha) paid with arcana points (NORMAL) or stones
+	/// (STONE); the cards drawn go to the reward screen's queue.
+	/// </summary>
+	public void execGacha(Action<DP_RESULT> callback, GACHAMODE mode, int gachaId)
+	{
+		Send("/gacha/draw?mode=" + (int)mode + "&gacha=" + gachaId, null, (res, answer) => {
+			if (res == DP_RESULT.OK)
+			{
+				QueueCards(answer);
+			}
+			callback(res);
+		});
+	}
+
+	/// <summary>
+	/// The cards an answer hands over ("cards") make one list of the reward screen's queue.
+	/// </summary>
+	static void QueueCards(Dictionary<string, object> answer)
+	{
+		object value;
+		List<object> cards = answer.TryGetValue("cards", out value) ? value as List<object> : null;
+		if (cards == null || cards.Count == 0)
+		{
+			return;
+		}
+		SeqReward.CreateNewCardList();
+		foreach (object c in cards)
+		{
+			CardInfo card = new CardInfo();
+			Json.ToObject(card, c as Dictionary<string, object>);
+			SeqReward.AddCardList(card);
+		}
 	}
 
 	public void getFriendList(Action<DP_RESULT> callback)

@@ -75,12 +75,19 @@ namespace GameServer
 			return true;
 		}
 
-		/// <summary>A new card of the player from its master row: a character (cards.json chara rows) or a material.</summary>
+		/// <summary>
+		/// A new card of the player from its master row: a character (cards.json chara rows) or a material;
+		/// is_new when the player held no card of it.
+		/// </summary>
 		static JsonObject NewCard(JsonObject pl, int type, int id)
 		{
 			long idx = L(pl["cardIdx"]) + 1;
 			pl["cardIdx"] = idx;
-			var card = new JsonObject { ["idx"] = idx, ["ID"] = id, ["type"] = type, ["lv"] = 1, ["is_new"] = true };
+			bool isNew = true;
+			foreach (JsonNode c in (JsonArray)pl["card"])
+				if (I(c["ID"]) == id && I(c["type"]) == type)
+					isNew = false;
+			var card = new JsonObject { ["idx"] = idx, ["ID"] = id, ["type"] = type, ["lv"] = 1, ["is_new"] = isNew };
 			JsonObject row = type == 0 ? Data.Row("master/chara", "charainfo", "cid", id) : null;
 			if (row != null) {
 				card["rarity"] = row["rarity"]?.DeepClone();
@@ -157,11 +164,19 @@ namespace GameServer
 			return new JsonObject { ["digest"] = digest, ["current"] = current, ["next_main"] = nextMain };
 		}
 
-		static JsonObject Entry(Request req, int mode, int id, JsonNode bg, JsonNode drama)
+		/// <summary>
+		/// The answer of an entry: the battle (mode, id, field, party, story, rule) and its enemy waves
+		/// (Data/eneset.json, by the row's eneset_id).
+		/// </summary>
+		static JsonObject Entry(Request req, int mode, int id, JsonNode row)
 		{
 			req.Player["entry"] = new JsonObject { ["mode"] = mode, ["id"] = id };
 			JsonObject o = Part(req, "user");
-			o["battle"] = new JsonObject { ["mode"] = mode, ["id"] = id, ["bg"] = bg?.DeepClone() ?? 0, ["partyIdx"] = req.Int("party"), ["drama"] = drama?.DeepClone() };
+			o["battle"] = new JsonObject {
+				["mode"] = mode, ["id"] = id, ["bg"] = (row["bg_list"]?[0] ?? row["bg"])?.DeepClone() ?? 0, ["partyIdx"] = req.Int("party"),
+				["drama"] = row["drama"]?.DeepClone(), ["rule"] = row["rule"]?.DeepClone(),
+			};
+			o["eneset"] = new JsonObject { ["id"] = I(row["eneset_id"]), ["list"] = Data.File("eneset")[I(row["eneset_id"]).ToString()]?.DeepClone() ?? new JsonArray() };
 			return o;
 		}
 
@@ -178,7 +193,7 @@ namespace GameServer
 			if (Gauge(pl, "stmRefillTime", I(pl["staminaMax"]), Config("stamina_recover")) < cost)
 				return Res(103);	// ERR_USER_NOT_ENOUGH_STAMINA
 			Spend(pl, "stmRefillTime", cost, Config("stamina_recover"));
-			return Entry(req, 0, I(q["quest_id"]), q["bg_list"]?[0], q["drama"]);
+			return Entry(req, 0, I(q["quest_id"]), q);
 		}
 
 		/// <summary>Query: boss, soul (1-3), hid, party. Spends the soul.</summary>
@@ -193,7 +208,7 @@ namespace GameServer
 				return Res(104);	// ERR_USER_NOT_ENOUGH_POWER
 			Spend(pl, "pwrRefillTime", soul, Config("power_recover"));
 			req.Player["raid"]["usingSoul"] = soul;
-			JsonObject o = Entry(req, 1, I(boss["boss_id"]), boss["bg"], null);
+			JsonObject o = Entry(req, 1, I(boss["boss_id"]), boss);
 			o["raid"] = req.Player["raid"].DeepClone();
 			return o;
 		}
@@ -221,13 +236,13 @@ namespace GameServer
 				data["trying"] = true;
 				data["expedition_cnt"] = Math.Min(I(data["reached_expedition_cnt"]) + 1, I(c["expendition"][0]["last_expedition_cnt"]));
 			}
-			JsonObject o = Entry(req, 2, req.Int("base"), baseRow["bg"], null);
+			JsonObject o = Entry(req, 2, req.Int("base"), baseRow);
 			o["conquest"] = req.Player["conquest"].DeepClone();
 			return o;
 		}
 
 		/// <summary>
-		/// Query: result (BattleResult), mission (achieved missions, comma list), damage. A win of a quest
+		/// Query: result (BattleResult), mission (one flag a mission, comma list), continue (continues used). A win of a quest
 		/// pays its gold and exp, marks it cleared, gives the first-clear reward and the treasures.
 		/// </summary>
 		static JsonObject BattleResult(Request req)
@@ -459,8 +474,8 @@ namespace GameServer
 
 		/// <summary>
 		/// Query: base (card idx), materials (card idx list), expup. The materials are spent (not locked,
-		/// not in a party, not the base) for gold (500 each); the base gains their exp, and the player's
-		/// composeInfo tells the base before and after.
+		/// not in a party, not the base) for gold (the base's level × 100 each, as the client shows it); the
+		/// base gains their exp, and the player's composeInfo tells the base before and after.
 		/// </summary>
 		static JsonObject Compose(Request req)
 		{
@@ -476,7 +491,7 @@ namespace GameServer
 				if (c["locked"] != null && (bool)c["locked"] || InParty(pl, m))
 					return Res(304);	// ERR_CARD_IN_PARTY
 			}
-			int cost = 500 * mats.Length;
+			int cost = I(baseCard["lv"]) * 100 * mats.Length;
 			if (Item(pl, MONEY) < cost)
 				return Res(302);	// ERR_CARD_NOT_ENOUGH_GOLD
 			AddItem(pl, MONEY, -cost);
@@ -621,6 +636,50 @@ namespace GameServer
 		static JsonObject StoneGet(Request req)
 		{
 			return Part(req, "user");
+		}
+
+		// ---- lottery ----
+
+		const int GACHA_PT = 11, GACHA_STONES = 5;
+
+		/// <summary>The player's cards from index `from` on (those just given), as answered under "cards".</summary>
+		static JsonArray CardsFrom(JsonObject pl, int from)
+		{
+			var cards = new JsonArray();
+			JsonArray all = (JsonArray)pl["card"];
+			for (int i = from; i < all.Count; i++)
+				cards.Add(all[i].DeepClone());
+			return cards;
+		}
+
+		/// <summary>
+		/// Query: mode (GACHAMODE: 0 arcana points, 1 stones), gacha (the bar's gacha id). One character of
+		/// the bar's pool (Data/gacha.json) for config normalgacha_rate points or five stones.
+		/// </summary>
+		static JsonObject GachaDraw(Request req)
+		{
+			JsonObject pl = Player(req);
+			JsonArray pool = Data.Master("gacha")[req.Str("gacha") ?? ""] as JsonArray;
+			if (pool == null)
+				return Res(203);	// ERR_GACHA_INVALID_GACHA_ID
+			if (((JsonArray)pl["card"]).Count >= I(pl["cardMax"]))
+				return Res(108);	// ERR_USER_OVER_CARD_MAX_LIMIT
+			if (req.Int("mode") == 1) {
+				if (!Pay(pl, USE_STONE, 0, GACHA_STONES))
+					return Res(1001);	// ERR_STONE_NOT_ENOUGH
+			}
+			else if (req.Int("mode") == 0) {
+				if (Item(pl, GACHA_PT) < Config("normalgacha_rate"))
+					return Res(202);	// ERR_GACHA_NOT_ENOUGH_GACHA_P
+				AddItem(pl, GACHA_PT, -Config("normalgacha_rate"));
+			}
+			else
+				return Res(201);	// ERR_GACHA_INVALID_TYPE
+			int cardsBefore = ((JsonArray)pl["card"]).Count;
+			NewCard(pl, 0, I(pool[Random.Shared.Next(pool.Count)]));
+			JsonObject o = Part(req, "user");
+			o["cards"] = CardsFrom(pl, cardsBefore);
+			return o;
 		}
 	}
 }
