@@ -418,11 +418,16 @@ public class PanelTown : MonoBehaviour
 	public void ConquestBattleFinish(ConquestParam param)
 	{
 		_selectedConquest = null;
+		DataManager.conquest.setPreBattleBaseId(-1);
 		if (param == null) {
 			return;
 		}
 		CloseConquestStageSelect();
-		OpenConquestWindow(param, true);
+		// The result window takes its OK itself (selectCommand is the attack window's).
+		CreateConquestWindow().InitWindow(gameObject, _texManager, param.status, true, param, (PanelConquestWindow.ConquestWindowSelectType type) => {
+			CloseConquestWindow();
+			_state = LandmarkState.Update;
+		});
 	}
 
 	private void CloseConquestStageSelect()
@@ -434,13 +439,13 @@ public class PanelTown : MonoBehaviour
 		ShowConquestField(true);
 	}
 
-	private void OpenConquestWindow(ConquestParam info, bool result)
+	private PanelConquestWindow CreateConquestWindow()
 	{
 		CloseConquestWindow();
 		GameObject obj = NGUITools.AddChild(_nullConquest, Resources.Load("2D/Prefab/NetEvent/Panel_ConquestWindow") as GameObject);
 		obj.name = "Panel_ConquestWindow";
 		_conquestWindow = obj.GetComponent<PanelConquestWindow>();
-		_conquestWindow.InitWindow(gameObject, _texManager, info.status, result, info);
+		return _conquestWindow;
 	}
 
 	private void CloseConquestWindow()
@@ -526,7 +531,7 @@ public class PanelTown : MonoBehaviour
 		if (_state != LandmarkState.Update || _conquestWindow != null || _stageSelect != null) {
 			return;
 		}
-		OpenConquestWindow(info, false);
+		CreateConquestWindow().InitWindow(gameObject, _texManager, info.status, false, info);
 	}
 
 	/// <summary>

@@ -370,11 +370,17 @@ public class daConquest
 	}
 
 	/// <summary>
-	/// Keeps the furthest expedition reached, so a newly reached one can be told later.
+	/// Keeps the furthest expedition reached before the one played last (one less when that one is
+	/// the furthest), so the expedition window can tell a newly reached one.
 	/// </summary>
 	public void setPreExpeditionCnt()
 	{
-		_preReachedExpeditionCnt = (data == null) ? 0 : data.reached_expedition_cnt;
+		if( data == null )
+		{
+			_preReachedExpeditionCnt = 0;
+			return;
+		}
+		_preReachedExpeditionCnt = (data.expedition_cnt > 0 && data.expedition_cnt >= data.reached_expedition_cnt) ? data.expedition_cnt - 1 : data.reached_expedition_cnt;
 	}
 
 	public int getPreeReachedExpeditionCnt()
@@ -414,8 +420,11 @@ public class daConquest
 		return reward_item;
 	}
 
+	/// <summary>
+	/// A new list, so the window already showing the last one keeps it.
+	/// </summary>
 	public void resetRewardItem()
 	{
-		reward_item.Clear();
+		reward_item = new List<ItemDetail>();
 	}
 }
