@@ -1,19 +1,123 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// The conquest event's expedition window: the block banners of PanelConquestStageList.
+// The conquest event: the expedition window's block banners, and a stronghold attacked from the
+// conquest town on the server stand-in.
 public class ConquestTests : IDisposable
 {
+	readonly string _dir = Path.Combine(Path.GetTempPath(), "conquest-" + Guid.NewGuid().ToString("N"));
+
 	public ConquestTests()
 	{
 		Engine.Reset();
+		Engine.DataPath = _dir;
+		Engine.PlayerPrefsPath = Path.Combine(_dir, "prefs.txt");
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		GameServer.Server.Start(port);
+		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
 		DataManager.CreateInstance();
 	}
 
 	public void Dispose()
 	{
+		GameServer.Server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		SeqMap.ClearMapStaticValues();
 		Engine.Reset();
+	}
+
+	static string Tap(string line)
+	{
+		Assert.Null(HostProgram.Touch(line));
+		return HostProgram.RunUntilIdle();
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done() && clock.Elapsed.TotalSeconds < 30)
+			Engine.Step();
+		Assert.True(done());
+	}
+
+	// Logs in, takes the master data, and from area 1 goes to the conquest town; the expedition
+	// window opens with its first tip, which is closed.
+	static string ToConquestTown()
+	{
+		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
+		DP_RESULT? res = null;
+		DataManager.accessor.startLogin(r => res = r);
+		RunUntil(() => res != null);
+		var settings = new SettingFiles(false);
+		RunUntil(() => settings.Update() == SettingFiles.State.Done);
+		res = null;
+		DataManager.accessor.proceedTutorial(r => res = r, 100);
+		RunUntil(() => res != null);
+		res = null;
+		DataManager.accessor.updateAllData(r => res = r);
+		RunUntil(() => res != null);
+		SequenceManager.ChangeSequence("Map");
+		HostProgram.RunUntilIdle();
+		Tap("Button_HomeSelect");
+		Tap("AreaIcon_0001");
+		Assert.Contains("Tips：开始讨伐战！", Tap("Button_Conquest"));
+		return Tap("Panel_Common(Clone)/OKButton");
+	}
+
+	static JsonNode ServerConquest()
+	{
+		return GameServer.Data.BySid(DataManager.session.sid)["conquest"];
+	}
+
+	[Fact]
+	public void Stronghold_attack_enters_with_the_party_and_mode_chosen()
+	{
+		Assert.Contains("挑战此次讨伐", ToConquestTown());
+		Assert.Contains("NamePlate/TxtField: 港町", Tap("StartButton"));
+		Assert.Contains("TxtQuestName: 魔神之塔", Tap("ConquestListItem_02"));
+		Tap("BtnFullAttack");
+		Tap("BtnNoHelper");
+		// The third conquest party.
+		Tap("Collider_R");
+		Tap("Collider_R");
+		Tap("Panel_PartyCheck/StartButton");
+
+		// The battle is the stronghold's, fought by the party chosen with the full attack's boost,
+		// which took a courage point.
+		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		JsonNode entry = GameServer.Data.BySid(DataManager.session.sid)["entry"];
+		Assert.Equal(2, (int)entry["mode"]);
+		Assert.Equal(2, (int)entry["id"]);
+		Assert.Equal(2, (int)ServerConquest()["param"][1]["deck_id"]);
+		Assert.Equal(1.2f, DataManager.battle.rule.atk_up, 3);
+		Assert.Equal(4, DataManager.conquest.braveNow);
+		Assert.True((bool)ServerConquest()["data"]["trying"]);
+	}
+
+	[Fact]
+	public void With_no_courage_a_full_attack_opens_the_recovery_and_a_normal_one_goes_on()
+	{
+		ToConquestTown();
+		Tap("StartButton");
+		int empty = GameServer.Server.Now + 5 * 1800;
+		ServerConquest()["data"]["cmdRefillTime"] = empty;
+		DataManager.conquest.data.cmdRefillTime = empty;
+
+		Tap("ConquestListItem_01");
+		Assert.Contains("Panel_RecoverSelect", Tap("BtnFullAttack"));
+		Assert.Null(GameObject.Find("Panel_HelperSelect"));
+
+		Tap("Panel_RecoverSelect(Clone)/NullWindow/Button_Close");
+		Tap("ConquestListItem_01");
+		Assert.Contains("Panel_HelperSelect", Tap("BtnRushSelect"));
 	}
 
 	static PanelConquestStageList StageList(int blocks, int currentStage)
