@@ -23,6 +23,8 @@ public class ConquestTests : IDisposable
 		probe.Stop();
 		GameServer.Server.Start(port);
 		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
+		// A new player: no platform account left by an earlier sign-in, a device id of this data path.
+		typeof(TalrorixPlugin).GetField("_userID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, string.Empty);
 		DataManager.CreateInstance();
 	}
 

@@ -52,7 +52,7 @@ public class ServerTests : IDisposable
 		Assert.Equal("菲娜", DataManager.chara.get(7017).name);
 		Assert.Equal("火球", DataManager.skill.get(3).name);
 		Assert.Equal("短弓", DataManager.weapon.get(201).name);
-		Assert.Equal(3, DataManager.map.getAreas().Length);
+		Assert.Equal(4, DataManager.map.getAreas().Length);
 		Assert.Equal(300, DataManager.config.stamina_recover);
 		Assert.Equal(2, DataManager.environment.limit_request_fail);
 	}

@@ -239,11 +239,16 @@ namespace GameServer
 			return Part(req, "cover");
 		}
 
-		/// <summary>The cover event's opening story; once asked for, the player's cover point starts at 0.</summary>
+		/// <summary>
+		/// The cover event's opening story; once asked for, the player's cover point starts at 0 and the
+		/// event opens with a fever of 30 minutes.
+		/// </summary>
 		static JsonObject CoverOpening(Request req)
 		{
-			if (I(req.Player["cover"]["point"]) < 0)
+			if (I(req.Player["cover"]["point"]) < 0) {
 				req.Player["cover"]["point"] = 0;
+				req.Player["cover"]["fever"] = new JsonObject { ["type"] = 1, ["end"] = Server.Now + 30 * 60, ["text"] = "" };
+			}
 			JsonObject o = Part(req, "cover");
 			o["drama"] = Data.File("gameinfo")["cover_opening"].DeepClone();
 			return o;

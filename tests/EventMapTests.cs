@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+// The events the map shows: the cover event's panel, missions of the quick information window and
+// the raid, on the server stand-in.
+public class EventMapTests : IDisposable
+{
+	readonly string _dir = Path.Combine(Path.GetTempPath(), "eventmap-" + Guid.NewGuid().ToString("N"));
+
+	public EventMapTests()
+	{
+		Engine.Reset();
+		Engine.DataPath = _dir;
+		Engine.PlayerPrefsPath = Path.Combine(_dir, "prefs.txt");
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		GameServer.Server.Start(port);
+		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
+		// A new player: no platform account left by an earlier sign-in, a device id of this data path.
+		typeof(TalrorixPlugin).GetField("_userID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, string.Empty);
+		DataManager.CreateInstance();
+	}
+
+	public void Dispose()
+	{
+		GameServer.Server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		SeqMap.ClearMapStaticValues();
+		Engine.Reset();
+	}
+
+	static string Tap(string line)
+	{
+		Assert.Null(HostProgram.Touch(line));
+		return HostProgram.RunUntilIdle();
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done() && clock.Elapsed.TotalSeconds < 30)
+			Engine.Step();
+		Assert.True(done());
+	}
+
+	// Logs in and takes the master data and the player's; the map opens on the home screen.
+	static void ToMap()
+	{
+		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
+		DP_RESULT? res = null;
+		DataManager.accessor.startLogin(r => res = r);
+		RunUntil(() => res != null);
+		var settings = new SettingFiles(false);
+		RunUntil(() => settings.Update() == SettingFiles.State.Done);
+		res = null;
+		DataManager.accessor.proceedTutorial(r => res = r, 100);
+		RunUntil(() => res != null);
+		res = null;
+		DataManager.accessor.updateAllData(r => res = r);
+		RunUntil(() => res != null);
+		SequenceManager.ChangeSequence("Map");
+		HostProgram.RunUntilIdle();
+	}
+
+	static JsonNode ServerPlayer()
+	{
+		return GameServer.Data.BySid(DataManager.session.sid)["user"]["player"];
+	}
+
+	[Fact]
+	public void Cover_panel_counts_the_points_to_the_next_reward_as_points_rise()
+	{
+		GameObject obj = UnityEngine.Object.Instantiate(Resources.Load("2D/Prefab/NetEvent/Panel_Travel_Window")) as GameObject;
+		AreaCompState state = obj.GetComponent<AreaCompState>();
+		GameObject row = obj.transform.Find("NullRewardInfo").gameObject;
+		UILabel rest = row.transform.Find("RewardRestPt").GetComponent<UILabel>();
+		state.Initialize("E");
+
+		state.SetVictoryPoint(20, 100);
+		Assert.Equal("80pt", rest.text);
+		// The reward aimed at stays, the points rise.
+		state.SetVictoryPoint(70, 100);
+		Assert.Equal("30pt", rest.text);
+		Assert.Equal("70pt", obj.transform.Find("WinPoint").GetComponent<UILabel>().text);
+		// Reached: no row until the next reward is set.
+		state.SetVictoryPoint(100, 100);
+		Assert.False(row.activeSelf);
+		state.SetVictoryPoint(100, 250);
+		Assert.True(row.activeSelf);
+		Assert.Equal("150pt", rest.text);
+	}
+
+	[Fact]
+	public void Mission_reward_reaches_the_player_and_go_leads_to_the_quests_town()
+	{
+		ToMap();
+		Assert.Equal(10, (int)ServerPlayer()["soulStone"]);
+		string screen = Tap("Button_QuickInfo");
+		Assert.Contains("MissionListItem_00/ItemRoot/NullClearMsg/ClearItemName: 精灵石 x 1", screen);
+
+		// The cleared mission gives its stone and leaves the list.
+		screen = Tap("MissionListItem_00/ItemRoot/BtnItem");
+		Assert.Equal(11, (int)ServerPlayer()["soulStone"]);
+		Assert.Equal(11, DataManager.user.player.soulStone);
+		Assert.DoesNotContain("初次出击", screen);
+
+		// The next one links a quest the player can play: its detail's go leads to its town.
+		Assert.Contains("MissionListItem_00/ItemRoot/Title: 村之委托", screen);
+		Tap("MissionListItem_00/ItemRoot/BtnItem");
+		screen = Tap("MissionListItem_00/ItemRoot/DetailWindow/BtnGo");
+		Assert.Equal(1, SeqMap._currentAreaID);
+		Assert.Equal(1, SeqMap._currentTownID);
+		Assert.Contains("Panel_Town/NullList/GridQuest/QuestItem_01/Label_Name: 村之委托", screen);
+	}
+
+	[Fact]
+	public void Raid_entry_from_the_raid_town_spends_soul()
+	{
+		ToMap();
+		Tap("Button_HomeSelect");
+		Tap("AreaIcon_0001");
+		Assert.Contains("RaidItem_01/Label_Name: 冰之魔神", Tap("Button_Boss"));
+		Tap("RaidItem_01");
+		Tap("BtnNoHelper");
+		Tap("Panel_PartyCheck/StartButton");
+
+		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		JsonNode entry = GameServer.Data.BySid(DataManager.session.sid)["entry"];
+		Assert.Equal(1, (int)entry["mode"]);
+		Assert.Equal(2, (int)entry["id"]);
+		// One soul of three is spent: it comes back in config power_recover (1800 s).
+		Assert.InRange((int)ServerPlayer()["pwrRefillTime"] - GameServer.Server.Now, 1790, 1800);
+		Assert.Equal(2, DataManager.user.player.powerNow);
+	}
+}
