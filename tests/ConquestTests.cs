@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -10,30 +8,24 @@ using Xunit;
 // conquest town on the server stand-in.
 public class ConquestTests : IDisposable
 {
-	readonly string _dir = Path.Combine(Path.GetTempPath(), "conquest-" + Guid.NewGuid().ToString("N"));
+	readonly PlayerSession _session;
 
 	public ConquestTests()
 	{
-		Engine.Reset();
-		Engine.DataPath = _dir;
-		Engine.PlayerPrefsPath = Path.Combine(_dir, "prefs.txt");
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer.Server.Start(port);
-		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
-		// A new player: no platform account left by an earlier sign-in, a device id of this data path.
-		typeof(TalrorixPlugin).GetField("_userID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, string.Empty);
-		DataManager.CreateInstance();
+		// Prefs of its own (the tips shown once, the expedition last browsed).
+		string dir = Path.Combine(Path.GetTempPath(), "conquest-" + Guid.NewGuid().ToString("N"));
+		Engine.DataPath = dir;
+		Engine.PlayerPrefsPath = Path.Combine(dir, "prefs.txt");
+		_session = new PlayerSession();
+		// The map opens where a player comes in anew, whatever an earlier test left.
+		SeqMap.ClearMapStaticValues();
 	}
 
 	public void Dispose()
 	{
-		GameServer.Server.Stop();
-		Environment.SetEnvironmentVariable("GAME_SERVER", null);
-		SeqMap.ClearMapStaticValues();
-		Engine.Reset();
+		_session.Dispose();
+		Engine.DataPath = null;
+		Engine.PlayerPrefsPath = null;
 	}
 
 	static string Tap(string line)
@@ -42,32 +34,14 @@ public class ConquestTests : IDisposable
 		return HostProgram.RunUntilIdle();
 	}
 
-	static void RunUntil(Func<bool> done)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 30)
-			Engine.Step();
-		Assert.True(done());
-	}
-
-	// Logs in, takes the master data, and from area 1 goes to the conquest town; the expedition
-	// window opens with its first tip, which is closed.
+	// With the player's data (as the title takes it), from area 1 to the conquest town; the
+	// expedition window opens with its first tip, which is closed.
 	static string ToConquestTown()
 	{
-		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
-		DP_RESULT? res = null;
-		DataManager.accessor.startLogin(r => res = r);
-		RunUntil(() => res != null);
-		var settings = new SettingFiles(false);
-		RunUntil(() => settings.Update() == SettingFiles.State.Done);
-		res = null;
-		DataManager.accessor.proceedTutorial(r => res = r, 100);
-		RunUntil(() => res != null);
-		res = null;
-		DataManager.accessor.updateAllData(r => res = r);
-		RunUntil(() => res != null);
+		PlayerSession.Request(done => DataManager.accessor.updateAllData(done));
 		SequenceManager.ChangeSequence("Map");
 		HostProgram.RunUntilIdle();
+		Assert.Equal("Map", Application.loadedLevelName);
 		Tap("Button_HomeSelect");
 		Tap("AreaIcon_0001");
 		Assert.Contains("Tips：开始讨伐战！", Tap("Button_Conquest"));
@@ -131,6 +105,7 @@ public class ConquestTests : IDisposable
 			data.blocks[i].title = "B" + i;
 			data.blocks[i].start_expedition_cnt = 2 * i + 1;
 		}
+		data.subjugation_id = 1;
 		data.last_expedition_cnt = 2 * blocks;
 		DataManager.conquest.expendition = new ConquestExpenditionData[] { data };
 

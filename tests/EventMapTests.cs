@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -10,30 +8,24 @@ using Xunit;
 // the raid, on the server stand-in.
 public class EventMapTests : IDisposable
 {
-	readonly string _dir = Path.Combine(Path.GetTempPath(), "eventmap-" + Guid.NewGuid().ToString("N"));
+	readonly PlayerSession _session;
 
 	public EventMapTests()
 	{
-		Engine.Reset();
-		Engine.DataPath = _dir;
-		Engine.PlayerPrefsPath = Path.Combine(_dir, "prefs.txt");
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer.Server.Start(port);
-		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
-		// A new player: no platform account left by an earlier sign-in, a device id of this data path.
-		typeof(TalrorixPlugin).GetField("_userID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, string.Empty);
-		DataManager.CreateInstance();
+		// Prefs of its own (the tips shown once, the expedition last browsed).
+		string dir = Path.Combine(Path.GetTempPath(), "eventmap-" + Guid.NewGuid().ToString("N"));
+		Engine.DataPath = dir;
+		Engine.PlayerPrefsPath = Path.Combine(dir, "prefs.txt");
+		_session = new PlayerSession();
+		// The map opens where a player comes in anew, whatever an earlier test left.
+		SeqMap.ClearMapStaticValues();
 	}
 
 	public void Dispose()
 	{
-		GameServer.Server.Stop();
-		Environment.SetEnvironmentVariable("GAME_SERVER", null);
-		SeqMap.ClearMapStaticValues();
-		Engine.Reset();
+		_session.Dispose();
+		Engine.DataPath = null;
+		Engine.PlayerPrefsPath = null;
 	}
 
 	static string Tap(string line)
@@ -42,31 +34,13 @@ public class EventMapTests : IDisposable
 		return HostProgram.RunUntilIdle();
 	}
 
-	static void RunUntil(Func<bool> done)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 30)
-			Engine.Step();
-		Assert.True(done());
-	}
-
-	// Logs in and takes the master data and the player's; the map opens on the home screen.
+	// With the player's data (as the title takes it), the map opens on the home screen.
 	static void ToMap()
 	{
-		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
-		DP_RESULT? res = null;
-		DataManager.accessor.startLogin(r => res = r);
-		RunUntil(() => res != null);
-		var settings = new SettingFiles(false);
-		RunUntil(() => settings.Update() == SettingFiles.State.Done);
-		res = null;
-		DataManager.accessor.proceedTutorial(r => res = r, 100);
-		RunUntil(() => res != null);
-		res = null;
-		DataManager.accessor.updateAllData(r => res = r);
-		RunUntil(() => res != null);
+		PlayerSession.Request(done => DataManager.accessor.updateAllData(done));
 		SequenceManager.ChangeSequence("Map");
 		HostProgram.RunUntilIdle();
+		Assert.Equal("Map", Application.loadedLevelName);
 	}
 
 	static JsonNode ServerPlayer()
