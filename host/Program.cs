@@ -53,7 +53,7 @@ public static class HostProgram
 		return null;
 	}
 
-	static GameObject Find(string nameOrPath)
+	public static GameObject Find(string nameOrPath)
 	{
 		GameObject go = GameObject.Find(nameOrPath);
 		if (go != null) return go;

@@ -2,6 +2,7 @@ using System;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static PlayerSession;
 
 // The map as a user goes through it, from the login: world, area, town, quest, helper, party and
 // into the battle, with the AP spent on the server stand-in.
@@ -19,12 +20,6 @@ public class MapTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
 		_session.Dispose();
-	}
-
-	static string Tap(string line)
-	{
-		Assert.Null(HostProgram.Touch(line));
-		return HostProgram.RunUntilIdle();
 	}
 
 	// This test's player on the server stand-in (each test logs in as a new one).

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using MiniJSON;
 using UnityEngine;
 using Xunit;
+using static PlayerSession;
 
 // The party and compose screens as a user taps them: the fusion's gold and success rate the compose
 // screen shows for cards made here, two smelt cards refused, and a party and a fusion saved on the
@@ -20,40 +19,6 @@ public class PartyComposeScreenTests : IDisposable
 	static Dictionary<string, object> Parse(string json)
 	{
 		return (Dictionary<string, object>)Json.Deserialize(json.Replace('\'', '"'));
-	}
-
-	static GameObject Find(string path)
-	{
-		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (t.gameObject.activeInHierarchy && ("/" + PathOf(t)).EndsWith("/" + path))
-				return t.gameObject;
-		return null;
-	}
-
-	static string PathOf(Transform t)
-	{
-		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
-	}
-
-	static void Tap(string path)
-	{
-		GameObject go = Find(path);
-		Assert.True(go != null, "no active " + path);
-		UICamera.Tap(go);
-		Engine.Run(30);
-	}
-
-	static string Label(string path)
-	{
-		return Find(path).GetComponent<UILabel>().text;
-	}
-
-	static void RunUntil(Func<bool> done)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 30)
-			Engine.Step();
-		Assert.True(done());
 	}
 
 	// Base card 1 (level 20, rarity 3, a sword of stats 5); characters 2 and 3; reinforce cards 4 (sword,
@@ -137,27 +102,10 @@ public class PartyComposeScreenTests : IDisposable
 		Assert.Equal(8, DataManager.user.player.card.Length);
 	}
 
-	static void StartServer()
-	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer.Server.Start(port);
-		Engine.Reset();
-		DataManager.CreateInstance();
-		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
-		DP_RESULT? res = null;
-		DataManager.accessor.startLogin(r => res = r);
-		RunUntil(() => res != null);
-		var settings = new SettingFiles(false);
-		RunUntil(() => settings.Update() == SettingFiles.State.Done);
-	}
-
-	[Fact(Skip = "being mended: the card list does not open from the party screen")]
+	[Fact]
 	public void PartySavedAndComposedOnTheServer()
 	{
-		StartServer();
+		using var session = new PlayerSession();
 		// the sample player: cards 1, 2, 3 in the main row, 4 in the sub row
 		SequenceManager.ChangeSequence("Party");
 		Engine.Run(30);
@@ -170,9 +118,7 @@ public class PartyComposeScreenTests : IDisposable
 		RunUntil(() => Application.loadedLevelName == "Compose");
 
 		// logged in again, the player's party is the one saved
-		DP_RESULT? res = null;
-		DataManager.accessor.startLogin(r => res = r);
-		RunUntil(() => res != null);
+		Request(done => DataManager.accessor.startLogin(done));
 		Assert.Equal(new long[] { 1, 2, -1, -1 }, DataManager.user.player.mainForm);
 		Assert.Equal(new long[] { -1, -1 }, DataManager.user.player.subForm);
 
@@ -184,7 +130,7 @@ public class PartyComposeScreenTests : IDisposable
 		RunUntil(() => {
 			FingerGestures.Tap(Vector2.zero);
 			Engine.Run(20);
-			return Find("Panel_LvUpChara(Clone)/NullInfo/TxtLv") != null;
+			return Label("Panel_LvUpChara(Clone)/NullInfo/TxtLv") != null;
 		});
 		Assert.Equal("Lv 1/40 > 3/40", Label("Panel_LvUpChara(Clone)/NullInfo/TxtLv"));
 		Assert.Equal(2, DataManager.user.player.card.Length);

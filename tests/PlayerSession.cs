@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -10,24 +8,26 @@ public class PlayerSession : IDisposable
 {
 	public PlayerSession()
 	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer.Server.Start(port);
-		Engine.Reset();
-		DataManager.CreateInstance();
-		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
-		PlayerPrefs.DeleteKey("UUID");
-		// a platform account of its own too: a login sends the signed-in account before the device
-		GHome.UserID = Guid.NewGuid().ToString("N");
-		TalrorixPlugin.Login((code, msg) => { });
+		Connect();
 		Request(done => DataManager.accessor.startLogin(done));
 		var settings = new SettingFiles(false);
 		RunUntil(() => settings.Update() == SettingFiles.State.Done);
 		Request(done => DataManager.accessor.proceedTutorial(done, (int)TutorialManager.TutorialStep.Max));
 		SeqReward.ClearNewCardList();
 		SeqReward._isLottery = false;
+	}
+
+	// The server stand-in started, a clean scene, and a device and platform account never seen before
+	// (a login sends the signed-in account before the device): the next login is a new player.
+	public static void Connect()
+	{
+		GameServer.Server.Start(0);
+		Engine.Reset();
+		DataManager.CreateInstance();
+		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
+		PlayerPrefs.DeleteKey("UUID");
+		GHome.UserID = Guid.NewGuid().ToString("N");
+		TalrorixPlugin.Login((code, msg) => { });
 	}
 
 	public void Dispose()
@@ -53,10 +53,17 @@ public class PlayerSession : IDisposable
 		Assert.Equal(DP_RESULT.OK, res);
 	}
 
+	// A touch as the host delivers a line, and the screen once the game is idle.
+	public static string Tap(string line)
+	{
+		Assert.Null(HostProgram.Touch(line));
+		return HostProgram.RunUntilIdle();
+	}
+
 	public static string Label(string path)
 	{
-		GameObject go = GameObject.Find(path);
-		return (go == null || !go.activeInHierarchy) ? null : go.GetComponent<UILabel>().text;
+		GameObject go = HostProgram.Find(path);
+		return (go == null) ? null : go.GetComponent<UILabel>().text;
 	}
 
 	// A touch on the screen where no button is.

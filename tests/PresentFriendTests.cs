@@ -2,6 +2,7 @@ using System;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static PlayerSession;
 
 // The present box (SeqPresent) and the friends screen (SeqFriend) as a user goes through them against
 // the server stand-in, whose new player holds presents of each kind, a friend and two requests.
@@ -12,12 +13,6 @@ public class PresentFriendTests : IDisposable
 	public void Dispose()
 	{
 		_session.Dispose();
-	}
-
-	static string Tap(string line)
-	{
-		Assert.Null(HostProgram.Touch(line));
-		return HostProgram.RunUntilIdle();
 	}
 
 	static JsonObject ServerPlayer()

@@ -1,6 +1,7 @@
 using System;
 using System.Text.Json.Nodes;
 using Xunit;
+using static PlayerSession;
 
 // The shop (SeqShop) as a user goes through it against the server stand-in: goods bought for stones,
 // the purchase limit, and the stone shop whose payment stays unpaid.
@@ -11,12 +12,6 @@ public class ShopTests : IDisposable
 	public void Dispose()
 	{
 		_session.Dispose();
-	}
-
-	static string Tap(string line)
-	{
-		Assert.Null(HostProgram.Touch(line));
-		return HostProgram.RunUntilIdle();
 	}
 
 	static JsonNode ServerPlayer()
