@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static PlayerSession;
 
 // Requests through DataManager.accessor and the first commit's WebClient and SettingFiles, against the
 // game server stand-in started in the test.
@@ -8,10 +9,7 @@ public class ServerTests : IDisposable
 {
 	public ServerTests()
 	{
-		GameServer.Server.Start(0);
-		Engine.Reset();
-		DataManager.CreateInstance();
-		DataManager.accessor.provider.ServerHost = GameServer.Server.BaseUrl;
+		PlayerSession.Connect();
 		AppInit.serverErrorMsg = string.Empty;
 	}
 
@@ -21,21 +19,9 @@ public class ServerTests : IDisposable
 		GameServer.Server.Stop();
 	}
 
-	// Frames run as fast as they can; answers and the master-data reader threads take real time.
-	static void RunUntil(Func<bool> done)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 30)
-			Engine.Step();
-		Assert.True(done());
-	}
-
 	static void Login()
 	{
-		DP_RESULT? res = null;
-		DataManager.accessor.startLogin(r => res = r);
-		RunUntil(() => res != null);
-		Assert.Equal(DP_RESULT.OK, res);
+		Request(done => DataManager.accessor.startLogin(done));
 	}
 
 	[Fact]

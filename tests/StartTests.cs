@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -10,13 +8,8 @@ public class StartTests : IDisposable
 {
 	public StartTests()
 	{
-		Engine.Reset();
+		PlayerSession.Connect();
 		Engine.DataPath = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer.Server.Start(port);
 		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Server.BaseUrl);
 	}
 
