@@ -106,7 +106,7 @@ public class PartyComposeScreenTests : IDisposable
 	public void PartySavedAndComposedOnTheServer()
 	{
 		using var session = new PlayerSession();
-		// the sample player: cards 1, 2, 3 in the main row, 4 in the sub row
+		// the sample player: cards 1, 2, 3 in the main row, 4 in the sub row, 5 and 6 free
 		SequenceManager.ChangeSequence("Party");
 		Engine.Run(30);
 		Tap("BtnSwitch");
@@ -133,6 +133,6 @@ public class PartyComposeScreenTests : IDisposable
 			return Label("Panel_LvUpChara(Clone)/NullInfo/TxtLv") != null;
 		});
 		Assert.Equal("Lv 1/40 > 3/40", Label("Panel_LvUpChara(Clone)/NullInfo/TxtLv"));
-		Assert.Equal(2, DataManager.user.player.card.Length);
+		Assert.Equal(4, DataManager.user.player.card.Length);
 	}
 }

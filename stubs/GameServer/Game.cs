@@ -395,8 +395,8 @@ namespace GameServer
 
 		/// <summary>
 		/// Query: base (card idx), materials (card idx list), expup. The materials are spent (not locked,
-		/// not in a party, not the base) for gold (the base's level × 100 each, as the client shows it); the
-		/// base gains their exp, and the player's composeInfo tells the base before and after.
+		/// not in a party, not the base) for the gold the client shows (ComposeCost); the base gains their
+		/// exp, and the player's composeInfo tells the base before and after.
 		/// </summary>
 		static JsonObject Compose(Request req)
 		{
@@ -412,7 +412,7 @@ namespace GameServer
 				if (c["locked"] != null && (bool)c["locked"] || InParty(pl, m))
 					return Res(304);	// ERR_CARD_IN_PARTY
 			}
-			int cost = I(baseCard["lv"]) * 100 * mats.Length;
+			int cost = ComposeCost(baseCard, mats, pl);
 			if (Item(pl, MONEY) < cost)
 				return Res(302);	// ERR_CARD_NOT_ENOUGH_GOLD
 			AddItem(pl, MONEY, -cost);
@@ -427,6 +427,35 @@ namespace GameServer
 			pl["composeInfo"] = new JsonObject { ["prev"] = prev, ["now"] = LvInfo(baseCard), ["expToNext"] = Or(baseCard["next_exp"], 100) - I(baseCard["exp"]),
 				["successMode"] = 0, ["charaID"] = I(baseCard["ID"]), ["cardIdx"] = L(baseCard["idx"]) };
 			return Part(req, "user");
+		}
+
+		/// <summary>
+		/// As SeqCompose counts it: base level × 100 a character material; base rarity × (rank − 1) × 5000
+		/// an evolve card; base rarity × (weapon stats, kept within the evolved weapon's, × 50 + 100) a
+		/// reinforce card; base rarity × its rarity × 5000 a smelt card.
+		/// </summary>
+		static int ComposeCost(JsonObject baseCard, long[] mats, JsonObject pl)
+		{
+			int rarity = I(baseCard["rarity"]), cost = 0, rein = 0;
+			JsonObject evolved = null;
+			foreach (long m in mats) {
+				JsonObject c = FindCard(pl, m);
+				switch (I(c["type"])) {
+				case 1:
+					evolved = evolved ?? Data.Row("master/weapon", "list", "id", I(Data.Row("master/weapon", "evolve", "id", I(c["ID"]))["evol_dst"]));
+					cost += rarity * (I(evolved["rank"]) - 1) * 5000;
+					break;
+				case 2: rein++; break;
+				case 5: cost += rarity * I(Data.Row("master/weapon", "weaponSk", "id", I(c["ID"]))["rarity"]) * 5000; break;
+				default: cost += I(baseCard["lv"]) * 100; break;
+				}
+			}
+			int stats = 0;
+			foreach (string s in new[] { "attack", "critical", "guard" }) {
+				int v = Or(baseCard["weapon" + char.ToUpper(s[0]) + s.Substring(1)], 0);
+				stats += evolved == null ? v : Math.Clamp(v, 0, I(evolved[s + "Max"]));
+			}
+			return cost + (rein == 0 ? 0 : rarity * (stats * 50 + 100) * rein);
 		}
 
 		static JsonObject LvInfo(JsonObject card)
