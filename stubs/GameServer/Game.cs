@@ -256,7 +256,8 @@ namespace GameServer
 				return Res(-401);	// FATAL_BATTLE_NON_EXIST_BATTLE
 			req.Player["entry"] = null;
 			JsonObject pl = Player(req);
-			var earning = new JsonObject { ["prevLv"] = I(pl["lv"]), ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray() };
+			var earning = new JsonObject { ["prevLv"] = I(pl["lv"]), ["prevExpRate"] = ExpRate(pl), ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray(),
+				["bonus"] = new JsonObject { ["t"] = false, ["d"] = false, ["s"] = false }, ["bonus_gold"] = 0 };
 			int cardsBefore = ((JsonArray)pl["card"]).Count;
 			if (req.Int("result") == 1 && I(entry["mode"]) == 0) {
 				JsonObject q = Data.Row("master/quest", "digest", "quest_id", I(entry["id"]));
@@ -281,6 +282,8 @@ namespace GameServer
 			for (int i = cardsBefore; i < cards.Count; i++)
 				((JsonArray)earning["card"]).Add(cards[i].DeepClone());
 			earning["nowLv"] = I(pl["lv"]);
+			earning["nowExpRate"] = ExpRate(pl);
+			earning["expToNext"] = I(pl["next_exp"]) - I(pl["exp"]);
 			earning["nowMoney"] = Item(pl, MONEY);
 			JsonObject o = Part(req, "user");
 			o["quest"] = Quests(req);
@@ -362,6 +365,13 @@ namespace GameServer
 		{
 			Give(player, I(d["type"]), I(d["id"]), I(d["val"]));
 			((JsonArray)earning["treasure"]).Add(d.DeepClone());
+		}
+
+		/// <summary>The part of the player's level done (0-1); a level takes 100 x lv exp, as AddExp counts.</summary>
+		static float ExpRate(JsonObject pl)
+		{
+			int span = 100 * I(pl["lv"]);
+			return 1f - (float)(I(pl["next_exp"]) - I(pl["exp"])) / span;
 		}
 
 		static void AddExp(JsonObject pl, int exp)
@@ -478,8 +488,8 @@ namespace GameServer
 
 		/// <summary>
 		/// Query: base (card idx), materials (card idx list), expup. The materials are spent (not locked,
-		/// not in a party, not the base) for gold (the base's level × 100 each, as the client shows it); the
-		/// base gains their exp, and the player's composeInfo tells the base before and after.
+		/// not in a party, not the base) for the gold the client shows (ComposeCost); the base gains their
+		/// exp, and the player's composeInfo tells the base before and after.
 		/// </summary>
 		static JsonObject Compose(Request req)
 		{
@@ -495,7 +505,7 @@ namespace GameServer
 				if (c["locked"] != null && (bool)c["locked"] || InParty(pl, m))
 					return Res(304);	// ERR_CARD_IN_PARTY
 			}
-			int cost = I(baseCard["lv"]) * 100 * mats.Length;
+			int cost = ComposeCost(baseCard, mats, pl);
 			if (Item(pl, MONEY) < cost)
 				return Res(302);	// ERR_CARD_NOT_ENOUGH_GOLD
 			AddItem(pl, MONEY, -cost);
@@ -510,6 +520,35 @@ namespace GameServer
 			pl["composeInfo"] = new JsonObject { ["prev"] = prev, ["now"] = LvInfo(baseCard), ["expToNext"] = Or(baseCard["next_exp"], 100) - I(baseCard["exp"]),
 				["successMode"] = 0, ["charaID"] = I(baseCard["ID"]), ["cardIdx"] = L(baseCard["idx"]) };
 			return Part(req, "user");
+		}
+
+		/// <summary>
+		/// As SeqCompose counts it: base level × 100 a character material; base rarity × (rank − 1) × 5000
+		/// an evolve card; base rarity × (weapon stats, kept within the evolved weapon's, × 50 + 100) a
+		/// reinforce card; base rarity × its rarity × 5000 a smelt card.
+		/// </summary>
+		static int ComposeCost(JsonObject baseCard, long[] mats, JsonObject pl)
+		{
+			int rarity = I(baseCard["rarity"]), cost = 0, rein = 0;
+			JsonObject evolved = null;
+			foreach (long m in mats) {
+				JsonObject c = FindCard(pl, m);
+				switch (I(c["type"])) {
+				case 1:
+					evolved = evolved ?? Data.Row("master/weapon", "list", "id", I(Data.Row("master/weapon", "evolve", "id", I(c["ID"]))["evol_dst"]));
+					cost += rarity * (I(evolved["rank"]) - 1) * 5000;
+					break;
+				case 2: rein++; break;
+				case 5: cost += rarity * I(Data.Row("master/weapon", "weaponSk", "id", I(c["ID"]))["rarity"]) * 5000; break;
+				default: cost += I(baseCard["lv"]) * 100; break;
+				}
+			}
+			int stats = 0;
+			foreach (string s in new[] { "attack", "critical", "guard" }) {
+				int v = Or(baseCard["weapon" + char.ToUpper(s[0]) + s.Substring(1)], 0);
+				stats += evolved == null ? v : Math.Clamp(v, 0, I(evolved[s + "Max"]));
+			}
+			return cost + (rein == 0 ? 0 : rarity * (stats * 50 + 100) * rein);
 		}
 
 		static JsonObject LvInfo(JsonObject card)
