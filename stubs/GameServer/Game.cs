@@ -234,7 +234,7 @@ namespace GameServer
 			// The battle's rule: a full attack fights with the event's boosts.
 			JsonNode boost = Data.Master("gameinfo")["subjugation"][0]["full_atk_params"];
 			bool full = req.Int("full") == 1;
-			baseRow["rule"] = new JsonObject { ["atk_up"] = full ? boost["atk_up"].DeepClone() : 1, ["hp_up"] = full ? boost["hp_up"].DeepClone() : 1 };
+			baseRow["rule"] = new JsonObject { ["atk_up"] = full ? boost["atk_up"].DeepClone() : 1, ["hp_up"] = full ? boost["hp_up"].DeepClone() : 1, ["strength"] = 1.0 };
 			if (!(bool)data["trying"]) {
 				// An expedition starts at the furthest one not yet reached.
 				data["trying"] = true;
