@@ -520,7 +520,7 @@ public class PanelTown : MonoBehaviour
 				SoundManager.GetSePlayer().PlaySE("SE_EVENT_OPEN");
 			}
 			else {
-				SequenceManager.SetErrorWindow(delegate(bool ok) { }, "目觉的黄金笛无法使用。\n请重新选择一次。(Err:" + (int)res + ")", "OK");
+				SequenceManager.SetErrorWindow(delegate(bool ok) { }, "觉醒的黄金笛无法使用。\n请重新选择一次。(Err:" + (int)res + ")", "OK");
 			}
 		});
 	}
