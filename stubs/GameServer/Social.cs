@@ -72,7 +72,9 @@ namespace GameServer
 			foreach (JsonNode u in (JsonArray)Data.File("users"))
 				if (L(u["uid"]) == uid) {
 					u["isFriend"] = isFriend;
-					return (JsonObject)u.DeepClone();
+					JsonObject o = (JsonObject)u.DeepClone();
+					o["lasttime"] = Now - I(u["lasttime"]);	// the file holds how many seconds ago the user played
+					return o;
 				}
 			return null;
 		}
