@@ -180,7 +180,7 @@ namespace GameServer
 			return o;
 		}
 
-		/// <summary>Query: type, qid, hid (helper uid, -1: none), party. Spends the quest's AP.</summary>
+		/// <summary>Query: type, qid, hid (helper uid, -1: none), party. Spends the quest's AP (none in the tutorial).</summary>
 		static JsonObject QuestEntry(Request req)
 		{
 			JsonObject q = Data.Row("master/quest", "digest", "quest_id", req.Int("qid"));
@@ -189,7 +189,7 @@ namespace GameServer
 			if (!IsOpen(req, q))
 				return Res(501);	// ERR_QUEST_NOT_ARRIVAL
 			JsonObject pl = Player(req);
-			int cost = I(q["stamina"]);
+			int cost = InTutorial(req) ? 0 : I(q["stamina"]);
 			if (Gauge(pl, "stmRefillTime", I(pl["staminaMax"]), Config("stamina_recover")) < cost)
 				return Res(103);	// ERR_USER_NOT_ENOUGH_STAMINA
 			Spend(pl, "stmRefillTime", cost, Config("stamina_recover"));
@@ -274,6 +274,8 @@ namespace GameServer
 				if (q["eneset_treasure"] is JsonArray treasures)
 					foreach (JsonNode t in treasures)
 						GiveDetail(req.Player, t, earning);
+				if (Array.IndexOf(TutorialBattles, I(pl["tutorial"])) >= 0)
+					pl["tutorial"] = I(pl["tutorial"]) + 1;
 			}
 			if (req.Int("result") == 1 && I(entry["mode"]) == 0)
 				CountMissions(req, I(entry["id"]));
