@@ -1,26 +1,31 @@
 using UnityEngine;
 
 /// <summary>
-/// Top page of the option's scenario list; its entries report the chosen kind of story to the
-/// option screen as SelectScenario.
+/// The scenario page of the option menu: one button a kind of story (named "Scenario_&lt;n&gt;", n a
+/// PanelScenario.ScenarioType). A tap asks the option sequence to open that list ("SelectScenario").
+/// The buttons wait until the played progress has arrived.
 /// </summary>
 public class PanelScenarioTop : MonoBehaviour
 {
-	private GameObject _parentObj;
-	private bool _isReady;
+	public UIButton[] _btnScenario;
 
-	public void Initialize(GameObject parent, bool isReady)
+	private GameObject _parentObj;
+
+	public void Initialize(GameObject parentObj, bool isReady)
 	{
-		_parentObj = parent;
-		_isReady = isReady;
+		_parentObj = parentObj;
+		gameObject.SetActive(true);
+		foreach (UIButton btn in _btnScenario)
+		{
+			btn.isEnabled = isReady;
+		}
 	}
 
-	private void OnTapCharacter()
+	private void OnSelectScenario(GameObject obj)
 	{
-		if (!_isReady) {
-			return;
-		}
-		SoundManager.GetSePlayer().PlaySE("SE_FIX");
-		_parentObj.SendMessage("SelectScenario", PanelScenario.ScenarioType.Character);
+		int type = 0;
+		int.TryParse(obj.name.Substring(obj.name.LastIndexOf('_') + 1), out type);
+		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
+		_parentObj.SendMessage("SelectScenario", (PanelScenario.ScenarioType)type);
 	}
 }
