@@ -9,6 +9,7 @@ public enum DP_RESULT : int
   COMPLETE = OK, // the name of success the battle result uses
   RESULT_OK = OK, // the name of success the account transfer uses
   DP_OK = OK, // the name of success the shop uses
+  eOK = OK, // the name of success the name entry uses
   ERR_UNKNOWN = -1,
   ERR_NOT_FOUND = -2,
   ERR_TIMEOUT = -3,

@@ -72,7 +72,9 @@ namespace GameServer
 			foreach (JsonNode u in (JsonArray)Data.File("users"))
 				if (L(u["uid"]) == uid) {
 					u["isFriend"] = isFriend;
-					return (JsonObject)u.DeepClone();
+					JsonObject o = (JsonObject)u.DeepClone();
+					o["lasttime"] = Now - I(u["lasttime"]);	// the file holds how many seconds ago the user played
+					return o;
 				}
 			return null;
 		}
@@ -239,11 +241,16 @@ namespace GameServer
 			return Part(req, "cover");
 		}
 
-		/// <summary>The cover event's opening story; once asked for, the player's cover point starts at 0.</summary>
+		/// <summary>
+		/// The cover event's opening story; once asked for, the player's cover point starts at 0 and the
+		/// event opens with a fever of 30 minutes.
+		/// </summary>
 		static JsonObject CoverOpening(Request req)
 		{
-			if (I(req.Player["cover"]["point"]) < 0)
+			if (I(req.Player["cover"]["point"]) < 0) {
 				req.Player["cover"]["point"] = 0;
+				req.Player["cover"]["fever"] = new JsonObject { ["type"] = 1, ["end"] = Server.Now + 30 * 60, ["text"] = "" };
+			}
 			JsonObject o = Part(req, "cover");
 			o["drama"] = Data.File("gameinfo")["cover_opening"].DeepClone();
 			return o;

@@ -275,8 +275,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			// Rounds, as an OnDisable or OnDestroy may make a new object (a manager's instance asked for) that must go too.
-			for (int round = 0; round < 5 && Objects.Exists(go => !go._destroyed); round++)
+			// Again for what an OnDisable or OnDestroy made meanwhile (a singleton asked for again).
+			for (int pass = 0; pass < 3 && Objects.Count > 0; pass++)
 				foreach (GameObject go in Objects.ToArray())
 					if (!go._destroyed && go.transform.parent == null) DestroyNow(go);
 			Objects.Clear();

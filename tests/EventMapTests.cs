@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+// The events the map shows: the cover event's panel, missions of the quick information window and
+// the raid, on the server stand-in.
+public class EventMapTests : IDisposable
+{
+	readonly PlayerSession _session;
+
+	public EventMapTests()
+	{
+		// Prefs of its own (the tips shown once, the expedition last browsed).
+		string dir = Path.Combine(Path.GetTempPath(), "eventmap-" + Guid.NewGuid().ToString("N"));
+		Engine.DataPath = dir;
+		Engine.PlayerPrefsPath = Path.Combine(dir, "prefs.txt");
+		_session = new PlayerSession();
+		// The map opens where a player comes in anew, whatever an earlier test left.
+		SeqMap.ClearMapStaticValues();
+	}
+
+	public void Dispose()
+	{
+		_session.Dispose();
+		Engine.DataPath = null;
+		Engine.PlayerPrefsPath = null;
+	}
+
+	static string Tap(string line)
+	{
+		Assert.Null(HostProgram.Touch(line));
+		return HostProgram.RunUntilIdle();
+	}
+
+	// With the player's data (as the title takes it), the map opens on the home screen.
+	static void ToMap()
+	{
+		PlayerSession.Request(done => DataManager.accessor.updateAllData(done));
+		SequenceManager.ChangeSequence("Map");
+		HostProgram.RunUntilIdle();
+		Assert.Equal("Map", Application.loadedLevelName);
+	}
+
+	static JsonNode ServerPlayer()
+	{
+		return GameServer.Data.BySid(DataManager.session.sid)["user"]["player"];
+	}
+
+	[Fact]
+	public void Cover_panel_counts_the_points_to_the_next_reward_as_points_rise()
+	{
+		GameObject obj = UnityEngine.Object.Instantiate(Resources.Load("2D/Prefab/NetEvent/Panel_Travel_Window")) as GameObject;
+		AreaCompState state = obj.GetComponent<AreaCompState>();
+		GameObject row = obj.transform.Find("NullRewardInfo").gameObject;
+		UILabel rest = row.transform.Find("RewardRestPt").GetComponent<UILabel>();
+		state.Initialize("E");
+
+		state.SetVictoryPoint(20, 100);
+		Assert.Equal("80pt", rest.text);
+		// The reward aimed at stays, the points rise.
+		state.SetVictoryPoint(70, 100);
+		Assert.Equal("30pt", rest.text);
+		Assert.Equal("70pt", obj.transform.Find("WinPoint").GetComponent<UILabel>().text);
+		// Reached: no row until the next reward is set.
+		state.SetVictoryPoint(100, 100);
+		Assert.False(row.activeSelf);
+		state.SetVictoryPoint(100, 250);
+		Assert.True(row.activeSelf);
+		Assert.Equal("150pt", rest.text);
+	}
+
+	[Fact]
+	public void Mission_reward_reaches_the_player_and_go_leads_to_the_quests_town()
+	{
+		ToMap();
+		Assert.Equal(10, (int)ServerPlayer()["soulStone"]);
+		string screen = Tap("Button_QuickInfo");
+		Assert.Contains("MissionListItem_00/ItemRoot/NullClearMsg/ClearItemName: 精灵石 x 1", screen);
+
+		// The cleared mission gives its stone and leaves the list.
+		screen = Tap("MissionListItem_00/ItemRoot/BtnItem");
+		Assert.Equal(11, (int)ServerPlayer()["soulStone"]);
+		Assert.Equal(11, DataManager.user.player.soulStone);
+		Assert.DoesNotContain("初次出击", screen);
+
+		// The next one links a quest the player can play: its detail's go leads to its town.
+		Assert.Contains("MissionListItem_00/ItemRoot/Title: 村之委托", screen);
+		Tap("MissionListItem_00/ItemRoot/BtnItem");
+		screen = Tap("MissionListItem_00/ItemRoot/DetailWindow/BtnGo");
+		Assert.Equal(1, SeqMap._currentAreaID);
+		Assert.Equal(1, SeqMap._currentTownID);
+		Assert.Contains("Panel_Town/NullList/GridQuest/QuestItem_01/Label_Name: 村之委托", screen);
+	}
+
+	[Fact]
+	public void Raid_entry_from_the_raid_town_spends_soul()
+	{
+		ToMap();
+		Tap("Button_HomeSelect");
+		Tap("AreaIcon_0001");
+		Assert.Contains("RaidItem_01/Label_Name: 冰之魔神", Tap("Button_Boss"));
+		Tap("RaidItem_01");
+		Tap("BtnNoHelper");
+		Tap("Panel_PartyCheck/StartButton");
+
+		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		JsonNode entry = GameServer.Data.BySid(DataManager.session.sid)["entry"];
+		Assert.Equal(1, (int)entry["mode"]);
+		Assert.Equal(2, (int)entry["id"]);
+		// One soul of three is spent: it comes back in config power_recover (1800 s).
+		Assert.InRange((int)ServerPlayer()["pwrRefillTime"] - GameServer.Server.Now, 1790, 1800);
+		Assert.Equal(2, DataManager.user.player.powerNow);
+	}
+}
