@@ -3,6 +3,7 @@ using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static PlayerSession;
 
 // The conquest event: the expedition window's block banners, and a stronghold attacked from the
 // conquest town on the server stand-in.
@@ -26,12 +27,6 @@ public class ConquestTests : IDisposable
 		_session.Dispose();
 		Engine.DataPath = null;
 		Engine.PlayerPrefsPath = null;
-	}
-
-	static string Tap(string line)
-	{
-		Assert.Null(HostProgram.Touch(line));
-		return HostProgram.RunUntilIdle();
 	}
 
 	// With the player's data (as the title takes it), from area 1 to the conquest town; the

@@ -3,6 +3,7 @@ using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static PlayerSession;
 
 // The events the map shows: the cover event's panel, missions of the quick information window and
 // the raid, on the server stand-in.
@@ -26,12 +27,6 @@ public class EventMapTests : IDisposable
 		_session.Dispose();
 		Engine.DataPath = null;
 		Engine.PlayerPrefsPath = null;
-	}
-
-	static string Tap(string line)
-	{
-		Assert.Null(HostProgram.Touch(line));
-		return HostProgram.RunUntilIdle();
 	}
 
 	// With the player's data (as the title takes it), the map opens on the home screen.
