@@ -304,6 +304,14 @@ public class BattleManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The scene of the quest step's field, as SequenceManager loads it for "SelectBattle".
+	/// </summary>
+	public static string GetSceneName()
+	{
+		return GetFieldType().ToString().Substring(1);
+	}
+
+	/// <summary>
 	/// The layout of the quest step being played; the 6 x 3 field when it names none.
 	/// </summary>
 	private static eBattleFieldType GetFieldType()

@@ -55,6 +55,10 @@ public class SequenceManager
 			return;
 		}
 		_isChanging = true;
+		// "SelectBattle" picks the battle scene of the quest step's field ("Battle0306"...).
+		if (name == "SelectBattle") {
+			name = BattleManager.GetSceneName();
+		}
 		StartTransition(type, () => {
 			_lastSequenceName = Application.loadedLevelName;
 			Engine.OnLoadLevel -= OnLoadLevel;
@@ -69,7 +73,7 @@ public class SequenceManager
 	{
 		string className;
 		Type type = null;
-		if (_sequenceClass.TryGetValue(name, out className)) {
+		if (_sequenceClass.TryGetValue(name.StartsWith("Battle") ? "SelectBattle" : name, out className)) {
 			type = typeof(SequenceManager).Assembly.GetType(className);
 		}
 		else {

@@ -63,7 +63,7 @@ public class ConquestTests : IDisposable
 
 		// The battle is the stronghold's, fought by the party chosen with the full attack's boost,
 		// which took a courage point.
-		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		Assert.StartsWith("Battle", Application.loadedLevelName);
 		JsonNode entry = GameServer.Data.BySid(DataManager.session.sid)["entry"];
 		Assert.Equal(2, (int)entry["mode"]);
 		Assert.Equal(2, (int)entry["id"]);

@@ -100,7 +100,7 @@ public class EventMapTests : IDisposable
 		Tap("BtnNoHelper");
 		Tap("Panel_PartyCheck/StartButton");
 
-		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		Assert.StartsWith("Battle", Application.loadedLevelName);
 		JsonNode entry = GameServer.Data.BySid(DataManager.session.sid)["entry"];
 		Assert.Equal(1, (int)entry["mode"]);
 		Assert.Equal(2, (int)entry["id"]);

@@ -50,6 +50,6 @@ public class LotteryEventTests : IDisposable
 		Assert.Contains("TxtDialog: 菲娜：它们挡住了去村子的路。\\n一起把它们赶走吧！", HostProgram.RunUntilIdle());
 		Assert.Equal("Event", Application.loadedLevelName);
 		Assert.Null(HostProgram.Touch("PanelDramaViewer(Clone)"));
-		PlayerSession.RunUntil(() => Application.loadedLevelName == "SelectBattle");
+		PlayerSession.RunUntil(() => Application.loadedLevelName.StartsWith("Battle"));
 	}
 }

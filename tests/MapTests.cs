@@ -72,7 +72,7 @@ public class MapTests : IDisposable
 		Assert.Equal(20, ServerAP());
 		ToQuest();
 		ToBattle();
-		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		Assert.StartsWith("Battle", Application.loadedLevelName);
 		Assert.Equal(18, ServerAP());
 		Assert.Equal(215000, (int)GameServer.Data.BySid(DataManager.session.sid)["entry"]["id"]);
 	}
@@ -94,7 +94,7 @@ public class MapTests : IDisposable
 		Assert.Equal(20, ServerAP());
 
 		ToBattle();
-		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		Assert.StartsWith("Battle", Application.loadedLevelName);
 		Assert.Equal(18, ServerAP());
 	}
 
