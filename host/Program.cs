@@ -1,7 +1,11 @@
 // The start: does Unity's part. Builds the first scene (the logo panel and the AppInit it holds), runs
-// frames, and reads lines from standard input: "<object name or path> [message]" delivers a touch
-// (OnClick, the default) or the message to that active object; "screen" touches the screen where no
-// object is (FingerGestures' tap, which scenes read as "touch the screen"); "quit" ends. After each line it
+// frames, and reads lines from standard input: "<object name or path> [message [text]]" delivers a
+// touch (OnClick, the default) or the message to that active object, with the text ("\n" in it a new
+// line, "\b" an erase) as its argument (e.g. "InputUserName OnInput Alice\n" types and submits);
+// "<slider> = <value>" moves a slider; "screen" touches the screen where no object is (FingerGestures'
+// tap, which scenes read as "touch the screen"); "load <sequence>" loads a sequence by its scene name,
+// as a debug build's scene list would (e.g. "load DebugAddItems"); "wait <seconds>" runs frames for that
+// much real time; "quit" ends. After each line it
 // runs frames until the game is idle and prints the screen: each active UILabel's text (and each
 // active UISlider's value) by object path.
 using System;
@@ -40,20 +44,36 @@ public static class HostProgram
 	// Delivers a line's touch or message; returns an error text, or null when delivered.
 	public static string Touch(string line)
 	{
-		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 		if (parts[0] == "screen") {
 			UICamera.lastHit = new RaycastHit();
 			FingerGestures.Tap(Vector2.zero);
 			return null;
 		}
+		if (parts[0] == "wait" && parts.Length > 1) {
+			// Frames for that many seconds of real time (the game's real-time waits, e.g. the data download's rounds).
+			var clock = Stopwatch.StartNew();
+			while (clock.Elapsed.TotalSeconds < double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)) {
+				Engine.Step();
+				System.Threading.Thread.Sleep(5);
+			}
+			return null;
+		}
+		if (parts[0] == "load" && parts.Length > 1) {
+			SequenceManager.ChangeSequence(parts[1]);
+			return null;
+		}
 		GameObject go = Find(parts[0]);
 		if (go == null) return "no active object " + parts[0] + "\n";
-		if (parts.Length == 1 || parts[1].Trim() == "OnClick") UICamera.Tap(go);
-		else UICamera.Notify(go, parts[1].Trim(), null);
+		float value;
+		if (parts.Length == 3 && parts[1] == "=" && go.GetComponent<UISlider>() != null && float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+			go.GetComponent<UISlider>().sliderValue = value;
+		else if (parts.Length == 1 || parts[1] == "OnClick") UICamera.Tap(go);
+		else UICamera.Notify(go, parts[1], parts.Length == 3 ? parts[2].Replace("\\n", "\n").Replace("\\b", "\b") : null);
 		return null;
 	}
 
-	static GameObject Find(string nameOrPath)
+	public static GameObject Find(string nameOrPath)
 	{
 		GameObject go = GameObject.Find(nameOrPath);
 		if (go != null) return go;

@@ -5,6 +5,7 @@ public enum DP_RESULT : int
   SUCCESS = OK,
   DP_RESULT_OK = OK, // the name of success the world map uses
   DPE_NOERROR = OK, // the name of success the item list uses
+  DP_RESULT_SUCCESS = OK, // the name of success the stone refresh uses
   COMPLETE = OK, // the name of success the battle result uses
   RESULT_OK = OK, // the name of success the account transfer uses
   DP_OK = OK, // the name of success the shop uses

@@ -2,6 +2,7 @@ using System;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static PlayerSession;
 
 // The map as a user goes through it, from the login: world, area, town, quest, helper, party and
 // into the battle, with the AP spent on the server stand-in.
@@ -19,12 +20,6 @@ public class MapTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
 		_session.Dispose();
-	}
-
-	static string Tap(string line)
-	{
-		Assert.Null(HostProgram.Touch(line));
-		return HostProgram.RunUntilIdle();
 	}
 
 	// This test's player on the server stand-in (each test logs in as a new one).
@@ -77,7 +72,7 @@ public class MapTests : IDisposable
 		Assert.Equal(20, ServerAP());
 		ToQuest();
 		ToBattle();
-		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		Assert.StartsWith("Battle", Application.loadedLevelName);
 		Assert.Equal(18, ServerAP());
 		Assert.Equal(215000, (int)GameServer.Data.BySid(DataManager.session.sid)["entry"]["id"]);
 	}
@@ -99,7 +94,7 @@ public class MapTests : IDisposable
 		Assert.Equal(20, ServerAP());
 
 		ToBattle();
-		Assert.Equal("SelectBattle", Application.loadedLevelName);
+		Assert.StartsWith("Battle", Application.loadedLevelName);
 		Assert.Equal(18, ServerAP());
 	}
 

@@ -3,6 +3,7 @@
 // gauges (AP, soul, courage) are refill times, as the client reads them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 using static GameServer.Data;
 
@@ -230,6 +231,15 @@ namespace GameServer
 				Spend(data, "cmdRefillTime", 1, recover);
 			}
 			baseRow["deck_id"] = req.Int("party");
+			// The battle's rule: a full attack fights with the event's boosts.
+			JsonNode boost = Data.Master("gameinfo")["subjugation"][0]["full_atk_params"];
+			bool full = req.Int("full") == 1;
+			baseRow["rule"] = new JsonObject { ["atk_up"] = full ? boost["atk_up"].DeepClone() : 1, ["hp_up"] = full ? boost["hp_up"].DeepClone() : 1, ["strength"] = 1.0 };
+			if (!(bool)data["trying"]) {
+				// An expedition starts at the furthest one not yet reached.
+				data["trying"] = true;
+				data["expedition_cnt"] = Math.Min(I(data["reached_expedition_cnt"]) + 1, I(c["expendition"][0]["last_expedition_cnt"]));
+			}
 			JsonObject o = Entry(req, 2, req.Int("base"), baseRow);
 			o["conquest"] = req.Player["conquest"].DeepClone();
 			return o;
@@ -246,7 +256,8 @@ namespace GameServer
 				return Res(-401);	// FATAL_BATTLE_NON_EXIST_BATTLE
 			req.Player["entry"] = null;
 			JsonObject pl = Player(req);
-			var earning = new JsonObject { ["prevLv"] = I(pl["lv"]), ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray() };
+			var earning = new JsonObject { ["prevLv"] = I(pl["lv"]), ["prevExpRate"] = ExpRate(pl), ["prevMoney"] = Item(pl, MONEY), ["treasure"] = new JsonArray(), ["card"] = new JsonArray(),
+				["bonus"] = new JsonObject { ["t"] = false, ["d"] = false, ["s"] = false }, ["bonus_gold"] = 0 };
 			int cardsBefore = ((JsonArray)pl["card"]).Count;
 			if (req.Int("result") == 1 && I(entry["mode"]) == 0) {
 				JsonObject q = Data.Row("master/quest", "digest", "quest_id", I(entry["id"]));
@@ -266,21 +277,103 @@ namespace GameServer
 				if (Array.IndexOf(TutorialBattles, I(pl["tutorial"])) >= 0)
 					pl["tutorial"] = I(pl["tutorial"]) + 1;
 			}
+			if (req.Int("result") == 1 && I(entry["mode"]) == 0)
+				CountMissions(req, I(entry["id"]));
+			bool expedition = I(entry["mode"]) == 2 && ConquestResult(req, I(entry["id"]), req.Int("result") == 1);
 			JsonArray cards = (JsonArray)pl["card"];
 			for (int i = cardsBefore; i < cards.Count; i++)
 				((JsonArray)earning["card"]).Add(cards[i].DeepClone());
 			earning["nowLv"] = I(pl["lv"]);
+			earning["nowExpRate"] = ExpRate(pl);
+			earning["expToNext"] = I(pl["next_exp"]) - I(pl["exp"]);
 			earning["nowMoney"] = Item(pl, MONEY);
 			JsonObject o = Part(req, "user");
 			o["quest"] = Quests(req);
 			o["battle"] = new JsonObject { ["earning"] = earning };
+			if (I(entry["mode"]) == 2) {
+				o["conquest"] = req.Player["conquest"].DeepClone();
+				if (expedition)
+					o["conquest"]["expedition"] = new JsonObject { ["point"] = ((JsonArray)req.Player["conquest"]["param"]).Count, ["total"] = I(req.Player["conquest"]["data"]["reached_expedition_cnt"]) };
+			}
 			return o;
+		}
+
+		/// <summary>
+		/// The stronghold fought: a win smashes it, a loss leaves it a wave further on. When every stronghold
+		/// is smashed the expedition ends (true): it counts as reached, its first-clear reward is given once
+		/// (reward_item), and the strongholds stand again for the next one.
+		/// </summary>
+		static bool ConquestResult(Request req, int baseId, bool win)
+		{
+			JsonObject c = (JsonObject)req.Player["conquest"], data = (JsonObject)c["data"];
+			bool all = true;
+			foreach (JsonNode p in (JsonArray)c["param"]) {
+				if (I(p["base_id"]) == baseId) {
+					p["status"] = win ? 1 : I(p["status"]);
+					p["wave"] = win ? I(p["max_wave"]) : Math.Min(I(p["wave"]) + 1, I(p["max_wave"]));
+					p["turn"] = I(p["turn"]) + 1;
+				}
+				all &= I(p["status"]) == 1;
+			}
+			c["reward_item"] = new JsonArray();
+			if (!all)
+				return false;
+			int cnt = I(data["expedition_cnt"]);
+			if (cnt > I(data["reached_expedition_cnt"])) {
+				data["reached_expedition_cnt"] = cnt;
+				foreach (JsonNode r in (JsonArray)c["expendition"][0]["first_clear_reward"])
+					if (I(r["expedition_cnt"]) == cnt)
+						foreach (JsonNode d in (JsonArray)r["reward"]) {
+							Give(req.Player, I(d["type"]), I(d["id"]), I(d["val"]));
+							((JsonArray)c["reward_item"]).Add(d.DeepClone());
+						}
+			}
+			data["trying"] = false;
+			foreach (JsonNode p in (JsonArray)c["param"]) {
+				p["status"] = 0;
+				p["wave"] = 0;
+				p["deck_id"] = -1;
+			}
+			return true;
+		}
+
+		/// <summary>A won quest counts for the missions that name it and for every repeat mission.</summary>
+		static void CountMissions(Request req, int questId)
+		{
+			JsonObject m = (JsonObject)req.Player["missionlist"];
+			foreach (string list in new[] { "normal", "events", "repeat" })
+				foreach (JsonNode d in (JsonArray)m[list])
+					if (list == "repeat" || ((JsonArray)d["quest_id"]).Any(q => I(q) == questId))
+						d["cur_num"] = Math.Min(I(d["cur_num"]) + 1, I(d["max_num"]));
+		}
+
+		/// <summary>Query: id, type (0 normal, 1 event, 2 repeat). A mission whose goal is reached hands over its reward and leaves the list.</summary>
+		static JsonObject MissionReward(Request req)
+		{
+			JsonArray list = (JsonArray)req.Player["missionlist"][new[] { "normal", "events", "repeat" }[Math.Clamp(req.Int("type"), 0, 2)]];
+			foreach (JsonNode d in list) {
+				if (I(d["id"]) != req.Int("id"))
+					continue;
+				if (I(d["cur_num"]) < I(d["max_num"]))
+					return Res(1710);	// ERR_MISSION_INVALID_STATUS
+				Give(req.Player, I(d["reward"]["type"]), I(d["reward"]["id"]), I(d["reward"]["val"]));
+				list.Remove(d);
+				return Part(req, "user", "missionlist");
+			}
+			return Res(1708);	// ERR_MISSION_USER_DATA_NONE
 		}
 
 		static void GiveDetail(JsonObject player, JsonNode d, JsonObject earning)
 		{
 			Give(player, I(d["type"]), I(d["id"]), I(d["val"]));
 			((JsonArray)earning["treasure"]).Add(d.DeepClone());
+		}
+
+		/// <summary>The part of the player's level done (0-1); a level takes 100 x lv exp, as AddExp counts.</summary>
+		static float ExpRate(JsonObject pl)
+		{
+			int span = 100 * I(pl["lv"]);
+			return 1f - (float)(I(pl["next_exp"]) - I(pl["exp"])) / span;
 		}
 
 		static void AddExp(JsonObject pl, int exp)
@@ -302,11 +395,11 @@ namespace GameServer
 			return Part(req, "user");
 		}
 
-		/// <summary>Starts the bravery time of the conquest event (costs a stone).</summary>
+		/// <summary>Starts the bravery time of the conquest event (costs a golden flute, item 19).</summary>
 		static JsonObject BraveryTime(Request req)
 		{
-			if (!Pay(Player(req), USE_STONE, 0, 1))
-				return Res(1001);
+			if (!Pay(Player(req), 1, 19, 1))
+				return Res(703);	// ERR_ITEM_LACK
 			req.Player["conquest"]["data"]["bravery_end"] = Now + 30 * 60;
 			return Part(req, "user", "conquest");
 		}
@@ -397,8 +490,8 @@ namespace GameServer
 
 		/// <summary>
 		/// Query: base (card idx), materials (card idx list), expup. The materials are spent (not locked,
-		/// not in a party, not the base) for gold (the base's level × 100 each, as the client shows it); the
-		/// base gains their exp, and the player's composeInfo tells the base before and after.
+		/// not in a party, not the base) for the gold the client shows (ComposeCost); the base gains their
+		/// exp, and the player's composeInfo tells the base before and after.
 		/// </summary>
 		static JsonObject Compose(Request req)
 		{
@@ -414,7 +507,7 @@ namespace GameServer
 				if (c["locked"] != null && (bool)c["locked"] || InParty(pl, m))
 					return Res(304);	// ERR_CARD_IN_PARTY
 			}
-			int cost = I(baseCard["lv"]) * 100 * mats.Length;
+			int cost = ComposeCost(baseCard, mats, pl);
 			if (Item(pl, MONEY) < cost)
 				return Res(302);	// ERR_CARD_NOT_ENOUGH_GOLD
 			AddItem(pl, MONEY, -cost);
@@ -429,6 +522,35 @@ namespace GameServer
 			pl["composeInfo"] = new JsonObject { ["prev"] = prev, ["now"] = LvInfo(baseCard), ["expToNext"] = Or(baseCard["next_exp"], 100) - I(baseCard["exp"]),
 				["successMode"] = 0, ["charaID"] = I(baseCard["ID"]), ["cardIdx"] = L(baseCard["idx"]) };
 			return Part(req, "user");
+		}
+
+		/// <summary>
+		/// As SeqCompose counts it: base level × 100 a character material; base rarity × (rank − 1) × 5000
+		/// an evolve card; base rarity × (weapon stats, kept within the evolved weapon's, × 50 + 100) a
+		/// reinforce card; base rarity × its rarity × 5000 a smelt card.
+		/// </summary>
+		static int ComposeCost(JsonObject baseCard, long[] mats, JsonObject pl)
+		{
+			int rarity = I(baseCard["rarity"]), cost = 0, rein = 0;
+			JsonObject evolved = null;
+			foreach (long m in mats) {
+				JsonObject c = FindCard(pl, m);
+				switch (I(c["type"])) {
+				case 1:
+					evolved = evolved ?? Data.Row("master/weapon", "list", "id", I(Data.Row("master/weapon", "evolve", "id", I(c["ID"]))["evol_dst"]));
+					cost += rarity * (I(evolved["rank"]) - 1) * 5000;
+					break;
+				case 2: rein++; break;
+				case 5: cost += rarity * I(Data.Row("master/weapon", "weaponSk", "id", I(c["ID"]))["rarity"]) * 5000; break;
+				default: cost += I(baseCard["lv"]) * 100; break;
+				}
+			}
+			int stats = 0;
+			foreach (string s in new[] { "attack", "critical", "guard" }) {
+				int v = Or(baseCard["weapon" + char.ToUpper(s[0]) + s.Substring(1)], 0);
+				stats += evolved == null ? v : Math.Clamp(v, 0, I(evolved[s + "Max"]));
+			}
+			return cost + (rein == 0 ? 0 : rarity * (stats * 50 + 100) * rein);
 		}
 
 		static JsonObject LvInfo(JsonObject card)
