@@ -47,8 +47,6 @@ public class ServerTests : IDisposable
 	public void Request_carries_the_signature_fields_WebClient_builds()
 	{
 		// A new player, at the tutorial's start: finishing step 3 takes it to 4.
-		GHome.UserID = Guid.NewGuid().ToString("N");
-		TalrorixPlugin.Login((code, msg) => { });
 		Login();
 		DP_RESULT? res = null;
 		DataManager.accessor.proceedTutorial(r => res = r, 3);
