@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -13,20 +12,12 @@ public class EventMapTests : IDisposable
 
 	public EventMapTests()
 	{
-		// Prefs of its own (the tips shown once, the expedition last browsed).
-		string dir = Path.Combine(Path.GetTempPath(), "eventmap-" + Guid.NewGuid().ToString("N"));
-		Engine.DataPath = dir;
-		Engine.PlayerPrefsPath = Path.Combine(dir, "prefs.txt");
-		_session = new PlayerSession();
-		// The map opens where a player comes in anew, whatever an earlier test left.
-		SeqMap.ClearMapStaticValues();
+		_session = new PlayerSession("eventmap");
 	}
 
 	public void Dispose()
 	{
 		_session.Dispose();
-		Engine.DataPath = null;
-		Engine.PlayerPrefsPath = null;
 	}
 
 	// With the player's data (as the title takes it), the map opens on the home screen.

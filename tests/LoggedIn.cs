@@ -22,8 +22,6 @@ public abstract class LoggedIn : IDisposable
 	{
 		_session.Dispose();
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
-		Engine.DataPath = null;
-		Engine.PlayerPrefsPath = null;
 	}
 
 	// The player's record on the server stand-in.

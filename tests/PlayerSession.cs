@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -6,8 +7,17 @@ using Xunit;
 // master data read, past the tutorial, for tests that drive screens against it.
 public class PlayerSession : IDisposable
 {
-	public PlayerSession()
+	public PlayerSession() : this(null) { }
+
+	// prefsName: prefs of the test's own (the tips shown once, the expedition last browsed), and the
+	// map opening where a player comes in anew, whatever an earlier test left.
+	public PlayerSession(string prefsName)
 	{
+		if (prefsName != null) {
+			string dir = Path.Combine(Path.GetTempPath(), prefsName + "-" + Guid.NewGuid().ToString("N"));
+			Engine.DataPath = dir;
+			Engine.PlayerPrefsPath = Path.Combine(dir, "prefs.txt");
+		}
 		Connect();
 		Request(done => DataManager.accessor.startLogin(done));
 		var settings = new SettingFiles(false);
@@ -15,6 +25,8 @@ public class PlayerSession : IDisposable
 		Request(done => DataManager.accessor.proceedTutorial(done, (int)TutorialManager.TutorialStep.Max));
 		SeqReward.ClearNewCardList();
 		SeqReward._isLottery = false;
+		if (prefsName != null)
+			SeqMap.ClearMapStaticValues();
 	}
 
 	// The server stand-in started, a clean scene, and a device and platform account never seen before
@@ -34,6 +46,8 @@ public class PlayerSession : IDisposable
 	{
 		GameServer.Server.Stop();
 		Engine.Reset();
+		Engine.DataPath = null;
+		Engine.PlayerPrefsPath = null;
 	}
 
 	// Frames run as fast as they can; answers take real time.
