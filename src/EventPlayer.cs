@@ -10,6 +10,18 @@ public static class EventPlayer
 	public static float _tapWaitTime = 0.3f;
 
 	/// <summary>
+	/// One step of typing a page: offset moves on by _msgAddNum (a reading shown whole); returns the
+	/// text now shown.
+	/// </summary>
+	public static string TypeOn(ref string text, ref int offset)
+	{
+		offset = System.Math.Min(offset + _msgAddNum, text.Length);
+		string shown = text.Substring(0, offset);
+		rubiTextUpdate(ref text, ref offset, ref shown);
+		return shown;
+	}
+
+	/// <summary>
 	/// Once the shown text (curStr, the first offset characters of text) reaches a reading's "{",
 	/// the reading is written out plainly in text and shown whole.
 	/// </summary>

@@ -81,10 +81,7 @@ public class PanelDrama : MonoBehaviour
 	}
 
 	private void TypeOn() {
-		_offset = Mathf.Min(_offset + EventPlayer._msgAddNum, _text.Length);
-		string shown = _text.Substring(0, _offset);
-		EventPlayer.rubiTextUpdate(ref _text, ref _offset, ref shown);
-		_txtDialog.text = shown;
+		_txtDialog.text = EventPlayer.TypeOn(ref _text, ref _offset);
 		_nextIcon.SetActive(_offset >= _text.Length);
 	}
 

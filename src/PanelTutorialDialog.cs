@@ -111,10 +111,7 @@ public class PanelTutorialDialog : MonoBehaviour
 	}
 
 	private void TypeOn() {
-		_curOffset = Mathf.Min(_curOffset + EventPlayer._msgAddNum, _curDialogTxt.Length);
-		string curStr = _curDialogTxt.Substring(0, _curOffset);
-		EventPlayer.rubiTextUpdate(ref _curDialogTxt, ref _curOffset, ref curStr);
-		_dialogTxt.text = curStr;
+		_dialogTxt.text = EventPlayer.TypeOn(ref _curDialogTxt, ref _curOffset);
 		_nextIcon.SetActive(_curOffset >= _curDialogTxt.Length);
 	}
 
