@@ -55,6 +55,16 @@ public class SeqMapTutorial : MonoBehaviour
 		if (!_isRunning) {
 			return;
 		}
+		if (TutorialManager.GetCurrentTutorialStep() == TutorialManager.TutorialStep.DirectToPresent
+			&& SequenceManager.GetLastSequenceName() == "Present") {
+			// Back from the present box: the last step is done, the tutorial ends.
+			_isRunning = false;
+			_finger.SetActive(false);
+			_guide.text = string.Empty;
+			TutorialManager._showTutorialEndMsg = true;
+			_seqMap.EndTutorial();
+			return;
+		}
 		if (_target == null || !_target.activeInHierarchy) {
 			_target = FindTarget();
 			_finger.SetActive(_target != null);
@@ -71,11 +81,15 @@ public class SeqMapTutorial : MonoBehaviour
 		switch (_seqMap.GetMapSeqState()) {
 		case SeqMap.MapSeqState.WorldMap:
 			if (step == TutorialManager.TutorialStep.DirectToPresent) {
-				return _seqMap.GetPresentIcon();
+				PanelWorldMap worldMap = _seqMap.GetComponentInChildren<PanelWorldMap>();
+				return (worldMap != null) ? worldMap.GetPresentIcon() : null;
 			}
 			break;
 		case SeqMap.MapSeqState.AreaMap:
 			if (_seqMap.GetAreaMapState() == PanelAreaMap.AreaMapState.Update) {
+				if (step == TutorialManager.TutorialStep.DirectToPresent) {
+					return ExitButton();
+				}
 				// A route to fight comes first, else the first town.
 				GameObject target = _seqMap.GetCurrentTargetIcon();
 				return (target != null) ? target : _seqMap.GetLandmarkIcon(1);
@@ -86,6 +100,8 @@ public class SeqMapTutorial : MonoBehaviour
 				break;
 			}
 			switch (step) {
+			case TutorialManager.TutorialStep.DirectToPresent:
+				return ExitButton();
 			case TutorialManager.TutorialStep.TownEvent_DirectToBar:
 				return _seqMap.GetBarButton();
 			case TutorialManager.TutorialStep.TownEvnet_PartyInfo:
@@ -96,8 +112,16 @@ public class SeqMapTutorial : MonoBehaviour
 				return _seqMap.GetMenuBtnObj(PanelMainMenu.MainMenuType.Compose);
 			}
 			GameObject quest = _seqMap.GetMainQuestItem();
-			return (quest != null) ? quest : _seqMap.GetExitButton();
+			return (quest != null) ? quest : ExitButton();
 		}
 		return null;
+	}
+
+	/// <summary>The exit, locked during the tutorial, opened for the one tap the step wants.</summary>
+	private GameObject ExitButton()
+	{
+		GameObject exit = _seqMap.GetExitButton();
+		exit.GetComponent<UIButton>().isEnabled = true;
+		return exit;
 	}
 }

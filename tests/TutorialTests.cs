@@ -127,6 +127,16 @@ public class TutorialTests : IDisposable
 
 		Assert.Equal((int)TutorialManager.TutorialStep.DirectToPresent, DataManager.user.player.tutorial);
 		Assert.Equal("艾伦", DataManager.user.player.name);
+
+		// The last step leads out of the area to the world map's present box; back from it, the tutorial ends.
+		Assert.Contains("MapTutorial/Guide: BtnExit", HostProgram.ScreenText());
+		Touch("BtnExit");
+		Assert.Contains("MapTutorial/Guide: PresentIcon", RunUntil(() => HostProgram.ScreenText().Contains("Guide: PresentIcon")));
+		Touch("WorldMap/PresentIcon");
+		RunUntil(() => Application.loadedLevelName == "Present");
+		Touch("BtnBack");
+		RunUntil(() => !TutorialManager.IsTutorial());
+		Assert.Equal((int)TutorialManager.TutorialStep.Max, (int)GameServer.Data.BySid(DataManager.session.sid)["user"]["player"]["tutorial"]);
 	}
 
 	[Fact]
