@@ -25,9 +25,8 @@ public class UIGrid : MonoBehaviour
 	}
 
 	/// <summary>Children in order (by name when sorted), skipping inactive ones when hideInactive is set.</summary>
-	public void Reposition ()
+	internal static List<Transform> LaidOut (Transform myTrans, bool hideInactive, bool sorted)
 	{
-		Transform myTrans = transform;
 		List<Transform> list = new List<Transform>();
 		for (int i = 0; i < myTrans.childCount; ++i)
 		{
@@ -35,6 +34,12 @@ public class UIGrid : MonoBehaviour
 			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
 		}
 		if (sorted) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		return list;
+	}
+
+	public void Reposition ()
+	{
+		List<Transform> list = LaidOut(transform, hideInactive, sorted);
 
 		int x = 0, y = 0;
 		foreach (Transform t in list)

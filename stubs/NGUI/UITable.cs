@@ -24,17 +24,9 @@ public class UITable : MonoBehaviour
 		Reposition();
 	}
 
-	/// <summary>Children in order (by name when sorted), skipping inactive ones when hideInactive is set.</summary>
 	public void Reposition ()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-		}
-		if (sorted) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		List<Transform> list = UIGrid.LaidOut(transform, hideInactive, sorted);
 
 		int cols = columns > 0 ? columns : Mathf.Max(list.Count, 1);
 		int rows = (list.Count + cols - 1) / cols;
