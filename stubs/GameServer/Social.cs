@@ -29,7 +29,7 @@ namespace GameServer
 			return Part(req, "user");
 		}
 
-		/// <summary>Form: idx (present idx list). Each present moves to the player; cards only while the card box has room.</summary>
+		/// <summary>Form: idx (present idx list). Each present moves to the player (a card at the level its data.lv gives, else 1); cards only while the card box has room.</summary>
 		static JsonObject PresentReceive(Request req)
 		{
 			JsonObject pl = Player(req);
@@ -45,7 +45,11 @@ namespace GameServer
 				int kind = I(present["data"]["type"]);
 				if (CardTypes[kind] >= 0 && ((JsonArray)pl["card"]).Count >= I(pl["cardMax"]))
 					return Res(108);	// ERR_USER_OVER_CARD_MAX_LIMIT
+				JsonArray cards = (JsonArray)pl["card"];
+				int before = cards.Count;
 				Give(req.Player, kind, I(present["data"]["id"]), I(present["data"]["val"]));
+				for (int i = before; i < cards.Count && present["data"]["lv"] != null; i++)
+					cards[i]["lv"] = I(present["data"]["lv"]);	// a card present of a level of its own
 				list.Remove(present);
 			}
 			pl["presentCnt"] = list.Count;
