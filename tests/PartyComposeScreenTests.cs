@@ -6,8 +6,8 @@ using Xunit;
 using static PlayerSession;
 
 // The party and compose screens as a user taps them: the fusion's gold and success rate the compose
-// screen shows for cards made here, two smelt cards refused, and a party and a fusion saved on the
-// game server stand-in.
+// screen shows for cards made here, two smelt cards refused, and a party, a supporter and a fusion saved
+// on the game server stand-in.
 public class PartyComposeScreenTests : IDisposable
 {
 	public void Dispose()
@@ -100,6 +100,25 @@ public class PartyComposeScreenTests : IDisposable
 		Assert.Equal(0, Engine.PendingRequests);
 		Assert.Equal("Compose", Application.loadedLevelName);
 		Assert.Equal(8, DataManager.user.player.card.Length);
+	}
+
+	[Fact]
+	public void SupporterFromTheLevel40PresentSavedOnTheServer()
+	{
+		using var session = new PlayerSession();
+		// the new player's card present comes at level 40, which opens supporters
+		PresentInfo card = Array.Find(DataManager.user.player.presentList, p => p.data.isCardType);
+		Request(done => DataManager.accessor.receivePresent(done, new[] { card.idx }));
+		SequenceManager.ChangeSequence("Party");
+		Engine.Run(30);
+		Tap("Main_1/BtnSupporter");
+		Tap("Card_0007");
+		Assert.Equal("羁绊：法师奥兹", Label("Main_1/TxtSupporter"));
+		Tap("BtnMap");
+		RunUntil(() => Application.loadedLevelName == "Map");
+
+		Request(done => DataManager.accessor.startLogin(done));
+		Assert.Equal(new long[] { -1, 7, -1, -1 }, DataManager.user.player.supportersMain);
 	}
 
 	[Fact]
