@@ -166,7 +166,9 @@ public class PanelTown : MonoBehaviour
 			&& last.area_id == _areaId && last.place_id == _townId) {
 			_btnQuestClear.SetActive(true);
 		}
+		// What the last play left is shown once: the next town comes as from the map.
 		_setQuestEffect = false;
+		lastMode = LastMode.FromMap;
 		_state = LandmarkState.Update;
 	}
 

@@ -98,5 +98,35 @@ public class EventMapTests : IDisposable
 		// One soul of three is spent: it comes back in config power_recover (1800 s).
 		Assert.InRange((int)ServerPlayer()["pwrRefillTime"] - GameServer.Server.Now, 1790, 1800);
 		Assert.Equal(2, DataManager.user.player.powerNow);
+
+		// The boss is too strong: given up, the map comes back with the raid town's list put away,
+		// and the next town lists its quests again.
+		RunUntil(() => HostProgram.Find("CancelButton") != null);
+		Tap("CancelButton");
+		Tap("OKButton");
+		Assert.Equal("Map", Application.loadedLevelName);
+		Tap("BtnExit");
+		Assert.Contains("QuestItem_00/Label_Name: 轮盘挑战", Tap("Landmark_11"));
+	}
+
+	[Fact]
+	public void Cover_area_from_the_home_select_opens_with_its_story_then_its_points_rise()
+	{
+		ToMap();
+		Tap("Button_HomeSelect");
+		Assert.Contains("战之年代记，开幕！", Tap("AreaIcon_1001"));
+		Tap("PanelDramaViewer(Clone)");
+		string screen = Tap("PanelDramaViewer(Clone)");
+		Assert.Contains("Panel_Travel_Window(Clone)/WinPoint: 0pt", screen);
+		Assert.Contains("RewardRestPt: 100pt", screen);
+		Assert.Contains("NullFeverInfo/FeverTimeLeft", Tap("FadeBG"));
+
+		// A won quest of the event brings its points (50 first clear, 30 treasure) back to the area.
+		Tap("Landmark_1001");
+		Tap("QuestItem_00");
+		Tap("BtnNoHelper");
+		Tap("Panel_PartyCheck/StartButton");
+		RunUntil(() => Application.loadedLevelName == "Map");
+		Assert.Contains("Panel_Travel_Window(Clone)/WinPoint: 80pt", HostProgram.RunUntilIdle());
 	}
 }
