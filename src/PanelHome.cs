@@ -84,6 +84,11 @@ public class PanelHome : MonoBehaviour
 			SequenceManager.SetErrorWindow(delegate(bool ret) {}, msg, Localization.instance.Get("ID_UI_OK"), null);
 			return;
 		}
+		// The cover event's area goes in as its banner does: its data and opening first.
+		if (DataManager.cover.isPlayable && areaId == DataManager.gameinfo.cover.area_id) {
+			_worldMap.SendMessage("SelectEventArea");
+			return;
+		}
 		_selectedArea = areaId;
 	}
 

@@ -287,7 +287,7 @@ namespace GameServer
 			earning["nowExpRate"] = ExpRate(pl);
 			earning["expToNext"] = I(pl["next_exp"]) - I(pl["exp"]);
 			earning["nowMoney"] = Item(pl, MONEY);
-			JsonObject o = Part(req, "user");
+			JsonObject o = Part(req, "user", "cover", "missionlist");
 			o["quest"] = Quests(req);
 			o["battle"] = new JsonObject { ["earning"] = earning };
 			if (I(entry["mode"]) == 2) {
