@@ -13,7 +13,9 @@ namespace UnityEngine
 {
 	public sealed class WWW : IDisposable
 	{
-		static readonly HttpClient _client = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.None, UseCookies = false, AllowAutoRedirect = true });
+		// A kept connection is let go before the server stand-in closes it (an HttpListener drops one idle
+		// for 15 s), so a request after a long battle is not written into a closed one.
+		static readonly HttpClient _client = new HttpClient(new SocketsHttpHandler { AutomaticDecompression = DecompressionMethods.None, UseCookies = false, AllowAutoRedirect = true, PooledConnectionIdleTimeout = TimeSpan.FromSeconds(10) });
 
 		readonly string _url;
 		volatile bool _done;
