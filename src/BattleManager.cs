@@ -299,8 +299,6 @@ public class BattleManager : MonoBehaviour
 		_enemyManager.SetWaves( BattleDataManager.GetEnemyList() );
 		_enemyManager.LoadEnemies();
 		LoadParty();
-
-		_seq = eBattleSeq.Load;
 	}
 
 	/// <summary>
@@ -432,6 +430,10 @@ public class BattleManager : MonoBehaviour
 	{
 		switch( _seq )
 		{
+		case eBattleSeq.Init:
+			// The field made in Start (GroundManager...) starts in the next frame: loaded at once, it waits for that.
+			_seq = eBattleSeq.Load;
+			break;
 		case eBattleSeq.Load:
 			if( AssetBundleManager.Get().GetLoadRequestNum() > 0 )
 				break;

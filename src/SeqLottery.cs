@@ -76,7 +76,10 @@ public class SeqLottery : MonoBehaviour
 		SoundManager.GetBgmPlayer().Play("BGM_MENU");
 		_nullDraw.SetActive(false);
 
-		// チュートリアルの占い師: 引いたカードを見て戻ったら次へ
+		// チュートリアルの占い師: 酒場に着いたら次へ、引いたカードを見て戻ったらまた次へ
+		if (TutorialManager.GetCurrentTutorialStep() == TutorialManager.TutorialStep.TownEvent_DirectToBar) {
+			TutorialManager.NextTutorialSequence(false);
+		}
 		if (TutorialManager.IsTutorialSequence() && SequenceManager.GetLastSequenceName() == "Reward") {
 			TutorialManager.NextTutorialSequence(true);
 			return;

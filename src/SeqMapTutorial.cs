@@ -27,6 +27,17 @@ public class SeqMapTutorial : MonoBehaviour
 		_isRunning = true;
 		_target = null;
 		_tappedTarget = null;
+		// The step the server holds now (a won battle moves it on); a step the map itself finishes
+		// (the route's choice, a town event, back from the party or compose screen) goes on.
+		TutorialManager.UpdateTutorialStep();
+		TutorialManager.TutorialStep step = TutorialManager.GetCurrentTutorialStep();
+		string last = SequenceManager.GetLastSequenceName();
+		if (step == TutorialManager.TutorialStep.SelectRouteQuest
+			|| (step != TutorialManager.TutorialStep.DirectToPresent && TutorialManager.IsTutorialSequence())
+			|| (step == TutorialManager.TutorialStep.TownEvnet_PartyInfo && last == "Party")
+			|| (step == TutorialManager.TutorialStep.IntroduceCompose && last == "Compose")) {
+			TutorialManager.NextTutorialSequence(false);
+		}
 	}
 
 	/// <summary>The guided tap was made: its target takes no second tap, and the next one is looked for.</summary>
@@ -105,16 +116,23 @@ public class SeqMapTutorial : MonoBehaviour
 			case TutorialManager.TutorialStep.TownEvent_DirectToBar:
 				return _seqMap.GetBarButton();
 			case TutorialManager.TutorialStep.TownEvnet_PartyInfo:
-				_seqMap.BringMainMenuIn();
-				return _seqMap.GetMenuBtnObj(PanelMainMenu.MainMenuType.Party);
+				return MenuButton(PanelMainMenu.MainMenuType.Party);
 			case TutorialManager.TutorialStep.IntroduceCompose:
-				_seqMap.BringMainMenuIn();
-				return _seqMap.GetMenuBtnObj(PanelMainMenu.MainMenuType.Compose);
+				return MenuButton(PanelMainMenu.MainMenuType.Compose);
 			}
 			GameObject quest = _seqMap.GetMainQuestItem();
 			return (quest != null) ? quest : ExitButton();
 		}
 		return null;
+	}
+
+	/// <summary>The main menu's button, locked during the tutorial, opened for the one tap the step wants.</summary>
+	private GameObject MenuButton(PanelMainMenu.MainMenuType type)
+	{
+		_seqMap.BringMainMenuIn();
+		GameObject button = _seqMap.GetMenuBtnObj(type);
+		button.GetComponent<UIButton>().isEnabled = true;
+		return button;
 	}
 
 	/// <summary>The exit, locked during the tutorial, opened for the one tap the step wants.</summary>

@@ -452,7 +452,7 @@ public static class TutorialManager
 	public static bool IsTutorialSequence()
 	{
         // Reports whether the current scene is one the tutorial itself drives, for each step. For
-        // example, step 3 or 4 with a "Battle*" scene gives true.
+        // example, step 3 or 4 in the scene after a "Battle*" one (the reward) gives true.
         if(!IsTutorial()){
 			return false;
 		}
@@ -463,7 +463,7 @@ public static class TutorialManager
         switch(current){
 			case TutorialStep.TutorialQuest_1:			// 003 第0章クエスト進行１
 			case TutorialStep.TutorialQuest_2:			// 004 第0章クエスト進行２
-				if(Regex.IsMatch(sceneName, @"^Battle.*")){
+				if(Regex.IsMatch(fromSceneName, @"^Battle.*")){
 					return true;
 				}
 				return false;
