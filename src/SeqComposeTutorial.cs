@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Guide of the compose screen during the tutorial: choose the base, choose materials, decide, fuse
-/// and confirm. Back from the result it enables the map button so the player can go on.
+/// and confirm. Back from the result it opens the map button so the player can go on.
 /// </summary>
 public class SeqComposeTutorial : MonoBehaviour
 {
@@ -29,12 +29,18 @@ public class SeqComposeTutorial : MonoBehaviour
 			// 合成を終えて戻った
 			_step = _guideText.Length - 1;
 			_guide.text = "点击地图回到地图";
-			_seqCompose._btnMap.isEnabled = true;
-			_seqCompose._btnMap.UpdateColor(true, true);
 			return;
 		}
 		_step = 0;
 		_guide.text = _guideText[_step];
+	}
+
+	// Back from the result: SeqCompose locks the map button after StartTutorial, so it is opened here.
+	void Update() {
+		if (_step == _guideText.Length - 1 && !_seqCompose._btnMap.isEnabled) {
+			_seqCompose._btnMap.isEnabled = true;
+			_seqCompose._btnMap.UpdateColor(true, true);
+		}
 	}
 
 	// 案内したタップがあった

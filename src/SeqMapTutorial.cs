@@ -16,6 +16,8 @@ public class SeqMapTutorial : MonoBehaviour
 	private GameObject _target = null;
 	/// <summary>What was tapped last, so a cancelled choice can be tapped again.</summary>
 	private GameObject _tappedTarget = null;
+	/// <summary>The step the target was found for.</summary>
+	private TutorialManager.TutorialStep _targetStep;
 
 	void Awake()
 	{
@@ -76,7 +78,9 @@ public class SeqMapTutorial : MonoBehaviour
 			_seqMap.EndTutorial();
 			return;
 		}
-		if (_target == null || !_target.activeInHierarchy) {
+		// A step that went on since (the server answered) may want another target.
+		if (_target == null || !_target.activeInHierarchy || _targetStep != TutorialManager.GetCurrentTutorialStep()) {
+			_targetStep = TutorialManager.GetCurrentTutorialStep();
 			_target = FindTarget();
 			_finger.SetActive(_target != null);
 			_guide.text = (_target != null) ? _target.name : string.Empty;

@@ -154,4 +154,40 @@ public class TutorialTests : IDisposable
 		Assert.Null(HostProgram.Touch("SystemWindow/Panel_Common(Clone)/OKButton"));
 		RunUntil(() => Application.loadedLevelName == "TitleTop");
 	}
+	// Frames until the condition holds (a battle runs on while its screen hardly changes).
+	static void Frames(Func<bool> done)
+	{
+		for (int i = 0; i < 30 * 600 && !done(); i++)
+			Engine.Step();
+		Assert.True(done(), HostProgram.ScreenText());
+	}
+
+	// A tutorial quest: its story, its battle run to the result, a touch leaves it.
+	static void PlayQuest(TutorialManager.TutorialStep step)
+	{
+		Frames(() => Application.loadedLevelName == "Event");
+		Assert.Equal((int)step, DataManager.user.player.tutorial);
+		HostProgram.RunUntilIdle();
+		for (int i = 0; i < 10 && Application.loadedLevelName == "Event"; i++)
+			Touch("PanelDramaViewer(Clone)");
+		Frames(() => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.ResultWin);
+		HostProgram.RunUntilIdle();
+		Touch("screen");
+	}
+
+	[Fact]
+	public void WithoutTheSkipTheFirstQuestsLeadOnToTheMapsRoute()
+	{
+		ToNameEntry();
+		ToSkipQuestion();
+		Touch("CancelButton");
+		// The first quest's battle gives Fina; back from her card the second quest starts, its battle a second one on the same field.
+		PlayQuest(TutorialManager.TutorialStep.TutorialQuest_1);
+		RunUntil(() => GameObject.Find("Reward/NullCharaInfo/UI_Root_CharaInfo/NullPanel/BtnBack") != null);
+		Touch("BtnBack");
+		PlayQuest(TutorialManager.TutorialStep.TutorialQuest_2);
+		// On the map the route's choice (step 5) goes on to the route battle.
+		RunUntil(() => Application.loadedLevelName == "Map" && DataManager.user.player.tutorial == (int)TutorialManager.TutorialStep.RouteBattle_1);
+		Assert.Contains("MapTutorial/Guide: Landmark_1", RunUntil(() => HostProgram.ScreenText().Contains("Guide:")));
+	}
 }
