@@ -189,11 +189,21 @@ namespace GameServer
 			if (!IsOpen(req, q))
 				return Res(501);	// ERR_QUEST_NOT_ARRIVAL
 			JsonObject pl = Player(req);
-			int cost = InTutorial(req) ? 0 : I(q["stamina"]);
+			int cost = InTutorial(req) ? 0 : (int)(I(q["stamina"]) * ApBonus(I(q["quest_id"])));
 			if (Gauge(pl, "stmRefillTime", I(pl["staminaMax"]), Config("stamina_recover")) < cost)
 				return Res(103);	// ERR_USER_NOT_ENOUGH_STAMINA
 			Spend(pl, "stmRefillTime", cost, Config("stamina_recover"));
 			return Entry(req, 0, I(q["quest_id"]), q);
+		}
+
+		/// <summary>The AP rate of a quest: the product of the running ap_bonus campaigns (master/various) that name it, as the client counts it.</summary>
+		static float ApBonus(int qid)
+		{
+			float rate = 1f;
+			foreach (JsonNode b in Data.Rows("master/various", "ap_bonus"))
+				if (((JsonArray)b["quest"]).Any(x => I(x) == qid) && (I(b["start"]) <= 0 || I(b["start"]) <= Now) && (I(b["end"]) <= 0 || Now < I(b["end"])))
+					rate *= (float)b["rate"].GetValue<double>();
+			return rate;
 		}
 
 		/// <summary>Query: boss, soul (1-3), hid, party. Spends the soul.</summary>
