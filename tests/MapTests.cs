@@ -112,6 +112,16 @@ public class MapTests : IDisposable
 		Assert.Contains("RecoverItem_2/ItemNum: " + player.item[(int)Item.STAMINA3], ToQuest());
 	}
 
+	// 210101 is in an AP campaign at rate 0.5 (master/various): the client shows and checks 2 AP, the server spends 2.
+	[Fact]
+	public void AnAPCampaignQuestSpendsTheAPTheClientChecked()
+	{
+		((JsonArray)GameServer.Data.BySid(DataManager.session.sid)["clear"]).Add(210001);
+		((JsonArray)GameServer.Data.BySid(DataManager.session.sid)["clear"]).Add(210002);
+		Request(done => DataManager.accessor.questEntry(done, QuestType.Main, 210101));
+		Assert.Equal(18, ServerAP());
+	}
+
 	[Fact]
 	public void EachMainMenuEntryOpensItsSequence()
 	{
