@@ -196,13 +196,13 @@ namespace GameServer
 			return Entry(req, 0, I(q["quest_id"]), q);
 		}
 
-		/// <summary>The rate of the running ap_bonus entries of master various that name the quest, as the client shows it.</summary>
+		/// <summary>The AP rate of a quest: the product of the running ap_bonus campaigns (master/various) that name it, as the client counts it.</summary>
 		static float ApBonus(int qid)
 		{
 			float rate = 1f;
-			foreach (JsonNode b in (JsonArray)Data.Master("master/various")["ap_bonus"])
+			foreach (JsonNode b in Data.Rows("master/various", "ap_bonus"))
 				if (((JsonArray)b["quest"]).Any(x => I(x) == qid) && (I(b["start"]) <= 0 || I(b["start"]) <= Now) && (I(b["end"]) <= 0 || Now < I(b["end"])))
-					rate *= (float)b["rate"];
+					rate *= (float)b["rate"].GetValue<double>();
 			return rate;
 		}
 
