@@ -37,6 +37,8 @@ public static class HostProgram
 	{
 		// The game's scripts are loaded before the first scene, as Unity has them: views name their classes.
 		System.Reflection.Assembly.Load("Game");
+		// The scene's Localization component holds this setting: its starting language, whose text asset is the string table.
+		Localization.instance.currentLanguage = "Chinese";
 		GameObject scene = Resources.Load("Scenes/Logo", typeof(GameObject)) as GameObject;
 		UnityEngine.Object.Instantiate(scene).name = scene.name;
 	}
