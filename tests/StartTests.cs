@@ -17,6 +17,7 @@ public class StartTests : IDisposable
 	{
 		GameServer.Server.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		Localization.instance.currentLanguage = null;	// the table Boot loaded goes with its scene
 		Engine.Reset();
 	}
 

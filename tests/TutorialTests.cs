@@ -25,6 +25,7 @@ public class TutorialTests : IDisposable
 		GameServer.Server.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
 		TutorialManager.ClearTutorialData();
+		Localization.instance.currentLanguage = null;	// the table Boot loaded goes with its scene
 		Engine.Reset();
 	}
 
@@ -100,7 +101,7 @@ public class TutorialTests : IDisposable
 	{
 		ToNameEntry();
 		EnterName("a&b");
-		Assert.Contains("Panel_Common(Clone)/Message: ID_MSG_NAME_ERROR", HostProgram.ScreenText());
+		Assert.Contains("Panel_Common(Clone)/Message: 名字不正确。\\n请重新输入。", HostProgram.ScreenText());
 		Touch("OKButton");
 
 		EnterName("艾伦");
@@ -150,7 +151,7 @@ public class TutorialTests : IDisposable
 		// Giving up the step's request, then the quest entry's: the error window, and OK goes back to the title.
 		Touch("SystemWindow/Panel_Common(Clone)/CancelButton");
 		Touch("SystemWindow/Panel_Common(Clone)/CancelButton");
-		RunUntil(() => HostProgram.ScreenText().Contains("SystemWindow/Panel_Common(Clone)/OKButton/OKLabel: ID_UI_OK"));
+		RunUntil(() => HostProgram.ScreenText().Contains("SystemWindow/Panel_Common(Clone)/OKButton/OKLabel: OK"));
 		Assert.Null(HostProgram.Touch("SystemWindow/Panel_Common(Clone)/OKButton"));
 		RunUntil(() => Application.loadedLevelName == "TitleTop");
 	}
@@ -171,6 +172,8 @@ public class TutorialTests : IDisposable
 		for (int i = 0; i < 10 && Application.loadedLevelName == "Event"; i++)
 			Touch("PanelDramaViewer(Clone)");
 		Frames(() => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.ResultWin);
+		// The win panel fills the exp the server answered into the string table's text.
+		Frames(() => HostProgram.ScreenText().Contains("ResultPanel0/Experience: 获得经验值  " + DataManager.battle.earning.exp + "\n"));
 		HostProgram.RunUntilIdle();
 		Touch("screen");
 	}
