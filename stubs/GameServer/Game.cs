@@ -200,7 +200,7 @@ namespace GameServer
 		static float ApBonus(int qid)
 		{
 			float rate = 1f;
-			foreach (JsonNode b in Data.Rows("master/various", "ap_bonus"))
+			foreach (JsonNode b in (JsonArray)Data.Master("master/various")["ap_bonus"])
 				if (((JsonArray)b["quest"]).Any(x => I(x) == qid) && (I(b["start"]) <= 0 || I(b["start"]) <= Now) && (I(b["end"]) <= 0 || Now < I(b["end"])))
 					rate *= (float)b["rate"].GetValue<double>();
 			return rate;
