@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-// Webページのダイアログ(2D/Prefab/Common/Panel_Web): a title, the page in a web view, a close
+// Webページのダイアログ(2D/Prefab/Common/Panel_Web): a title, the page in WebViewer's view, a close
 // button (answers true) and a reload button (hidden unless the caller shows it).
 public class PanelWebDialog : MonoBehaviour
 {
@@ -17,18 +17,16 @@ public class PanelWebDialog : MonoBehaviour
 		_callback = callback;
 		_title.text = title;
 		gameObject.SetActive(true);
-		if (_webView == null) {
-			_webView = gameObject.AddComponent<WebViewObject>();
-			_webView.Init(null, AppInit.userAgent);
-		}
-		_webView.LoadURL(url);
-		_webView.SetVisibility(true);
+		_webView = WebViewer.CreateWebViewInstance(new Rect(0, 0, Screen.width, Screen.height), url, gameObject).GetComponent<WebViewObject>();
 	}
 
 	public void Dismiss(bool destroy)
 	{
 		if (_webView != null) {
 			_webView.SetVisibility(false);
+			if (destroy) {
+				Destroy(_webView.gameObject);
+			}
 		}
 		gameObject.SetActive(false);
 		if (destroy) {

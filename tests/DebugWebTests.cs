@@ -45,12 +45,14 @@ public class DebugWebTests : LoggedIn
 	}
 
 	[Fact]
-	public void A_page_GoPresent_command_changes_to_the_present_box()
+	public void A_web_window_shows_the_inquiry_page_and_its_GoPresent_command_changes_to_the_present_box()
 	{
-		GameObject parent = new GameObject("Owner");
-		GameObject web = WebViewer.CreateWebViewInstance(new Rect(0, 0, 100, 100), DataManager.accessor.getWebURL("web/info"), parent);
-		PlayerSession.RunUntil(() => web.GetComponent<WebViewer>()._finishLoad);
-		web.GetComponent<WebViewObject>().PageCommand("GoPresent");
+		ChangeSequence("Option");
+		Tap("Menu_5");
+		Tap("Web_2");	// PanelWebDialog with the config's cs_url
+		WebViewObject web = Find("WebViewObject").GetComponent<WebViewObject>();
+		Assert.Contains("/web/support/contact", web.Text);
+		web.PageCommand("GoPresent");
 		Idle();
 		Assert.Equal("Present", Application.loadedLevelName);
 	}

@@ -93,6 +93,8 @@ namespace GameServer
 				if (req.Player == null)
 					return Res(ERR_API_INVALID_SESSION);
 			}
+			if (req.Path == "/master/config")	// the client opens cs_url as it is: whole, at this server
+				master["environment"]["cs_url"] = Server.BaseUrl + (string)master["environment"]["cs_url"];
 			return master != null ? (JsonObject)master : handler(req);
 		}
 
