@@ -1790,6 +1790,7 @@ public class SeqMap : MonoBehaviour
             // A result of 0 means success.
             if (result == 0)
             {
+				DataManager.quest.enterQuest(qid);
 				PanelTown._setQuestEffect = true;
 				PanelAreaMap._setRouteOpenEffect = true;
 				SoundManager.GetBgmPlayer().FadeOut(0.3f);

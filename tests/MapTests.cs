@@ -77,6 +77,22 @@ public class MapTests : IDisposable
 		Assert.Equal(215000, (int)GameServer.Data.BySid(DataManager.session.sid)["entry"]["id"]);
 	}
 
+	// Back in the town from the won errand, its clear box holds the errand's own reward, which the server paid.
+	[Fact]
+	public void TheTownsClearBoxHoldsTheRewardOfTheQuestWon()
+	{
+		ToMap();
+		int cut = (int)ServerPlayer()["item"][16];
+		ToQuest();
+		ToBattle();
+		RunUntil(() => Application.loadedLevelName == "Reward");
+		HostProgram.RunUntilIdle();
+		Tap("screen");
+		Tap("BtnBack");
+		Assert.Contains("Panel_GetItem/TxtItemName0: 体力果实切片 x 2", Tap("BtnQuestClear"));
+		Assert.Equal(cut + 2, (int)ServerPlayer()["item"][16]);
+	}
+
 	[Fact]
 	public void ShortOfAPTheFruitRecoversItAndTheQuestGoesOn()
 	{

@@ -146,7 +146,7 @@ namespace GameServer
 			return need == 0 || Cleared(req, need);
 		}
 
-		/// <summary>The player's quests: every digest with the stage reached, the open ones, the next story quest.</summary>
+		/// <summary>The player's quests: every digest with the stage reached (its first-clear reward only while it is due), the open ones, the next story quest.</summary>
 		static JsonObject Quests(Request req)
 		{
 			JsonArray digest = Data.Rows("master/quest", "digest");
@@ -155,6 +155,8 @@ namespace GameServer
 			foreach (JsonNode q in digest) {
 				int id = I(q["quest_id"]);
 				q["stepCurrent"] = Cleared(req, id) ? 1 : -1;
+				if (Cleared(req, id))
+					((JsonObject)q).Remove("reward");
 				if (!IsOpen(req, q))
 					continue;
 				current.Add(new JsonObject { ["id"] = id, ["start"] = q["start"]?.DeepClone() ?? 0, ["end"] = q["end"]?.DeepClone() ?? 0 });
