@@ -187,10 +187,11 @@ public class PanelAreaMap : MonoBehaviour
 		return null;
 	}
 
+	/// <summary>The battle target of the next route quest (the server's next_route) if this map shows it.</summary>
 	public GameObject GetActiveTargetIcon()
 	{
 		for (int i = 0; i < _targetList.Count; i++) {
-			if (_targetList[i].activeInHierarchy) {
+			if (_targetList[i].activeInHierarchy && _targetList[i].name == "BattleTarget_" + DataManager.quest.next_route) {
 				return _targetList[i];
 			}
 		}

@@ -77,6 +77,15 @@ public class PanelHelperSelect : MonoBehaviour
 		return _state;
 	}
 
+	/// <summary>What the tutorial's guide points at: the first helper, then the party check's start button.</summary>
+	public GameObject GetGuideTarget()
+	{
+		if (_partyCheck != null) {
+			return _partyCheck._startButton.gameObject;
+		}
+		return (_items.Count > 0) ? _items[0].gameObject : null;
+	}
+
 	/// <summary>Closes the party check and the helper select with it.</summary>
 	public void DismissPartyCheck()
 	{

@@ -295,11 +295,12 @@ public class PanelTown : MonoBehaviour
 		_state = LandmarkState.Update;
 	}
 
+	/// <summary>The item of the next main quest (the server's next_main) if this town offers it.</summary>
 	public GameObject GetMainQuestItem()
 	{
 		for (int i = 0; i < _questItems.Count; i++) {
 			int index = int.Parse(_questItems[i].name.Substring(_questItems[i].name.LastIndexOf('_') + 1));
-			if (_quests[index].type == QuestType.Main) {
+			if (_quests[index].quest_id == DataManager.quest.next_main) {
 				return _questItems[i];
 			}
 		}

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Guide of the map during the tutorial: points at the one thing the current step wants tapped
-/// (the route's battle target, the first town, the main quest, the bar, a menu button or the
-/// present box) and names it.
+/// (the next route's battle target, the town of the next main quest and that quest, the helper and
+/// the party check's start button, the bar, a menu button or the present box) and names it.
 /// </summary>
 public class SeqMapTutorial : MonoBehaviour
 {
@@ -78,8 +78,9 @@ public class SeqMapTutorial : MonoBehaviour
 			_seqMap.EndTutorial();
 			return;
 		}
-		// A step that went on since (the server answered) may want another target.
-		if (_target == null || !_target.activeInHierarchy || _targetStep != TutorialManager.GetCurrentTutorialStep()) {
+		// A step that went on since (the server answered) may want another target, as may the helper select once a helper is taken.
+		if (_target == null || !_target.activeInHierarchy || _targetStep != TutorialManager.GetCurrentTutorialStep()
+			|| _seqMap.GetMapSeqState() == SeqMap.MapSeqState.SelectHelper) {
 			_targetStep = TutorialManager.GetCurrentTutorialStep();
 			_target = FindTarget();
 			_finger.SetActive(_target != null);
@@ -105,8 +106,12 @@ public class SeqMapTutorial : MonoBehaviour
 				if (step == TutorialManager.TutorialStep.DirectToPresent) {
 					return ExitButton();
 				}
-				// A route to fight comes first, else the first town.
+				// The next route to fight comes first, else the town of the next main quest, else the first town.
 				GameObject target = _seqMap.GetCurrentTargetIcon();
+				QuestDigest next = DataManager.quest.nextMainQuest;
+				if (target == null && next != null) {
+					target = _seqMap.GetLandmarkIcon(next.place_id);
+				}
 				return (target != null) ? target : _seqMap.GetLandmarkIcon(1);
 			}
 			break;
@@ -126,6 +131,9 @@ public class SeqMapTutorial : MonoBehaviour
 			}
 			GameObject quest = _seqMap.GetMainQuestItem();
 			return (quest != null) ? quest : ExitButton();
+		case SeqMap.MapSeqState.SelectHelper:
+			PanelHelperSelect helperSelect = _seqMap.GetComponentInChildren<PanelHelperSelect>();
+			return (helperSelect != null) ? helperSelect.GetGuideTarget() : null;
 		}
 		return null;
 	}

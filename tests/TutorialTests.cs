@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -178,8 +179,32 @@ public class TutorialTests : IDisposable
 		Touch("screen");
 	}
 
+	// The map's guide names the object, which is tapped.
+	static void Guided(string name)
+	{
+		RunUntil(() => HostProgram.ScreenText().Contains("MapTutorial/Guide: " + name + "\n"));
+		Touch(name);
+	}
+
+	// A map quest's battle run to its result, left with a touch; a card won is looked at and left, back to the map.
+	static void Fight()
+	{
+		Frames(() => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.ResultWin);
+		HostProgram.RunUntilIdle();
+		Touch("screen");
+		LeaveReward();
+	}
+
+	// Touches, and back from a new character's detail, until the map.
+	static void LeaveReward()
+	{
+		for (int i = 0; i < 10 && Application.loadedLevelName != "Map"; i++)
+			Touch(HostProgram.Find("NullCharaInfo/UI_Root_CharaInfo/NullPanel/BtnBack") != null ? "BtnBack" : "screen");
+		RunUntil(() => Application.loadedLevelName == "Map");
+	}
+
 	[Fact]
-	public void WithoutTheSkipTheFirstQuestsLeadOnToTheMapsRoute()
+	public void WithoutTheSkipTheGuideLeadsEveryStepToTheTutorialsEnd()
 	{
 		ToNameEntry();
 		ToSkipQuestion();
@@ -189,8 +214,57 @@ public class TutorialTests : IDisposable
 		RunUntil(() => GameObject.Find("Reward/NullCharaInfo/UI_Root_CharaInfo/NullPanel/BtnBack") != null);
 		Touch("BtnBack");
 		PlayQuest(TutorialManager.TutorialStep.TutorialQuest_2);
-		// On the map the route's choice (step 5) goes on to the route battle.
+		// On the map the route's choice (step 5) goes on to the route battle, fought from the route's battle target.
 		RunUntil(() => Application.loadedLevelName == "Map" && DataManager.user.player.tutorial == (int)TutorialManager.TutorialStep.RouteBattle_1);
-		Assert.Contains("MapTutorial/Guide: Landmark_1", RunUntil(() => HostProgram.ScreenText().Contains("Guide:")));
+		Guided("BattleTarget_210104");
+		Touch("Button_Go");
+		Fight();
+		// Then the next uncleared main quest, in its town: 森之异变, then 村之警钟.
+		Guided("Landmark_1");
+		Assert.Contains("QuestItem_01/Label_Name: 森之异变", HostProgram.ScreenText());
+		Guided("QuestItem_01");
+		Fight();
+		Assert.Contains("QuestItem_02/Label_Name: 村之警钟", HostProgram.ScreenText());
+		Guided("QuestItem_02");
+		Fight();
+		// The bar's fortune teller: a card drawn and seen, back to the map.
+		Guided("BtnBar");
+		for (int i = 0; i < 10 && HostProgram.Find("BtnDrawPoint") == null; i++)
+			Touch("screen");
+		Touch("BtnDrawPoint");
+		LeaveReward();
+		// The next main quest is in the other town: out to the area map and in there.
+		Guided("BtnExit");
+		Guided("Landmark_2");
+		Guided("QuestItem_00");
+		Fight();
+		Guided("MenuButton_1");
+		foreach (string line in new[] { "Main_3", "Card_0005", "BtnMap" })
+			Touch(line);
+		Guided("QuestItem_01");
+		Fight();
+		// The last two route battles, out on the area map, take a helper and the party's start.
+		Guided("BtnExit");
+		foreach (string target in new[] { "BattleTarget_210102", "BattleTarget_210105" }) {
+			Guided(target);
+			Touch("Button_Go");
+			Guided("HelperInfoItem_00");
+			Guided("StartButton");
+			Fight();
+		}
+		Guided("Landmark_1");
+		Guided("MenuButton_2");
+		foreach (string line in new[] { "EmptyBaseFrame", "Card_0001", "BtnSelResouce", "Card_0006", "BtnDecideResource", "BtnExecCompose", "OKButton", "screen", "BtnMap" })
+			Touch(line);
+		Guided("BtnExit");
+		Guided("BtnExit");
+		RunUntil(() => HostProgram.ScreenText().Contains("Guide: PresentIcon"));
+		// The present box twice: the tutorial ends, and the next map start tells it is over.
+		foreach (string line in new[] { "WorldMap/PresentIcon", "BtnBack", "WorldMap/PresentIcon", "BtnBack" })
+			Touch(line);
+		Assert.Contains("Panel_Common/Message: 教程结束了！", RunUntil(() => HostProgram.ScreenText().Contains("教程结束了")));
+		// Every quest played was one not cleared before.
+		Assert.Equal(new[] { 210001, 210104, 210002, 210003, 210101, 210103, 210102, 210105 },
+			((System.Text.Json.Nodes.JsonArray)GameServer.Data.BySid(DataManager.session.sid)["clear"]).Select(n => (int)n));
 	}
 }

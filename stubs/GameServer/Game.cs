@@ -146,12 +146,12 @@ namespace GameServer
 			return need == 0 || Cleared(req, need);
 		}
 
-		/// <summary>The player's quests: every digest with the stage reached, the open ones, the next story quest.</summary>
+		/// <summary>The player's quests: every digest with the stage reached, the open ones, the next story quest and the next route quest.</summary>
 		static JsonObject Quests(Request req)
 		{
 			JsonArray digest = Data.Rows("master/quest", "digest");
 			var current = new JsonArray();
-			int nextMain = 0;
+			int nextMain = 0, nextRoute = 0;
 			foreach (JsonNode q in digest) {
 				int id = I(q["quest_id"]);
 				q["stepCurrent"] = Cleared(req, id) ? 1 : -1;
@@ -160,8 +160,10 @@ namespace GameServer
 				current.Add(new JsonObject { ["id"] = id, ["start"] = q["start"]?.DeepClone() ?? 0, ["end"] = q["end"]?.DeepClone() ?? 0 });
 				if (nextMain == 0 && I(q["type"]) == 2 && !Cleared(req, id))
 					nextMain = id;
+				if (nextRoute == 0 && I(q["kind"]) == 1 && !Cleared(req, id))
+					nextRoute = id;
 			}
-			return new JsonObject { ["digest"] = digest, ["current"] = current, ["next_main"] = nextMain };
+			return new JsonObject { ["digest"] = digest, ["current"] = current, ["next_main"] = nextMain, ["next_route"] = nextRoute };
 		}
 
 		/// <summary>
@@ -284,8 +286,11 @@ namespace GameServer
 				if (q["eneset_treasure"] is JsonArray treasures)
 					foreach (JsonNode t in treasures)
 						GiveDetail(req.Player, t, earning);
-				if (Array.IndexOf(TutorialBattles, I(pl["tutorial"])) >= 0)
-					pl["tutorial"] = I(pl["tutorial"]) + 1;
+				// A tutorial battle step goes on with its own battle: a route quest at a route battle step, else a main quest of a place.
+				int step = I(pl["tutorial"]);
+				bool route = Array.IndexOf(TutorialRouteBattles, step) >= 0;
+				if (Array.IndexOf(TutorialBattles, step) >= 0 && (route ? I(q["kind"]) == 1 : I(q["type"]) == 2 && I(q["kind"]) == 0))
+					pl["tutorial"] = step + 1;
 			}
 			if (req.Int("result") == 1 && I(entry["mode"]) == 0)
 				CountMissions(req, I(entry["id"]));

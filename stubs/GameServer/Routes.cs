@@ -232,6 +232,8 @@ namespace GameServer
 
 		/// <summary>The tutorial's steps that end with a won battle (TutorialManager.TutorialStep).</summary>
 		static readonly int[] TutorialBattles = { 3, 4, 6, 8, 10, 13, 15, 17, 18 };
+		/// <summary>Those of them that fight a route (RouteBattle_1 to _3); the others fight a main quest.</summary>
+		static readonly int[] TutorialRouteBattles = { 6, 17, 18 };
 
 		static bool InTutorial(Request req)
 		{
