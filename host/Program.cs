@@ -65,6 +65,15 @@ public static class HostProgram
 			SequenceManager.ChangeSequence(parts[1]);
 			return null;
 		}
+		if (parts[0] == "gui" && parts.Length > 1) {
+			// An immediate-mode GUI panel (OnGUI): "gui <n> <keys>" types into its n-th text field (0 the first, "\b" erases),
+			// "gui <text>" presses its button of that text.
+			int field;
+			if (parts.Length == 3 && int.TryParse(parts[1], out field))
+				return Engine.TypeGUI(field, parts[2].Replace("\\b", "\b")) ? null : "no GUI text field " + field + "\n";
+			string button = line.Trim().Substring(3).Trim();
+			return Engine.PressGUI(button) ? null : "no GUI button " + button + "\n";
+		}
 		GameObject go = Find(parts[0]);
 		if (go == null) return "no active object " + parts[0] + "\n";
 		float value;
@@ -109,6 +118,8 @@ public static class HostProgram
 		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
 			if (slider.gameObject.activeInHierarchy)
 				sb.Append(PathOf(slider.transform)).Append(" = ").Append(slider.sliderValue.ToString("0.00")).Append('\n');
+		foreach (string control in Engine.GUIControls)
+			sb.Append(control).Append('\n');
 		return sb.ToString();
 	}
 

@@ -95,9 +95,9 @@ public class BotClient : MonoBehaviour
             yield return StartCoroutine(wc.WaitAPIResponse(false, false, true));
 
             var result = wc.jsonData as Dictionary<string, object>;
-            // Without a "login" key the state stays login_wait, so this bot neither goes on nor is
-            // destroyed.
-            if (result.ContainsKey("login"))
+            // Without a "session" (the login's, as checkLogin reads it) the state stays login_wait, so this
+            // bot neither goes on nor is destroyed.
+            if (result.ContainsKey("session"))
             {
                 DataManager.accessor.provider.checkLogin(result);
                 DataManager.accessor.dispatchServerData(result);

@@ -4,8 +4,8 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// The debug add-items screen, the web view's page commands and AppInit's refill reminders, on the
-// server stand-in.
+// The debug add-items screen, the texture viewer, the load-test bots' panel, the web view's page commands
+// and AppInit's refill reminders, on the server stand-in.
 public class DebugWebTests : LoggedIn
 {
 	static int Presents()
@@ -42,6 +42,51 @@ public class DebugWebTests : LoggedIn
 		Tap("BtnSend");
 		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
 		Assert.Equal(1001, DataManager.user.player.card.Last().ID);
+	}
+
+	[Fact]
+	public void Debug_exp_label_shows_the_exp_within_the_level()
+	{
+		ChangeSequence("DebugAddItems");
+		Tap("Add_Exp");
+		Tap("Button_1");
+		Tap("Button_5");
+		Tap("Button_0");
+		Tap("BtnSendExp");	// 150 from level 1 (100 to level 2): 50 into level 2, whose end is at 300
+		Assert.Equal("2", Label("NullAddExp/LevelLabel"));
+		Assert.Equal("50 / 300", Label("NullAddExp/ExpLabel"));
+	}
+
+	[Fact]
+	public void Texture_viewer_steps_its_textures_at_their_size_turns_and_goes_back()
+	{
+		ChangeSequence("SampleGUIViewer");
+		Transform view = Find("SampleGUIViewer").transform;
+		Tap("BtnNext");
+		Texture shown = view.GetComponent<UITexture>().material.mainTexture;
+		Assert.Equal(new Vector3(shown.width, shown.height, 1), view.localScale);
+		Tap("BtnNext");
+		Assert.NotEqual(shown.width, view.GetComponent<UITexture>().material.mainTexture.width);
+		Tap("BtnRotate");
+		Assert.Equal(90f, view.localRotation.eulerAngles.z, 3);
+		Tap("BtnBack");
+		Assert.Equal("Map", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void Load_test_panel_refuses_letters_and_logs_in_as_many_bots_as_typed()
+	{
+		ChangeSequence("BotTest");
+		PlayerSession.Tap("gui 0 \\b\\b\\b\\b\\bx");
+		Assert.Contains("GUI.Label: 숫자 입력 Log : 숫자만 넣어요.", PlayerSession.Tap("gui RUN"));
+		int before = GameServer.Data.Players.Count();
+		PlayerSession.Tap("gui 0 \\b2");
+		PlayerSession.Tap("gui 1 \\b\\b\\b\\b" + GameServer.Server.BaseUrl);
+		PlayerSession.Tap("gui 2 \\b\\b\\b\\b\\b3");	// seconds apart: a bot logs in and out before the next
+		Assert.Null(HostProgram.Touch("gui RUN"));
+		// The first round: that many bots made (then the message), each logged in as a new player and gone.
+		PlayerSession.RunUntil(() => HostProgram.ScreenText().Contains("GUI.Label: Log : 성공") && UnityEngine.Object.FindObjectsOfType<BotClient>().Length == 0);
+		Assert.Equal(new[] { "BOT_0", "BOT_1" }, GameServer.Data.Players.Skip(before).Select(p => (string)p["user"]["player"]["name"]));
 	}
 
 	[Fact]

@@ -393,6 +393,7 @@ namespace GameServer
 				pl["lv"] = I(pl["lv"]) + 1;
 				pl["next_exp"] = I(pl["next_exp"]) + 100 * I(pl["lv"]);
 			}
+			pl["disp_exp"] = 100 * I(pl["lv"]) - (I(pl["next_exp"]) - I(pl["exp"]));	// the exp within the level
 		}
 
 		/// <summary>Query: qid, raid, mode (ITEMUSE_TYPE: a stone, else a revival item). The battle goes on.</summary>

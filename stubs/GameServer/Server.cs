@@ -3,7 +3,7 @@
 // master data in Data/ and each player's state kept in memory. Master data answers go out as raw gzip
 // bytes without a Content-Encoding header, which is the form WebClient unpacks itself. /Bundle/ serves
 // the asset files under Data/Bundle/ (the tips text, the listed BGM; other assets are absent, so the client loads blanks),
-// /web/ (and the debug viewer's /html/) a plain page for the web views.
+// /web/ (and the debug viewer's /html/) a plain page for the web views, and the root one for a look at the server (the load-test bot's).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,7 +81,7 @@ namespace GameServer
 						body = File.ReadAllBytes(file);
 						type = "application/octet-stream";
 					}
-					else if (req.Path.StartsWith("/web/") || req.Path.StartsWith("/html/")) {
+					else if (req.Path.StartsWith("/web/") || req.Path.StartsWith("/html/") || req.Path == "/") {
 						body = Encoding.UTF8.GetBytes("<html><body>" + WebUtility.HtmlEncode(req.Path) + "</body></html>");
 						type = "text/html";
 					}

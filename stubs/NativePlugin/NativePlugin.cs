@@ -11,8 +11,6 @@ public static class NativePlugin
 	/// <summary>Set by AppInit from the revision file; empty when none is known.</summary>
 	public static string svnRevision = string.Empty;
 
-	static string _uuid;
-
 	/// <summary>What SetClipBoard last copied.</summary>
 	public static string ClipBoard { get; private set; }
 
@@ -29,12 +27,12 @@ public static class NativePlugin
 			return Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(data))).ToLowerInvariant();
 	}
 
-	/// <summary>Answers (0, uuid) at once: the one issued in this run, or a new one when renew is set.</summary>
+	/// <summary>Answers (0, uuid) at once: the device's id, the one DataManager.IssueUUID keeps (PlayerPrefs "UUID"), a new one when renew is set or none is kept.</summary>
 	public static void GetUUID(bool renew, Action<int, string> cb)
 	{
-		if (_uuid == null || renew)
-			_uuid = Guid.NewGuid().ToString();
-		cb(0, _uuid);
+		if (renew || !PlayerPrefs.HasKey("UUID"))
+			PlayerPrefs.SetString("UUID", Guid.NewGuid().ToString());
+		cb(0, PlayerPrefs.GetString("UUID"));
 	}
 
 	public static string GetSVNResivison() { return svnRevision; }

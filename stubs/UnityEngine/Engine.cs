@@ -33,5 +33,11 @@ namespace UnityEngine
 
 		// The key is down (GetKey/GetKeyDown true) during the next frame only.
 		public static void PressKey(KeyCode key) { Input._next.Add(key); }
+
+		// The controls the last OnGUI pass drew, in order ("GUI.TextField 0: text", "GUI.Label: text", "GUI.Button: text").
+		public static System.Collections.Generic.IEnumerable<string> GUIControls { get { return GUI._drawn; } }
+		// Keys for the next pass's n-th text field, a press for its button of that text; false when the last pass drew none.
+		public static bool TypeGUI(int field, string keys) { if (field < 0 || field >= GUI._fields) return false; GUI._typed[field] = keys; return true; }
+		public static bool PressGUI(string text) { if (!GUI._drawn.Contains("GUI.Button: " + text)) return false; GUI._pressed = text; return true; }
 	}
 }

@@ -239,6 +239,10 @@ namespace UnityEngine
 			Animation.Advance(Time.deltaTime);
 			foreach (MonoBehaviour mb in scripts)
 				if (mb._started && mb.isActiveAndEnabled && !mb._destroyed) Call(mb, "LateUpdate");
+			GUI.BeginPass();
+			foreach (MonoBehaviour mb in scripts)
+				if (mb._started && mb.isActiveAndEnabled && !mb._destroyed) Call(mb, "OnGUI");
+			GUI.EndPass();
 
 			foreach (Coroutine co in _coroutines.ToArray())
 				if (!co.Done && co.Wait is WaitForEndOfFrame) Advance(co);
@@ -293,6 +297,7 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			Input._down.Clear();
 			Input._next.Clear();
+			GUI._drawn.Clear();
 			Application._logCallback = null;
 			Application.loadedLevelName = "";
 			Engine.OnLoadLevel = null;

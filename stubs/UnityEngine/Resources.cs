@@ -2,7 +2,8 @@
 //
 // Resources.Load(path[, type]) looks for a file "<path>.<ext>":
 // - "<path>.prefab" is a prefab view (below) and loads as an asset GameObject that Instantiate copies;
-// - a ".png"/".jpg" file is a blank Texture2D, ".anim" an AnimationClip, ".ogg"/".wav"/".mp3" an AudioClip;
+// - a ".png" file is a blank Texture2D of the image's size (its header's), ".jpg" a blank one, ".anim" an
+//   AnimationClip, ".ogg"/".wav"/".mp3" an AudioClip;
 // - any other file is a TextAsset (text and bytes).
 // With no file, a Texture/Texture2D/Material/AudioClip/AnimationClip/GameObject asked for by type is a
 // blank placeholder named after the path's last part; untyped, a path naming a "Texture" folder gives a
@@ -71,7 +72,8 @@ namespace UnityEngine
 			switch (Path.GetExtension(file).ToLowerInvariant())
 			{
 				case ".prefab": return PrefabView.Build(File.ReadAllLines(file, Encoding.UTF8));
-				case ".png": case ".jpg": return new Texture2D(2, 2);
+				case ".png": { byte[] b = File.ReadAllBytes(file); return new Texture2D(b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19], b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23]); }
+				case ".jpg": return new Texture2D(2, 2);
 				case ".anim": return new AnimationClip();
 				case ".ogg": case ".wav": case ".mp3": return new AudioClip();
 			}
