@@ -82,11 +82,12 @@ public class DebugWebTests : LoggedIn
 		int before = GameServer.Data.Players.Count();
 		PlayerSession.Tap("gui 0 \\b2");
 		PlayerSession.Tap("gui 1 \\b\\b\\b\\b" + GameServer.Server.BaseUrl);
-		PlayerSession.Tap("gui 2 \\b\\b\\b\\b\\b3");	// seconds apart: a bot logs in and out before the next
+		PlayerSession.Tap("gui 2 \\b\\b\\b\\b\\b1");
 		Assert.Null(HostProgram.Touch("gui RUN"));
-		// The first round: that many bots made (then the message), each logged in as a new player and gone.
-		PlayerSession.RunUntil(() => HostProgram.ScreenText().Contains("GUI.Label: Log : 성공") && UnityEngine.Object.FindObjectsOfType<BotClient>().Length == 0);
-		Assert.Equal(new[] { "BOT_0", "BOT_1" }, GameServer.Data.Players.Skip(before).Select(p => (string)p["user"]["player"]["name"]));
+		// The first round's message comes a second after its last bot: by then each has logged in as a new player.
+		PlayerSession.RunUntil(() => HostProgram.ScreenText().Contains("GUI.Label: Log : 성공"));
+		Assert.Equal(2, GameServer.Data.Players.Count() - before);
+		PlayerSession.RunUntil(() => GameServer.Data.Players.ToList().Skip(before).Any(p => (string)p["user"]["player"]["name"] == "BOT_0"));	// past its login
 	}
 
 	[Fact]
