@@ -94,10 +94,19 @@ public static class HostProgram
 			Engine.Step();
 			string now = ScreenText();
 			if (now != screen || Engine.PendingRequests > 0) { screen = now; still = 0; clock.Restart(); continue; }
+			if (Connecting()) { still = 0; clock.Restart(); System.Threading.Thread.Sleep(5); continue; }
 			if (++still >= IdleFrames && clock.ElapsedMilliseconds >= idleMilliseconds) break;
 			if (still >= IdleFrames) System.Threading.Thread.Sleep(5);
 		}
 		return screen;
+	}
+
+	// The game's connecting icon (a login, a download, an answer its own threads still read) blocks touches
+	// but for a dialog's: the game is not idle while it shows without one.
+	static bool Connecting()
+	{
+		LoadingTransition loading = UnityEngine.Object.FindObjectOfType<LoadingTransition>();
+		return loading != null && loading._connectingIcon.activeInHierarchy && UnityEngine.Object.FindObjectOfType<PanelCommonDialog>() == null;
 	}
 
 	public static string ScreenText()
