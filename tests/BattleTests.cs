@@ -102,8 +102,15 @@ public class BattleTests : IDisposable
 		Assert.Equal((gold + 80).ToString("#,0") + "G", win._currentGold.text);
 		Assert.EndsWith(" " + ((int)ServerPlayer()["next_exp"] - (int)ServerPlayer()["exp"]), win._expToNext.text);
 		Assert.Equal(earning.nowExpRate, win._gageSprite.fillAmount, 3);
-		// The quest's treasure is a card: on to the reward screen.
+		// The quest's treasure is a card: on to the reward screen; back from the card, the quest's story
+		// after the battle, then the map.
 		RunUntil(() => Application.loadedLevelName == "Reward");
+		HostProgram.RunUntilIdle();
+		PlayerSession.Tap("screen");
+		Assert.Contains("PanelDramaViewer(Clone)/TxtDialog: 村长：魔物都被赶走了！", PlayerSession.Tap("BtnBack"));
+		PlayerSession.Tap("PanelDramaViewer(Clone)");
+		PlayerSession.Tap("PanelDramaViewer(Clone)");
+		Assert.Equal("Map", Application.loadedLevelName);
 	}
 
 	[Fact]
