@@ -110,6 +110,24 @@ public class EventMapTests : IDisposable
 	}
 
 	[Fact]
+	public void First_raid_boss_falls_to_a_new_players_party_and_pays_its_rewards()
+	{
+		ToMap();
+		Tap("Button_HomeSelect");
+		Tap("AreaIcon_0001");
+		Assert.Contains("RaidItem_00/Label_Name: 炎之魔神", Tap("Button_Boss"));
+		Tap("RaidItem_00");
+		Tap("BtnNoHelper");
+		Assert.Null(HostProgram.Touch("Panel_PartyCheck/StartButton"));
+
+		// Won: the win panel counts the boss's gold in, its treasure reaches the player, the map follows.
+		RunUntil(() => HostProgram.ScreenText().Contains("ResultPanel1/TreasureGold: 5,500G"));
+		Assert.Equal(80, DataManager.battle.earning.exp);
+		Assert.Equal(3, (int)ServerPlayer()["item"][2]);
+		RunUntil(() => Application.loadedLevelName == "Map");
+	}
+
+	[Fact]
 	public void Cover_area_from_the_home_select_opens_with_its_story_then_its_points_rise()
 	{
 		ToMap();

@@ -289,6 +289,17 @@ namespace GameServer
 			}
 			if (req.Int("result") == 1 && I(entry["mode"]) == 0)
 				CountMissions(req, I(entry["id"]));
+			if (req.Int("result") == 1 && I(entry["mode"]) == 1) {
+				// A won raid pays its boss's gold, exp and treasures (Data/raid.json), as a quest does.
+				JsonObject boss = Data.Row("raid", "list", "boss_id", I(entry["id"]));
+				AddItem(pl, MONEY, I(boss["gold"]));
+				AddExp(pl, I(boss["exp"]));
+				earning["gold"] = I(boss["gold"]);
+				earning["exp"] = I(boss["exp"]);
+				if (boss["eneset_treasure"] is JsonArray treasures)
+					foreach (JsonNode t in treasures)
+						GiveDetail(req.Player, t, earning);
+			}
 			bool expedition = I(entry["mode"]) == 2 && ConquestResult(req, I(entry["id"]), req.Int("result") == 1);
 			JsonArray cards = (JsonArray)pl["card"];
 			for (int i = cardsBefore; i < cards.Count; i++)
