@@ -33,6 +33,17 @@ public class OptionTests : LoggedIn
 	}
 
 	[Fact]
+	public void Item_list_names_every_item_a_new_player_holds()
+	{
+		ChangeSequence("Option");
+		Tap("Menu_2");
+		GameObject list = Find("Panel_ItemList(Clone)/DragPanel/ListRoot");
+		Assert.Equal(11, list.transform.childCount);
+		foreach (Transform row in list.transform)
+			Assert.NotEqual("", row.Find("NullItem/ItemName").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
 	public void Sound_settings_written_on_leaving_the_page_are_read_back()
 	{
 		ChangeSequence("Option");
