@@ -77,7 +77,7 @@ public class MapTests : IDisposable
 		Assert.Equal(215000, (int)GameServer.Data.BySid(DataManager.session.sid)["entry"]["id"]);
 	}
 
-	// Back in the town from the won errand, its clear box holds the errand's own reward, which the server paid.
+	// Back in the town from the won errand (after its story), its clear box holds the errand's own reward, which the server paid.
 	[Fact]
 	public void TheTownsClearBoxHoldsTheRewardOfTheQuestWon()
 	{
@@ -89,6 +89,8 @@ public class MapTests : IDisposable
 		HostProgram.RunUntilIdle();
 		Tap("screen");
 		Tap("BtnBack");
+		Tap("PanelDramaViewer(Clone)");
+		Tap("PanelDramaViewer(Clone)");
 		Assert.Contains("Panel_GetItem/TxtItemName0: 体力果实切片 x 2", Tap("BtnQuestClear"));
 		Assert.Equal(cut + 2, (int)ServerPlayer()["item"][16]);
 	}
