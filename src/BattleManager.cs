@@ -310,7 +310,7 @@ public class BattleManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The layout of the quest step being played; the 6 x 3 field when it names none.
+	/// The layout of the quest step being played (the first before any is reached); the 6 x 3 field when it names none.
 	/// </summary>
 	private static eBattleFieldType GetFieldType()
 	{
@@ -318,9 +318,10 @@ public class BattleManager : MonoBehaviour
 		if( quest == null || quest.lastPlayedQuest == null )
 			return eBattleFieldType.kBattle0306;
 		QuestDigest digest = quest.findDigest( quest.lastPlayedQuest.quest_id );
-		if( digest == null || digest.field_type == null || digest.stepCurrent < 0 || digest.stepCurrent >= digest.field_type.Length )
+		int step = Mathf.Max( digest == null ? 0 : digest.stepCurrent, 0 );
+		if( digest == null || digest.field_type == null || step >= digest.field_type.Length )
 			return eBattleFieldType.kBattle0306;
-		int type = digest.field_type[digest.stepCurrent];
+		int type = digest.field_type[step];
 		return Enum.IsDefined( typeof(eBattleFieldType), type ) ? (eBattleFieldType)type : eBattleFieldType.kBattle0306;
 	}
 

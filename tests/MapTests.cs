@@ -66,13 +66,15 @@ public class MapTests : IDisposable
 	}
 
 	[Fact]
-	public void QuestFromTheWorldMapEntersTheBattleWithTheAPSpent()
+	public void QuestFromTheWorldMapEntersTheBattleOnItsFieldWithTheAPSpent()
 	{
 		ToMap();
 		Assert.Equal(20, ServerAP());
+		// The errand's steps on the 5 x 7 field, as the server would answer them: its first play loads its first step's scene.
+		DataManager.quest.findDigest(215000).field_type = new[] { 4, 4, 4 };
 		ToQuest();
 		ToBattle();
-		Assert.StartsWith("Battle", Application.loadedLevelName);
+		Assert.Equal("Battle0507", Application.loadedLevelName);
 		Assert.Equal(18, ServerAP());
 		Assert.Equal(215000, (int)GameServer.Data.BySid(DataManager.session.sid)["entry"]["id"]);
 	}
