@@ -318,8 +318,10 @@ public class BattleManager : MonoBehaviour
 		if( quest == null || quest.lastPlayedQuest == null )
 			return eBattleFieldType.kBattle0306;
 		QuestDigest digest = quest.findDigest( quest.lastPlayedQuest.quest_id );
-		int step = Mathf.Max( digest == null ? 0 : digest.stepCurrent, 0 );
-		if( digest == null || digest.field_type == null || step >= digest.field_type.Length )
+		if( digest == null || digest.field_type == null )
+			return eBattleFieldType.kBattle0306;
+		int step = Mathf.Max( digest.stepCurrent, 0 );
+		if( step >= digest.field_type.Length )
 			return eBattleFieldType.kBattle0306;
 		int type = digest.field_type[step];
 		return Enum.IsDefined( typeof(eBattleFieldType), type ) ? (eBattleFieldType)type : eBattleFieldType.kBattle0306;

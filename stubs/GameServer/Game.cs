@@ -154,15 +154,16 @@ namespace GameServer
 			int nextMain = 0, nextRoute = 0;
 			foreach (JsonNode q in digest) {
 				int id = I(q["quest_id"]);
-				q["stepCurrent"] = Cleared(req, id) ? 1 : -1;
-				if (Cleared(req, id))
+				bool cleared = Cleared(req, id);
+				q["stepCurrent"] = cleared ? 1 : -1;
+				if (cleared)
 					((JsonObject)q).Remove("reward");
 				if (!IsOpen(req, q))
 					continue;
 				current.Add(new JsonObject { ["id"] = id, ["start"] = q["start"]?.DeepClone() ?? 0, ["end"] = q["end"]?.DeepClone() ?? 0 });
-				if (nextMain == 0 && I(q["type"]) == 2 && !Cleared(req, id))
+				if (nextMain == 0 && I(q["type"]) == 2 && !cleared)
 					nextMain = id;
-				if (nextRoute == 0 && I(q["kind"]) == 1 && !Cleared(req, id))
+				if (nextRoute == 0 && I(q["kind"]) == 1 && !cleared)
 					nextRoute = id;
 			}
 			return new JsonObject { ["digest"] = digest, ["current"] = current, ["next_main"] = nextMain, ["next_route"] = nextRoute };
@@ -275,19 +276,12 @@ namespace GameServer
 			int cardsBefore = ((JsonArray)pl["card"]).Count;
 			if (req.Int("result") == 1 && I(entry["mode"]) == 0) {
 				JsonObject q = Data.Row("master/quest", "digest", "quest_id", I(entry["id"]));
-				int gold = q["gold"] == null ? 0 : I(q["gold"]), exp = q["exp"] == null ? 0 : I(q["exp"]);
-				AddItem(pl, MONEY, gold);
-				AddExp(pl, exp);
-				earning["gold"] = gold;
-				earning["exp"] = exp;
 				if (!Cleared(req, I(entry["id"]))) {
 					((JsonArray)req.Player["clear"]).Add(I(entry["id"]));
 					if (q["reward"] != null)
 						GiveDetail(req.Player, q["reward"], earning);
 				}
-				if (q["eneset_treasure"] is JsonArray treasures)
-					foreach (JsonNode t in treasures)
-						GiveDetail(req.Player, t, earning);
+				PayWin(req, pl, q, earning);
 				// A tutorial battle step goes on with its own battle: a route quest at a route battle step, else a main quest of a place.
 				int step = I(pl["tutorial"]);
 				bool route = Array.IndexOf(TutorialRouteBattles, step) >= 0;
@@ -298,14 +292,7 @@ namespace GameServer
 				CountMissions(req, I(entry["id"]));
 			if (req.Int("result") == 1 && I(entry["mode"]) == 1) {
 				// A won raid pays its boss's gold, exp and treasures (Data/raid.json), as a quest does.
-				JsonObject boss = Data.Row("raid", "list", "boss_id", I(entry["id"]));
-				AddItem(pl, MONEY, I(boss["gold"]));
-				AddExp(pl, I(boss["exp"]));
-				earning["gold"] = I(boss["gold"]);
-				earning["exp"] = I(boss["exp"]);
-				if (boss["eneset_treasure"] is JsonArray treasures)
-					foreach (JsonNode t in treasures)
-						GiveDetail(req.Player, t, earning);
+				PayWin(req, pl, Data.Row("raid", "list", "boss_id", I(entry["id"])), earning);
 			}
 			bool expedition = I(entry["mode"]) == 2 && ConquestResult(req, I(entry["id"]), req.Int("result") == 1);
 			JsonArray cards = (JsonArray)pl["card"];
@@ -389,6 +376,19 @@ namespace GameServer
 				return Part(req, "user", "missionlist");
 			}
 			return Res(1708);	// ERR_MISSION_USER_DATA_NONE
+		}
+
+		/// <summary>A won battle's pay, by its quest's or raid boss's row: the gold, the exp (none when the row names none), the treasures.</summary>
+		static void PayWin(Request req, JsonObject pl, JsonNode row, JsonObject earning)
+		{
+			int gold = row["gold"] == null ? 0 : I(row["gold"]), exp = row["exp"] == null ? 0 : I(row["exp"]);
+			AddItem(pl, MONEY, gold);
+			AddExp(pl, exp);
+			earning["gold"] = gold;
+			earning["exp"] = exp;
+			if (row["eneset_treasure"] is JsonArray treasures)
+				foreach (JsonNode t in treasures)
+					GiveDetail(req.Player, t, earning);
 		}
 
 		static void GiveDetail(JsonObject player, JsonNode d, JsonObject earning)
