@@ -64,29 +64,8 @@ public class PartyManager
 			_cardName = GetCardName(card);
 		}
 
-		// レアリティ(カードに無ければマスターから)
 		public int GetRarity() {
-			if (_cardInfo == null) {
-				return 0;
-			}
-			if (_cardInfo.rarity > 0) {
-				return _cardInfo.rarity;
-			}
-			switch (_cardInfo.type) {
-				case CardType.Chara:
-					charaParameter chara = DataManager.chara.get(_cardInfo.ID);
-					return (chara == null) ? 0 : chara.rarity;
-				case CardType.WeaponEvolve:
-					weaponEvolve evo = DataManager.weapon.getEvolve(_cardInfo.ID);
-					return (evo == null) ? 0 : evo.rarity;
-				case CardType.WeaponReinforce:
-					weaponReinforce rein = DataManager.weapon.getReinforce(_cardInfo.ID);
-					return (rein == null) ? 0 : rein.rarity;
-				case CardType.WeaponSmelt:
-					weaponSmelt smelt = DataManager.weapon.getSmelt(_cardInfo.ID);
-					return (smelt == null) ? 0 : smelt.rarity;
-			}
-			return 0;
+			return GetCardRarity(_cardInfo);
 		}
 	}
 
@@ -189,6 +168,37 @@ public class PartyManager
 				return (lb == null) ? string.Empty : lb.name;
 		}
 		return string.Empty;
+	}
+
+	// レアリティ(カードに無ければマスターから)
+	public static int GetCardRarity(CardInfo card) {
+		if (card == null) {
+			return 0;
+		}
+		if (card.rarity > 0) {
+			return card.rarity;
+		}
+		switch (card.type) {
+			case CardType.Chara:
+				charaParameter chara = DataManager.chara.get(card.ID);
+				return (chara == null) ? 0 : chara.rarity;
+			case CardType.WeaponEvolve:
+				weaponEvolve evo = DataManager.weapon.getEvolve(card.ID);
+				return (evo == null) ? 0 : evo.rarity;
+			case CardType.WeaponReinforce:
+				weaponReinforce rein = DataManager.weapon.getReinforce(card.ID);
+				return (rein == null) ? 0 : rein.rarity;
+			case CardType.WeaponSmelt:
+				weaponSmelt smelt = DataManager.weapon.getSmelt(card.ID);
+				return (smelt == null) ? 0 : smelt.rarity;
+			case CardType.CharaReinforce:
+				charaReinParam crein = DataManager.chara.getReinforce(card.ID);
+				return (crein == null) ? 0 : crein.rarity;
+			case CardType.CharaLimitBreak:
+				charaLimitBreakParam lb = DataManager.chara.getLimitBreak(card.ID);
+				return (lb == null) ? 0 : lb.rarity;
+		}
+		return 0;
 	}
 
 	// value を小数点以下 digits 桁で切り捨てる

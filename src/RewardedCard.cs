@@ -134,11 +134,7 @@ public class RewardedCard : MonoBehaviour
 
 	public int GetRarity()
 	{
-		if (_info.rarity > 0 || _info.type != CardType.Character) {
-			return _info.rarity;
-		}
-		charaParameter chara = DataManager.chara.get(_info.ID);
-		return (chara == null) ? 0 : chara.rarity;
+		return PartyManager.GetCardRarity(_info);
 	}
 
 	public bool isCharacterCard()

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using MiniJSON;
 
 /// <summary>
-/// The card detail panel: the character's figures, skill, supporter and weapon (WeaponInfo, with the
-/// weapon slots when the card is the player's), its lock, and the side buttons of the screen that
+/// The card detail panel: the card's name and rarity, the character's figures, skill, supporter and weapon
+/// (WeaponInfo, with the weapon slots when the card is the player's; a material card has none), its lock, and the side buttons of the screen that
 /// opened it. Its back button hides it and sends OnClickExit to that screen; where the screen does
 /// not save (compose, reward) a changed weapon slot or lock is saved first (ChangeWeaponAndLock).
 /// </summary>
@@ -29,6 +29,7 @@ public class CharaInfo : MonoBehaviour
 	public GameObject	_nullPanel;
 	public UITexture	_charaTex;
 	public UILabel		_txtName;
+	public UILabel		_txtRarity;
 	public UILabel		_txtLv;
 	public UILabel		_txtAtk;
 	public UILabel		_txtHp;
@@ -40,6 +41,7 @@ public class CharaInfo : MonoBehaviour
 	public GameObject	_btnLock;
 	public UILabel		_txtLock;
 	public GameObject	_btnDrama;
+	public GameObject	_btnWeapon;
 	public WeaponInfo	_weaponInfo;
 
 	private Camera			_camera = null;
@@ -84,7 +86,13 @@ public class CharaInfo : MonoBehaviour
 		charaParameter chara = DataManager.chara.get(card.ID);
 		_btnDrama.SetActive(type == SideMenuType.Party && chara != null && chara.first_quest > 0);
 		bool change = own && type != SideMenuType.Helper && card.weaponReserve != null && card.weaponReserve.Length > 1;
-		_weaponInfo.Initialize(gameObject, card, change ? WeaponInfo.DispType.EnableChange : WeaponInfo.DispType.ParamOnly);
+		// 武器を持つのはキャラと武器進化のカードだけ
+		bool weapon = card.type == CardType.Chara || card.type == CardType.WeaponEvolve;
+		_btnWeapon.SetActive(weapon);
+		_weaponInfo.gameObject.SetActive(weapon);
+		if (weapon) {
+			_weaponInfo.Initialize(gameObject, card, change ? WeaponInfo.DispType.EnableChange : WeaponInfo.DispType.ParamOnly);
+		}
 
 		StopVoice();
 		if (chara != null && chara.FirstVoice != null) {
@@ -102,10 +110,13 @@ public class CharaInfo : MonoBehaviour
 			return;
 		}
 		_txtName.text = PartyManager.GetCardName(_card);
-		_txtLv.text = "Lv." + _card.lv + "/" + _card.maxlv_now;
-		_txtAtk.text = "ATK " + _card.ATK;
-		_txtHp.text = "HP " + _card.HP;
-		_txtCost.text = "COST " + PartyManager.GetCardCost(_card, false);
+		_txtRarity.text = new string('★', PartyManager.GetCardRarity(_card));
+		// 素材のカードにはレベルも能力値も無い
+		bool chara = _card.type == CardType.Chara;
+		_txtLv.text = chara ? "Lv." + _card.lv + "/" + _card.maxlv_now : string.Empty;
+		_txtAtk.text = chara ? "ATK " + _card.ATK : string.Empty;
+		_txtHp.text = chara ? "HP " + _card.HP : string.Empty;
+		_txtCost.text = chara ? "COST " + PartyManager.GetCardCost(_card, false) : string.Empty;
 		skillParameter skill = (_card.skillid != null && _card.skillid.Length > 0) ? DataManager.skill.get(_card.skillid[0]) : null;
 		_txtSkill.text = (skill == null) ? string.Empty : skill.name;
 		_txtSupporter.text = (_supCard == null) ? string.Empty : "羁绊：" + PartyManager.GetCardName(_supCard) + " Lv." + _supCard.lv;
