@@ -566,22 +566,30 @@ public class BattleManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// To the reward screen when cards dropped, else back to the map.
+	/// To the reward screen when cards dropped, else back to the map. Outside the tutorial a quest's
+	/// first-clear card is queued after them for the town's clear box, which opens the reward screen
+	/// on its own list; a list no screen took before (a box left shut) is dropped.
 	/// </summary>
 	private void Leave()
 	{
 		_seq = eBattleSeq.Exit;
 		daBattleEarning earning = DataManager.battle.earning;
-		if( earning != null && earning.card != null && earning.card.Length > 0 )
+		List<CardInfo> cards = new List<CardInfo>( ( earning == null || earning.card == null ) ? new CardInfo[0] : earning.card );
+		ItemDetail reward = ( DataManager.battle.mode == BattleMode.Quest && !SequenceManager.IsTutorial() ) ? DataManager.quest.getLastClearReward() : null;
+		CardInfo rewardCard = ( reward != null && reward.isCardType ) ? cards.Find( c => c.ID == reward.id ) : null;
+		cards.Remove( rewardCard );
+		SeqReward.ClearNewCardList();
+		if( cards.Count > 0 )
 		{
 			SeqReward.CreateNewCardList();
-			foreach( CardInfo card in earning.card )
+			foreach( CardInfo card in cards )
 				SeqReward.AddCardList( card );
-			SequenceManager.ChangeSequence( "Reward" );
 		}
-		else
+		if( rewardCard != null )
 		{
-			SequenceManager.ChangeSequence( "Map" );
+			SeqReward.CreateNewCardList();
+			SeqReward.AddCardList( rewardCard );
 		}
+		SequenceManager.ChangeSequence( cards.Count > 0 ? "Reward" : "Map" );
 	}
 }

@@ -144,8 +144,8 @@ public class PanelTown : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the town; isAssetLoad loads its background first. Coming back from a cleared quest
-	/// puts out the clear box of that quest's reward.
+	/// Shows the town; isAssetLoad loads its background first. Coming back from a play that cleared its
+	/// quest puts out the clear box of that quest's reward.
 	/// </summary>
 	public void BringIn(bool isAssetLoad)
 	{
@@ -162,7 +162,7 @@ public class PanelTown : MonoBehaviour
 		BringInList();
 
 		QuestDigest last = DataManager.quest.lastPlayedQuest;
-		if (_setQuestEffect && lastMode == LastMode.AfterQuest && last != null && last.reward != null
+		if (_setQuestEffect && lastMode == LastMode.AfterQuest && DataManager.quest.getLastClearReward() != null
 			&& last.area_id == _areaId && last.place_id == _townId) {
 			_btnQuestClear.SetActive(true);
 		}

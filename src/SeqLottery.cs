@@ -156,6 +156,8 @@ public class SeqLottery : MonoBehaviour
 		_state = State.Drawing;
 		SoundManager.GetSePlayer().PlaySE("SE_FIX");
 		SequenceManager.ShowProgressIcon(true);
+		// 引いたカードだけを報酬画面へ(開けずに残った宝箱のカードは捨てる)
+		SeqReward.ClearNewCardList();
 		DataManager.accessor.execGacha((res) => {
 			SequenceManager.ShowProgressIcon(false);
 			if (this == null) {

@@ -49,6 +49,16 @@ public class daQuest
 		return findDigest(questId);
 	}
 
+	/// <summary>
+	/// The first-clear reward of the quest entered last when that play cleared it (its progress went
+	/// on from where it stood at entry, as the map's effects check), else null.
+	/// </summary>
+	public ItemDetail getLastClearReward()
+	{
+		QuestDigest now = (lastPlayedQuest == null) ? null : findDigest(lastPlayedQuest.quest_id);
+		return (now != null && now.stepCurrent > lastPlayedQuest.stepCurrent) ? lastPlayedQuest.reward : null;
+	}
+
 	QuestCurrent findCurrent(int questId)
 	{
 		foreach( QuestCurrent c in current )

@@ -97,6 +97,73 @@ public class MapTests : IDisposable
 		Assert.Equal(cut + 2, (int)ServerPlayer()["item"][16]);
 	}
 
+	// A quest of area 2 (its town's first), with no helper: won, or given up from the pause.
+	static void PlayAreaTwo(string town, bool win)
+	{
+		Tap(town);
+		Tap("QuestItem_00");
+		ToBattle();
+		if (win) {
+			RunUntil(() => Application.loadedLevelName == "Reward");
+			HostProgram.RunUntilIdle();
+			return;
+		}
+		Tap("_battleGUI/_pauseButton");
+		Tap("CancelButton");
+		Tap("OKButton");
+		RunUntil(() => Application.loadedLevelName == "Map");
+		HostProgram.RunUntilIdle();
+	}
+
+	// A first clear's card comes from the town's clear box on its own reward screen, after the drops; a box left
+	// shut gives no card to a later screen; a given-up play puts out no box.
+	[Fact]
+	public void AFirstClearsCardComesFromTheClearBoxOnlyAfterAWin()
+	{
+		// the road to the lake (a route of the tutorial) behind the player, as after the tutorial's skip
+		((JsonArray)GameServer.Data.BySid(DataManager.session.sid)["clear"]).Add(210102);
+		Request(done => DataManager.accessor.updateAllData(done));
+		ToMap();
+		Tap("Button_HomeSelect");
+		Tap("AreaIcon_0002");
+		PlayAreaTwo("Landmark_3", true);
+		string screen = HostProgram.ScreenText();
+		Assert.Contains("RewardCard(Clone)/NullCard/TxtName: 剑之精髓", screen);
+		Assert.DoesNotContain("法师奥兹", screen);
+		// the drop's detail (after the weapon cards' first-time note), and back to the town
+		Tap("screen");
+		Tap("OKButton");
+		Tap("screen");
+		Tap("BtnBack");
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Null(HostProgram.Touch("BtnQuestClear"));
+		RunUntil(() => Application.loadedLevelName == "Reward");
+		Assert.Contains("RewardCard(Clone)/NullCard/TxtName: 法师奥兹", HostProgram.RunUntilIdle());
+		Tap("screen");
+		Tap("BtnBack");
+
+		// the old well's first play given up, then won, its box left shut for a draw at the bar
+		Tap("BtnExit");
+		PlayAreaTwo("Landmark_4", false);
+		Assert.NotNull(HostProgram.Touch("BtnQuestClear"));
+		PlayAreaTwo("Landmark_4", true);
+		Tap("screen");
+		Tap("OKButton");
+		Tap("screen");
+		Tap("BtnBack");
+		Assert.NotNull(HostProgram.Find("BtnQuestClear"));
+		Tap("BtnExit");
+		Tap("MenuButton_3");
+		Tap("btnBarIcon_0/BtnIcon");
+		while (HostProgram.Touch("BtnDrawPoint") != null)
+			Tap("screen");
+		RunUntil(() => Application.loadedLevelName == "Reward");
+		HostProgram.RunUntilIdle();
+		TouchScreen();
+		CardInfo drawn = DataManager.user.player.card[DataManager.user.player.card.Length - 1];
+		Assert.Contains("RewardCard(Clone)/NullCard/TxtName: " + PartyManager.GetCardName(drawn), HostProgram.RunUntilIdle());
+	}
+
 	[Fact]
 	public void ShortOfAPTheFruitRecoversItAndTheQuestGoesOn()
 	{
