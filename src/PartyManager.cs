@@ -144,61 +144,56 @@ public class PartyManager
 	}
 
 	public static string GetCardName(CardInfo card) {
-		if (card == null) {
-			return string.Empty;
-		}
-		switch (card.type) {
-			case CardType.Chara:
-				charaParameter chara = DataManager.chara.get(card.ID);
-				return (chara == null) ? string.Empty : chara.name;
-			case CardType.WeaponEvolve:
-				weaponEvolve evo = DataManager.weapon.getEvolve(card.ID);
-				return (evo == null) ? string.Empty : evo.name;
-			case CardType.WeaponReinforce:
-				weaponReinforce rein = DataManager.weapon.getReinforce(card.ID);
-				return (rein == null) ? string.Empty : rein.name;
-			case CardType.WeaponSmelt:
-				weaponSmelt smelt = DataManager.weapon.getSmelt(card.ID);
-				return (smelt == null) ? string.Empty : smelt.name;
-			case CardType.CharaReinforce:
-				charaReinParam crein = DataManager.chara.getReinforce(card.ID);
-				return (crein == null) ? string.Empty : crein.name;
-			case CardType.CharaLimitBreak:
-				charaLimitBreakParam lb = DataManager.chara.getLimitBreak(card.ID);
-				return (lb == null) ? string.Empty : lb.name;
-		}
-		return string.Empty;
+		string name;
+		int rarity;
+		GetCardMaster(card, out name, out rarity);
+		return name;
 	}
 
 	// レアリティ(カードに無ければマスターから)
 	public static int GetCardRarity(CardInfo card) {
-		if (card == null) {
-			return 0;
-		}
-		if (card.rarity > 0) {
+		if (card != null && card.rarity > 0) {
 			return card.rarity;
+		}
+		string name;
+		int rarity;
+		GetCardMaster(card, out name, out rarity);
+		return rarity;
+	}
+
+	// カードの種類ごとのマスターの名前とレアリティ(無ければ空と0)
+	private static void GetCardMaster(CardInfo card, out string name, out int rarity) {
+		name = string.Empty;
+		rarity = 0;
+		if (card == null) {
+			return;
 		}
 		switch (card.type) {
 			case CardType.Chara:
 				charaParameter chara = DataManager.chara.get(card.ID);
-				return (chara == null) ? 0 : chara.rarity;
+				if (chara != null) { name = chara.name; rarity = chara.rarity; }
+				break;
 			case CardType.WeaponEvolve:
 				weaponEvolve evo = DataManager.weapon.getEvolve(card.ID);
-				return (evo == null) ? 0 : evo.rarity;
+				if (evo != null) { name = evo.name; rarity = evo.rarity; }
+				break;
 			case CardType.WeaponReinforce:
 				weaponReinforce rein = DataManager.weapon.getReinforce(card.ID);
-				return (rein == null) ? 0 : rein.rarity;
+				if (rein != null) { name = rein.name; rarity = rein.rarity; }
+				break;
 			case CardType.WeaponSmelt:
 				weaponSmelt smelt = DataManager.weapon.getSmelt(card.ID);
-				return (smelt == null) ? 0 : smelt.rarity;
+				if (smelt != null) { name = smelt.name; rarity = smelt.rarity; }
+				break;
 			case CardType.CharaReinforce:
 				charaReinParam crein = DataManager.chara.getReinforce(card.ID);
-				return (crein == null) ? 0 : crein.rarity;
+				if (crein != null) { name = crein.name; rarity = crein.rarity; }
+				break;
 			case CardType.CharaLimitBreak:
 				charaLimitBreakParam lb = DataManager.chara.getLimitBreak(card.ID);
-				return (lb == null) ? 0 : lb.rarity;
+				if (lb != null) { name = lb.name; rarity = lb.rarity; }
+				break;
 		}
-		return 0;
 	}
 
 	// value を小数点以下 digits 桁で切り捨てる
