@@ -12,7 +12,9 @@ public class ATOMUtil : MonoBehaviour {
     public static bool CheckScheme(){
         #if UNITY_IPHONE
 		string     scheme = Application.absoluteURL;
-        PlayerPrefs.SetString("AtomScheme", scheme);
+        if (!string.IsNullOrEmpty(scheme)) {
+            PlayerPrefs.SetString("AtomScheme", scheme);
+        }
         return PlayerPrefs.HasKey("AtomScheme");
 		#elif UNITY_ANDROID
 		AndroidJavaClass unity = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
