@@ -234,11 +234,11 @@ public class PanelEnemyList : MonoBehaviour
 		// 余分なものは削除する
 		for (int i = enemyListNum-1; i >= loopNum; --i)
 		{
-			// Hidden before destruction; the slot is set to null but not removed from the list.
+			// Hidden before destruction; the slot is then removed from the list.
 			_enemyList[i].gameObject.SetActive(false);
 			// よろしくない点だが今はこれしかない・・・
 			GameObject.DestroyImmediate(_enemyList[i].gameObject);
-			_enemyList[i] = null;
+			_enemyList.RemoveAt(i);
 		}
 		
 		// ドラッグ処理を再設定
