@@ -754,7 +754,7 @@ public class PanelBattleGUI : MonoBehaviour
 				// Slots are filled from the end of pos_array. With 4 members, skipindex is 3, so
 				// the members land in slots 3, 4, 5 and 6. The modulo keeps the index inside 0..6,
 				// because skipindex goes negative when more than 7 members come back.
-				int index		= (skipindex+count)%7; // 右下から上詰めでつめるので減らす分だけバグる
+				int index		= ((skipindex+count)%7+7)%7; // 右下から上詰めでつめるので減らす分だけバグる
 				obj.transform.localPosition	= new Vector3( pos_array[ index ].x, pos_array[ index ].y, -550.0f);
 				PanelBattleGUI_SelectChara	selectchara = obj.GetComponent<PanelBattleGUI_SelectChara>();
 				selectchara._lamdaCallback	= selectPlayerChara;
