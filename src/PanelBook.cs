@@ -96,8 +96,8 @@ public class PanelBook : MonoBehaviour {
 					_bookCover.HideCover();	// 本表紙オブジェクトを非表示にする
 				}
 
-				// 見開きページアニメが終了したら
-				if(_leftEdgeAnim.isPlaying == false )
+				// 表紙が開き切り、見開きページアニメが終了したら
+				if(_leftEdgeAnim.isPlaying == false && _bookCover.IsOpened())
 				{
 					// Uses _flipPageType, which OpenBookCover sets from the current page type; if
 					// SetPageType was never called it is still Max.
