@@ -234,6 +234,7 @@ public class PanelDownload : MonoBehaviour {
 			AssetBundleManager.Get().SetDownloadErrorHandle(AssetBundleManager.ErrorHandleMode.ForceIgnore);
 			DownloadRequest(infos);
 			_toDown = infos.Count;
+			_curVal = (float)(DataManager.file.serverBundleFiles - infos.Count) / (float)DataManager.file.serverBundleFiles;
 			_opMode = OperationMode.Download;
 			labelButton.text = Localization.instance.Get("ID_UI_QUIT_DOWNLOAD");
 		} else {
