@@ -923,6 +923,21 @@ public class PanelItemList : MonoBehaviour
 
 				_commonDialog.SetOKButtonTxt("OK");
 			}
+			else
+			{
+				SequenceManager.SetErrorWindow((isOK) =>
+				{
+					DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+					if (this == null) return;
+					
+					// アイテムのリストを再描画
+					InitItemList();
+					return;
+				},
+				Localization.instance.Get("ID_MSG_ONE_MORE_SELECT"),
+				"OK",
+				null);
+			}
 		});
 	}
 }
