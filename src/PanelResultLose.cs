@@ -143,6 +143,10 @@ public class PanelResultLose : MonoBehaviour {
 						// prompt; a stone shortage leads back to it after shopping.
 						case DP_RESULT.ERR_ITEM_LACK:
 						case DP_RESULT.ERR_STONE_NOT_ENOUGH:
+							if(result == DP_RESULT.ERR_ITEM_LACK)
+							{
+								_numRevival = 0;
+							}
 							InitShopSelect();
 							break;
 						// Any other server error ends the battle as given up.
