@@ -291,10 +291,8 @@ public class SpriteArrow : MonoBehaviour
 
         _yRot       = _parentObj.startRotation;
 
-		float rotOffset = _myTrans.rotation.y;
-
-        // Adds the particle start rotation on top of the current rotation's y component.
-        _myTrans.Rotate(Vector3.up, rotOffset + _yRot);
+        // Adds the particle start rotation (radians, converted to degrees) on top of the current rotation.
+        _myTrans.Rotate(Vector3.up, _yRot * Mathf.Rad2Deg);
 
         _maxDispTime = _parentObj.duration;
     }
