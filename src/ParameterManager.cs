@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -50,9 +51,10 @@ public class ParameterManager : ScriptableObject {
 				values[count] = newVal;
 			} else if (CharaMotionList._dataType[count] == "FLOAT") {
 				float newVal = 0.0f;
-				// A FLOAT field that fails to parse silently becomes 0, while a bad INT field
-				// trips the assert.
-				float.TryParse(val, out newVal);
+				// A FLOAT field is read with the invariant culture, and a bad one trips the
+				// assert like an INT field.
+				bool ret = float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out newVal);
+				DebugUtils.Assert(ret, "Failed to Parse = "+val);
 				values[count] = newVal;
 			} else {
 				values[count] = val;
