@@ -43,7 +43,7 @@ public class QuestManager : ScriptableObject
 
 		for (int i = 0; i < _questList.Length; i++)
 		{
-			if (_questList[i]._id == id) return _questList[i];
+			if (_questList[i] != null && _questList[i]._id == id) return _questList[i];
 		}
 
 		DebugUtils.Assert( false, "QuestList(placeID = " + id + ") == null" );
@@ -58,7 +58,7 @@ public class QuestManager : ScriptableObject
 		ArrayList tmpList = new ArrayList();
 		for (int i = 0; i < _questList.Length; i++)
 		{
-			if (_questList[i]._place == id) tmpList.Add( _questList[i] );
+			if (_questList[i] != null && _questList[i]._place == id) tmpList.Add( _questList[i] );
 		}
 
 		return tmpList;
