@@ -291,7 +291,7 @@ public class SePlayer : MonoBehaviour, IComparer<AudioClip>
 				}
 				else
 				{
-					PlayAudioClip(se_source, Vector3.zero, 1f, false);
+					PlayAudioClip(se_source, Vector3.zero, _userSEVolume, false);
 					_counter = se_source.length;
 				}
 				if (_seQueue.Count == 0)
