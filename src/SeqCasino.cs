@@ -11,6 +11,7 @@ public class SeqCasino : MonoBehaviour
 		kSceneLoadWait,					// カジノのシーンのロード待ち.
 		kCasinoResourceLoadWait,		// カジノのリソースのロード待ち.
 		kCasinoEndWait,					// カジノの終了待ち.
+		kCasinoEnd,						// カジノ終了済み.
 	}
 	
 	//----
@@ -121,13 +122,14 @@ public class SeqCasino : MonoBehaviour
 			}
 			break;
 		
-		// This state stays here and calls NextScene every frame while isCasinoFinish stays true,
-		// until the sequence change removes this object.
+		// This state calls NextScene once when isCasinoFinish becomes true, then moves to
+		// kCasinoEnd until the sequence change removes this object.
 		case CasinoSeq.kCasinoEndWait:
 			// ルーレット終了.
 			if(_casinoManager.isCasinoFinish() == true) {
 				// 次のシーンに飛ぶ処理.
 				NextScene();
+				_casinoSeq = CasinoSeq.kCasinoEnd;
 			}
 			break;
 		}
