@@ -424,7 +424,10 @@ public class SeqComposeResult : MonoBehaviour
 		}
 		else if( _isWeaponSmelt )
 		{
-			StartWeaponSmelt();
+			// As with the weapon effect, a later tap retries while models are still loading.
+			if( ! _isModelLoading ) {
+				StartWeaponSmelt();
+			}
 		}
 		else {
 			// where is no need to show effects
