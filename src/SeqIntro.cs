@@ -100,9 +100,10 @@ public class SeqIntro : MonoBehaviour
 				PlayerPrefs.SetString("YourID" + TalrorixPlugin.PlayerPref, temp);
 			}
 
-			// _step resumes from the server tutorial step. A resumed player therefore enters
-			// SkippingTutorial at that value, and any case below it is not replayed.
-			_step = (int)step;
+			// _step resumes from the server tutorial step, two counts a step as in
+			// SkippingTutorial. A resumed player therefore enters SkippingTutorial at that step's
+			// case, and any case below it is not replayed.
+			_step = (int)step * 2;
 			// A step of zero or below means the tutorial has not started, so the intro animation
 			// plays and the tutorial bundles download in the background.
 			if ((int)step <= 0)
@@ -191,7 +192,7 @@ public class SeqIntro : MonoBehaviour
 					SoundManager.GetBgmPlayer().FadeOut(4f);
 					TutorialManager.StartTutorial(TutorialStep.IntroDrama, false);
 					_state = SeqState.LoadingDramaData;
-					_step++;
+					_step += 2;
 				}, 0);
 			}
 			break;
@@ -419,7 +420,7 @@ public class SeqIntro : MonoBehaviour
 						if (t1 == DP_RESULT.eOK)
 						{
 							_state = SeqState.Comment;
-							_step++;
+							_step += 2;
 							// Once the name is accepted, any tutorial downloads still pending are
 							// cancelled, and the download and idle modes are set back to normal.
 							if (AssetBundleManager.Get().GetLoadRequestNum() > 0)

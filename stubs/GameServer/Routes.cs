@@ -218,7 +218,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Query: tid (the step finished), form: name and hero on the naming step. The player goes on to the
-		/// step after it; a step already passed (sent again, as the skip does) changes nothing.
+		/// step after it; a step already passed (sent again) changes nothing.
 		/// </summary>
 		static JsonObject Tutorial(Request req)
 		{
