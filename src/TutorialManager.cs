@@ -395,6 +395,10 @@ public static class TutorialManager
 				(DP_RESULT ret) => {
 					SequenceManager.ShowProgressIcon(false);
 
+					if (ret != DP_RESULT.OK) {
+						throw new Exception("ReturnToTitle");
+					}
+
 					// チュートリアル進行
 					_tutorialStep = (TutorialStep)DataManager.user.player.tutorial;
 					int dramaChapter = GetDramaChapter(_tutorialStep);
