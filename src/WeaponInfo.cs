@@ -167,7 +167,7 @@ public class WeaponInfo : MonoBehaviour
 				weaponId	= _cardInfo.weaponid;
 				// With a reserve list the tab index picks the weapon id, but the gauge values and
 				// skill below still come from the card's equipped weapon.
-				weaponId	= ( _cardInfo.weaponReserve == null ) ? _cardInfo.weaponid : _cardInfo.weaponReserve[idx].weaponid;
+				weaponId	= ( _cardInfo.weaponReserve == null || idx >= _cardInfo.weaponReserve.Length ) ? _cardInfo.weaponid : _cardInfo.weaponReserve[idx].weaponid;
 				if ( weaponId > 0 )
 				{
 					atk		= _cardInfo.weaponAttack;
