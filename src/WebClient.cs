@@ -372,7 +372,7 @@ public class WebClient : IDisposable
 		
 		
 		WebClient web = new WebClient(host, url, form);
-		web._sid = DataManager.session.getSID();
+		web._sid = (DataManager.session == null ? "INVALID" : DataManager.session.getSID());
 		web._retryNum = (int)retryNum;
 				
 		return web;
@@ -381,7 +381,7 @@ public class WebClient : IDisposable
 	public static WebClient CallApi(string host, string path, ErrorRetry retryNum) 
 	{
 		WebClient web = new WebClient(host, path);
-		web._sid = DataManager.session.sid;
+		web._sid = (DataManager.session == null ? "INVALID" : DataManager.session.sid);
 		web._retryNum = (int)retryNum;
 		return web;
 	}
