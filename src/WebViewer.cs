@@ -4,7 +4,7 @@ public class WebViewer : MonoBehaviour
 {
 	/// <summary>
 	/// Builds the single page panel: any existing "WebViewObject" is destroyed first, so two panels
-	/// never coexist. The rect is in screen pixels, turned into left, top, right and bottom edges
+	/// never coexist. The rect is in screen pixels, turned into left, top, right and bottom margins
 	/// for SetMargins.
 	/// </summary>
 	public static GameObject CreateWebViewInstance(Rect window ,string url, GameObject parent)
@@ -20,7 +20,7 @@ public class WebViewer : MonoBehaviour
 		// Page commands arrive through WebViewCallback on this same object, so the callback lives
 		// and dies with the panel.
 		view.Init( new System.Action<string>(self.WebViewCallback), AppInit.userAgent );
-		view.SetMargins ((int)window.x, (int)window.y, (int)(window.x+window.width),(int)(window.y+window.height));
+		view.SetMargins ((int)window.x, (int)window.y, (int)(Screen.width-(window.x+window.width)),(int)(Screen.height-(window.y+window.height)));
 		
 		// The session cookie is set before LoadURL so the first request already carries the
 		// player's sid; with no session or accessor the page loads without it.

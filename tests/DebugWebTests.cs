@@ -97,6 +97,7 @@ public class DebugWebTests : LoggedIn
 		Tap("Menu_5");
 		Tap("Web_2");	// PanelWebDialog with the config's cs_url
 		WebViewObject web = Find("WebViewObject").GetComponent<WebViewObject>();
+		Assert.Equal(new[] { 0, 0, 0, 0 }, web.Margins);	// the whole screen, no margin on any side
 		Assert.Contains("/web/support/contact", web.Text);
 		web.PageCommand("GoPresent");
 		Idle();

@@ -16,7 +16,7 @@ public class WebViewObject : MonoBehaviour
 	readonly List<string> _history = new List<string>();
 	bool _visible;
 
-	/// <summary>Left, top, right and bottom edges in screen pixels.</summary>
+	/// <summary>Left, top, right and bottom margins from the screen's edges, in pixels.</summary>
 	public int[] Margins { get; private set; }
 
 	/// <summary>The text of the page last loaded (null until one arrives).</summary>
