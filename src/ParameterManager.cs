@@ -21,7 +21,7 @@ public class ParameterManager : ScriptableObject {
 	public static CharaMotionList GetCharaMotionList(int motionID) {
 		// Throws if CreateInstance has not run, because _charaMotion is still null.
 		foreach (CharaMotionList data in _charaMotion) {
-			if (data._motionID == motionID) return data;
+			if (data != null && data._motionID == motionID) return data;
 		}
 		return null;
 	}

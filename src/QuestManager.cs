@@ -105,7 +105,8 @@ public class QuestManager : ScriptableObject
 			else if( QuestList._dataType[cntInOnce] == "FLOAT" )
 			{
 				float tmpInt = 0.0f;
-				float.TryParse( tmpStr, out tmpInt);
+				bool res = float.TryParse( tmpStr, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tmpInt);
+				DebugUtils.Assert( res, "Failed to Parse = " + tmpStr );
 				
 				tmpData[cntInOnce] = tmpInt;
 			}
