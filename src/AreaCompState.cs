@@ -44,12 +44,12 @@ public class AreaCompState : MonoBehaviour
 
 	public void Initialize(string eventName)
 	{
-		string @string = Localization.instance.Get("ID_UI_CHRONICLE_OF_WAR");
+		string title = Localization.instance.Get("ID_UI_CHRONICLE_OF_WAR");
 		if (eventName != null && eventName.Length > 0)
 		{
-			@string = eventName;
+			title = eventName;
 		}
-		this._eventName.text = @string;
+		this._eventName.text = title;
 		this._winPoint.text = "0pt";
 		this._rewardRestPt.text = "0pt";
 		// -1 differs from any real value, so the first SetVictoryPoint call always writes both
@@ -72,10 +72,10 @@ public class AreaCompState : MonoBehaviour
 		{
 			// Example: rewardPt 500 and point 320 show "180pt". A zero reward target or one
 			// already reached hides the reward row.
-			int a = rewardPt - point;
-			if (rewardPt > 0 && a > 0)
+			int restPt = rewardPt - point;
+			if (rewardPt > 0 && restPt > 0)
 			{
-				this._rewardRestPt.text = a.ToString() + "pt";
+				this._rewardRestPt.text = restPt.ToString() + "pt";
 				// The layout changes only when the row's visibility flips. The panel is 120 high
 				// with the row and 85 without, and the bonus block and its effect move together to
 				// match.
@@ -94,13 +94,13 @@ public class AreaCompState : MonoBehaviour
 			else if (this._nullRewardInfo.activeSelf)
 			{
 				this._nullRewardInfo.SetActive(false);
-				Vector3 localScale2 = this._infoBase.localScale;
-				localScale2.y = 85f;
-				this._infoBase.localScale = localScale2;
-				Vector3 localPosition2 = this._nullFeverInfo.transform.localPosition;
-				localPosition2.y = 0f;
-				this._nullFeverInfo.transform.localPosition = localPosition2;
-				this._feverEffect.localPosition = localPosition2;
+				Vector3 localScale = this._infoBase.localScale;
+				localScale.y = 85f;
+				this._infoBase.localScale = localScale;
+				Vector3 localPosition = this._nullFeverInfo.transform.localPosition;
+				localPosition.y = 0f;
+				this._nullFeverInfo.transform.localPosition = localPosition;
+				this._feverEffect.localPosition = localPosition;
 			}
 			this._rewardPt = rewardPt;
 		}
@@ -167,10 +167,10 @@ public class AreaCompState : MonoBehaviour
 		}
 		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
 		this._isInfoOpen = true;
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("2D/Prefab/Common/Panel_Web")) as GameObject;
-		gameObject.name = "Panel_Web";
-		PanelWebDialog webDialog = gameObject.GetComponent<PanelWebDialog>();
-		string @string = Localization.instance.Get("ID_UI_CHRONICLE_INFO");
+		GameObject webPanel = UnityEngine.Object.Instantiate(Resources.Load("2D/Prefab/Common/Panel_Web")) as GameObject;
+		webPanel.name = "Panel_Web";
+		PanelWebDialog webDialog = webPanel.GetComponent<PanelWebDialog>();
+		string title = Localization.instance.Get("ID_UI_CHRONICLE_INFO");
 		webDialog.SetWebViewDialog(delegate(bool sel)
 		{
 			DebugUtils.Assert(this != null, Localization.instance.Get("ID_DEBUG_LABMDA"));
@@ -184,6 +184,6 @@ public class AreaCompState : MonoBehaviour
 			webDialog = null;
 			this._isInfoOpen = false;
 			DataManager.session.setNewsShown();
-		}, @string, DataManager.accessor.getWebURL("web/cover"));
+		}, title, DataManager.accessor.getWebURL("web/cover"));
 	}
 }

@@ -85,16 +85,16 @@ public class AreaIcon : MonoBehaviour
 		this._sprite.MakePixelPerfect();
 		Transform cachedTransform = this._sprite.cachedTransform;
 		BoxCollider boxCollider = (BoxCollider)this._btnIcon.gameObject.collider;
-		Vector3 vector = boxCollider.size;
-		vector.x = cachedTransform.localScale.x;
+		Vector3 colliderSize = boxCollider.size;
+		colliderSize.x = cachedTransform.localScale.x;
 		// The hit box is 30 units taller than the sprite and centred 15 below it, so the extra
 		// height sits under the icon where the name label goes.
-		vector.y = cachedTransform.localScale.y + 30f;
-		boxCollider.size = vector;
-		Vector3 vector2 = boxCollider.center;
-		vector2.x = 0f;
-		vector2.y = -15f;
-		boxCollider.center = vector2;
+		colliderSize.y = cachedTransform.localScale.y + 30f;
+		boxCollider.size = colliderSize;
+		Vector3 colliderCenter = boxCollider.center;
+		colliderCenter.x = 0f;
+		colliderCenter.y = -15f;
+		boxCollider.center = colliderCenter;
 		if (this._areaInfo.areaId == this._desolateLandAreaID)
 		{
 			Vector3 localPosition = this._sprite.transform.localPosition;
@@ -138,29 +138,29 @@ public class AreaIcon : MonoBehaviour
 
 	public void SetCap(daAreaInfo info)
 	{
-		bool flag = info.enable;
-		bool flag2 = info.isCapped;
+		bool canEnter = info.enable;
+		bool isCapped = info.isCapped;
 		Vector3 localScale = this._btnIcon.transform.localScale;
-		Color white = Color.white;
+		Color iconColor = Color.white;
 		// A capped area stays hidden until its open time; a negative open time keeps it hidden for
 		// good. Once open but above the player's level, it is greyed out with a key icon showing
 		// the required level, yet still tappable.
-		if (flag && flag2)
+		if (canEnter && isCapped)
 		{
 			if (info.open < 0 || info.open > DataManager.getServerTime())
 			{
-				flag = false;
+				canEnter = false;
 			}
 			else if (info.rank > DataManager.user.player.lv)
 			{
-				white = this._disabledColor;
+				iconColor = this._disabledColor;
 				this.SetKeyIcon(info.rank);
 			}
 		}
-		if (flag)
+		if (canEnter)
 		{
 			this._nullName.gameObject.SetActive(true);
-			this._btnIcon.defaultColor = white;
+			this._btnIcon.defaultColor = iconColor;
 			if (info.areaId == this._desolateLandAreaID)
 			{
 				this._sprite.transform.localScale = new Vector3(80f, 80f, 1f);
@@ -173,12 +173,12 @@ public class AreaIcon : MonoBehaviour
 			localScale.x = 0.5f;
 			localScale.y = 0.5f;
 		}
-		this._btnIcon.gameObject.collider.enabled = flag;
-		this._btnIcon.UpdateColor(flag, true);
+		this._btnIcon.gameObject.collider.enabled = canEnter;
+		this._btnIcon.UpdateColor(canEnter, true);
 		this._btnIcon.transform.localScale = localScale;
 		// Capped areas never count as open, even when unlocked, so they never get the next-area
 		// marker.
-		this._isOpen = (flag && !flag2);
+		this._isOpen = (canEnter && !isCapped);
 	}
 
 	public void SetNextIcon()
@@ -202,15 +202,15 @@ public class AreaIcon : MonoBehaviour
 
 	private void SetKeyIcon(int rank)
 	{
-		GameObject gameObject = NGUITools.AddChild(this._btnIcon.gameObject, Resources.Load("2D/Prefab/Map/Null_CapIcon") as GameObject);
-		UILabel[] componentsInChildren = gameObject.GetComponentsInChildren<UILabel>(true);
+		GameObject keyIcon = NGUITools.AddChild(this._btnIcon.gameObject, Resources.Load("2D/Prefab/Map/Null_CapIcon") as GameObject);
+		UILabel[] labels = keyIcon.GetComponentsInChildren<UILabel>(true);
 		// Assumes the cap prefab's first label holds the rank.
-		componentsInChildren[0].text = rank.ToString();
-		Vector3 localPosition = this._sprite.cachedTransform.localPosition;
-		Vector3 localPosition2 = gameObject.transform.localPosition;
-		localPosition2.x = localPosition.x;
-		localPosition2.y = localPosition.y - this._sprite.cachedTransform.localScale.y / 2f + 5f;
-		gameObject.transform.localPosition = localPosition2;
+		labels[0].text = rank.ToString();
+		Vector3 spritePosition = this._sprite.cachedTransform.localPosition;
+		Vector3 keyPosition = keyIcon.transform.localPosition;
+		keyPosition.x = spritePosition.x;
+		keyPosition.y = spritePosition.y - this._sprite.cachedTransform.localScale.y / 2f + 5f;
+		keyIcon.transform.localPosition = keyPosition;
 	}
 
 	private void Tap()

@@ -60,15 +60,14 @@ public class AreaMapInfo
 	/// </summary>
 	public void CreateAreaInfo(int areaID, string jsonData)
 	{
-		Dictionary<string, object> dictionary = MiniJSON.Json.Deserialize(jsonData) as Dictionary<string, object>;
-		if (dictionary.ContainsKey("AreaMapInfo"))
+		Dictionary<string, object> root = MiniJSON.Json.Deserialize(jsonData) as Dictionary<string, object>;
+		if (root.ContainsKey("AreaMapInfo"))
 		{
-			List<object> list = dictionary["AreaMapInfo"] as List<object>;
+			List<object> infoList = root["AreaMapInfo"] as List<object>;
 			int i = 0;
-			while (i < list.Count)
+			while (i < infoList.Count)
 			{
-				object current = list[i];
-				Dictionary<string, object> infoData = current as Dictionary<string, object>;
+				Dictionary<string, object> infoData = infoList[i] as Dictionary<string, object>;
 				this._currentInfo = new AreaMapInfo.AreaInfo();
 				MiniJSON.Json.ToObject(this._currentInfo, infoData);
 				this._currentID = areaID;
