@@ -36,7 +36,7 @@ public class PanelConquestStageList : MonoBehaviour
 		this._curListIdx = 0;
 		this._enableFlick = false;
 		this._flickStartPos = Vector2.zero;
-		this._listIdx = new int[3];
+		this._listIdx = new int[_listNum];
 		this._targetTrans = 0f;
 		this._lateTrans = 0f;
 		this._warpIdx = 0;
@@ -54,44 +54,44 @@ public class PanelConquestStageList : MonoBehaviour
 	{
 		this._expenditionData = expendition_data;
 		this._initStageNum = currentStage;
-		int num = 0;
-		int num2 = DataManager.conquest.getCurrentExpenditionData().blocks.Length;
+		int itemIdx = 0;
+		int blockCount = DataManager.conquest.getCurrentExpenditionData().blocks.Length;
 		int blockNum = DataManager.conquest.getBlockNum(this._initStageNum);
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < _listNum; i++)
 		{
 			if (i == 0)
 			{
 				// Left slot shows the block before the current one, wrapping to the last block
 				// when the current is the first.
-				int num3 = blockNum - 1;
-				if (num3 < 0)
+				int prevBlockNum = blockNum - 1;
+				if (prevBlockNum < 0)
 				{
-					num3 = num2 - 1;
+					prevBlockNum = blockCount - 1;
 				}
-				this.setWindowData(num3, num);
+				this.setWindowData(prevBlockNum, itemIdx);
 			}
 			else if (i > 0)
 			{
 				// Centre and right slots show the current and next block, wrapping to block 0 past
 				// the end.
-				if (blockNum + i - 1 < num2)
+				if (blockNum + i - 1 < blockCount)
 				{
-					this.setWindowData(blockNum + i - 1, num);
+					this.setWindowData(blockNum + i - 1, itemIdx);
 				}
 				else
 				{
-					this.setWindowData(0, num);
+					this.setWindowData(0, itemIdx);
 				}
 			}
-			this._listIdx[i] = num;
-			num++;
+			this._listIdx[i] = itemIdx;
+			itemIdx++;
 		}
 		this._gridPartyItems.Reposition();
-		this.cellSizeX = (float)this._gridPartyItems.cellWidth;
+		this.cellSizeX = this._gridPartyItems.cellWidth;
 		this._curListIdx = 0;
 		this._enableFlick = false;
 		this._flickStartPos = Vector2.zero;
-		for (int j = 0; j < 3; j++)
+		for (int j = 0; j < _listNum; j++)
 		{
 			this.setListPosition(j);
 		}
@@ -132,12 +132,12 @@ public class PanelConquestStageList : MonoBehaviour
 		{
 			return;
 		}
-		float num = fingerPos.x - this._flickStartPos.x;
+		float dragDistanceX = fingerPos.x - this._flickStartPos.x;
 		// A horizontal drag of more than 10 pixels counts as one swipe; the flag is cleared so one
 		// drag flicks only once.
-		if (Mathf.Abs(num) > 10f)
+		if (Mathf.Abs(dragDistanceX) > 10f)
 		{
-			this.FlickList((int)num, true);
+			this.FlickList((int)dragDistanceX, true);
 			this._enableFlick = false;
 		}
 	}
@@ -148,13 +148,12 @@ public class PanelConquestStageList : MonoBehaviour
 			SoundManager.GetSePlayer().PlaySE("SE_ENSEI_SWITCH_02");
 			SoundManager.GetSePlayer().Stop("SE_ENSEI_SWITCH_01");
 		}
-		int num = 0;
-		int curListIdx = this._curListIdx;
+		int newListIdx = 0;
 		// A positive direction is a rightward drag and moves to the previous stage; _centerIdx
 		// wraps within 0..2.
 		if (direction > 0)
 		{
-			num = curListIdx - 1;
+			newListIdx = this._curListIdx - 1;
 			this._centerIdx--;
 			if (this._centerIdx < 0)
 			{
@@ -163,53 +162,53 @@ public class PanelConquestStageList : MonoBehaviour
 		}
 		else
 		{
-			num = curListIdx + 1;
+			newListIdx = this._curListIdx + 1;
 			this._centerIdx++;
 			if (this._centerIdx > 2)
 			{
 				this._centerIdx = 0;
 			}
 		}
-		this._curListIdx = num;
+		this._curListIdx = newListIdx;
 		this.changeStageList(direction);
 	}
 	public void changeStageList(int direction)
 	{
-		int num = DataManager.conquest.getCurrentExpenditionData().blocks.Length;
+		int blockCount = DataManager.conquest.getCurrentExpenditionData().blocks.Length;
 		int blockNum = DataManager.conquest.getBlockNum(this._initStageNum);
 		// Guards the modulo below against division by zero when there are no blocks.
-		if (num < 1)
+		if (blockCount < 1)
 		{
-			num = 1;
+			blockCount = 1;
 		}
 		if (direction > 0)
 		{
-			int num2 = 0;
+			int refillBlockNum = 0;
 			if (this._curListIdx < 0)
 			{
-				// C# % keeps the sign of the left operand, so the remainder is brought into 0..num-1.
-				num2 = ((blockNum - 1 + this._curListIdx) % num + num) % num;
+				// C# % keeps the sign of the left operand, so the remainder is brought into 0..blockCount-1.
+				refillBlockNum = ((blockNum - 1 + this._curListIdx) % blockCount + blockCount) % blockCount;
 			}
 			else
 			{
-				num2 = (this._curListIdx + blockNum - 1) % num;
+				refillBlockNum = (this._curListIdx + blockNum - 1) % blockCount;
 			}
-			if (num2 < 0)
+			if (refillBlockNum < 0)
 			{
-				num2 = num - 1;
+				refillBlockNum = blockCount - 1;
 			}
 			// Swipe right: the right-hand item wraps to the left slot and is refilled with the
 			// previous block before the others slide one cell right.
-			int[] array = new int[3];
-			this._listIdx.CopyTo(array, 0);
-			this._listIdx[0] = array[2];
-			this._listIdx[1] = array[0];
-			this._listIdx[2] = array[1];
+			int[] prevListIdx = new int[_listNum];
+			this._listIdx.CopyTo(prevListIdx, 0);
+			this._listIdx[0] = prevListIdx[2];
+			this._listIdx[1] = prevListIdx[0];
+			this._listIdx[2] = prevListIdx[1];
 			for (int i = 0; i < this._bgList.Length; i++)
 			{
 				if (i == 0)
 				{
-					this.setWindowData(num2, this._listIdx[i]);
+					this.setWindowData(refillBlockNum, this._listIdx[i]);
 					this.setListPosition(i);
 					this._warpIdx = i;
 				}
@@ -222,38 +221,38 @@ public class PanelConquestStageList : MonoBehaviour
 		}
 		else
 		{
-			int num2 = 0;
+			int refillBlockNum = 0;
 			if (this._curListIdx < 0)
 			{
-				if ((this._curListIdx + blockNum) % num == -1)
+				if ((this._curListIdx + blockNum) % blockCount == -1)
 				{
-					num2 = 0;
+					refillBlockNum = 0;
 				}
-				else if ((this._curListIdx + blockNum) % num == 0)
+				else if ((this._curListIdx + blockNum) % blockCount == 0)
 				{
-					num2 = 1;
+					refillBlockNum = 1;
 				}
 				else
 				{
-					num2 = ((blockNum + 1 + this._curListIdx) % num + num) % num;
+					refillBlockNum = ((blockNum + 1 + this._curListIdx) % blockCount + blockCount) % blockCount;
 				}
 			}
 			else
 			{
-				num2 = (this._curListIdx + 1 + blockNum) % num;
+				refillBlockNum = (this._curListIdx + 1 + blockNum) % blockCount;
 			}
 			// Swipe left: the left-hand item wraps to the right slot and is refilled with the next
 			// block.
-			int[] array2 = new int[3];
-			this._listIdx.CopyTo(array2, 0);
-			this._listIdx[0] = array2[1];
-			this._listIdx[1] = array2[2];
-			this._listIdx[2] = array2[0];
+			int[] prevListIdx = new int[_listNum];
+			this._listIdx.CopyTo(prevListIdx, 0);
+			this._listIdx[0] = prevListIdx[1];
+			this._listIdx[1] = prevListIdx[2];
+			this._listIdx[2] = prevListIdx[0];
 			for (int j = 0; j < this._bgList.Length; j++)
 			{
 				if (j == 2)
 				{
-					this.setWindowData(num2, this._listIdx[j]);
+					this.setWindowData(refillBlockNum, this._listIdx[j]);
 					this.setListPosition(j);
 					this._warpIdx = j;
 				}
@@ -280,22 +279,22 @@ public class PanelConquestStageList : MonoBehaviour
 		{
 			// Per-frame step is the full offset scaled by deltaTime over the 0.2 s slide time;
 			// e.g. a 768 wide cell at 60 fps moves about 64 units per frame.
-			float num = this._targetTrans * Time.deltaTime / 0.2f;
-			bool flag = false;
+			float step = this._targetTrans * Time.deltaTime / _slideTime;
+			bool isSliding = false;
 			// Remaining distance is compared against the truncated step, so the slide stops once
 			// less than one whole step is left and the snap below places items exactly.
-			if (this._targetTrans > 0f && this._lateTrans > (float)((int)num))
+			if (this._targetTrans > 0f && this._lateTrans > (float)((int)step))
 			{
-				flag = true;
+				isSliding = true;
 			}
-			else if (this._targetTrans < 0f && this._lateTrans > (float)((int)(num * -1f)))
+			else if (this._targetTrans < 0f && this._lateTrans > (float)((int)(step * -1f)))
 			{
-				flag = true;
+				isSliding = true;
 			}
-			if (flag)
+			if (isSliding)
 			{
 				this.isFixed = false;
-				for (int i = 0; i < 3; i++)
+				for (int i = 0; i < _listNum; i++)
 				{
 					// The item that wrapped around was already placed at its end slot by
 					// changeStageList, so it is not moved by the slide.
@@ -303,7 +302,7 @@ public class PanelConquestStageList : MonoBehaviour
 					{
 						Vector3 localPosition;
 						localPosition = new Vector3();
-						localPosition.x += num;
+						localPosition.x += step;
 						localPosition.y = 0f;
 						localPosition.z = 0f;
 						this._nullGridItems[this._listIdx[i]].transform.localPosition = this._nullGridItems[this._listIdx[i]].transform.localPosition + localPosition;
@@ -314,16 +313,16 @@ public class PanelConquestStageList : MonoBehaviour
 					// _lateTrans counts down the distance still to travel in either direction; for
 					// a negative target the step is negative, so adding it still reduces the
 					// count.
-					this._lateTrans -= (float)((int)num);
+					this._lateTrans -= (float)((int)step);
 				}
 				else
 				{
-					this._lateTrans += (float)((int)num);
+					this._lateTrans += (float)((int)step);
 				}
 			}
 			else if (!this.isFixed)
 			{
-				for (int j = 0; j < 3; j++)
+				for (int j = 0; j < _listNum; j++)
 				{
 					this.setListPosition(j);
 				}
@@ -339,44 +338,43 @@ public class PanelConquestStageList : MonoBehaviour
 	}
 	public void setListBg()
 	{
-		int num = 0;
-		bool flag = false;
+		int blockIdx = 0;
+		bool found = false;
 		for (int i = 0; i < this._bgList.Length; i++)
 		{
-			flag = false;
+			found = false;
 			for (int j = 0; j < DataManager.conquest.getCurrentExpenditionData().blocks.Length; j++)
 			{
 				// Blocks are matched by title, so if titles repeat the last matching block wins.
 				if (this._stageTitle[i].text == DataManager.conquest.getCurrentExpenditionData().blocks[j].title)
 				{
-					flag = true;
-					num = j;
+					found = true;
+					blockIdx = j;
 				}
 			}
-			if (flag)
+			if (found)
 			{
-				int stage_img_id = DataManager.conquest.getCurrentExpenditionData().blocks[num].stage_img_id;
+				int stage_img_id = DataManager.conquest.getCurrentExpenditionData().blocks[blockIdx].stage_img_id;
 				if (stage_img_id < 0)
 				{
 					// A negative image id stops the whole pass, leaving the remaining banners
 					// unchanged for this frame.
 					return;
 				}
-				string text = "StageBanner_" + stage_img_id;
+				string bannerName = "StageBanner_" + stage_img_id;
 				// The banner texture is only reloaded when its name differs, so calling this every
 				// frame from Update stays cheap.
-				if (this._bgList[i].mainTexture == null || this._bgList[i].mainTexture.name.Length == 0 || this._bgList[i].mainTexture.name != text)
+				if (this._bgList[i].mainTexture == null || this._bgList[i].mainTexture.name.Length == 0 || this._bgList[i].mainTexture.name != bannerName)
 				{
-					Texture2D texture2D = null;
-					texture2D = (AssetBundleManager.Get().GetObject(typeof(Texture2D), text, null) as Texture2D);
-					if (texture2D != null)
+					Texture2D bannerTexture = null;
+					bannerTexture = (AssetBundleManager.Get().GetObject(typeof(Texture2D), bannerName, null) as Texture2D);
+					if (bannerTexture != null)
 					{
 						this._bgList[i].enabled = false;
-						this._bgList[i].mainTexture = texture2D;
+						this._bgList[i].mainTexture = bannerTexture;
 						this._bgList[i].enabled = true;
-						Color color = new Color(1f, 1f, 1f, 1f);
-						this._bgList[i].color = color;
-						this._spriteName[i] = texture2D.name;
+						this._bgList[i].color = new Color(1f, 1f, 1f, 1f);
+						this._spriteName[i] = bannerTexture.name;
 					}
 				}
 			}
@@ -384,7 +382,7 @@ public class PanelConquestStageList : MonoBehaviour
 	}
 	public int getCurrentBlockNum()
 	{
-		int num2 = this._centerIdx;
+		int centerIdx = this._centerIdx;
 		int result = 0;
 		for (int i = 0; i < this._nullGridItems.Length; i++)
 		{
@@ -393,13 +391,13 @@ public class PanelConquestStageList : MonoBehaviour
 			// _centerIdx is used.
 			if (x > 0f && x < 2304f)
 			{
-				num2 = i;
+				centerIdx = i;
 				break;
 			}
 		}
 		for (int j = 0; j < DataManager.conquest.getCurrentExpenditionData().blocks.Length; j++)
 		{
-			if (this._stageTitle[num2].text == DataManager.conquest.getCurrentExpenditionData().blocks[j].title)
+			if (this._stageTitle[centerIdx].text == DataManager.conquest.getCurrentExpenditionData().blocks[j].title)
 			{
 				result = j;
 			}
