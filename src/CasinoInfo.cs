@@ -31,8 +31,8 @@ public class CasinoInfo : MonoBehaviour
 	{
 		// The key set to 2 marks the first-visit prize button animation as played; it runs once,
 		// after CasinoGuild01 finishes.
-		int @int = PlayerPrefs.GetInt("CasinoFirstIn");
-		if (!this._nullAnimation.animation.IsPlaying("CasinoGuild01") && @int != 2)
+		int firstInState = PlayerPrefs.GetInt("CasinoFirstIn");
+		if (!this._nullAnimation.animation.IsPlaying("CasinoGuild01") && firstInState != 2)
 		{
 			if (!this._prizeButtonEff.activeSelf)
 			{
@@ -53,19 +53,19 @@ public class CasinoInfo : MonoBehaviour
 		// quests, are left null, so the array may hold gaps.
 		this._selectedQuest = new QuestDigest[questDigest.Length];
 		this._isInfoOpen = false;
-		int[] array = new int[questDigest.Length];
+		int[] questIds = new int[questDigest.Length];
 		for (int i = 0; i < questDigest.Length; i++)
 		{
-			array[i] = questDigest[i].quest_id;
+			questIds[i] = questDigest[i].quest_id;
 		}
-		Array.Sort<int>(array);
+		Array.Sort<int>(questIds);
 		for (int j = 0; j < questDigest.Length; j++)
 		{
-			if (array[j] != 0)
+			if (questIds[j] != 0)
 			{
 				for (int k = 0; k < questDigest.Length; k++)
 				{
-					if (questDigest[k].is_casino && questDigest[k].isTimeExecutable && questDigest[k].quest_id == array[j])
+					if (questDigest[k].is_casino && questDigest[k].isTimeExecutable && questDigest[k].quest_id == questIds[j])
 					{
 						this._selectedQuest[j] = DataManager.quest.getDigestProgress(questDigest[k].quest_id);
 					}
@@ -127,8 +127,8 @@ public class CasinoInfo : MonoBehaviour
 		}
 		if (this._texManager == null)
 		{
-			GameObject gameObject = GameObject.Find("MapTextureManager");
-			this._texManager = gameObject.GetComponent<MapTextureManager>();
+			GameObject texManagerObj = GameObject.Find("MapTextureManager");
+			this._texManager = texManagerObj.GetComponent<MapTextureManager>();
 		}
 		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
 		this._isInfoOpen = true;
@@ -141,8 +141,8 @@ public class CasinoInfo : MonoBehaviour
 		{
 			this._nullRewardDialog = GameObject.Find("Null_RewardInfo");
 		}
-		GameObject gameObject = NGUITools.AddChild(this._nullRewardDialog, Resources.Load("2D/Prefab/NetEvent/Panel_RewardInfo") as GameObject);
-		this._rewardDialog = gameObject.GetComponent<PanelCasinoReward>();
+		GameObject rewardDialogObj = NGUITools.AddChild(this._nullRewardDialog, Resources.Load("2D/Prefab/NetEvent/Panel_RewardInfo") as GameObject);
+		this._rewardDialog = rewardDialogObj.GetComponent<PanelCasinoReward>();
 		this._rewardDialog.Initialize(this._texManager, base.gameObject, this._selectedQuest);
 		this._rewardDialog.BringIn();
 	}

@@ -48,14 +48,14 @@ public class PanelFeverEffect : MonoBehaviour
 			this._nullGreatFever.SetActive(false);
 			this._nullNormalFever.SetActive(true);
 		}
-		string str = Localization.instance.Get("ID_MSG_ENJOY_FEVER_TIME");
+		string infoText = Localization.instance.Get("ID_MSG_ENJOY_FEVER_TIME");
 		// A null or empty message falls back to the localized default text.
 		if (msg != null && msg.Length > 0)
 		{
-			str = msg;
+			infoText = msg;
 		}
 		// Escaped "\n" sequences in the text become real line breaks.
-		this._infoMsg.text = str.Replace("\\n", "\n");
+		this._infoMsg.text = infoText.Replace("\\n", "\n");
 		this._fadeBG.enabled = true;
 		base.animation.Play("Fever_start");
 		this._animState = PanelFeverEffect.AnimState.In;

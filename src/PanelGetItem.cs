@@ -36,8 +36,7 @@ public class PanelGetItem : MonoBehaviour
 
     private void Update()
     {
-        PanelGetItem.EffectState state = this._state;
-        if (state != PanelGetItem.EffectState.Playing)
+        if (this._state != PanelGetItem.EffectState.Playing)
         {
             return;
         }
@@ -114,10 +113,10 @@ public class PanelGetItem : MonoBehaviour
         if (this._itemInfo != null)
         {
             this._itemInfo.SetActive(true);
-            UILabel componentInChildren = this._itemInfo.GetComponentInChildren<UILabel>();
-            if (componentInChildren != null)
+            UILabel msgLabel = this._itemInfo.GetComponentInChildren<UILabel>();
+            if (msgLabel != null)
             {
-                componentInChildren.text = this._msg;
+                msgLabel.text = this._msg;
             }
         }
         this._counter = 0f;

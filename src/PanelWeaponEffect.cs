@@ -566,7 +566,7 @@ public class PanelWeaponEffect : MonoBehaviour
         //武器 名称
         _weaponName.text = weapon.name;
         //武器 Rank
-        int rank = (int)weapon.rank;
+        int rank = weapon.rank;
         // weapon.rank is used as an index into the five-entry icon table, so a rank outside 0 to 4
         // throws.
         _weaponRank.spriteName = _weaponRankIconName[rank];
@@ -650,7 +650,7 @@ public class PanelWeaponEffect : MonoBehaviour
         //武器 名称
         _weaponName.text = weapon.name;
         //武器 Rank
-        int rank = (int)weapon.rank;
+        int rank = weapon.rank;
         _weaponRank.spriteName = _weaponRankIconName[rank];
 
         //精錬に関する表示物を出し、パラメータの表示物は消す
@@ -694,7 +694,7 @@ public class PanelWeaponEffect : MonoBehaviour
 
             //演出に合わせて名称、レアリティを反映
             _weaponName.text = weapon.name;
-            int rank = (int)weapon.rank;
+            int rank = weapon.rank;
             _weaponRank.spriteName = _weaponRankIconName[rank];
 
             _paraName[0].text = WeaponInfo._paraNameList[weapon.type_atk];

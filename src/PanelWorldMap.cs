@@ -272,10 +272,10 @@ public class PanelWorldMap : MonoBehaviour {
                 existsSpQuest = true;
             }
 
-            int flag = (int)bnr.target;
+            int targetMask = (int)bnr.target;
             // The raid and cover flags above are set before this target filter, so a filtered-out
             // banner still stops its fallback banner below.
-            if ((flag != 0) && ((flag & targetFlag) == 0)) { continue; }
+            if ((targetMask != 0) && ((targetMask & targetFlag) == 0)) { continue; }
 
             GameObject    btn = NGUITools.AddChild( _nullEventBanner.gameObject, Resources.Load("2D/Prefab/Map/TopBanner_SimpleTex") as GameObject );
             btn.name = string.Format("{0:D3}_TopBannerItem", bnIdx++);
@@ -593,15 +593,15 @@ public class PanelWorldMap : MonoBehaviour {
             }
             break;
         case BannerType.Information:
-            int flag = (int)info.target;
+            int infoTargetMask = (int)info.target;
             // Same target-mask rule as the banner filter in CreateTopBanner.
-            if ((flag == 0) || ((targetFlag & flag) != 0)) {
+            if ((infoTargetMask == 0) || ((targetFlag & infoTargetMask) != 0)) {
                 if (info.url != null) { ShowWebDialog("【Information】", info.url); }
             }
             break;
         case BannerType.InfoExt:
-            int flag2 = (int)info.target;
-            if ((flag2 == 0) || ((targetFlag & flag2) != 0)) {
+            int extTargetMask = (int)info.target;
+            if ((extTargetMask == 0) || ((targetFlag & extTargetMask) != 0)) {
                 if (info.url != null) { Application.OpenURL(info.url); }
             }
             break;
