@@ -46,13 +46,13 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 			// Every property in this class stores its default as a null wrapper. The getter
 			// returns the default (3.5 here) when the wrapper is null, and assigning the default
 			// drops the wrapper instead of keeping it.
-			get { return __healRadius != null ? __healRadius.Value : 3.5f; }
+			get { return __healRadius != null ? __healRadius.Value : Constants.HEALER_RADIUS; }
 			set
 			{
 				// Assigning exactly the default value clears the stored wrapper. A later
 				// non-default value allocates a new one, so the default is never held in a
 				// wrapper.
-				if (value == 3.5f)
+				if (value == Constants.HEALER_RADIUS)
 				{
 					__healRadius = null;
 				}
@@ -193,7 +193,7 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 		/// </summary>
 		public cHealerParam()
 		{
-			_healRadius = 3.5f;
+			_healRadius = Constants.HEALER_RADIUS;
 			_healSpeed = 1f;
 			_healRate = 1f;
 			_healFlag = 0L;
@@ -2574,8 +2574,8 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 			float old_timerB = _skillManaCycle._timerB;
 			_skillManaCycle._timerB += delta_time;
 			//点滅
-			int old_timerB_int = (int)((float)_skillManaCycle._timerBCount - old_timerB);
-			int timerB_int = (int)((float)_skillManaCycle._timerBCount - _skillManaCycle._timerB);
+			int old_timerB_int = (int)(_skillManaCycle._timerBCount - old_timerB);
+			int timerB_int = (int)(_skillManaCycle._timerBCount - _skillManaCycle._timerB);
 			if (timerB_int < 4)
 			{
 				if (old_timerB_int != timerB_int)
@@ -2875,7 +2875,7 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 			{
 				foreach (skillParameter skill in _listSkill)
 				{
-					ABILITY_TYPE type = (ABILITY_TYPE)skill.ability;
+					ABILITY_TYPE type = skill.ability;
 
 					switch (type)
 					{
@@ -4015,7 +4015,7 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 
 	private void initHealerParam()
 	{
-		_healerParam._healRadius = 3.5f;
+		_healerParam._healRadius = Constants.HEALER_RADIUS;
 		_healerParam._healSpeed = 1.0f;
 		_healerParam._healRate = 1.0f;
 		_healerParam._healFlag = 0L;
@@ -4035,7 +4035,7 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 				skillParameter p = list[i];
 				// A skill's radius is absolute, so only its difference from the base 3.5 is added.
 				// For example, param0 5 adds 1.5.
-				float val = p.param0 - 3.5f;
+				float val = p.param0 - Constants.HEALER_RADIUS;
 
 				_healerParam._healRadius += val;
 				_healerParam._healRate *= p.param1;
@@ -4047,7 +4047,7 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 			for (int i = 0; i < list2.Count; i++)
 			{
 				skillParameter p = list2[i];
-				float val = p.param2 - 3.5f;
+				float val = p.param2 - Constants.HEALER_RADIUS;
 
 				_healerParam._healRadius += val;
 				_healerParam._healNearRate *= p.param0;
@@ -4338,7 +4338,7 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 				if ((int)p.param0 == 0)
 				{
 					// 自陣から一定距離奥
-					float playerEnemyBorder = GroundManager.groundWidth * 1.5f;
+					float playerEnemyBorder = GroundManager.groundWidth * GroundManager.boxWidth;
 					if (myPos_x >= playerEnemyBorder - param6) bArea = true;
 				}
 				else
@@ -6402,9 +6402,9 @@ public class BattleParam : IComparer<ABILITY_TYPE>
 
 
 						//小数点第３位切り捨ての値を使用する。
-						float sup_atk_ = (float)PartyManager.ToRoundDown(sup_atk_uprate / 100f, 2) * main_atk;
-						float sup_skillAtk_ = (float)PartyManager.ToRoundDown(sup_atk_uprate / 100f, 2) * main_skillAtk;
-						float sup_hp_ = (float)PartyManager.ToRoundDown(sup_hp_uprate / 100f, 2) * main_hp;
+						float sup_atk_ = PartyManager.ToRoundDown(sup_atk_uprate / 100f, 2) * main_atk;
+						float sup_skillAtk_ = PartyManager.ToRoundDown(sup_atk_uprate / 100f, 2) * main_skillAtk;
+						float sup_hp_ = PartyManager.ToRoundDown(sup_hp_uprate / 100f, 2) * main_hp;
 
 						this.normalAtk = main_atk + (int)sup_atk_;
 						this.skillAtk = main_skillAtk + (int)sup_skillAtk_;

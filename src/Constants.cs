@@ -755,7 +755,7 @@ public class Constants
 		StringBuilder sb = new StringBuilder();
 		
 		// At least 6 positions are visited. Higher set bits are printed as well while any remain.
-		for( int idx=0; job_flag!=0 || idx<6 ; job_flag>>=1, ++idx ) {
+		for( int idx=0; job_flag!=0 || idx<(int)JOB_TYPE.MAX ; job_flag>>=1, ++idx ) {
 			if( (job_flag&1)!=0 ) {
 				sb.Append( ((JOB_TYPE)idx).ToString() );
 				sb.Append( " " );
@@ -839,7 +839,7 @@ public class Constants
 		// returns an empty string.
 		if( enum_flag is int ) {
 			int val = System.Convert.ToInt32(enum_flag);
-			for( int idx=0; val!=0 || idx<(int)enum_array.Length ; val>>=1, ++idx ) {
+			for( int idx=0; val!=0 || idx<enum_array.Length ; val>>=1, ++idx ) {
 				if( (val&1)!=0 ) {
 					// When no member has value idx, GetName yields null. The loop still appends
 					// the separator space for that bit.
@@ -850,7 +850,7 @@ public class Constants
 		}
 		else if( enum_flag is long ) {
 			long val = System.Convert.ToInt64(enum_flag);
-			for( int idx=0; val!=0 || idx<(int)enum_array.Length ; val>>=1, ++idx ) {
+			for( int idx=0; val!=0 || idx<enum_array.Length ; val>>=1, ++idx ) {
 				if( (val&1)!=0 ) {
 					sb.Append( System.Enum.GetName(enum_type, idx) );
 					sb.Append( " " );

@@ -604,7 +604,7 @@ public class DebugAddItems : MonoBehaviour
 
         // For EtcItems the id sent is the numeric value of the ItemCode enum. Every other tab
         // sends the id of the list entry the user clicked.
-        int id = _type == ADD_TYPE.EtcItems ? (int)_itemCode : (int)_cid;
+        int id = _type == ADD_TYPE.EtcItems ? (int)_itemCode : _cid;
         // EtcItems sends the typed count and every other tab sends the card count. An empty
         // count never gets here (IsCallSendFunc), so int.Parse has digits to read.
         int val = _type == ADD_TYPE.EtcItems ? int.Parse(_etcItemCount) : _cardCount;

@@ -382,8 +382,8 @@ public class HelperInfoItem : MonoBehaviour {
 			// them.
 			PartyManager.GetSupParaUpRate(supporter, isSameHome,
 											out supAtkUpRate, out supHpUpRate);
-			float atkUp = (float)PartyManager.ToRoundDown(supAtkUpRate / 100.0f, 2) * _atkVal;
-			float hpUp = (float)PartyManager.ToRoundDown(supHpUpRate / 100.0f, 2) * _hpVal;
+			float atkUp = PartyManager.ToRoundDown(supAtkUpRate / 100.0f, 2) * _atkVal;
+			float hpUp = PartyManager.ToRoundDown(supHpUpRate / 100.0f, 2) * _hpVal;
 			// The gain is truncated to int after multiplying.
 			_atkVal += (int)atkUp;
 			_hpVal += (int)hpUp;

@@ -603,7 +603,7 @@ public class MissionListItem : MonoBehaviour {
 		// Reinforcement rewards get their job type added to the display name; an unknown id leaves
 		// the name unchanged.
 		if ( rewardItem.type == TreasureKind.chara_rf ) {
-			charaReinParam rein = DataManager.chara.getReinforce( (int)rewardItem.id );
+			charaReinParam rein = DataManager.chara.getReinforce( rewardItem.id );
 
 			if ( rein != null ) {
 				spriteName2 = spriteName2+ "（" +  ItemTreasureBox._jobTypeName[rein.jobtype]  + "）";

@@ -83,8 +83,8 @@ public class PanelBattleGUI : MonoBehaviour
 	private bool				_bPauseSelect_AnimStart = false;
 
 	/** 遷移開始時間 */
-	private DateTime			_fPauseSelect_AnimStartTime;
-	private long				_fPauseSelect_AnimAllTime = 200;
+	private DateTime			_PauseSelect_AnimStartTime;
+	private long				_PauseSelect_AnimAllTime = 200;
 
 	/** aminスタート位置 */
 	private Vector3				_pauseSelect_StartPos;
@@ -102,10 +102,10 @@ public class PanelBattleGUI : MonoBehaviour
 	private bool				_bTresureInfoAnimFlag = false;
 	
 	/** 宝箱制御の開始時間 */
-	private DateTime			_fTresureInfo_AnimStartTime;
+	private DateTime			_TresureInfo_AnimStartTime;
 	
 	/** 宝箱制御の時間 */
-	private long				_fTresureInfo_AnimAllTime = 200;
+	private long				_TresureInfo_AnimAllTime = 200;
 	
 	/** 宝箱制御の開始Pos */
 	private Vector3				_TresureInfo_StartPos = Vector3.zero;
@@ -349,7 +349,7 @@ public class PanelBattleGUI : MonoBehaviour
 	{
 		if( _pilicaHelp == null )
 		{
-			GameObject obj = (GameObject)NGUITools.AddChild( _nullAnchor, Resources.Load("2D/Prefab/Battle/Panel_PilicaHelp") as GameObject );
+			GameObject obj = NGUITools.AddChild( _nullAnchor, Resources.Load("2D/Prefab/Battle/Panel_PilicaHelp") as GameObject );
 			_pilicaHelp = obj.GetComponent<PanelPilicaHelp>();
 		}
 
@@ -378,7 +378,7 @@ public class PanelBattleGUI : MonoBehaviour
 
 	public PanelResultWin SetPanelResultWin( daBattleEarning earning, bool timeup=false )
 	{
-		GameObject obj = (GameObject)NGUITools.AddChild( _parentResult, _panelResultWin );
+		GameObject obj = NGUITools.AddChild( _parentResult, _panelResultWin );
 		PanelResultWin result = obj.GetComponent< PanelResultWin >();
 		result.SetResult( earning, timeup );
 		DisableGUI();
@@ -388,7 +388,7 @@ public class PanelBattleGUI : MonoBehaviour
 
 	public PanelResultLose SetPanelResultLose( bool overLine, int numRevival, int numStone, bool bRaidBoss, float addTime, bool CanContinue )
 	{
-		GameObject obj = (GameObject)NGUITools.AddChild( _parentResult, _panelResultLose );
+		GameObject obj = NGUITools.AddChild( _parentResult, _panelResultLose );
 		PanelResultLose result = obj.GetComponent< PanelResultLose >();
 		result.SetResult( overLine, numRevival, numStone, bRaidBoss, addTime, CanContinue );
 		DisableGUI();
@@ -399,7 +399,7 @@ public class PanelBattleGUI : MonoBehaviour
 	/// カジノ用の結果表示
 	public PanelResultCasino SetPanelResultCasino( CasinoRewardData reward, int playTime, int bestTime )
 	{
-		GameObject obj = (GameObject)NGUITools.AddChild( _parentResult, _panelResultCasino );
+		GameObject obj = NGUITools.AddChild( _parentResult, _panelResultCasino );
 		PanelResultCasino result = obj.GetComponent< PanelResultCasino >();
 		result.SetResult( reward, playTime, bestTime );
 		DisableGUI();
@@ -442,7 +442,7 @@ public class PanelBattleGUI : MonoBehaviour
 		Vector3 pos = CameraManager.Get().GetPositionWorldToGui( pos3d );
 		pos.z = 0.0f;
 		
-		GameObject obj = (GameObject)NGUITools.AddChild( _nullTreasure, Resources.Load("2D/Prefab/Battle/TreasureIcon") as GameObject );
+		GameObject obj = NGUITools.AddChild( _nullTreasure, Resources.Load("2D/Prefab/Battle/TreasureIcon") as GameObject );
 		_lastTreasureIcon = obj.GetComponent< TreasureIcon >();
 		_lastTreasureIcon.SetIcon( pos, type, isRaid );
 		// posNo must be a valid index into _treasurePos.
@@ -450,7 +450,7 @@ public class PanelBattleGUI : MonoBehaviour
 
 		if( isRaid )
 		{
-			GameObject gauge = (GameObject)NGUITools.AddChild( obj, Resources.Load("2D/Prefab/Battle/Panel_DefeatBonus") as GameObject );
+			GameObject gauge = NGUITools.AddChild( obj, Resources.Load("2D/Prefab/Battle/Panel_DefeatBonus") as GameObject );
 			Vector3 gaugePos = gauge.transform.localPosition;
 			gaugePos.y += 100.0f;		// トークンの上にあるので100.0f分増やす
 			gauge.transform.localPosition = gaugePos;
@@ -647,14 +647,14 @@ public class PanelBattleGUI : MonoBehaviour
 	{
 		if( _pauseDialog == null )
 		{
-			GameObject obj = (GameObject)NGUITools.AddChild( _battleGuiRoot, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject );
+			GameObject obj = NGUITools.AddChild( _battleGuiRoot, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject );
 			// The z of -600 keeps the dialog in front of the character picker at -500.
 			obj.transform.localPosition = new Vector3(0.0f, 50.0f, -600.0f);
 			_pauseDialog = obj.GetComponent< PanelCommonDialog >();
 
 			Transform postPanelWin = obj.transform.FindChild("PostWindow01");
 			
-			GameObject slider		= (GameObject)NGUITools.AddChild( postPanelWin.gameObject, Resources.Load("2D/Prefab/Battle/TimeScaleSlider") as GameObject );
+			GameObject slider		= NGUITools.AddChild( postPanelWin.gameObject, Resources.Load("2D/Prefab/Battle/TimeScaleSlider") as GameObject );
 			_speedSlider			= slider.transform;				
 			_speedSlider.localPosition = new Vector3(0.0f, -155.0f, -100.0f);
 				
@@ -816,7 +816,7 @@ public class PanelBattleGUI : MonoBehaviour
 			if( com != DragMarker.eFaceFlickCommand.kDoubleClick )
 			{
 				_bPauseSelect_AnimStart = true;
-				_fPauseSelect_AnimStartTime = DateTime.UtcNow;
+				_PauseSelect_AnimStartTime = DateTime.UtcNow;
 				
 				switch( com )
 				{
@@ -891,10 +891,10 @@ public class PanelBattleGUI : MonoBehaviour
 		}
 		
 		// 開始時間の計算
-		long temp					= (long)(DateTime.UtcNow - _fPauseSelect_AnimStartTime).TotalMilliseconds;
-		// Progress runs from 0 up through 1 over _fPauseSelect_AnimAllTime milliseconds (200). It
+		long temp					= (long)(DateTime.UtcNow - _PauseSelect_AnimStartTime).TotalMilliseconds;
+		// Progress runs from 0 up through 1 over _PauseSelect_AnimAllTime milliseconds (200). It
 		// is measured against the wall clock, so Time.timeScale and the pause do not slow it.
-		float nowframe_pos_rate 	= (float)temp / (float)_fPauseSelect_AnimAllTime;
+		float nowframe_pos_rate 	= (float)temp / (float)_PauseSelect_AnimAllTime;
 
 		// This runs only while _bPauseSelect_AnimStart is set, and CreateCharaSelect sets that
 		// flag only after it has built the panel. selectPlayerChara clears the flag when it
@@ -930,7 +930,7 @@ public class PanelBattleGUI : MonoBehaviour
 	{
 		// 開始座標とか終了座標の設定
 		_bTresureInfoAnimFlag 		= true;
-		_fTresureInfo_AnimStartTime	= DateTime.UtcNow;
+		_TresureInfo_AnimStartTime	= DateTime.UtcNow;
 
 		_TresureInfo_StartPos		= Vector3.zero;
 		_TresureInfo_EndPos			= Vector3.zero;
@@ -942,7 +942,7 @@ public class PanelBattleGUI : MonoBehaviour
 	{
 		// 開始座標とか終了座標の設定
 		_bTresureInfoAnimFlag 		= true;
-		_fTresureInfo_AnimStartTime	= DateTime.UtcNow;
+		_TresureInfo_AnimStartTime	= DateTime.UtcNow;
 		
 		_TresureInfo_StartPos		= Vector3.zero;
 		_TresureInfo_StartPos.x		+= Screen.width;
@@ -968,8 +968,8 @@ public class PanelBattleGUI : MonoBehaviour
 		Transform	nullt		= _nullTreasure.transform;
 		
 		// 開始時間の計算
-		long temp					= (long)(DateTime.UtcNow - _fTresureInfo_AnimStartTime).TotalMilliseconds;
-		float nowframe_pos_rate 	= (float)temp / (float)_fTresureInfo_AnimAllTime;
+		long temp					= (long)(DateTime.UtcNow - _TresureInfo_AnimStartTime).TotalMilliseconds;
+		float nowframe_pos_rate 	= (float)temp / (float)_TresureInfo_AnimAllTime;
 		
 		// 終端なら終端パラメータをセットしてフラグ解除
 		if( nowframe_pos_rate >= 1.0f )
@@ -1025,7 +1025,7 @@ public class PanelBattleGUI : MonoBehaviour
 	{
 		if( _giveUpDialog == null )
 		{
-			GameObject obj = (GameObject)NGUITools.AddChild( _battleGuiRoot, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject );
+			GameObject obj = NGUITools.AddChild( _battleGuiRoot, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject );
 			obj.transform.localPosition = new Vector3(0.0f, 0.0f, -600.0f);
 			_giveUpDialog = obj.GetComponent< PanelCommonDialog >();
 		}

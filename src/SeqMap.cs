@@ -3731,13 +3731,13 @@ public class SeqMap : MonoBehaviour
 		string msgName = itemName;
 		// The count suffix depends on the item kind. Note the second test accepts ids 7–9 or 1001
 		// and above for any kind.
-		if( type == TreasureKind.item && id == 10 ) {
+		if( type == TreasureKind.item && id == (int)ItemCode.COIN_01 ) {
 			suffix = "Ｇ";
 		}
-		else if( ( type == TreasureKind.item && (id == 11 || id == 12 || id == 15)) || (id == 7 || id == 8 || id == 9 || id >= 1001) ) {
+		else if( ( type == TreasureKind.item && (id == (int)ItemCode.COIN_02 || id == (int)ItemCode.COIN_03 || id == (int)ItemCode.COIN_04)) || (id == (int)ItemCode.TICKET_01 || id == (int)ItemCode.TICKET_02 || id == (int)ItemCode.TICKET_03 || id >= (int)ItemCode.SP_TICKET_01) ) {
 			suffix = "枚";
 		}
-		else if( type == TreasureKind.item && id == 17 ) {
+		else if( type == TreasureKind.item && id == (int)ItemCode.HORNOR_01 ) {
 			suffix = "pts";
 		}
 		else if( type == TreasureKind.chara_rf ) {
@@ -5557,8 +5557,8 @@ public class SeqMap : MonoBehaviour
 
 					SoundManager.GetSePlayer ().PlaySE ("SE_EVENT_OPEN");
 					int t = DataManager.conquest.braveryTime;
-					int minute = (int)(t / 60);
-					int second = (int)(t % 60);
+					int minute = t / 60;
+					int second = t % 60;
 					// Formats seconds as minutes and two-digit seconds. For example, 125 becomes "
 					// 2：05".
 					string time = string.Format ("{0,2}：{1:D2}", minute, second);

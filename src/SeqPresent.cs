@@ -438,7 +438,7 @@ public class SeqPresent : MonoBehaviour
 				{
 					presentResource = Resources.Load("2D/Prefab/Present/PresentItem") as GameObject;
 				}
-				presentItem = NGUITools.AddChild(parent, presentResource) as GameObject;
+				presentItem = NGUITools.AddChild(parent, presentResource);
 				_presentItems.Add(presentItem.GetComponent<PresentInfoItem>());
 			}
 			presentItem.name = "PresentItem_" + string.Format("{0:D4}", i);
