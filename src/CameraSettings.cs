@@ -54,6 +54,6 @@ public class CameraSettings : MonoBehaviour
 		}
 		
 		//オフセットの設定
-		camera.transform.position += new Vector3(1.5f * GroundManager.groundWidth/2f, 0, 1.5f * GroundManager.groundDepth/2f);
+		camera.transform.position += new Vector3(GroundManager.boxWidth * GroundManager.groundWidth/2f, 0, GroundManager.boxDepth * GroundManager.groundDepth/2f);
 	}
 }

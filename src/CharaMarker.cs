@@ -269,7 +269,7 @@ public class CharaMarker : MonoBehaviour
 				}
 				// Each grid cell is 1.5 units wide, so this width spans the whole row. For
 				// example, a width of 8 cells gives a square 12 units wide.
-				float squareWidth = (float)GroundManager.groundWidth * 1.5f;
+				float squareWidth = (float)GroundManager.groundWidth * GroundManager.boxWidth;
 				// The square is shifted left by half its width plus half a cell, so it reaches
 				// from the fighter across the row toward negative x.
 				squareRt.localPosition = new Vector3((ve.x - squareWidth * 0.5f + 0.75f) * bodyRadiusScale, ve.y, ve.z);
@@ -743,7 +743,7 @@ public class CharaMarker : MonoBehaviour
 					Transform cachedTransform = this._myBehavior.cachedTransform;
 					// Fighters whose _type is 0 use a negated offset, so the landing point mirrors
 					// by side. The result is clamped to the field's x range.
-					float param2 = ((int)(this._myBehavior._type) == 0) ? -skill_util.skillparam2 : skill_util.skillparam2;
+					float param2 = (this._myBehavior._type == eCharaType.PLAYER) ? -skill_util.skillparam2 : skill_util.skillparam2;
 					Vector3 pos = cachedTransform.position;
 					pos.x += param2;
 
@@ -774,7 +774,7 @@ public class CharaMarker : MonoBehaviour
 			case SKILL_TYPE.FALL_AREA:
 				{
 					Transform cachedTransform = this._myBehavior.cachedTransform;
-					float param3 = ((int)(this._myBehavior._type) == 0) ? -skill_util.skillparam3 : skill_util.skillparam3;
+					float param3 = (this._myBehavior._type == eCharaType.PLAYER) ? -skill_util.skillparam3 : skill_util.skillparam3;
 					Vector3 pos = cachedTransform.position;
 					pos.x += param3;
 
@@ -818,7 +818,7 @@ public class CharaMarker : MonoBehaviour
 			case SKILL_TYPE.SHOOT_FRONT:
 				{
 					Transform cachedTransform = this._myBehavior.cachedTransform;
-					float param2 = ((int)(this._myBehavior._type) == 0) ? -skill_util.skillparam2 : skill_util.skillparam2;
+					float param2 = (this._myBehavior._type == eCharaType.PLAYER) ? -skill_util.skillparam2 : skill_util.skillparam2;
 					Vector3 pos = cachedTransform.position;
 					pos.x += param2;
 					float minZ = GroundManager.GetPosZMin();
@@ -949,14 +949,14 @@ public class CharaMarker : MonoBehaviour
 					GameObject upSquareOb = GameObject.Instantiate(ResourceSquare) as GameObject;
 					Transform upSquareRt = upSquareOb.transform;
 					upSquareRt.parent = rootRt;
-					upSquareRt.localPosition = new Vector3(-(1.5f * (GroundManager.groundWidth - 1)) * radiusScale * 0.5f, 0.0f, 1.5f * radiusScale);
-					upSquareRt.localScale = new Vector3((1.5f * (GroundManager.groundWidth)) * radiusScale, 0.0f, 1.5f);
+					upSquareRt.localPosition = new Vector3(-(GroundManager.boxWidth * (GroundManager.groundWidth - 1)) * radiusScale * 0.5f, 0.0f, 1.5f * radiusScale);
+					upSquareRt.localScale = new Vector3((GroundManager.boxWidth * (GroundManager.groundWidth)) * radiusScale, 0.0f, 1.5f);
 					upSquareOb.renderer.material.color = new Color(0.54f, 0.08f, 0.08f, 0.5f);
 					GameObject downSquareOb = GameObject.Instantiate(ResourceSquare) as GameObject;
 					Transform downSquareRt = downSquareOb.transform;
 					downSquareRt.parent = rootRt;
-					downSquareRt.localPosition = new Vector3(-(1.5f * (GroundManager.groundWidth - 1)) * radiusScale * 0.5f, 0.0f, -1.5f * radiusScale);
-					downSquareRt.localScale = new Vector3((1.5f * (GroundManager.groundWidth)) * radiusScale, 0.0f, 1.5f);
+					downSquareRt.localPosition = new Vector3(-(GroundManager.boxWidth * (GroundManager.groundWidth - 1)) * radiusScale * 0.5f, 0.0f, -1.5f * radiusScale);
+					downSquareRt.localScale = new Vector3((GroundManager.boxWidth * (GroundManager.groundWidth)) * radiusScale, 0.0f, 1.5f);
 					downSquareOb.renderer.material.color = new Color(0.54f, 0.08f, 0.08f, 0.5f);
 					s_skillRangeMarker = rootRt;
 				}
@@ -964,18 +964,18 @@ public class CharaMarker : MonoBehaviour
 
 			case SKILL_TYPE.DAMAGE_AREA:
 				{
-					float test = skill_util.skillparam2;
+					float packedArea = skill_util.skillparam2;
 					// The packed decimal is read as digits: the two low digits give the x offset,
 					// the next two give z, and the next two give x size, each in tenths. For
 					// example, 50812 gives an offset of 1.2, a z size of 0.8 and an x size of 0.5.
-					float sx = ((int)( test ) % 100) * 0.1f;
-					float sy = Mathf.Abs( ((int)( test ) / 10000 % 100) * 0.1f );
-					float sz = Mathf.Abs( ((int)( test ) / 100 % 100) * 0.1f );
+					float sx = ((int)( packedArea ) % 100) * 0.1f;
+					float sizeX = Mathf.Abs( ((int)( packedArea ) / 10000 % 100) * 0.1f );
+					float sz = Mathf.Abs( ((int)( packedArea ) / 100 % 100) * 0.1f );
 					GameObject squareOb = GameObject.Instantiate(ResourceSquare) as GameObject;
 					Transform squareRt = squareOb.transform;
 					squareRt.parent = this._myBehavior.cachedTransform;
 					squareRt.localPosition = new Vector3( -sx, 0f, 0f );
-					squareRt.localScale = new Vector3(sy, 0f, sz );
+					squareRt.localScale = new Vector3(sizeX, 0f, sz );
 					squareOb.renderer.material.color = new Color(0.54f, 0.08f, 0.08f, 0.5f);
 					squareOb.tag = "RangeMark";
 					s_skillRangeMarker = squareRt;
@@ -985,7 +985,7 @@ public class CharaMarker : MonoBehaviour
 			case SKILL_TYPE.BOMB_THROW:
 				{
 					Transform cachedTransform = this._myBehavior.cachedTransform;
-					float param2 = ((int)(this._myBehavior._type) == 0) ? -skill_util.skillparam2 : skill_util.skillparam2;
+					float param2 = (this._myBehavior._type == eCharaType.PLAYER) ? -skill_util.skillparam2 : skill_util.skillparam2;
 					float param1 = skill_util.skillparam1;
 					Vector3 pos = cachedTransform.position;
 					pos.x += param2;
@@ -1018,7 +1018,7 @@ public class CharaMarker : MonoBehaviour
 					Color color = new Color(0.54f, 0.08f, 0.08f, 0.5f);
 					// A _type of 0 targets ENEMY and any other value targets PLAYER. The support
 					// cases below target the fighter's own type instead.
-					eCharaType tct = ((int)(this._myBehavior._type) == 0) ? eCharaType.ENEMY : eCharaType.PLAYER;
+					eCharaType tct = (this._myBehavior._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
 					internal_disp_skill_range_target( ResourceSquare, ResourceCircle, tct, (TARGET_TYPE)skill_util.skillparam1, (int)skill_util.skillparam4, false, 0, false, 0, color );
 				}
 				break;
@@ -1089,22 +1089,22 @@ public class CharaMarker : MonoBehaviour
 				{
 					// Zero means the whole field; otherwise the value uses the same digit packing
 					// as DAMAGE_AREA.
-					int test = (int)skill_util.skillparam5;
-					if ( test == 0 )
+					int packedArea = (int)skill_util.skillparam5;
+					if ( packedArea == 0 )
 					{
 						internal_disp_skill_range_AllField(ResourceSquare, ResourceCircle, new Color(0.54f, 0.08f, 0.08f, 0.5f) );
 					}
 					else
 					{
-						float sx = ( test % 100 ) * 0.1f;
-						float sy = Mathf.Abs( ( test / 10000 ) % 100 * 0.1f );
-						float sz = Mathf.Abs( ( test / 100 ) % 100 * 0.1f );
+						float sx = ( packedArea % 100 ) * 0.1f;
+						float sizeX = Mathf.Abs( ( packedArea / 10000 ) % 100 * 0.1f );
+						float sz = Mathf.Abs( ( packedArea / 100 ) % 100 * 0.1f );
 
 						GameObject squareOb = GameObject.Instantiate(ResourceSquare) as GameObject;
 						Transform squareRt = squareOb.transform;
 						squareRt.parent = this._myBehavior.cachedTransform;
 						squareRt.localPosition = new Vector3( -sx, 0f, 0f );
-						squareRt.localScale = new Vector3( sy, 0f, sz );
+						squareRt.localScale = new Vector3( sizeX, 0f, sz );
 						squareOb.renderer.material.color = new Color(0.54f, 0.08f, 0.08f, 0.5f);
 						squareOb.tag = "RangeMark";
 						s_skillRangeMarker = squareRt;
@@ -1133,8 +1133,8 @@ public class CharaMarker : MonoBehaviour
 		GameObject squareOb = GameObject.Instantiate(ResourceSquare) as GameObject;
 		Transform squareRt = squareOb.transform;
 		squareRt.parent = this._myBehavior.cachedTransform;
-		squareRt.localPosition = new Vector3(-(1.5f * (GroundManager.groundWidth - 1)) * radiusScale * 0.5f + offsetx, 0.0f, 0.0f);
-		squareRt.localScale = new Vector3(1.5f * (GroundManager.groundWidth) * radiusScale, 0.0f, depth * radiusScale );
+		squareRt.localPosition = new Vector3(-(GroundManager.boxWidth * (GroundManager.groundWidth - 1)) * radiusScale * 0.5f + offsetx, 0.0f, 0.0f);
+		squareRt.localScale = new Vector3(GroundManager.boxWidth * (GroundManager.groundWidth) * radiusScale, 0.0f, depth * radiusScale );
 		squareOb.renderer.material.color = col;
 		squareOb.tag = "RangeMark";
 		s_skillRangeMarker = squareRt;
@@ -1148,8 +1148,8 @@ public class CharaMarker : MonoBehaviour
 	{
 		GameObject squareOb = GameObject.Instantiate(ResourceSquare) as GameObject;
 		Transform squareRt = squareOb.transform;
-		squareRt.localPosition = new Vector3(1.5f * (GroundManager.groundWidth - 1 ) * 0.5f, 0f, 1.5f * GroundManager.groundDepth * 0.5f );
-		squareRt.localScale = new Vector3( 1.5f * ( GroundManager.groundWidth + 1 ), 0f, 1.5f * GroundManager.groundDepth);
+		squareRt.localPosition = new Vector3(GroundManager.boxWidth * (GroundManager.groundWidth - 1 ) * 0.5f, 0f, GroundManager.boxDepth * GroundManager.groundDepth * 0.5f );
+		squareRt.localScale = new Vector3( GroundManager.boxWidth * ( GroundManager.groundWidth + 1 ), 0f, GroundManager.boxDepth * GroundManager.groundDepth);
 		squareOb.renderer.material.color = col;
 		squareOb.tag = "RangeMark";
 		s_skillRangeMarker = squareRt;
@@ -1281,7 +1281,7 @@ public class CharaMarker : MonoBehaviour
 			case SKILL_TYPE.ATTACK_HIGHJUMP:
 				if (s_skillRangeMarker != null)
 				{
-					float param2 = ((int)(this._myBehavior._type) == 0) ? -skill_util.skillparam2 : skill_util.skillparam2;
+					float param2 = (this._myBehavior._type == eCharaType.PLAYER) ? -skill_util.skillparam2 : skill_util.skillparam2;
 					Transform cachedTransform = this._myBehavior.cachedTransform;
 					Vector3 pos = cachedTransform.position;
 					pos.x += param2;
@@ -1307,7 +1307,7 @@ public class CharaMarker : MonoBehaviour
 				if (s_skillRangeMarker != null)
 				{
 					Transform cachedTransform = this._myBehavior.cachedTransform;
-					float param3 = ((int)(this._myBehavior._type) == 0) ? -skill_util.skillparam3 : skill_util.skillparam3;
+					float param3 = (this._myBehavior._type == eCharaType.PLAYER) ? -skill_util.skillparam3 : skill_util.skillparam3;
 					Vector3 pos = cachedTransform.position;
 					pos.x += param3;
 
@@ -1332,7 +1332,7 @@ public class CharaMarker : MonoBehaviour
 				if (s_skillRangeMarker != null)
 				{
 					Transform cachedTransform = this._myBehavior.cachedTransform;
-					float param2 = ((int)(this._myBehavior._type) == 0) ? -skill_util.skillparam2 : skill_util.skillparam2;
+					float param2 = (this._myBehavior._type == eCharaType.PLAYER) ? -skill_util.skillparam2 : skill_util.skillparam2;
 					Vector3 pos = cachedTransform.position;
 					pos.x += param2;
 					float minZ = GroundManager.GetPosZMin();
@@ -1408,20 +1408,20 @@ public class CharaMarker : MonoBehaviour
 							Transform squareRt = null;
 							for ( int idx2 = 0; idx2 < s_skillRangeMarkerList.Count; idx2++ )
 							{
-								Transform circleRt = s_skillRangeMarkerList[ idx2 ];
-								if ( circleRt == null )
+								Transform marker = s_skillRangeMarkerList[ idx2 ];
+								if ( marker == null )
 								{
 									continue;
 								}
-								if ( circleRt.gameObject == null )
+								if ( marker.gameObject == null )
 								{
 									continue;
 								}
 								// An existing marker parented to this target is reused. If several
 								// match, the last one wins.
-								if ( circleRt.parent == ch.cachedTransform )
+								if ( marker.parent == ch.cachedTransform )
 								{
-									squareRt = circleRt;
+									squareRt = marker;
 								}
 							}
 
@@ -1576,7 +1576,7 @@ public class CharaMarker : MonoBehaviour
 			case SKILL_TYPE.BOMB_THROW:
 				if (s_skillRangeMarker != null)
 				{
-					float param2 = ((int)(this._myBehavior._type) == 0) ? -skill_util.skillparam2 : skill_util.skillparam2;
+					float param2 = (this._myBehavior._type == eCharaType.PLAYER) ? -skill_util.skillparam2 : skill_util.skillparam2;
 					Transform cachedTransform = this._myBehavior.cachedTransform;
 					Vector3 pos = cachedTransform.position;
 					pos.x += param2;
@@ -1602,7 +1602,7 @@ public class CharaMarker : MonoBehaviour
 			case SKILL_TYPE.LOCKED_TARGET_CURSE:
 			{
 				Color col = new Color(0.54f, 0.08f, 0.08f, 0.5f);
-				eCharaType tct = ((int)(this._myBehavior._type) == 0) ? eCharaType.ENEMY : eCharaType.PLAYER;
+				eCharaType tct = (this._myBehavior._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
 				internla_DispSkillRange_Update_target( ResourceSquare, ResourceCircle, tct, (TARGET_TYPE)skill_util.skillparam1, (int)skill_util.skillparam4, false, 0, false, 0, col );
 			}
 				break;
@@ -1617,7 +1617,7 @@ public class CharaMarker : MonoBehaviour
 			case SKILL_TYPE.ATTACK_ALL:
 				{
 					// 全範囲
-					int area = (int)0x3FFFF;
+					int area = 0x3FFFF;
 
 					Transform cachedTransform = this._myBehavior.cachedTransform;
 					Vector3 pos = cachedTransform.position;
@@ -1790,7 +1790,7 @@ public class CharaMarker : MonoBehaviour
 
 			int cnt = 0;
 
-			List<UnityEngine.Transform> ch = new List<Transform>();
+			List<UnityEngine.Transform> newRange = new List<Transform>();
 
 			for( int idx = 0; idx < list.Count; idx++ )
 			{
@@ -1820,7 +1820,7 @@ public class CharaMarker : MonoBehaviour
 					// Moving the marker from the old list into the new one keeps it out of the
 					// cleanup loop below.
 					s_skillRangeMarkerList.Remove( circleRt );
-					ch.Add( circleRt );
+					newRange.Add( circleRt );
 				}
 				else
 				{
@@ -1831,7 +1831,7 @@ public class CharaMarker : MonoBehaviour
 					circleRt.localScale = scale;
 					circleOb.renderer.material.color = col;
 					circleOb.tag = "RangeMark";
-					ch.Add( circleRt );
+					newRange.Add( circleRt );
 				}
 
 				if ( asSub == false && target_num >= 0)
@@ -1859,7 +1859,7 @@ public class CharaMarker : MonoBehaviour
 			}
 
 			// Only markers for targets found in this pass remain tracked.
-			s_skillRangeMarkerList = ch;
+			s_skillRangeMarkerList = newRange;
 		}
 	}
 

@@ -347,9 +347,9 @@ public class FriendListItem : MonoBehaviour {
         Vector2 textSize = _statusValue.font.CalculatePrintedSize(_statusValue.text, true, UIFont.SymbolStyle.None);
         // The printed width times the Y scale is the on-screen width; above _maxValWidth only X
         // shrinks. For example, a width of 80 at Y scale 1 gives an X scale of 58/80 = 0.725.
-        float y = scale.y * textSize.x;
-        if (y > _maxValWidth) {
-            scale.x = scale.y * (_maxValWidth / y);
+        float printedWidth = scale.y * textSize.x;
+        if (printedWidth > _maxValWidth) {
+            scale.x = scale.y * (_maxValWidth / printedWidth);
         } else {
             scale.x = scale.y;
         }

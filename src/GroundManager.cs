@@ -777,7 +777,7 @@ public class GroundManager : MonoBehaviour {
         //主人公が倒れて元に戻すデータ
         //フィールド変更となった直後、次のフィールドへの変更指示が出ると最初の正常な元に戻すデータが上書きされて、
         //今操作している主人公が倒れても、元のフィールドに戻らなくなってしまう
-        //#15544 3つまで溜まる場合があるが、3つとも演出が掛かった状態になるキュー構造になっているため
+        //3つまで溜まる場合があるが、3つとも演出が掛かった状態になるキュー構造になっているため
         //常に最後の状態を記憶しておき、元に戻す動作は常に最後に行われた状態に戻るように修正。
         _bgChangeCurrentData._bChange = true;
         _bgChangeCurrentData._bgID = bgID;
@@ -965,7 +965,7 @@ public class GroundManager : MonoBehaviour {
         }
 
         //フィールド変更が発生したかユーザーの死亡による変更が発生したかを判断する為のフラグ
-        bool hoge = false;
+        bool revertField = false;
         Vector3 change_pos = Vector3.zero;
 
         //フィールド変更命令が出ているかを確認する
@@ -976,7 +976,7 @@ public class GroundManager : MonoBehaviour {
                 _bgChangeCurrentData._changeTimeCount += time;
                 // The elapsed time uses scaled deltaTime, so slow motion delays the timed return.
                 if (_bgChangeCurrentData._changeTimeCount >= _bgChangeCurrentData._changeTime) {
-                    hoge = true;
+                    revertField = true;
                     // The return effect is centred on the character's current position when one
                     // was given, otherwise on the stored position.
                     change_pos = (_bgChangeCurrentData._chara != null) ? _bgChangeCurrentData._chara.ScopeObject.position : _bgChangeCurrentData._pos;
@@ -985,13 +985,13 @@ public class GroundManager : MonoBehaviour {
 
             //主人公が死亡して復帰型か
             if (_bgChangeCurrentData._chara != null && _bgChangeCurrentData._bDeathRet && _bgChangeCurrentData._chara.IsAlive() == false) {
-                hoge = true;
+                revertField = true;
                 change_pos = _bgChangeCurrentData._chara.ScopeObject.position;
             }
         }
 
         //変更可能であれば変更作業クラスを使用して次のステージに移行する
-        if (hoge) {
+        if (revertField) {
             eFieldChangePattern pattern = _bgChangeCurrentData._pattern;
             cFieldChangeWork work;
 

@@ -98,10 +98,10 @@ public class TxtSkillInfo : MonoBehaviour
 				float sclY = ( _dispTime - _counter ) / ( _dispTime - _dispTime * 0.8f );
 				if( sclY <  0.0f ) sclY = 0.0f;
 				if( sclY >  1.0f ) sclY = 1.0f;
-				float sclY2 = _scale * Mathf.Sin( Mathf.PI / 180.0f * sclY * 90.0f );
-				Vector3 sclY3 = _myTrans.localScale;
-				sclY3.y = sclY2;
-				_myTrans.localScale = sclY3;
+				float scaleY = _scale * Mathf.Sin( Mathf.PI / 180.0f * sclY * 90.0f );
+				Vector3 localScale = _myTrans.localScale;
+				localScale.y = scaleY;
+				_myTrans.localScale = localScale;
 
 				break;
 			case eMoveType.NoMove:						// 移動なし
