@@ -140,14 +140,14 @@ public class ConquestListItem : MonoBehaviour {
 		// shown as a restart), and status 3 clears deck_id. This changes the shared ConquestParam
 		// object in place.
 		if(_conquestInfo.turn_end == false && (DataManager.conquest.isDusk() == false)){
-			if(_conquestInfo.status == 3){
+			if(_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_Night){
 				_conquestInfo.deck_id = -1;
 			}else{
-				if(_conquestInfo.status == 2){
-					_conquestInfo.status = 5;
+				if(_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_TurnEnd){
+					_conquestInfo.status = (int)ConquestBaseState.ConquestBaseState_Continue;
 				}
-				else if(_conquestInfo.status == 4){
-					_conquestInfo.status = 6;
+				else if(_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_Charge){
+					_conquestInfo.status = (int)ConquestBaseState.ConquestBaseState_PrepComq;
 				}
 			}
 		}
@@ -169,10 +169,10 @@ public class ConquestListItem : MonoBehaviour {
 			stateBaseCol.a = _baseState.color.a;
 			switch(_conquestInfo.status)
 			{
-				case 0:
+				case (int)ConquestBaseState.ConquestBaseState_Idle:
 					stateTxt = "战斗可能！";
 					break;
-				case 1:
+				case (int)ConquestBaseState.ConquestBaseState_Smashed:
 					stateTxt = "攻略结束！";
 					stateTxtCol.r = 1f;
 					stateTxtCol.g = 1f;
@@ -182,7 +182,7 @@ public class ConquestListItem : MonoBehaviour {
 					stateBaseCol.g = 0.4f;
 					stateBaseCol.b = 1f;
 					break;
-				case 2:
+				case (int)ConquestBaseState.ConquestBaseState_TurnEnd:
 					if (DataManager.conquest.isDusk())
 					{
 						stateTxt = "休战中";
@@ -199,11 +199,11 @@ public class ConquestListItem : MonoBehaviour {
 					stateBaseCol.g = 0.3f;
 					stateBaseCol.b = 0.3f;
 					break;
-				case 5:
+				case (int)ConquestBaseState.ConquestBaseState_Continue:
 					//重開処理
 					stateTxt = "战斗重开！";
 					break;
-				case 4:
+				case (int)ConquestBaseState.ConquestBaseState_Charge:
 					stateTxt = "蓄力中";
 					stateTxtCol.r = 0.7f;
 					stateTxtCol.g = 0.7f;
@@ -213,11 +213,11 @@ public class ConquestListItem : MonoBehaviour {
 					stateBaseCol.g = 0.3f;
 					stateBaseCol.b = 0.3f;
 					break;
-				case 6:
+				case (int)ConquestBaseState.ConquestBaseState_PrepComq:
 					//重開処理
 					stateTxt = "战斗重开！";
 					break;
-				case 3:
+				case (int)ConquestBaseState.ConquestBaseState_Night:
 					//敵配備完了
 					if(DataManager.conquest.isDusk()){
 						stateTxt = "休战中";
@@ -247,7 +247,7 @@ public class ConquestListItem : MonoBehaviour {
 			//NPC表記
 			if(_BossIcon != null && _EnemyIcon != null && _FlagIcon != null)
 			{
-				if(_conquestInfo.status == 1)
+				if(_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_Smashed)
 				{
 					_BossIcon.SetActive(false);
 					_EnemyIcon.SetActive(false);
@@ -335,7 +335,7 @@ public class ConquestListItem : MonoBehaviour {
 						_battleEffectRoot.SetActive(false);
 					}
 
-					if((_conquestInfo.status != 1) && (isDispEffect == true)){
+					if((_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Smashed) && (isDispEffect == true)){
 						//夜エフェクト
 						_nightEffect.SetActive(true);
 					}else{
@@ -343,7 +343,7 @@ public class ConquestListItem : MonoBehaviour {
 					}
 				}
 				else {	//（夜フラグじゃない昼状態である）
-					if((_conquestInfo.status != 2) && (_conquestInfo.status != 3) && (_conquestInfo.status != 4)){
+					if((_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_TurnEnd) && (_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Night) && (_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Charge)){
 
 						if(_isSmashEffect == true){
 							//破壊エフェクト
@@ -381,11 +381,11 @@ public class ConquestListItem : MonoBehaviour {
 
 		// Same day remap as in Init but without clearing deck_id, so a status of 3 stays 3.
 		if(_conquestInfo.turn_end == false && (DataManager.conquest.isDusk() == false)){
-			if(_conquestInfo.status != 3){
-				if(_conquestInfo.status == 2){
-					_conquestInfo.status = 5;
-				}else if(_conquestInfo.status == 4){
-					_conquestInfo.status = 6;
+			if(_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Night){
+				if(_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_TurnEnd){
+					_conquestInfo.status = (int)ConquestBaseState.ConquestBaseState_Continue;
+				}else if(_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_Charge){
+					_conquestInfo.status = (int)ConquestBaseState.ConquestBaseState_PrepComq;
 				}
 			}
 		}
@@ -401,10 +401,10 @@ public class ConquestListItem : MonoBehaviour {
 		stateBaseCol.a = _baseState.color.a;
 		switch(_conquestInfo.status)
 		{
-		case 0:
+		case (int)ConquestBaseState.ConquestBaseState_Idle:
 			stateTxt = "战斗可能！";
 			break;
-		case 1:
+		case (int)ConquestBaseState.ConquestBaseState_Smashed:
 			stateTxt = "攻略结束！";
 			stateTxtCol.r = 1f;
 			stateTxtCol.g = 1f;
@@ -414,7 +414,7 @@ public class ConquestListItem : MonoBehaviour {
 			stateBaseCol.g = 0.4f;
 			stateBaseCol.b = 1f;
 			break;
-		case 2:
+		case (int)ConquestBaseState.ConquestBaseState_TurnEnd:
 			if (DataManager.conquest.isDusk())
 			{
 				stateTxt = "休战中";
@@ -431,11 +431,11 @@ public class ConquestListItem : MonoBehaviour {
 			stateBaseCol.g = 0.3f;
 			stateBaseCol.b = 0.3f;
 			break;
-		case 5:
+		case (int)ConquestBaseState.ConquestBaseState_Continue:
 			//重開処理
 			stateTxt = "战斗重开！";
 			break;
-		case 4:
+		case (int)ConquestBaseState.ConquestBaseState_Charge:
 			stateTxt = "蓄力中";
 			stateTxtCol.r = 0.7f;
 			stateTxtCol.g = 0.7f;
@@ -445,11 +445,11 @@ public class ConquestListItem : MonoBehaviour {
 			stateBaseCol.g = 0.3f;
 			stateBaseCol.b = 0.3f;
 			break;
-		case 6:
+		case (int)ConquestBaseState.ConquestBaseState_PrepComq:
 			//重開処理
 			stateTxt = "战斗重开！";
 			break;
-		case 3:
+		case (int)ConquestBaseState.ConquestBaseState_Night:
 			//敵配備完了
 			if(DataManager.conquest.isDusk()){
 				stateTxt = "休战中";
@@ -479,7 +479,7 @@ public class ConquestListItem : MonoBehaviour {
 		//NPC表記
 		if(_BossIcon != null && _EnemyIcon != null && _FlagIcon != null)
 		{
-			if(_conquestInfo.status == 1)
+			if(_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_Smashed)
 			{
 				_BossIcon.SetActive(false);
 				_EnemyIcon.SetActive(false);
@@ -567,7 +567,7 @@ public class ConquestListItem : MonoBehaviour {
 				
 				// The smash sequence runs only for a captured region (status 1) between
 				// setSmashedEffect(true) and the end flag; at night it plays no sound.
-				if((_conquestInfo.status == 1) && (_isSmashEffect == true) && (_endSmashEffect == false)){
+				if((_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_Smashed) && (_isSmashEffect == true) && (_endSmashEffect == false)){
 					//破壊エフェクト
 					if ((int)_smashEffectCounter > _smashedTime) {
 						_isSmashEffect = false;
@@ -618,7 +618,7 @@ public class ConquestListItem : MonoBehaviour {
 					_battleEffectRoot.SetActive(false);
 				}
 
-				if((_conquestInfo.status != 1) && (isDispEffect == true)){
+				if((_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Smashed) && (isDispEffect == true)){
 					//夜エフェクト
 					_nightEffect.SetActive(true);
 				}else{
@@ -629,9 +629,9 @@ public class ConquestListItem : MonoBehaviour {
 				// In daytime, statuses 2, 3 and 4 show the battle effect instead of the smash
 				// sequence; 2 and 4 only reach here when turn_end is set, since the remap above
 				// turns them into 5 and 6 otherwise.
-				if((_conquestInfo.status != 2) && (_conquestInfo.status != 3) && (_conquestInfo.status != 4)){
+				if((_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_TurnEnd) && (_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Night) && (_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Charge)){
 					
-					if((_conquestInfo.status == 1) && (_isSmashEffect == true) && (_endSmashEffect == false)){
+					if((_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_Smashed) && (_isSmashEffect == true) && (_endSmashEffect == false)){
 						//破壊エフェクト
 						if ((int)_smashEffectCounter > _smashedTime && _isSmashEffect) {
 							_isSmashEffect = false;

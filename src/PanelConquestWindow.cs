@@ -349,11 +349,11 @@ public class PanelConquestWindow : MonoBehaviour
             _touchBlockObj.SetActive(true);
 
             // 遊撃戦：敵据点の攻略の仕方　の説明 
-            int SFitInteger = PlayerPrefs.GetInt("ConquestBattleEndFirstIn");
+            int endTipSeen = PlayerPrefs.GetInt("ConquestBattleEndFirstIn");
 
             // PlayerPrefs stores 3 once a tip has been seen, so each tip appears once per device.
             // Any other value, including the default 0 for a missing key, shows it again.
-            if ((SFitInteger != 3) && DataManager.conquest.data.trying)
+            if ((endTipSeen != 3) && DataManager.conquest.data.trying)
             {
                 CreateCommonDialog();
                 _commonDialog.SetCommonDialog((bool res) =>
@@ -378,18 +378,18 @@ public class PanelConquestWindow : MonoBehaviour
 
 
                         // 遊撃戦：ポイント敗北時の説明 
-                        string BOL = "所有的敌方据点的战斗已经结束后\n";
-                        BOL +=  "可以" + NGUIFontColorTag.red + "重新挑战[-]未通关的战斗哟。\n\n";
-                        BOL +=  "并且这个时候，出击的各个部队都会回归\n";
-                        BOL +=  "可以重新" + NGUIFontColorTag.red + "从所有角色[-]中变成部队。\n";
-                        BOL +=  "让最强的部队重新挑战吧！"; 
+                        string tipMessage = "所有的敌方据点的战斗已经结束后\n";
+                        tipMessage +=  "可以" + NGUIFontColorTag.red + "重新挑战[-]未通关的战斗哟。\n\n";
+                        tipMessage +=  "并且这个时候，出击的各个部队都会回归\n";
+                        tipMessage +=  "可以重新" + NGUIFontColorTag.red + "从所有角色[-]中变成部队。\n";
+                        tipMessage +=  "让最强的部队重新挑战吧！"; 
 
 
-                        int SFitPointInteger = PlayerPrefs.GetInt("ConquestBattleFirstDefeat");
+                        int defeatTipSeen = PlayerPrefs.GetInt("ConquestBattleFirstDefeat");
 
                         // The second tip is chained from the first so the two never stack. Status
                         // 1 (cleared) skips it because there is nothing left to retry.
-                        if ((SFitPointInteger != 3) && _conquestInfo.status != 1)
+                        if ((defeatTipSeen != 3) && _conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Smashed)
                         {
                             CreateCommonDialog();
                             _commonDialog.SetCommonDialog((bool ok) =>
@@ -403,7 +403,7 @@ public class PanelConquestWindow : MonoBehaviour
                                 SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
 
                                 return;
-                            }, PanelCommonDialog.TitleType.CommonBase, "Tips：:重新挑战敌方据点！", BOL, true, false);
+                            }, PanelCommonDialog.TitleType.CommonBase, "Tips：:重新挑战敌方据点！", tipMessage, true, false);
                             _commonDialog.SetOKButtonTxt("OK");
 
                             PlayerPrefs.SetInt("ConquestBattleFirstDefeat", 3);
@@ -420,15 +420,15 @@ public class PanelConquestWindow : MonoBehaviour
             else
             {
                 // 遊撃戦：ポイント敗北時の説明
-                int SFitPointInteger = PlayerPrefs.GetInt("ConquestBattleFirstDefeat");
+                int defeatTipSeen = PlayerPrefs.GetInt("ConquestBattleFirstDefeat");
 
-                if ((SFitPointInteger != 3) && _conquestInfo.status != 1)
+                if ((defeatTipSeen != 3) && _conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Smashed)
                 {
-                    string BOL = "所有的敌方据点的战斗已经结束后\n";
-                    BOL += "可以" + NGUIFontColorTag.red + "重新挑战[-]未通关的战斗哟。\n\n";
-                    BOL += "并且这个时候，出击的各个部队都会回归\n";
-                    BOL += "可以重新" + NGUIFontColorTag.red + "从所有角色[-]中变成部队。\n";
-                    BOL += "让最强的部队重新挑战吧！";
+                    string tipMessage = "所有的敌方据点的战斗已经结束后\n";
+                    tipMessage += "可以" + NGUIFontColorTag.red + "重新挑战[-]未通关的战斗哟。\n\n";
+                    tipMessage += "并且这个时候，出击的各个部队都会回归\n";
+                    tipMessage += "可以重新" + NGUIFontColorTag.red + "从所有角色[-]中变成部队。\n";
+                    tipMessage += "让最强的部队重新挑战吧！";
 
                     CreateCommonDialog();
                     _commonDialog.SetCommonDialog((bool res) =>
@@ -441,7 +441,7 @@ public class PanelConquestWindow : MonoBehaviour
                         SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
                         return;
                     }, 
-                        PanelCommonDialog.TitleType.CommonBase, "Tips：重新挑战敌方据点", BOL, true, false);
+                        PanelCommonDialog.TitleType.CommonBase, "Tips：重新挑战敌方据点", tipMessage, true, false);
                     _commonDialog.SetOKButtonTxt("OK");
 
 
@@ -465,11 +465,11 @@ public class PanelConquestWindow : MonoBehaviour
         SetButtons();
 
         // クエスト状態
-        if (_conquestInfo.status != 0 && _conquestInfo.status != 1)
+        if (_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Idle && _conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Smashed)
         {
         }
 
-        if (_conquestInfo.status == 0)
+        if (_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_Idle)
         {
             _panelWindow.transform.localPosition = new Vector3(0.0f, 15.0f, -10.0f);
         }
@@ -602,11 +602,11 @@ public class PanelConquestWindow : MonoBehaviour
         SetButtons();
 
         // クエスト状態
-        if (_conquestInfo.status != 0 && _conquestInfo.status != 1)
+        if (_conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Idle && _conquestInfo.status != (int)ConquestBaseState.ConquestBaseState_Smashed)
         {
         }
 
-        if (_conquestInfo.status == 0)
+        if (_conquestInfo.status == (int)ConquestBaseState.ConquestBaseState_Idle)
         {
             _panelWindow.transform.localPosition = new Vector3(0.0f, 15.0f, -10.0f);
         }
@@ -797,11 +797,11 @@ public class PanelConquestWindow : MonoBehaviour
         switch (_conquestInfo.status)
         {
             // 出撃可能
-            case 0:
+            case (int)ConquestBaseState.ConquestBaseState_Idle:
                 stateText = "战斗可能！";
                 break;
             // 討伐済み
-            case 1:
+            case (int)ConquestBaseState.ConquestBaseState_Smashed:
                 stateText = "攻略结束！";
                 TextColor.r = 1;
                 TextColor.g = 1;
@@ -810,7 +810,7 @@ public class PanelConquestWindow : MonoBehaviour
                 SpriteColor.g = 0.4f;
                 SpriteColor.b = 1f;
                 break;
-            case 2:
+            case (int)ConquestBaseState.ConquestBaseState_TurnEnd:
                 if (DataManager.conquest.isDusk())
                 {
                     stateText = "休战中";
@@ -827,10 +827,10 @@ public class PanelConquestWindow : MonoBehaviour
                 SpriteColor.b = 0.3f;
                 break;
             // 初回行動値更新ペナルティ
-            case 5:
+            case (int)ConquestBaseState.ConquestBaseState_Continue:
                 stateText = "战斗重开！";
                 break;
-            case 4:
+            case (int)ConquestBaseState.ConquestBaseState_Charge:
                 stateText = "蓄力中";
                 TextColor.r = 0.7f;
                 TextColor.g = 0.7f;
@@ -840,10 +840,10 @@ public class PanelConquestWindow : MonoBehaviour
                 SpriteColor.b = 0.3f;
                 break;
             // 周回終了行動値更新ペナルティ
-            case 6:
+            case (int)ConquestBaseState.ConquestBaseState_PrepComq:
                 stateText = "战斗重开！";
                 break;
-            case 3:
+            case (int)ConquestBaseState.ConquestBaseState_Night:
                 if (DataManager.conquest.isDusk())
                 {
                     stateText = "休战中";
@@ -908,7 +908,7 @@ public class PanelConquestWindow : MonoBehaviour
 
 
         // State 1 (cleared) always shows "0/max" and an empty bar, whatever the wave value is.
-        if (_baseState == 1)
+        if (_baseState == (int)ConquestBaseState.ConquestBaseState_Smashed)
         {
             if (_conquestInfo != null)
             {
@@ -960,7 +960,7 @@ public class PanelConquestWindow : MonoBehaviour
         // state gets no button at all.
         if (_isResult)
         {
-            if (_baseState == 1)
+            if (_baseState == (int)ConquestBaseState.ConquestBaseState_Smashed)
             {
                 _btnClose.gameObject.SetActive(false);
                 _btnOK.gameObject.SetActive(true);
@@ -981,7 +981,7 @@ public class PanelConquestWindow : MonoBehaviour
                 _btnRushSelect.gameObject.SetActive(false);
                 _btnFullAttack.gameObject.SetActive(false);
             }
-            else if (_baseState == 2)
+            else if (_baseState == (int)ConquestBaseState.ConquestBaseState_TurnEnd)
             {
                 _btnClose.gameObject.SetActive(false);
                 _btnOK.gameObject.SetActive(true);
@@ -1001,7 +1001,7 @@ public class PanelConquestWindow : MonoBehaviour
                 _btnRushSelect.gameObject.SetActive(false);
                 _btnFullAttack.gameObject.SetActive(false);
             }
-            else if (_baseState == 4)
+            else if (_baseState == (int)ConquestBaseState.ConquestBaseState_Charge)
             {
                 _btnClose.gameObject.SetActive(false);
                 _btnOK.gameObject.SetActive(true);
@@ -1014,7 +1014,7 @@ public class PanelConquestWindow : MonoBehaviour
                 _btnRushSelect.gameObject.SetActive(false);
                 _btnFullAttack.gameObject.SetActive(false);
             }
-            else if (_baseState == 3)
+            else if (_baseState == (int)ConquestBaseState.ConquestBaseState_Night)
             {
                 _btnClose.gameObject.SetActive(false);
                 _btnOK.gameObject.SetActive(true);
@@ -1046,7 +1046,7 @@ public class PanelConquestWindow : MonoBehaviour
         }
         else
         {
-            if (_baseState == 0 || _baseState == 5)
+            if (_baseState == (int)ConquestBaseState.ConquestBaseState_Idle || _baseState == (int)ConquestBaseState.ConquestBaseState_Continue)
             {
                 {
                     _btnClose.gameObject.SetActive(true);
@@ -1075,7 +1075,7 @@ public class PanelConquestWindow : MonoBehaviour
                     }
                 }
             }
-            else if (_baseState == 6)
+            else if (_baseState == (int)ConquestBaseState.ConquestBaseState_PrepComq)
             {
                 _btnClose.gameObject.SetActive(true);
                 _btnOK.gameObject.SetActive(false);
@@ -1087,7 +1087,7 @@ public class PanelConquestWindow : MonoBehaviour
                 _btnRushSelect.gameObject.SetActive(false);
                 _btnFullAttack.gameObject.SetActive(false);
             }
-            else if (_baseState == 1)
+            else if (_baseState == (int)ConquestBaseState.ConquestBaseState_Smashed)
             {
                 _btnClose.gameObject.SetActive(false);
                 _btnOK.gameObject.SetActive(true);
@@ -1108,7 +1108,7 @@ public class PanelConquestWindow : MonoBehaviour
                 _btnRushSelect.gameObject.SetActive(false);
                 _btnFullAttack.gameObject.SetActive(false);
             }
-            else if (_baseState == 2)
+            else if (_baseState == (int)ConquestBaseState.ConquestBaseState_TurnEnd)
             {
                 _btnClose.gameObject.SetActive(false);
                 _btnOK.gameObject.SetActive(true);
@@ -1128,7 +1128,7 @@ public class PanelConquestWindow : MonoBehaviour
                 _btnRushSelect.gameObject.SetActive(false);
                 _btnFullAttack.gameObject.SetActive(false);
             }
-            else if (_baseState == 4)
+            else if (_baseState == (int)ConquestBaseState.ConquestBaseState_Charge)
             {
                 _btnClose.gameObject.SetActive(false);
                 _btnOK.gameObject.SetActive(true);
@@ -1141,7 +1141,7 @@ public class PanelConquestWindow : MonoBehaviour
                 _btnRushSelect.gameObject.SetActive(false);
                 _btnFullAttack.gameObject.SetActive(false);
             }
-            else if (_baseState == 3)
+            else if (_baseState == (int)ConquestBaseState.ConquestBaseState_Night)
             {
                 _btnClose.gameObject.SetActive(false);
                 _btnOK.gameObject.SetActive(true);
