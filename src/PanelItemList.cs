@@ -89,19 +89,19 @@ public class PanelItemList : MonoBehaviour
 		{
 			// アイテムコードが10,11,12は敵を倒した時にしか使わないので、
 			// リストから外す
-			if (i == 10 || i == 11 || i == 12)
+			if (i == (int)ItemCode.COIN_01 || i == (int)ItemCode.COIN_02 || i == (int)ItemCode.COIN_03)
 			{
 				continue;
 			}
 
 			// 灼熱の太陽の紋章を持っていなければリストから外す
-			if (i == 4 && (DataManager.cover == null || !DataManager.cover.isOpen))
+			if (i == (int)ItemCode.STAMINA_02 && (DataManager.cover == null || !DataManager.cover.isOpen))
 			{
 				continue;
 			}
 
 			// Item 14 stays listed while its effect is active, even when its count is zero.
-			bool affect = (i == 14 && DataManager.user.player.onStatueAffect) ? true : false;
+			bool affect = (i == (int)ItemCode.STATUE_01 && DataManager.user.player.onStatueAffect) ? true : false;
 
 			if (nItemData[i] > 0 || affect)
 			{
@@ -357,13 +357,13 @@ public class PanelItemList : MonoBehaviour
 				default:
 					{
 						// 1001～　抽選券
-						if ((int)itemCode >= 1001)
+						if ((int)itemCode >= (int)ItemCode.SP_TICKET_01)
 						{
 							string playse = string.Empty;					// プレイスの名前
 
 							// プレイス種別IDが7と8のときは、
 							// ずれるので調整する
-							int nPlaceID = (int)itemCode - 1001;
+							int nPlaceID = (int)itemCode - (int)ItemCode.SP_TICKET_01;
 							// Place IDs 7 and 8 are looked up one higher. For example, code 1008
 							// gives ID 7, which looks up place 8.
 							if (nPlaceID == 7 || nPlaceID == 8)
@@ -473,7 +473,7 @@ public class PanelItemList : MonoBehaviour
 		// The fever state is captured when the dialog opens. On OK it is compared with the state
 		// at that moment, to catch fever starting or ending while the dialog was open.
 		bool fever = false;
-		if (itemId == 4)
+		if (itemId == (int)ItemCode.STAMINA_02)
 		{
 			if (DataManager.cover.feverMode == FeverType.GreatFever)
 			{
@@ -491,27 +491,27 @@ public class PanelItemList : MonoBehaviour
 		useMsg += StrFormat.Replace(Localization.instance.Get("ID_MSG_USER_ITEM"),	DataManager.item.GetName(itemId), System.KoreanStringExtension.GetJosa(DataManager.item.GetName(itemId), "을", "를"));
 
 		// ソウルかスタミナ
-		if (itemId == 1 ||
-			itemId == 4 ||
-			itemId == 16)
+		if (itemId == (int)ItemCode.STAMINA_01 ||
+			itemId == (int)ItemCode.STAMINA_02 ||
+			itemId == (int)ItemCode.STAMINA_03)
 		{
 			int nowStamina = DataManager.user.player.staminaNow;
 			int nowStaminaMax = DataManager.user.player.staminaMax;
 			useMsg += StrFormat.Replace(Localization.instance.Get("ID_MSG_CUR_AP"), nowStamina.ToString(), nowStaminaMax.ToString());
-			if (itemId == 4 && !fever)
+			if (itemId == (int)ItemCode.STAMINA_02 && !fever)
 			{
 				useMsg += Localization.instance.Get("ID_MSG_NOW_NOT_FEVERTIME");
 			}
 		}
-		else if (itemId == 2 ||
-				 itemId == 5)
+		else if (itemId == (int)ItemCode.GUTS_01 ||
+				 itemId == (int)ItemCode.GUTS_02)
 		{
 			int nowSoul = DataManager.user.player.powerNow;
 			int nowSoulMax = DataManager.user.player.powerMax;
 			useMsg += StrFormat.Replace(Localization.instance.Get("ID_MSG_CUR_SOUL"), nowSoul.ToString(), nowSoulMax.ToString());
 		}
-		else if (itemId == 18 ||
-				 itemId == 19)
+		else if (itemId == (int)ItemCode.PIPE_01 ||
+				 itemId == (int)ItemCode.PIPE_02)
 		{
 			int nowPoint = DataManager.conquest.braveNow;
 			int nowPointMax = DataManager.conquest.getCurrentCoquestEventData().cmdMax;
@@ -528,19 +528,19 @@ public class PanelItemList : MonoBehaviour
 			{
 				// OK 使用する
 				SoundManager.GetSePlayer().PlaySE("SE_FIX");
-				if (itemId == 1 ||
-					itemId == 16)
+				if (itemId == (int)ItemCode.STAMINA_01 ||
+					itemId == (int)ItemCode.STAMINA_03)
 				{
 					RecoverAP(itemId);
 				}
-				else if (itemId == 2 ||
-						 itemId == 5)
+				else if (itemId == (int)ItemCode.GUTS_01 ||
+						 itemId == (int)ItemCode.GUTS_02)
 				{
 					RecoverSoul(itemId);
 				}
 				// FEVERチェックありなアイテム
-				else if (itemId == 4 || 
-						 itemId == 14)
+				else if (itemId == (int)ItemCode.STAMINA_02 || 
+						 itemId == (int)ItemCode.STATUE_01)
 				{
 					// IsUseable is checked again at OK time, because it may have changed while the
 					// dialog was open.
@@ -548,7 +548,7 @@ public class PanelItemList : MonoBehaviour
 					// feverチェックアイテムならfeverかどうか
 					bool curfever = false;
 					int checkfaver = 0;
-					if (itemId == 4)
+					if (itemId == (int)ItemCode.STAMINA_02)
 					{
 						curfever = (DataManager.cover != null) && (DataManager.cover.feverMode != FeverType.None);
 						// checkfaver is sent as 1 only when the fever state is unchanged since the
@@ -561,11 +561,11 @@ public class PanelItemList : MonoBehaviour
 
 					// Item 14 depends only on IsUseable. Item 4 depends only on the fever state
 					// matching.
-					if (bItemUsable && itemId == 14)
+					if (bItemUsable && itemId == (int)ItemCode.STATUE_01)
 					{
 						UseItem(itemId, checkfaver);
 					}
-					else if (fever == curfever && itemId == 4)
+					else if (fever == curfever && itemId == (int)ItemCode.STAMINA_02)
 					{
 						UseItem(itemId, checkfaver);
 					}
@@ -577,7 +577,7 @@ public class PanelItemList : MonoBehaviour
 						useMsg = Localization.instance.Get("ID_MSG_CANT_USE_ITEM_2");
 						// If fever ended while the dialog was open, the generic cannot-use message
 						// is replaced by the end-of-fever message.
-						if (itemId == 4 && curfever == false)
+						if (itemId == (int)ItemCode.STAMINA_02 && curfever == false)
 						{
 							useMsg = Localization.instance.Get("ID_MSG_END_OF_FEVER_TIME");
 						}
@@ -595,12 +595,12 @@ public class PanelItemList : MonoBehaviour
 					}
 				}
 				// かんたん勇気の水笛
-				else if (itemId == 18)
+				else if (itemId == (int)ItemCode.PIPE_01)
 				{
 					UseConquestItem(itemId);
 				}
 				// 勇気の水笛はコスト中だったら使用不可な使用
-				else if (itemId == 19)
+				else if (itemId == (int)ItemCode.PIPE_02)
 				{
 					EntryBraveryTime();
 				}

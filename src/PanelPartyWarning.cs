@@ -52,9 +52,9 @@ public class PanelPartyWarning : MonoBehaviour
 			}
 
 			// Job 5 is skipped, so it never counts as blocked.
-			for(int i = 0; i < 6; i++)
+			for(int i = 0; i < (int)JOB_TYPE.MAX; i++)
 			{
-				if(i == 5)
+				if(i == (int)JOB_TYPE.ALMIGHTY)
 				{
 					continue;
 				}

@@ -600,7 +600,7 @@ public class PanelResultWin : MonoBehaviour
 			for( int i=0; i < _battleEarnings.treasure.Length; i++ )
 			{
 				if( _battleEarnings.treasure[i].type == TreasureKind.item
-				&&	_battleEarnings.treasure[i].id == 10 )
+				&&	_battleEarnings.treasure[i].id == (int)ItemCode.COIN_01 )
 				{	// お小遣い除外
 					_tgtGold -= _battleEarnings.treasure[i].val;
 				}
@@ -979,7 +979,7 @@ public class PanelResultWin : MonoBehaviour
 				DebugUtils.Assert( _battleEarnings.treasure[i].type != TreasureKind.gold, Localization.instance.Get("ID_DEBUG_DROP_GOLD_NOT") );
 				_treasure[i].Initialize( _battleEarnings.treasure[i] );
 				if( _battleEarnings.treasure[i].type == TreasureKind.item
-				&&	_battleEarnings.treasure[i].id == 10 )	// お小遣い
+				&&	_battleEarnings.treasure[i].id == (int)ItemCode.COIN_01 )	// お小遣い
 				{
 					_curGold -= _battleEarnings.treasure[i].val;
 				}
@@ -1129,7 +1129,7 @@ public class PanelResultWin : MonoBehaviour
 			for( int i=0; i < _battleEarnings.treasure.Length; i++ )
 			{
 				if( _battleEarnings.treasure[i].type == TreasureKind.item
-				&&	_battleEarnings.treasure[i].id == 10 )
+				&&	_battleEarnings.treasure[i].id == (int)ItemCode.COIN_01 )
 				{	// お小遣い除外
 					get_gold_found_others -= _battleEarnings.treasure[i].val;
 				}

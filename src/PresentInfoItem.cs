@@ -136,12 +136,12 @@ public class PresentInfoItem : MonoBehaviour
 			string name1				= ( kind == TreasureKind.weapon_sk) ? "cha_2d_icon_smelt_{0:D5}" : "cha_2d_icon_{0:D5}";
 			if ( kind == TreasureKind.weapon_sk)
 			{
-				weaponSmelt chara		= DataManager.weapon.getSmelt( _info.data.id );
-				if ( chara != null )
+				weaponSmelt smelt		= DataManager.weapon.getSmelt( _info.data.id );
+				if ( smelt != null )
 				{
-					int rarity			= chara.rarity;
+					int rarity			= smelt.rarity;
 					_charaTexName		= string.Format( name1, rarity );
-					txt					= chara.name;
+					txt					= smelt.name;
 				}
 				else
 				{
