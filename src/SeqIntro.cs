@@ -193,7 +193,7 @@ public class SeqIntro : MonoBehaviour
 					TutorialManager.StartTutorial(TutorialStep.IntroDrama, false);
 					_state = SeqState.LoadingDramaData;
 					_step += 2;
-				}, 0);
+				}, (int)TutorialStep.IntroDrama);
 			}
 			break;
 
@@ -283,7 +283,7 @@ public class SeqIntro : MonoBehaviour
 							TutorialManager.NextTutorialSequence(true);
 							SeqReward.ClearNewCardList();
 							_state = SeqState.Max;
-						}, 2);
+						}, (int)TutorialStep.IntroEnd);
 					}
 					},
 					PanelCommonDialog.TitleType.None,
@@ -440,7 +440,7 @@ public class SeqIntro : MonoBehaviour
 							// random name and re-enables the buttons.
 							SetNameErrorDialog();
 						}
-					}, 1, input, input);
+					}, (int)TutorialStep.UserNameEntry, input, input);
 				}
 				else
 				{
@@ -557,7 +557,7 @@ public class SeqIntro : MonoBehaviour
 			DataManager.accessor.proceedTutorial( (t0)=>
 			{
 				_step++;
-			}, 0);
+			}, (int)TutorialStep.IntroDrama);
 			_step++;
 			break;
 		case 2:
@@ -566,7 +566,7 @@ public class SeqIntro : MonoBehaviour
 			DataManager.accessor.proceedTutorialWithName( (t1)=>
 			{
 				_step++;
-			}, 1, playerName, playerName);
+			}, (int)TutorialStep.UserNameEntry, playerName, playerName);
 			_step++;
 			break;
 		case 4:
@@ -584,7 +584,7 @@ public class SeqIntro : MonoBehaviour
 					SeqReward.ClearNewCardList();
 					_state = SeqState.Max;
 				}
-			}, 2);
+			}, (int)TutorialStep.IntroEnd);
 			_step++;
 			break;
 		case 6:
@@ -624,7 +624,7 @@ public class SeqIntro : MonoBehaviour
 			DataManager.accessor.proceedTutorial( (t5)=>
 			{
 				_step++;
-			}, 5);
+			}, (int)TutorialStep.SelectRouteQuest);
 			_step++;
 			break;
 		case 12:
@@ -644,7 +644,7 @@ public class SeqIntro : MonoBehaviour
 			DataManager.accessor.proceedTutorial( (t7)=>
 			{
 				_step++;
-			}, 7);
+			}, (int)TutorialStep.TownEvent_IntroToMainQuest);
 			_step++;
 			break;
 		case 16:
@@ -664,7 +664,7 @@ public class SeqIntro : MonoBehaviour
 			DataManager.accessor.proceedTutorial( (t9)=>
 			{
 				_step++;
-			}, 9);
+			}, (int)TutorialStep.TownEvent_ChapterInfo);
 			_step++;
 			break;
 		case 20:
@@ -683,7 +683,7 @@ public class SeqIntro : MonoBehaviour
 			DataManager.accessor.proceedTutorial( (t11)=>
 			{
 				_step++;
-			}, 11);
+			}, (int)TutorialStep.TownEvent_DirectToBar);
 			_step++;
 			break;
 		case 24:
@@ -698,7 +698,7 @@ public class SeqIntro : MonoBehaviour
 					SeqReward.ClearNewCardList();
 					_state = SeqState.Max;
 				}
-			}, 12);
+			}, (int)TutorialStep.FortuneTellerComment);
 			_step++;
 			break;
 		case 26:
@@ -717,7 +717,7 @@ public class SeqIntro : MonoBehaviour
 			DataManager.accessor.proceedTutorial( (t14)=>
 			{
 				_step++;
-			}, 14);
+			}, (int)TutorialStep.TownEvnet_PartyInfo);
 			_step++;
 			break;
 		case 30:
@@ -736,7 +736,7 @@ public class SeqIntro : MonoBehaviour
 			DataManager.accessor.proceedTutorial( (t16)=>
 			{
 				_step++;
-			}, 16);
+			}, (int)TutorialStep.TownEvent_HelperActive);
 			_step++;
 			break;
 		case 34:
@@ -775,7 +775,7 @@ public class SeqIntro : MonoBehaviour
 					TutorialManager.StartTutorial(TutorialStep.DirectToPresent, true);
 					_state = SeqState.Max;
 				}
-			}, 19);
+			}, (int)TutorialStep.IntroduceCompose);
 			_step++;
 			break;
 		}

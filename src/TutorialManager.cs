@@ -282,7 +282,7 @@ public static class TutorialManager
 		
 		// 0..20 is the range IntroDrama..DirectToPresent. This test checks the server value, not
 		// the cached _tutorialStep.
-		if(tutorial < 0 || tutorial > 20){
+		if(tutorial < (int)TutorialStep.IntroDrama || tutorial > (int)TutorialStep.DirectToPresent){
 			return false;
 		}
 
