@@ -134,7 +134,6 @@ public class BotClient : MonoBehaviour
 
     #region Copy DataManager Logic
     
-    static System.Action<bool, string> nr;
     /// <summary>
     /// This is static, so every bot shares one UUID and the last callback to run sets it.
     /// </summary>

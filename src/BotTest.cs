@@ -68,22 +68,22 @@ public class BotTest : MonoBehaviour
                 GameObject bot = Instantiate(_botClient) as GameObject;
                 bot.GetComponent<BotClient>().Work(index, serverIPName);
                 index++;
-                yield return StartCoroutine(Example());
+                yield return StartCoroutine(WaitConnectInterval());
             }
             logString = string.Empty;
 
             connectionLogString = "성공";
 
-            yield return StartCoroutine(Example2());
+            yield return StartCoroutine(WaitBatchInterval());
         }
     }
 
-    IEnumerator Example()
+    IEnumerator WaitConnectInterval()
     {
         yield return new WaitForSeconds(delayTime);
     }
 
-    IEnumerator Example2()
+    IEnumerator WaitBatchInterval()
     {
         yield return new WaitForSeconds(5);
     }

@@ -17,7 +17,6 @@ public class NGUIGridClipping : UIGrid
 	private bool _enableCheck = false; // フレーム更新動作がOFFの時はfalse
 	private bool _started = false;
 
-	private static System.Comparison<Transform> ahh;
 
 	void Awake()
 	{

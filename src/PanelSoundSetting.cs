@@ -101,7 +101,6 @@ public class PanelSoundSetting : MonoBehaviour
 		_nullSoundSetting.localPosition = Vector3.zero;
 		_nullPushSetting.localPosition = Vector3.zero;
 
-		// @gm_fix
 		_nullPushInfo.gameObject.SetActive(true);
 		_nullPushInfo.localPosition = Vector3.zero;
 		_nullPushAp.localPosition = Vector3.zero;
@@ -118,7 +117,6 @@ public class PanelSoundSetting : MonoBehaviour
 			_btnPushAp[i].UpdateColor(_btnPushAp[i].isEnabled, true);
 			_btnPushRaid[i].UpdateColor(_btnPushRaid[i].isEnabled, true);
 
-			// @gm_fix
 			if (_nullPushInfo.gameObject.activeSelf)
 			{
 				_btnPushInfo[i].UpdateColor(_btnPushInfo[i].isEnabled, true);
@@ -388,7 +386,7 @@ public class PanelSoundSetting : MonoBehaviour
 	public void SetDefaultVoice()
 	{
 		// When no value is stored, the default voice set (1) is used.
-		_useDefaultVoice = UnityEngine.PlayerPrefs.GetInt("DefaultVoice" + TalrorixPlugin.PlayerPref, 1); // @fix #11908
+		_useDefaultVoice = UnityEngine.PlayerPrefs.GetInt("DefaultVoice" + TalrorixPlugin.PlayerPref, 1);
 
 		if (_useDefaultVoice == 1)
 		{

@@ -65,7 +65,7 @@ public class SettingFiles
 	}
 	
 	/// <summary>
-	/// Each Get state must be followed directly by its Wait state, because n2 advances by two and
+	/// Each Get state must be followed directly by its Wait state, because SkipWaitState advances by two and
 	/// skips the Wait entries; GetSubjExpInfo plus two lands on CheckError.
 	/// </summary>
 	public enum State {
@@ -238,11 +238,11 @@ public class SettingFiles
 				
 				result[(int)Mode.Config] = res;
 				worker[(int)Mode.Config] = wk;
-                n1();
+                OnReceived();
 							} );
             // Advances immediately, without waiting for the callback; completion is checked only
             // in CheckError.
-            n2();
+            SkipWaitState();
 			break;
 			
 		case State.GetFileList:
@@ -254,9 +254,9 @@ public class SettingFiles
 				
 				result[(int)Mode.FileList] = res;
 				worker[(int)Mode.FileList] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 		case State.GetCharaInfo:
@@ -268,9 +268,9 @@ public class SettingFiles
 				
 				result[(int)Mode.CharaInfo] = res;
 				worker[(int)Mode.CharaInfo] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 
 		case State.GetEpisodeData:
@@ -282,9 +282,9 @@ public class SettingFiles
 				
 				result[(int)Mode.EpisodeData] = res;
 				worker[(int)Mode.EpisodeData] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 
 		case State.GetMotionList:
@@ -296,9 +296,9 @@ public class SettingFiles
 				
 				result[(int)Mode.MotionList] = res;
 				worker[(int)Mode.MotionList] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 
 		case State.GetWeaponList:
@@ -310,9 +310,9 @@ public class SettingFiles
 				
 				result[(int)Mode.WeaponList] = res;
 				worker[(int)Mode.WeaponList] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 			
@@ -325,9 +325,9 @@ public class SettingFiles
 				
 				result[(int)Mode.SkillList] = res;
 				worker[(int)Mode.SkillList] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 		case State.GetItemList:
@@ -339,9 +339,9 @@ public class SettingFiles
 				
 				result[(int)Mode.ItemList] = res;
 				worker[(int)Mode.ItemList] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 		case State.GetPlaceInfo:
@@ -353,9 +353,9 @@ public class SettingFiles
 				
 				result[(int)Mode.PlaceInfo] = res;
 				worker[(int)Mode.PlaceInfo] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 		case State.GetQuestData:
@@ -372,9 +372,9 @@ public class SettingFiles
 				
 				result[(int)Mode.QuestData] = res;
 				worker[(int)Mode.QuestData] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 			
@@ -387,9 +387,9 @@ public class SettingFiles
 				
 				result[(int)Mode.MissionData] = res;
 				worker[(int)Mode.MissionData] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 			
@@ -402,9 +402,9 @@ public class SettingFiles
 				
 				result[(int)Mode.RepMissionData] = res;
 				worker[(int)Mode.RepMissionData] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 		case State.GetBookData:
@@ -419,9 +419,9 @@ public class SettingFiles
 				
 				result[(int)Mode.BookData] = res;
 				worker[(int)Mode.BookData] = wk;
-                n1();
+                OnReceived();
 						} );
-            n2();
+            SkipWaitState();
 			break;
 		
 		case State.GetBattleInfo:
@@ -433,9 +433,9 @@ public class SettingFiles
 				
 				result[(int)Mode.BattleInfo] = res;
 				worker[(int)Mode.BattleInfo] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 		
 		case State.GetBossInfo:
@@ -447,9 +447,9 @@ public class SettingFiles
 				
 				result[(int)Mode.BossInfo] = res;
 				worker[(int)Mode.BossInfo] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 		case State.GetVarious:
@@ -460,9 +460,9 @@ public class SettingFiles
 				
 				result[(int)Mode.Various] = res;
 				worker[(int)Mode.Various] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 
 		case State.GetHomeList:
@@ -473,9 +473,9 @@ public class SettingFiles
 				
 				result[(int)Mode.HomeList] = res;
 				worker[(int)Mode.HomeList] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 
 		case State.GetSupSkillList:
@@ -486,9 +486,9 @@ public class SettingFiles
 				
 				result[(int)Mode.SupSkillList] = res;
 				worker[(int)Mode.SupSkillList] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 		case State.GetSubjExpInfo:
@@ -499,9 +499,9 @@ public class SettingFiles
 				stepNow++;
 				result[(int)Mode.SubjExpInfo] = res;
 				worker[(int)Mode.SubjExpInfo] = wk;
-                n1();
+                OnReceived();
 							} );
-            n2();
+            SkipWaitState();
 			break;
 			
 		case State.CheckError:
@@ -578,7 +578,7 @@ public class SettingFiles
 		return _state;
 	}
 
-    void n1()
+    void OnReceived()
     {
 
     }
@@ -586,7 +586,7 @@ public class SettingFiles
     /// <summary>
     /// Skips the Wait state that follows each Get state; see the State ordering rule.
     /// </summary>
-    void n2()
+    void SkipWaitState()
     {
         _state = (State)((int)_state + 2);
     }

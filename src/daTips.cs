@@ -101,7 +101,7 @@ public class daTips_J
 			obj.tipsList = new sTipsInfo[0];
 		}
 
-		List<sTipsInfo>	tipsInfo = new List<sTipsInfo>( obj.tipsList );
+		List<sTipsInfo>	merged = new List<sTipsInfo>( obj.tipsList );
 
 		for( int i = 0; i < tips.Length; i++ )
 		{
@@ -112,29 +112,29 @@ public class daTips_J
 
 				if ( next_index == obj.tipsList[j].index )
 				{
-					tipsInfo.Remove( obj.tipsList[j] );
+					merged.Remove( obj.tipsList[j] );
 				}
 
 			}
 
-			var tipsList = new sTipsInfo();
-			tipsList.index = tips[i].index;
-			tipsList.raid = tips[i].raid;
-			tipsList.cover = tips[i].cover;
-			tipsList.mission = tips[i].mission;
-			tipsList.fixedhelper = tips[i].fixedhelper;
-			tipsList.casino = tips[i].casino;
-			tipsList.conquest = tips[i].conquest;
-			tipsList.bigfield = tips[i].bigfield;
-			tipsList.disp_block = tips[i].disp_block;
-			tipsList.eneset = tips[i].eneset;
-			tipsList.town = tips[i].town;
-			tipsList.area = tips[i].area;
-			tipsList.text = tips[i].text;
+			var info = new sTipsInfo();
+			info.index = tips[i].index;
+			info.raid = tips[i].raid;
+			info.cover = tips[i].cover;
+			info.mission = tips[i].mission;
+			info.fixedhelper = tips[i].fixedhelper;
+			info.casino = tips[i].casino;
+			info.conquest = tips[i].conquest;
+			info.bigfield = tips[i].bigfield;
+			info.disp_block = tips[i].disp_block;
+			info.eneset = tips[i].eneset;
+			info.town = tips[i].town;
+			info.area = tips[i].area;
+			info.text = tips[i].text;
 
-			tipsInfo.Add ( tipsList );
+			merged.Add ( info );
 		}
-		obj.tipsList = tipsInfo.ToArray ();
+		obj.tipsList = merged.ToArray ();
 	}
 
 }
