@@ -67,7 +67,7 @@ public class WebClient : IDisposable
 
 		
 		Hashtable headers = form.headers;
-		string sid = (DataManager.session == null ? "INVALID" : DataManager.session.getSID());
+		string sid = CurrentSID();
 		headers["Accept-Encoding"] = "identity";
 		headers["AppVersion"] = AppInit.appVersion;
 		headers["Cookie"] = "sid=" + sid;
@@ -353,6 +353,12 @@ public class WebClient : IDisposable
 		return WWWExtentions.hasError(_www);
 	}
 
+	/// <summary>The session's id, "INVALID" before a session exists.</summary>
+	static string CurrentSID()
+	{
+		return DataManager.session == null ? "INVALID" : DataManager.session.getSID();
+	}
+
 	public static WebClient Get(string host, string url, ErrorRetry retryNum)
 	{
 	
@@ -372,7 +378,7 @@ public class WebClient : IDisposable
 		
 		
 		WebClient web = new WebClient(host, url, form);
-		web._sid = (DataManager.session == null ? "INVALID" : DataManager.session.getSID());
+		web._sid = CurrentSID();
 		web._retryNum = (int)retryNum;
 				
 		return web;
@@ -381,7 +387,7 @@ public class WebClient : IDisposable
 	public static WebClient CallApi(string host, string path, ErrorRetry retryNum) 
 	{
 		WebClient web = new WebClient(host, path);
-		web._sid = (DataManager.session == null ? "INVALID" : DataManager.session.sid);
+		web._sid = CurrentSID();
 		web._retryNum = (int)retryNum;
 		return web;
 	}
@@ -402,7 +408,7 @@ public class WebClient : IDisposable
 		if (_form != null)
 		{
 			Hashtable headers = _form.headers;
-			string sid = (DataManager.session == null ? "INVALID" : DataManager.session.getSID());
+			string sid = CurrentSID();
 			headers["Accept-Encoding"] = "identity";
 			headers["AppVersion"] = AppInit.appVersion;
 			headers["Cookie"] = "sid=" + sid;
