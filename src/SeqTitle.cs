@@ -193,12 +193,12 @@ public class SeqTitle : MonoBehaviour
 
 	void OnApplicationPause(bool pause)
 	{
-		// Pausing only matters until the SDK update check has finished. On resume the update is
-		// rerun from AndUpdate, because the upgrade was stopped on pause.
+		// Pausing only matters until the SDK update check has finished. On resume an update that
+		// was running is rerun from AndUpdate, because the upgrade was stopped on pause.
 		if (!_checkUpdateDone) {
 			if (pause) {
 				TalrorixPlugin.StopUpgrade();
-			} else {
+			} else if (_mode == TitleSeq.AndUpdateWait) {
 				_mode = TitleSeq.AndUpdate;
 				_waitMessage.text = string.Empty;
 				_waitMessage.gameObject.SetActive(false);

@@ -47,6 +47,22 @@ public class StartTests : IDisposable
 		Assert.NotNull(DataManager.user.player);
 	}
 
+	// A pause and resume as the title starts the SDK, before the update check, keeps that start:
+	// the update library gets its callbacks before the check.
+	[Fact]
+	public void APauseBeforeTheUpdateCheckKeepsTheSdkStart()
+	{
+		glupgrade.getCallback()._onError = null;
+		HostProgram.Boot();
+		PlayerSession.RunUntil(() => UnityEngine.Object.FindObjectOfType<SeqTitle>() != null);
+		Engine.Step();
+		Engine.Pause(true);
+		Engine.Pause(false);
+
+		Assert.Contains("TitleTop/TxtVersion", HostProgram.RunUntilIdle(HostProgram.BootMilliseconds));
+		Assert.NotNull(glupgrade.getCallback()._onError);
+	}
+
 	[Fact]
 	public void WithTheServerStoppedTheTouchShowsTheErrorWindow()
 	{
