@@ -249,12 +249,12 @@ public class PanelFriendSearch : MonoBehaviour
             SequenceManager.ShowProgressIcon(true);
 			DataManager.accessor.friendCommand((DP_RESULT result) =>
 			{
+				SequenceManager.ShowProgressIcon(false);
 				DebugUtils.Assert(this != null, Localization.instance.Get("ID_DEBUG_LABMDA"));
 				if(this == null)
 				{
 					return;
 				}
-				SequenceManager.ShowProgressIcon(false);
 				Destroy(_targetItem.gameObject);
 				_cmnDialog.Dismiss(true);
 				GameObject go = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject);

@@ -57,6 +57,28 @@ public class PresentFriendTests : IDisposable
 		Assert.Contains("Message: ID_MSG_CORRESP_PLAYER_NOT_FOUND", screen);
 	}
 
+	// A friend request answered after the search panel has gone still hides the connecting icon,
+	// whose touch block would hold the screen.
+	[Fact]
+	public void ARequestAnsweredAfterTheSearchPanelHasGoneHidesTheConnectingIcon()
+	{
+		SequenceManager.CreateLoadingTransition();
+		SequenceManager.ChangeSequence("Friend");
+		HostProgram.RunUntilIdle();
+		Tap("TabSearch");
+		UICamera.Notify(GameObject.Find("InputID"), "OnInput", "900003\n");
+		Tap("SearchButton");
+		Tap("FriendlListItem(Clone)/NullItem/Button1");
+		GameObject panel = UnityEngine.Object.FindObjectOfType<PanelFriendSearch>().gameObject;
+		Assert.Null(HostProgram.Touch("PanelSearch/Panel_Common(Clone)/OKButton"));
+		GameObject icon = UnityEngine.Object.FindObjectOfType<LoadingTransition>()._connectingIcon;
+		Assert.True(icon.activeSelf);
+		UnityEngine.Object.DestroyImmediate(panel);
+
+		HostProgram.RunUntilIdle();
+		Assert.False(icon.activeSelf);
+	}
+
 	[Fact]
 	public void AcceptingARequestAddsTheFriend()
 	{
