@@ -37,7 +37,7 @@ public class NGUISpriteFader : MonoBehaviour
 			return;
 		}
 		
-		if(_counter > 0f)
+		if(_counter >= 0f)
 		{
 			// Step per frame is deltaTime / duration: duration 0.5 with deltaTime 0.02 changes
 			// alpha by 0.04.

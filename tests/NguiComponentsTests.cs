@@ -85,6 +85,12 @@ public class NguiComponentsTests
 		Assert.False(fader.IsFading());
 		Assert.Equal(0f, sprite.alpha);
 		Assert.False(sprite.enabled);
+
+		// No duration: done at the next frame.
+		fader.FadeIn(0f, 0f);
+		Engine.Step();
+		Assert.False(fader.IsFading());
+		Assert.Equal(1f, sprite.alpha);
 	}
 
 	[Fact]
