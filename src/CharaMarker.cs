@@ -1457,11 +1457,11 @@ public class CharaMarker : MonoBehaviour
 								Transform circleRt = s_skillRangeMarkerList[ idx ];
 								if ( circleRt == null )
 								{
-									return;
+									continue;
 								}
 								if ( circleRt.gameObject == null )
 								{
-									return;
+									continue;
 								}
 								// Markers left in the old list belonged to targets that are no
 								// longer in range, so they are destroyed.
@@ -1726,13 +1726,11 @@ public class CharaMarker : MonoBehaviour
 					Transform circleRt = s_skillRangeMarkerList[ idx ];
 					if ( circleRt == null )
 					{
-						// A null entry stops the clear partway. The later cells are left in the
-						// list and will be added to rather than replaced.
-						return;
+						continue;
 					}
 					if ( circleRt.gameObject == null )
 					{
-						return;
+						continue;
 					}
 					GameObject.Destroy( circleRt.gameObject );
 				}
