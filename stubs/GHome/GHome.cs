@@ -14,8 +14,6 @@ public class GHome
 	/// <summary>Only a test sets this; then Pay answers paid (code 0).</summary>
 	public static bool PayAnswersPaid = false;
 
-	/// <summary>The last DoExtend command code.</summary>
-
 	static GHome _instance;
 
 	public static GHome GetInstance()
