@@ -157,6 +157,7 @@ public class DebugAddItems : MonoBehaviour
 		_charaExpCount = string.Empty;
         _cardCount = 0;
         SetItemCountText();
+        SetLevelExpInfoText();
         _sendPresentBtn.isEnabled = false;
         // panel setting
         _cardTex.mainTexture = _orgTexture;
@@ -890,8 +891,8 @@ public class DebugAddItems : MonoBehaviour
 	}
 	private void OnCharaExpCountCancel()
 	{
-		// This clears the typed experience but does not refresh its label.
 		_charaExpCount = string.Empty;
+		SetLevelExpInfoText();
 	}
     
     private IEnumerator LoadCharaCard( int cardId )

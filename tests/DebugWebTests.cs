@@ -55,6 +55,15 @@ public class DebugWebTests : LoggedIn
 		Tap("BtnSendExp");	// 150 from level 1 (100 to level 2): 50 into level 2, whose end is at 300
 		Assert.Equal("2", Label("NullAddExp/LevelLabel"));
 		Assert.Equal("50 / 300", Label("NullAddExp/ExpLabel"));
+
+		// A typed amount that a cancel or another tab has cleared is not shown any more.
+		Tap("Button_1");
+		Tap("Button_ExpCancel");
+		Assert.Equal("", Label("NullAddExp/CharaExpCountLabel"));
+		Tap("Button_1");
+		Tap("Add_Items");
+		Tap("Add_Exp");
+		Assert.Equal("", Label("NullAddExp/CharaExpCountLabel"));
 	}
 
 	[Fact]
